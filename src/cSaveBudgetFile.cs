@@ -1,0 +1,2661 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using System.Data;
+using System.Data.OleDb;
+using System.IO;
+using cJKTools;
+using cJKBasicDB;
+using cJkBasicObject;
+using cJKBasicPart;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Data.SqlClient;
+using cJKBasicKey.evroLio;
+
+namespace evroLio
+{
+    public class cSaveBudgetFile : cEngineDB
+    {
+        public cSaveBudgetFile()
+        {
+        }
+
+        ~cSaveBudgetFile()
+        {
+        }
+
+        #region 文件操作
+        /// <summary>
+        /// 检查名称
+        /// </summary>
+        public string CheckNewName(string sName, string sFileName)
+        {
+            try
+            {
+                if (string.IsNullOrEmpty(sFileName))
+                {
+                    if (NowProject == null) return "";
+                    if (NowProject.g_Webs == null) return "";
+                    Object retobj = NowProject.g_Webs.GetExecuteObj("select FileID from dbo.T_ZJ_GCXMPERIOD where PName = '" + (sName ?? "").Replace("'", "''") + "'");
+                    if (retobj != null)
+                    {
+                        return "exist";
+                    }
+                    else
+                    {
+                        return sName;
+                    }
+                }
+                else
+                {
+                    if (File.Exists(sFileName))
+                    {
+                        return "exist";
+                    }
+                    else
+                    {
+                        return sFileName;
+                    }
+                }
+            }
+            catch
+            {
+                return "";
+            }
+        }
+        #endregion
+
+        #region 保存表
+        /// <summary>
+        /// 保存数据表
+        /// </summary>
+        public bool SavefloorDB(int SaveType)
+        {
+            bool mTrue = false;
+            string mStr = "";
+            OleDbTransaction TMkTra = null;
+            string strSave = ConnType;
+            string strBack = MconnString;
+
+            try
+            {
+                //检查参数
+                if (NowProject == null) return false;
+                if (OpenType == OpenMode.OpenMDB_System) return false;
+                if (NowFloor == null) return false;
+                if (NowFloor.fDepts == null) return false;
+                if (NowFloor.ᜋ()) return false;
+
+                bool bSaveDB = true;
+                switch (NowFloor.ᜌ().ToUpper())
+                {
+                    case "WEB":
+                        bSaveDB = false;
+                        break;
+                    case "XML":
+                        cDataXML TCDataBaseXML = new cDataXML();
+                        TCDataBaseXML.NowProject = NowProject;
+                        TCDataBaseXML.NowFloor = NowFloor;
+                        String mDBCon = TCDataBaseXML.GetFloorXMLResult(true, null, NowFloor.__ndd235c913ad50da834ff0bb6());
+                        mTrue = mDBCon.StartsWith("ok");
+                        bSaveDB = false;
+                        break;
+                }
+
+                if (bSaveDB)
+                {
+                    //检查文件名称，如果是新开工程，则可能变更了另存为工程名称，需要变更工程存储位置 
+                    if (NowFloor.ᜋ())
+                    {
+                        return false;
+                    }
+
+                    if (string.IsNullOrEmpty(NowFloor.__ndd235c913ad50da834ff0bb6()))
+                    {
+                        return false;
+                    }
+                    String thizDir = NowFloor.__ndd235c913ad50da834ff0bb6();
+                    if (!File.Exists(NowFloor.__ndd235c913ad50da834ff0bb6()))
+                    {
+                        CareteOrTidyMDB TCreateOrTidy = new CareteOrTidyMDB();
+                        TCreateOrTidy.NowProject = NowProject;
+                        if (!TCreateOrTidy.CreateCostFile(thizDir))
+                        {
+                            return false;
+                        }
+                        NowFloor.ᜎ(NowFloor.GetVerNumber(Application.ProductVersion.ToString()));
+                    }
+                    MconnString = NowFloor.__ndd235c913ad50da834ff0bb6();
+
+                    m_FloorData = new DataSet();
+                    g_SqlQuerys = new List<cOleDBTable>();
+
+                    //写入PJInfo
+                    if (!SavePjInfo(""))
+                    {
+                        MessageBox.Show("保存工程基本信息失败！", "提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        return false;
+                    }
+                    if (NowFloor.fDepts != null)
+                    {
+                        //更新主要用户信息，这部分虽然保存slavefloor里面，但是为避免引起信息错误，所以保存DataBase中
+                        NowFloor.__n6235e2d6b703075f237d6e78("");
+                        //写入节点表
+                        if (!SaveDeptTable()) return false;
+                        //写入工程表
+                        if (!SaveTaskTable()) return false;
+                        //保存注释
+                        if (!SaveMarksTable()) return false;
+                        //保存项目资源
+                        if (!SaveResourceTable(false)) return false;
+                        //保存取费
+                        if (!SaveFareTable()) return false;
+                    }
+                    if (!base.DoOpenDB()) return false;
+                    TMkTra = base.DBConn.BeginTransaction();
+                    int intState = 0;
+                    RemoveDelRecord();
+                    foreach (cOleDBTable nSQLT in g_SqlQuerys)
+                    {
+                        if (nSQLT == null) continue;
+
+                        if (nSQLT.m_DbApters == null) continue;
+                        mStr = nSQLT.SqlTable;
+                        OleDbCommandBuilder builder = new OleDbCommandBuilder(nSQLT.m_DbApters);
+                        nSQLT.m_DbApters.SelectCommand.Transaction = TMkTra;
+                        nSQLT.m_DbApters.SelectCommand.Connection = base.DBConn;
+                        intState = intState + nSQLT.m_DbApters.Update(m_FloorData, mStr);
+                    }
+                    TMkTra.Commit();
+                    mTrue = true;
+                    m_FloorData.AcceptChanges();
+                    base.DoCloseDbConnection();
+                }
+
+                //保存成功
+                if (mTrue == true)
+                {
+                    //设置保存状态
+                    NowFloor.SetNeedSave(0, true);
+
+                    //保存个人工作记录
+                    if (!(base.ConnType.ToUpper() != "XML" && base.ConnType.ToUpper() != "MDB"))
+                    {
+                        cEngineDB TCEngineDB = new cEngineDB();
+                        TCEngineDB.NowProject = NowProject;
+                        TCEngineDB.AddRegister(NowFloor, false);
+                    }
+                }
+                return mTrue;
+            }
+            catch (Exception E)
+            {
+                MessageBox.Show("保存" + mStr + "失败！" + "\n" + E.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return false;
+            }
+            finally
+            {
+                if (TMkTra != null)
+                {
+                    if (mTrue == false)
+                    {
+                        TMkTra.Rollback();
+                    }
+                    TMkTra.Dispose();
+                }
+                base.DoCloseDbConnection();
+
+                m_FloorData = null;
+                g_SqlQuerys = null;
+                base.ConnType = strSave;
+                base.MconnString = strBack;
+            }
+        }
+
+        /// <summary>
+        /// 保存转换工程
+        /// </summary>
+        public bool SaveConvertFile(bool Ver10)
+        {
+            CareteOrTidyMDB TCreateOrTidy = null;
+            try
+            {
+                if (NowFloor == null) return false;
+                if (NowFloor.ᜋ()) return false;
+
+                TCreateOrTidy = new CareteOrTidyMDB();
+                TCreateOrTidy.NowProject = NowProject;
+                String thizDir = Path.GetDirectoryName(NowFloor.__ndd235c913ad50da834ff0bb6());
+                if (!Directory.Exists(thizDir))
+                {
+                    Directory.CreateDirectory(thizDir);
+                }
+                if (!TCreateOrTidy.CreateCostFile(NowFloor.__ndd235c913ad50da834ff0bb6()))
+                {
+                    MessageBox.Show("新建工程数据库失败！ ", "提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return false;
+                }
+                NowFloor.ᜎ(NowFloor.GetVerNumber(Application.ProductVersion.ToString()));
+                NowFloor.SetNeedSave(9, true);
+                return SavefloorDB(0);
+            }
+            catch (Exception nErr)
+            {
+                throw nErr;
+            }
+            finally
+            {
+                TCreateOrTidy = null;
+            }
+
+        }
+
+        #region 工程基本信息
+
+        /// <summary>
+        /// 保存摘要信息
+        /// </summary>
+        public bool SavePjInfo(string SaveItem)
+        {
+            try
+            {
+                if (NowFloor == null) return false;
+                if (NowFloor.ᜋ()) return false;
+
+                if (string.Compare(NowFloor.ᜌ(), "xml", true) == 0) return true;
+
+                if (!base.DoOpenDB()) return false;
+                string mStrT = "";
+                switch (SaveItem.ToLower())
+                {
+                    case "mark":
+                        mStrT = "ProjId,PRemark";
+                        break;
+                    case "schedule":
+                        mStrT = "NowCourse,PCode,PerAdvance,PerBail,PerManpower,PerMaterial,PerMachine,PriceWeight";
+                        break;
+                    default:
+                        mStrT = "ProjId,PjInfo,Ver,PStype,PCode,PastWord,PName,BulidVer,LockID,Paragraph,PntType,EnType,InfoPriceName,FareInfo,pjArea,OpenNode,RationPath,AreaCode,gRaState,Relation,dState,PRemark,WorkDuty,"
+                            + "NowCourse,HJF,HJD,HJB,HJZ";
+                        break;
+                }
+                String mStr = "";
+
+                if (string.Compare(ConnType, "MDB", true) == 0)
+                {
+                    if (string.IsNullOrEmpty(MconnString))
+                    {
+                        MconnString = NowFloor.__ndd235c913ad50da834ff0bb6();
+                    }
+                    mStr = "select " + mStrT + " from PJInfo ";
+                }
+                else
+                {
+                    mStrT += ",CommonID,ProjID";
+                    mStr = "select " + mStrT + " from T_ZJ_GCXMPERIOD where ProjID =" + NowFloor.ᜉ();
+                }
+
+                DataSet TSinDataSet = new DataSet();
+                OleDbDataAdapter TSinAD = base.GetOleDbAdapter(mStr, TSinDataSet, "PJInfo");
+                if (TSinAD == null) return false;
+                if (TSinDataSet == null) return false;
+                DataTable TCurrTa = TSinDataSet.Tables["PJInfo"];
+                DataRow mRow = null;
+                //查工程表
+                DataColumn[] keyColumnsload = new DataColumn[1];
+
+                if (string.Compare(ConnType, "MDB", true) == 0)
+                {
+                    keyColumnsload[0] = TCurrTa.Columns["ProjId"];
+                    TCurrTa.PrimaryKey = keyColumnsload;
+                    mRow = TCurrTa.Rows.Find(NowFloor.ᜉ());
+                    if (mRow == null)
+                    {
+                        mRow = TCurrTa.NewRow();
+                        mRow["ProjId"] = NowFloor.ᜉ();
+                        TCurrTa.Rows.Add(mRow);
+                    }
+                }
+                else    //web
+                {
+                    keyColumnsload[0] = TCurrTa.Columns["ID"];
+                    TCurrTa.PrimaryKey = keyColumnsload;
+                    mRow = TCurrTa.Rows.Find(NowFloor.ᜠ());
+                    if (mRow == null)
+                    {
+                        mRow = TCurrTa.NewRow();
+                        mRow["CommonID"] = NowFloor.ᜠ();
+                        mRow["ProjID"] = NowFloor.ᜉ();
+                        TCurrTa.Rows.Add(mRow);
+                    }
+                }
+
+                switch (SaveItem.ToLower())
+                {
+                    case "mark":
+                        mRow["PRemark"] = NowFloor.ᜆ();
+                        break;
+                    case "schedule":
+                        mRow["NowCourse"] = 90;
+                        mRow["PCode"] = NowFloor.__n9ba8e90e2376b82eff7294a5();
+                        mRow["PerAdvance"] = NowFloor.__ne2b4ca2484e9486a5fed8934();
+                        mRow["PerBail"] = NowFloor.ᜄ();
+                        mRow["PerManpower"] = NowFloor.__n595c7b38217c1132528da2a7();
+                        mRow["PerMaterial"] = NowFloor.ᜑ();
+                        mRow["PerMachine"] = NowFloor.__ne22aa5195d3e052c35b9387e();
+                        if (NowFloor.__n353581f5e56762bc03effb33() != null)
+                        {
+                            mRow["PriceWeight"] = NowFloor.__n353581f5e56762bc03effb33();
+                        }
+                        break;
+                    default:
+                        if (NowFloor.gCalculateDept != null)
+                        {
+                            if (NowProject.gProgramState == ProgramState.MarketPriceControl)
+                            {
+                                NowFloor.gCalculateDept.CalcultateTotalProceFare();
+                            }
+                            else
+                            {
+                                NowFloor.gCalculateDept.CalcultateCollectFare("");
+                            }
+                        }
+
+                        mRow["Ver"] = Application.ProductVersion.ToString();
+                        mRow["PStype"] = NowFloor.ᜮ();
+                        mRow["PCode"] = NowFloor.__n9ba8e90e2376b82eff7294a5();
+                        mRow["PastWord"] = NowFloor.FPassWord;
+                        mRow["pName"] = NowFloor.__ndaa8f60f065c43639695d66b();
+                        mRow["LockID"] = NowFloor.ᜭ();
+                        mRow["Paragraph"] = NowFloor.ᜂ();
+                        mRow["PntType"] = NowFloor.__ne73de782351f36465f8d7c26();
+                        mRow["EnType"] = NowFloor.ᜯ();
+                        mRow["AreaCode"] = NowFloor.ᜫ();
+                        mRow["pjArea"] = NowFloor.ᜰ();
+                        mRow["PjInfo"] = NowFloor.__nc88af6188d74664f0fe4e959();
+                        mRow["WorkDuty"] = NowFloor.ᜅ();
+                        mRow["dState"] = NowFloor.__n02b80d9cbcd0e97f0f28b523();
+                        if (!string.IsNullOrEmpty(NowFloor.ᜆ()))
+                        {
+                            mRow["PRemark"] = NowFloor.ᜆ();
+                        }
+
+                        if (NowProject.gProgramState == ProgramState.MarketPriceControl)   //市场工程
+                        {
+                            cJkProces TMarketProce = NowFloor.GetAppProces("", true);
+                            if (TMarketProce != null)
+                            {
+                                mRow["HJD"] = TMarketProce.CostOutput;
+                                mRow["HJB"] = TMarketProce.CostOuter;
+                                mRow["HJZ"] = TMarketProce.CostAdjust;
+                            }
+                        }
+                        else
+                        {
+                            mRow["BulidVer"] = NowFloor.ᜁ();
+                            mRow["NowCourse"] = NowFloor.ᜈ();
+                            mRow["HJF"] = NowFloor.ᜊ();
+                            mRow["RationPath"] = NowFloor.__n8b3ded6986c981496ff2e029();
+                            mRow["gRaState"] = NowFloor.ᜡ();
+                            mRow["Relation"] = NowFloor.ᜣ();
+                            mRow["InfoPriceName"] = NowFloor.mInfoPriceName;
+                            mRow["FareInfo"] = NowFloor.ᜱ();
+                        }
+                        mRow["OpenNode"] = (NowFloor.ᜟ() == null ? "" : NowFloor.ᜟ().ផ());
+
+                        break;
+                }
+                OleDbCommandBuilder builder = new OleDbCommandBuilder(TSinAD);
+                int nMax = TSinAD.Update(TCurrTa);
+                if (nMax == 0)
+                {
+                    MessageBox.Show("写入工程基本信息发生错误！", "提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return false;
+                }
+                return true;
+
+            }
+            catch (Exception E)
+            {
+                MessageBox.Show("写入工程基本信息发生错误！" + "\n" + E.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return false;
+            }
+            finally
+            {
+                base.DoCloseDbConnection();
+            }
+        }
+        #endregion
+
+        #region 保存节点表
+        private bool SaveDeptTable()
+        {
+            List<cDept> tnCDel = null;
+            try
+            {
+                if (NowFloor == null) return false;
+                if (NowFloor.fDepts == null) return false;
+
+                //对应表名
+                DataTable mCurrSqlTable = GetAppointDBTable("dept");
+                if (mCurrSqlTable == null) return false;
+
+                //切换为有分部分项时，节点表最外层修改为自动对应
+                if (NowProject.gProgramState != ProgramState.MarketPriceControl)
+                {
+                    if (NowFloor.ᜐ() == 4)
+                    {
+                        foreach (DataRow mDr in mCurrSqlTable.AsEnumerable())
+                        {
+                            mDr["bDel"] = true;
+                        }
+                    }
+                }
+
+                bool HaveJsGz = !(mCurrSqlTable.Columns["JSGZ"] == null);
+                bool HaveGcNr = !(mCurrSqlTable.Columns["GCNR"] == null);
+
+                cBudgetTerm TTepTerm = null;
+                //数据表行
+                DataRow mSqlRow = null;
+                tnCDel = new List<cDept>();
+                string sPartID = "";
+                string noSid = "";
+                //拷贝项目集费，用于保存取费
+                bool mPjfareSet = false;
+                foreach (cDept nC in NowFloor.fDepts.Values)
+                {
+                    if (nC == null) continue;
+                    //已经删除的节点，不处理
+                    if (nC.ឝ()) continue;
+                    if (NowProject.gProgramState == ProgramState.MarketPriceControl)  //市场工程，限制是否显示价格
+                    {
+                        if (nC.ឩ() == 0)
+                        {
+                            continue;
+                        }
+                    }
+                    else
+                    {
+                        if (nC.ទ() > ProgramState.MarketPriceControl || !(nC.ᝫ() < 10))   //不是市场工程，不保存市场变化节点
+                        {
+                            continue;
+                        }
+                    }
+                    if (string.IsNullOrEmpty(nC.ផ())) continue;
+                    mPjfareSet = false;
+                    sPartID = nC.ផ();
+                    if (NowFloor.ᜑ(nC))
+                    {
+                        tnCDel.Add(nC);
+                        //删除计算式
+                        if (!SaveFormulas(nC, null, true))
+                        {
+                            return false;
+                        }
+                        mSqlRow = mCurrSqlTable.Rows.Find(nC.ផ());
+                        if (mSqlRow != null)
+                        {
+                            nC.ᜍ(0);
+                            mSqlRow.Delete();
+                        }
+                    }
+                    else
+                    {
+                        mSqlRow = mCurrSqlTable.Rows.Find(sPartID);
+                        if (mSqlRow == null)
+                        {
+                            mSqlRow = mCurrSqlTable.NewRow();
+                            mSqlRow["PartID"] = sPartID;
+                            mCurrSqlTable.Rows.Add(mSqlRow);
+                            nC.__n7e6de8310002e8a3b1672ab1(9);
+                            nC.ᜍ(9);
+                        }
+                        if (nC.វ() > 0)
+                        {
+                            if (nC.ឩ() > 0)
+                            {
+                                mSqlRow["xMount"] = nC.__nc88af6188d74664f0fe4e959();
+                                mPjfareSet = nC.ᝫ() >= 10;
+                            }
+                            else
+                            {
+                                mPjfareSet = true;
+                            }
+
+                            if (mPjfareSet)
+                            {
+                                if (nC.__n19d038114b8b41930381dd60() != null)
+                                {
+                                    nC.__n353581f5e56762bc03effb33(nC.__n19d038114b8b41930381dd60().ផ());
+                                }
+                                mSqlRow["Parent"] = nC.ឬ();
+                                mSqlRow["sWBSID"] = nC.ឧ();
+                                mSqlRow["WOrder"] = nC.ក();
+                                mSqlRow["WName"] = nC.ល().Trim();
+                                mSqlRow["Amount"] = nC.ᝦ();
+                                mSqlRow["xMount"] = nC.__nc88af6188d74664f0fe4e959();
+                                mSqlRow["Unit"] = nC.ប();
+                                mSqlRow["pStype"] = nC.ឭ();
+                                mSqlRow["BlnMain"] = nC.អ();
+                                mSqlRow["Expressions"] = nC.__n7d47d6f177ecfcc035affa0d();
+                                mSqlRow["BOQ"] = nC.ស();
+                                mSqlRow["aDecimalt"] = nC.__nd1d331877692f8f41256dc49();
+                                if (nC.ឭ() < 50)
+                                {
+                                    mSqlRow["TotalFare"] = nC.ᝐ();
+                                }
+                                else
+                                {
+                                    mSqlRow["TotalFare"] = nC.__ned1d03ea4ab6bd859f3eb143();
+                                }
+                                mSqlRow["nTaxFare"] = nC.__n7a9ae1a3a5905061ad0211bc();
+                                mSqlRow["DeTotalFare"] = nC.ᝃ();
+                                mSqlRow["FColligate"] = nC.__n65fca5c24c56332dea9bb77d();
+                                mSqlRow["OtherFare"] = nC.ᝊ();
+                                mSqlRow["WriteFare"] = nC.ឋ();
+                                mSqlRow["ZCSBFare"] = nC.ᝡ();
+
+                                mSqlRow["Modulus"] = nC.__n595c7b38217c1132528da2a7();
+                                mSqlRow["qFareType"] = nC.__n12e9d223a7af69a0e4e2179a();
+                                mSqlRow["gCalType"] = nC.__n823a0ecbb35443c3338bbfbd();
+                                mSqlRow["StateID"] = nC.ᝑ();
+                                mSqlRow["ControlFare"] = nC.ឌ();
+
+                                mSqlRow["speciality"] = nC.ង();
+                                mSqlRow["WorkDutyID"] = nC.ᝩ();
+
+                                mSqlRow["LockState"] = nC.ᝨ();
+                                mSqlRow["NoOpen"] = nC.__nf49f21b85715087a7275ff65();
+
+                                mSqlRow["bDel"] = false;
+
+                                noSid = nC.__n01485efd6a05ab365aec7ee8();
+                                if (noSid != null)
+                                {
+                                    mSqlRow["PjFareSet"] = noSid;
+                                }
+
+                                //公共属性
+
+                                if (string.IsNullOrEmpty(nC.ថ()))
+                                {
+                                    mSqlRow["iBond"] = "";
+                                }
+                                else
+                                {
+                                    mSqlRow["iBond"] = nC.ᝬ() + "\n" + nC.ថ();
+                                }
+
+                                mSqlRow["FareChange"] = nC.__ndcfadfc9f81c1e15de8b3b68();
+                                mSqlRow["vBackColor"] = nC.ᝁ();
+                                mSqlRow["deMark"] = nC.__nf9249ba311dae75419f78cda();
+
+                                TTepTerm = nC.ᜋ(nC.យ(), false);
+                                if (TTepTerm != null)
+                                {
+                                    mSqlRow["ResultFare"] = TTepTerm.ᜅ();
+                                }
+
+                                if (NowProject.gProgramState == ProgramState.ConstPriceProject)
+                                {
+                                    mSqlRow["ApplyID"] = nC.ᝍ();
+                                    mSqlRow["ApplyNum"] = nC.__n401a3a798fde9aa075a5f331();
+                                    mSqlRow["ApplyPrice"] = nC.ត();
+                                    mSqlRow["ApplyFare"] = nC.__n25c3e08079179a1bda69f77f();
+                                    if (!string.IsNullOrEmpty(nC.ᝋ()))
+                                    {
+                                        mSqlRow["ApplyResult"] = nC.ᝋ();
+                                    }
+                                }
+                                //费用分析
+                                mSqlRow["AnalyseBranch"] = nC.ᜢ();
+                                mSqlRow["AnalyseItem"] = nC.ᜣ();
+                                mSqlRow["Applysemodulus"] = nC.ᜑ();
+                                //工程重点难点
+                                if (HaveJsGz)
+                                {
+                                    if (nC.ᝄ() != null)
+                                    {
+                                        mSqlRow["JSGZ"] = nC.ᝄ();
+                                    }
+                                }
+                                if (HaveGcNr)
+                                {
+                                    if (nC.ᝠ() != null)
+                                    {
+                                        mSqlRow["GCNR"] = nC.ᝠ();
+                                    }
+                                }
+                            }
+
+                            //保存工程量表达式
+                            if ((nC.ឭ() >= 50))
+                            {
+                                if (nC.__n9d088a6996e792cf3545a42f(null))
+                                {
+                                    if (!SaveFormulas(nC, null, false))
+                                    {
+                                        return false;
+                                    }
+                                }
+                            }
+                        }
+                        nC.__n956e6de7a9f35b6174829277(0);
+                        nC.__n7e6de8310002e8a3b1672ab1(0);
+                    }
+                }
+                return true;
+            }
+            catch (Exception E)
+            {
+                MessageBox.Show("保存清单或节点发生错误！" + "\n" + E.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
+            finally
+            {
+                tnCDel = null;
+            }
+        }
+
+
+        #endregion
+
+        #region 保存工程表
+        /// <summary>
+        /// 保存工程表
+        /// </summary>
+        private bool SaveTaskTable()
+        {
+            //用于存储需要删除的工程
+            string sPartID = "";
+            List<cTask> tnCDel = null;
+            try
+            {
+                if (NowFloor == null) return false;
+                if (NowFloor.fTasks == null)
+                {
+                    return true;
+                }
+
+                //对应表名
+                DataTable TvCurrtask = GetAppointDBTable("task");
+                if (TvCurrtask == null) return false;
+
+
+                //切换为有分部分项时，工程表自动对应
+                if (NowProject.gProgramState != ProgramState.MarketPriceControl)
+                {
+                    if (NowFloor.ᜐ() == 4)
+                    {
+                        foreach (DataRow mDr1 in TvCurrtask.AsEnumerable())
+                        {
+                            mDr1["bDel"] = true;
+                        }
+                    }
+                }
+
+                bool HaveJsGz = !(TvCurrtask.Columns["JSGZ"] == null);
+                bool HaveGcNr = !(TvCurrtask.Columns["GCNR"] == null);
+                bool HaveFO = !(TvCurrtask.Columns["FareOrigin"] == null);
+                bool HaveRemark5 = !(TvCurrtask.Columns["Remark5"] == null);
+                bool HaveRemark7 = !(TvCurrtask.Columns["Remark7"] == null);
+
+                bool HaveBulidUserID = !(TvCurrtask.Columns["BulidUserID"] == null);
+
+                bool mPjfareSet = false;
+                tnCDel = new List<cTask>();
+
+                //具体使用的表格行
+                DataRow mSqlRow = null;
+                foreach (cTask nC in NowFloor.fTasks.Values)
+                {
+                    if (nC == null || nC.ឝ() || string.IsNullOrEmpty(nC.ផ())) continue;
+
+                    if (NowProject.gProgramState == ProgramState.MarketPriceControl)   //市场工程，限制是否显示价格
+                    {
+                        if (nC.ឩ() == 0)
+                        {
+                            continue;
+                        }
+                    }
+                    else
+                    {
+                        if (nC.ទ() > ProgramState.MarketPriceControl)   //不是市场工程，不保存市场变化节点
+                        {
+                            continue;
+                        }
+                    }
+
+                    mPjfareSet = false;
+                    sPartID = nC.ផ();
+                    if (NowFloor.ᜇ(nC))    //清空子目
+                    {
+                        tnCDel.Add(nC);
+                        //删除计算式
+                        if (!SaveFormulas(nC, null, true))
+                        {
+                            return false;
+                        }
+                        //将资源分配表同时保存
+                        SaveTaskResource(null, nC.ផ(), null, 2);
+                        mSqlRow = TvCurrtask.Rows.Find(sPartID);
+                        if (mSqlRow != null)
+                        {
+                            mSqlRow.Delete();
+                            continue;
+                        }
+                    }
+                    else
+                    {
+                        mSqlRow = TvCurrtask.Rows.Find(sPartID);
+                        if (mSqlRow == null)
+                        {
+                            mSqlRow = TvCurrtask.NewRow();
+                            mSqlRow["PartID"] = sPartID;
+                            TvCurrtask.Rows.Add(mSqlRow);
+                            nC.__n7e6de8310002e8a3b1672ab1(9);
+                            nC.ᜐ(true);
+                            nC.ᜍ(9);
+                        }
+
+                        if (nC.វ() > 0)
+                        {
+                            if (nC.ឩ() > 0)
+                            {
+                                mSqlRow["xMount"] = nC.__nc88af6188d74664f0fe4e959();
+                                if (!(nC.ᝫ() < 10))
+                                {
+                                    mPjfareSet = true;
+                                }
+                            }
+                            else
+                            {
+                                mPjfareSet = true;
+                            }
+
+                            if (mPjfareSet)
+                            {
+                                mSqlRow["vBackColor"] = nC.ᝁ();
+                                mSqlRow["RationID"] = nC.ឧ();
+                                mSqlRow["Name"] = nC.ល().Trim();
+                                mSqlRow["Unit"] = nC.ប().Trim();
+                                mSqlRow["Amount"] = nC.ᝦ();
+                                mSqlRow["aDecimalt"] = nC.__nd1d331877692f8f41256dc49();
+                                mSqlRow["TotalFare"] = nC.__ned1d03ea4ab6bd859f3eb143();
+                                mSqlRow["WkFare"] = nC.ᜍ();
+                                mSqlRow["StFare"] = nC.ᜭ();
+                                mSqlRow["MaFare"] = nC.__n7e6de8310002e8a3b1672ab1();
+                                mSqlRow["FacilityFare"] = nC.ᜟ();
+                                mSqlRow["WBSID"] = nC.ឬ();
+                                mSqlRow["WOrder"] = nC.ឣ();
+                                mSqlRow["MeRationID"] = nC.ស();
+
+                                mSqlRow["WkNum"] = nC.__n72e339a6c48df2d7f70e5ceb();
+                                mSqlRow["SType"] = nC.ឭ();
+
+                                mSqlRow["Expressions"] = nC.__n7d47d6f177ecfcc035affa0d();
+
+                                mSqlRow["DrTotalFare"] = nC.__n18f0819133e0d581d93c0327();
+                                mSqlRow["DrWkFare"] = nC.ᜮ();
+                                mSqlRow["DrStFare"] = nC.__n31947bfb9e0da96472aaac41();
+                                mSqlRow["DrMaFare"] = nC.__ndaa8f60f065c43639695d66b();
+
+                                mSqlRow["WJJFare"] = nC.ᜤ();
+                                mSqlRow["qFareType"] = nC.__n12e9d223a7af69a0e4e2179a();
+                                mSqlRow["WriteFare"] = nC.ឋ();
+                                mSqlRow["OtherFare"] = nC.ᝊ();
+
+                                mSqlRow["ConsuFare1"] = nC.__ne22aa5195d3e052c35b9387e();
+                                mSqlRow["ConsuFare2"] = nC.__n956e6de7a9f35b6174829277();
+                                mSqlRow["gCalType"] = nC.__n823a0ecbb35443c3338bbfbd();
+                                mSqlRow["nTaxFare"] = nC.__n7a9ae1a3a5905061ad0211bc();
+
+                                mSqlRow["StFareKS"] = nC.__n6235e2d6b703075f237d6e78();
+                                mSqlRow["MaFareKS"] = nC.ᜡ();
+                                mSqlRow["WJJFareKS"] = nC.ᜰ();
+                                mSqlRow["FacilityFareKS"] = nC.ᜨ();
+                                mSqlRow["WJJFareLS"] = 0;
+                                //实施招标
+                                if (NowProject.gProgramState == ProgramState.ConstPriceProject)
+                                {
+                                    mSqlRow["ApplyID"] = nC.ᝍ();
+                                    mSqlRow["ApplyNum"] = nC.__n401a3a798fde9aa075a5f331();
+                                    mSqlRow["ApplyPrice"] = nC.ត();
+                                    mSqlRow["ApplyFare"] = nC.__n25c3e08079179a1bda69f77f();
+                                }
+
+                                //系数
+                                mSqlRow["tModulus"] = nC.__n595c7b38217c1132528da2a7();
+                                mSqlRow["wkModu"] = nC.ᜊ();
+                                mSqlRow["stModu"] = nC.ᜢ();
+                                mSqlRow["maModu"] = nC.ᜣ();
+                                mSqlRow["QtModu"] = nC.__n01485efd6a05ab365aec7ee8();
+
+                                //备注
+                                mSqlRow["TaskMark"] = nC.ᜪ();
+
+                                mSqlRow["TBond"] = nC.__ne2b4ca2484e9486a5fed8934();
+                                if (string.IsNullOrEmpty(nC.ថ()))
+                                {
+                                    mSqlRow["RBond"] = "";
+                                }
+                                else
+                                {
+                                    mSqlRow["RBond"] = nC.ᝬ() + "\n" + nC.ថ();
+                                }
+                                if (HaveJsGz)
+                                {
+                                    mSqlRow["JSGZ"] = nC.ᝄ();
+                                }
+                                if (HaveGcNr)
+                                {
+                                    mSqlRow["GCNR"] = nC.ᝠ();
+                                }
+                                if(HaveFO)
+                                {
+                                    mSqlRow["FareOrigin"] = nC.ᝤ();
+                                }
+                                if (HaveRemark5)
+                                {
+                                    mSqlRow["Remark5"] = nC.__ne73de782351f36465f8d7c26();
+                                }
+                                if (HaveRemark7)
+                                {
+                                    mSqlRow["Remark7"] = nC.ᜧ();
+                                }
+                                mSqlRow["bDel"] = false;
+
+
+                                //当前价格条件
+                                cBudgetTerm TTepTerm = nC.ᜋ(nC.យ(), false);
+                                if (TTepTerm != null)
+                                {
+                                    mSqlRow["ResultFare"] = TTepTerm.ᜅ();
+                                }
+                            }
+
+
+                        }
+
+                        //保存项目资源
+                        if ((nC.ᝪ()))//有分配资源才需要保存，增强稳定性
+                        {
+                            int tiMinNum = (nC.ន() ? 1 : 0);
+                            if (!SaveTaskResource(nC.ᜦ(), nC.ផ(), null, tiMinNum))
+                            {
+                                return false;
+                            }
+                        }
+                        //保存工程量表达式
+                        if (nC.__n9d088a6996e792cf3545a42f(null))
+                        {
+                            SaveFormulas(nC, null, false);
+                        }
+                    }
+                    nC.__n7e6de8310002e8a3b1672ab1(0);
+                    nC.__n956e6de7a9f35b6174829277(0);
+                }
+                return true;
+            }
+            catch (Exception E)
+            {
+                MessageBox.Show("保存子目发生错误！" + "\n" + E.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
+            finally
+            {
+                tnCDel = null;
+            }
+        }
+
+        /// <summary>
+        /// 保存项目单位“定额资源-资源分配表”
+        /// </summary>
+        private bool SaveTaskResource(List<cReTask> reTasks, string partID, string termID, int saveMode)
+        {
+            try
+            {
+                if (string.IsNullOrEmpty(partID)) return true;
+                //检查工程表
+                DataTable TExpressions = GetAppointDBTable("taskresource");
+                if (TExpressions == null) return false;
+                int TiIndex = GetIndexCound("taskresource");
+
+                //检查信息，删除原有数据：1、删除不再使用的。2、标记全部不使用的，避免遗留数据影响数据统计
+                if (string.IsNullOrEmpty(termID))
+                {
+                    foreach (DataRow TmpDr in TExpressions.AsEnumerable().Where(dataRow => dataRow.RowState != DataRowState.Deleted && dataRow["PartID"].ToString() == partID))
+                    {
+                        if (saveMode == 2)
+                        {
+                            TmpDr.Delete();
+                        }
+                        else
+                        {
+                            if (TmpDr.RowState != DataRowState.Deleted)
+                            {
+                                TmpDr["bDel"] = true;
+                            }
+                        }
+                    }
+                }
+                if (saveMode == 2)
+                {
+                    return true;
+                }
+                if (reTasks == null) return true;
+
+                string sReID = "";
+
+                //工程与定额资源的关系
+                bool HaveIDColumn = !(TExpressions.Columns["ID"] == null);
+
+                sReID = "";
+                DataRow mSqlRow = null;
+                foreach (cReTask nResT in reTasks)
+                {
+                    if (nResT == null) continue;
+                    if (string.IsNullOrEmpty(nResT.ᜋ())) continue;
+
+                    if (nResT.ᜉ()) continue;
+
+                    sReID = partID + "#" + nResT.ᜋ();
+                    if (TiIndex > 1)   //主键2个
+                    {
+                        object[] keysSave = { partID, nResT.ᜋ() };
+                        mSqlRow = TExpressions.Rows.Find(keysSave);
+                    }
+                    else
+                    {
+                        mSqlRow = TExpressions.Rows.Find(sReID);
+                    }
+
+                    //查找不到则创建
+                    if (mSqlRow == null)
+                    {
+                        mSqlRow = TExpressions.NewRow();
+                        if (HaveIDColumn)
+                        {
+                            mSqlRow["ID"] = sReID;
+                        }
+                        mSqlRow["ReID"] = nResT.ᜋ();
+                        mSqlRow["PartID"] = partID;
+                        TExpressions.Rows.Add(mSqlRow);
+                    }
+                    //标记是否含有当前位置
+                    mSqlRow["IsBe"] = true;
+
+                    //资源代号截取操作16,与cResource 保持一致
+                    if (nResT.ᜂ().Length > 16)
+                    {
+                        nResT.ᜂ(nResT.ᜂ().Substring(0, 16));
+                    }
+                    mSqlRow["ResourceID"] = nResT.ᜂ();
+                    mSqlRow["Rtype"] = nResT.ᜅ();
+
+                    mSqlRow["Parent"] = nResT.ᜇ();
+                    mSqlRow["OldRID"] = nResT.ᜃ();
+                    mSqlRow["OldRNum"] = nResT.ᜎ();
+
+                    mSqlRow["bytAttrib"] = nResT.ᜌ();
+                    mSqlRow["Amount"] = nResT.ᜀ();
+                    mSqlRow["rModulus"] = nResT.ᜏ();
+
+                    mSqlRow["bDel"] = false;
+                }
+                return true;
+            }
+            catch (Exception E)
+            {
+                MessageBox.Show("保存子目资源发生错误！" + "\n" + E.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// 保存项目资源
+        /// </summary>
+        private bool SaveResourceTable(bool bOnly)
+        {
+            List<cResource> mResDel = null;
+            try
+            {
+                if (NowFloor == null) return false;
+                if (NowFloor.ᜧ() == null)
+                {
+                    return true;
+                }
+                if (!bOnly)
+                {
+                    NowFloor.ReorganizeResouce();
+                }
+
+                DataTable TCurrResourceTabale = GetAppointDBTable("PjResource");
+                if (TCurrResourceTabale == null) return false;
+
+                string TiReID = "";
+                DataRow mCurResRow = null;
+
+                bool TContainsDel = !(TCurrResourceTabale.Columns["DeductType"] == null);
+                bool vBackColorLnk = !(TCurrResourceTabale.Columns["vBackColor"] == null);
+                bool bIsOwner = !(TCurrResourceTabale.Columns["IsOwner"] == null);
+                bool bSortID = !(TCurrResourceTabale.Columns["SortID"] == null);
+
+                bool havePd = !(TCurrResourceTabale.Columns["ProvidID"] == null);
+                bool havePdu = !(TCurrResourceTabale.Columns["Produce"] == null);
+                bool havePvd = !(TCurrResourceTabale.Columns["Provider"] == null);
+                bool haveGyprice = !(TCurrResourceTabale.Columns["GyPrice"] == null);
+                bool bIsAppraise = !(TCurrResourceTabale.Columns["IsAppraise"] == null);
+
+                mResDel = new List<cResource>();
+                List<cResource> iCRes = new List<cResource>();
+                foreach (cResource nR in NowFloor.ᜧ().Values)
+                {
+                    if (nR == null) continue;
+                    if (string.IsNullOrEmpty(nR.ឧ())) continue;
+
+                    TiReID = nR.ឧ();
+
+                    if (nR.ឞ())
+                    {
+                        mResDel.Add(nR);
+                        mCurResRow = TCurrResourceTabale.Rows.Find(nR.ឧ());
+                        if (mCurResRow != null) mCurResRow.Delete();
+                    }
+                    else
+                    {
+                        //资源代号截取操作16，与cSaveBudgetFile.SaveTaskResource中操作，保存一致
+                        if (nR.ស().Length > 16)
+                        {
+                            nR.__ne2b4ca2484e9486a5fed8934(nR.ស().Substring(0, 16));
+                        }
+
+                        mCurResRow = TCurrResourceTabale.Rows.Find(nR.ឧ());
+                        if (mCurResRow == null)
+                        {
+                            mCurResRow = TCurrResourceTabale.NewRow();
+                            mCurResRow["ResourceID"] = nR.ឧ();
+                            mCurResRow["ShowID"] = nR.ស();
+                            TCurrResourceTabale.Rows.Add(mCurResRow);
+                        }
+                        mCurResRow["name"] = nR.ល();
+                        mCurResRow["Unit"] = nR.ប();
+                        mCurResRow["RStandard"] = nR.ម();
+                        mCurResRow["Stype"] = nR.ឭ();
+                        mCurResRow["Dept"] = nR.ហ();
+
+                        mCurResRow["TaxDPrice"] = nR.ᜫ();
+                        mCurResRow["UserFareTaxD"] = nR.ᜎ();
+                        mCurResRow["PerTax"] = nR.ᜰ();
+                        mCurResRow["NTaxMUL"] = nR.__n844e20388dd97f9e974f1348();
+
+                        mCurResRow["FiveCode"] = nR.ᜨ();
+                        mCurResRow["MartPrice"] = nR.ᜩ();
+                        mCurResRow["RationPrice"] = nR.__nf49f21b85715087a7275ff65();
+                        mCurResRow["OriginalPrice"] = nR.ᜐ();
+                        mCurResRow["ConsultPrice"] = nR.ᜠ(); //协商价
+                        mCurResRow["IsAppraise"] = nR.ឝ();
+
+                        mCurResRow["IsOwner"] = nR.ᜭ();
+                        mCurResRow["MainR"] = nR.អ();
+                        mCurResRow["IsPlus"] = nR.ឲ();
+                        mCurResRow["IsPHB"] = nR.__n7d47d6f177ecfcc035affa0d() ? 1 : 0;
+                        mCurResRow["Temporarily"] = nR.ឝ();
+                        mCurResRow["Intro"] = nR.ᜤ();
+                        mCurResRow["Amount"] = nR.__ne22aa5195d3e052c35b9387e();
+                        mCurResRow["PHBPart"] = nR.__ndd235c913ad50da834ff0bb6();
+
+                        //颜色
+                        if (vBackColorLnk)
+                        {
+                            mCurResRow["vBackColor"] = nR.ᜡ();
+                        }
+                        //供应商
+                        if (havePd)
+                        {
+                            mCurResRow["ProvidID"] = nR.ᜍ();
+                        }
+                        if (havePdu)
+                        {
+                            mCurResRow["Produce"] = nR.__n19d038114b8b41930381dd60();
+                        }
+                        if (havePvd)
+                        {
+                            mCurResRow["Provider"] = nR.ឪ();
+                        }
+                        if (bSortID)
+                        {
+                            mCurResRow["SortID"] = nR.ᜋ();
+                        }
+
+                        if (bIsAppraise)
+                        {
+                            mCurResRow["IsAppraise"] = nR.__n595c7b38217c1132528da2a7();
+                        }
+                    }
+
+                    //资源变化标志写入
+                    nR.__n7e6de8310002e8a3b1672ab1(0);
+                }
+
+                return true;
+            }
+            catch (Exception E)
+            {
+                throw E;
+            }
+            finally
+            {
+                mResDel = null;
+            }
+        }
+
+        /// <summary>
+        /// 保存计算式（称）
+        /// </summary>
+        private bool SaveFormulas(cBudget budget, string termID, bool onlyDelete)
+        {
+            try
+            {
+                if (budget == null) return false;
+                string CurTaskID = budget.ផ();
+                if (string.IsNullOrEmpty(CurTaskID)) return true;
+
+                DataTable TvCurrGCLGF = null;
+                DataRow mDataRowT;
+
+                //获取公式在数据库中存储类型
+                NowFloor.ᜁ();
+                string sTabName = "";
+                TvCurrGCLGF = GetAppointDBTable("Formulas");
+                sTabName = "Formulas";
+                //出错退出
+                if (TvCurrGCLGF == null) return false;
+                int TiIndex = GetIndexCound(sTabName);
+
+                int intCont = 0;
+                foreach (DataRow nSDR in TvCurrGCLGF.AsEnumerable().Where(dataRow => dataRow.RowState != DataRowState.Deleted && dataRow["PartID"].ToString() == CurTaskID))
+                {
+                    nSDR["bDel"] = true;
+                    intCont++;
+                }
+
+                string sTermID = "";
+                if (!onlyDelete)
+                {
+                    bool bVBackColor = !(TvCurrGCLGF.Columns["vBackColor"] == null);
+                    bool bHaveText = !(TvCurrGCLGF.Columns["PrintText"] == null);
+
+                    List<cFormula> tListFormulas = budget.ᜌ(termID, false);
+                    if (tListFormulas == null)
+                    {
+                        return true;
+                    }
+                    mDataRowT = null;
+                    foreach (cFormula TmpFormula in tListFormulas)
+                    {
+                        if (TmpFormula == null) continue;
+
+                        if (TmpFormula.ᜋ()) //说明阐述文字
+                        {
+                            continue;
+                        }
+
+                        if (TiIndex > 1)   //主键2个
+                        {
+                            object[] keysSave = { CurTaskID, TmpFormula.ᜄ().ToString() };
+                            mDataRowT = TvCurrGCLGF.Rows.Find(keysSave);
+                        }
+                        else
+                        {
+                            if (!string.IsNullOrEmpty(termID))
+                            {
+                                if (string.IsNullOrEmpty(TmpFormula.ᜊ())) continue;
+                                sTermID = CurTaskID + "#" + termID + "#" + TmpFormula.ᜄ().ToString();
+                            }
+                            else
+                            {
+                                sTermID = CurTaskID + "#" + TmpFormula.ᜄ().ToString();
+                            }
+
+
+                            mDataRowT = TvCurrGCLGF.Rows.Find(sTermID);
+                        }
+
+                        //查找不到则创建
+                        if (mDataRowT == null)
+                        {
+                            mDataRowT = TvCurrGCLGF.NewRow();
+
+                            if (TiIndex == 1)
+                            {
+                                mDataRowT["FormulaID"] = sTermID;
+                            }
+                            else
+                            {
+                                mDataRowT["FormulaID"] = TmpFormula.ᜄ();
+                            }
+
+                            mDataRowT["PartID"] = CurTaskID;
+                            TvCurrGCLGF.Rows.Add(mDataRowT);
+                        }
+
+
+                        mDataRowT["FloorID"] = TmpFormula.__n9ba8e90e2376b82eff7294a5();
+
+                        mDataRowT["GclName"] = TmpFormula.ᜀ();
+                        mDataRowT["GclExpress"] = TmpFormula.ᜉ();
+                        mDataRowT["GCLDigital"] = TmpFormula.ᜍ();
+                        mDataRowT["GclAmount"] = TmpFormula.actualValue;
+                        mDataRowT["FormulaType"] = (TmpFormula.ᜈ() == true ? 1 : 0);
+                        mDataRowT["GclModulus"] = TmpFormula.__nb90eea43b1018d208bd0d121();
+                        mDataRowT["GCLOrder"] = TmpFormula.ᜌ();
+                        mDataRowT["FormulaMark"] = TmpFormula.__n6235e2d6b703075f237d6e78();
+                        mDataRowT["ParenID"] = TmpFormula.ᜐ();
+                        mDataRowT["vConfirm"] = (TmpFormula.__ndaa8f60f065c43639695d66b() == true ? 0 : 1);
+                        mDataRowT["ObjType"] = (int)TmpFormula.ᜁ();
+                        mDataRowT["GclPosition"] = TmpFormula.ᜂ();
+                        mDataRowT["GclVoucher"] = TmpFormula.__n8e460346e8391531988bbcb9();
+                        mDataRowT["TermID"] = TmpFormula.ᜊ();
+                        mDataRowT["bDel"] = false;
+                        if (!string.IsNullOrEmpty(termID))
+                        {
+                            mDataRowT["TermID"] = termID;
+                        }
+
+                        if (bHaveText)
+                        {
+                            mDataRowT["PrintText"] = TmpFormula.PrintText;
+                        }
+
+                        if (bVBackColor)
+                        {
+                            mDataRowT["vBackColor"] = TmpFormula.ᜑ();
+                        }
+                        TmpFormula.ᜂ(0);
+                    }
+                }
+                //是否已经保存
+                budget.ᜍ(0);
+                return true;
+            }
+            catch (Exception E)
+            {
+                MessageBox.Show("保存工程量计算稿发生错误！" + "\n" + E.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
+        }
+        #endregion
+
+        #region 保存表
+        /// <summary>
+        /// 保存注释
+        /// </summary>
+        private bool SaveMarksTable()
+        {
+            try
+            {
+                if (NowFloor.ᜇ() == null)
+                {
+                    return true;
+                }
+                if (!base.GetHaveMDBTable("DataMarks"))
+                {
+                    return true;
+                }
+
+                DataTable TvCurrTable = GetAppointDBTable("datamark");
+                if (TvCurrTable == null) return false;
+
+                DataRow uSqlRow = null;
+                bool bLock = false;
+                foreach (cJkMark nM in NowFloor.ᜇ())
+                {
+                    if (nM == null) continue;
+
+                    bLock = false;
+                    if (string.IsNullOrEmpty(nM.ᜃ()))   //当前没有和节点对应，必然删除
+                    {
+                        bLock = true;
+                    }
+                    else
+                    {
+                        if (NowFloor.ᜀ((object)nM.ᜈ()))    //注释所有自己节点已经删除，必然删除
+                        {
+                            bLock = true;
+                        }
+                    }
+
+                    if (nM.ᜁ() == 0)
+                    {
+                        uSqlRow = null;
+                    }
+                    else
+                    {
+                        uSqlRow = TvCurrTable.Rows.Find(nM.ᜁ());
+                    }
+
+                    //需要删除
+                    if (bLock)
+                    {
+                        if (uSqlRow != null)
+                        {
+                            uSqlRow.Delete();
+                        }
+                    }
+                    else
+                    {
+                        if (uSqlRow == null)
+                        {
+                            uSqlRow = TvCurrTable.NewRow();
+                            NowFloor.ᜇ(NowFloor.ᜩ() + 1);
+                            uSqlRow["ID"] = NowFloor.ᜩ();
+
+                            uSqlRow["PartID"] = nM.ᜈ();
+
+                            uSqlRow["PartID"] = nM.ᜈ();
+                            uSqlRow["TermID"] = nM.ᜅ();
+                            uSqlRow["DateType"] = nM.ᜇ();
+                            uSqlRow["vSeat"] = nM.ᜀ();
+                            TvCurrTable.Rows.Add(uSqlRow);
+                        }
+                        uSqlRow["ItemType"] = nM.ᜄ();
+                        uSqlRow["mNode"] = nM.ᜃ();
+                    }
+                    nM.ᜂ(0);
+                }
+
+                return true;
+            }
+            catch (Exception E)
+            {
+                MessageBox.Show("写入注释错误！" + "\n" + E.Message, "错误提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
+        }
+
+        #region 项目取费表
+        /// <summary>
+        /// 保存项目取费（计算式）
+        /// </summary>
+        private bool SaveFareExpres(cFareTab fareTab)
+        {
+            try
+            {
+                if (fareTab == null) return true;
+                if (fareTab.__ndaa8f60f065c43639695d66b()) return true;
+
+                DataTable TCurrFareTable = GetAppointDBTable("fareexpres");
+                if (TCurrFareTable == null) return false;
+
+                //表格有一个或者2个主键
+                int TiIndex = 1;
+                DataColumn[] keyColumns = null;
+                if (GetIndexColumns("Data_FareExpres") == 1)
+                {
+                    keyColumns = new DataColumn[1];
+                    keyColumns[0] = TCurrFareTable.Columns["ID"];
+                }
+                else
+                {
+                    TiIndex = 2;
+                    keyColumns = new DataColumn[2];
+                    keyColumns[0] = TCurrFareTable.Columns["PartID"];
+                    keyColumns[1] = TCurrFareTable.Columns["QItemID"];
+                }
+                TCurrFareTable.PrimaryKey = keyColumns;
+                //先将数据库中的数据作为删除处理，处理中的标记为保留
+                foreach (DataRow mTmpDr in TCurrFareTable.AsEnumerable())
+                {
+                    mTmpDr["bDel"] = true;
+                }
+
+
+                string sKey = "";
+                DataRow mSqlRow = null;
+                if (NowFloor.__n72e339a6c48df2d7f70e5ceb().ᜊ() == null) return true;
+                foreach (cFareItem nFareI in NowFloor.__n72e339a6c48df2d7f70e5ceb().ᜊ().Values)
+                {
+                    //必要条件判断
+                    if (nFareI == null) continue;
+                    if (nFareI.__n6235e2d6b703075f237d6e78()) continue;  //已经删除
+                    if (nFareI.__nb90eea43b1018d208bd0d121() == null) continue;
+                    foreach (cFareExpre nFreExp in nFareI.__nb90eea43b1018d208bd0d121().Values)
+                    {
+                        if (nFreExp == null) continue;
+                        if (nFreExp.ᜈ()) continue;
+                        if (string.IsNullOrEmpty(nFreExp.ᜃ())) continue;
+                        if (NowFloor.ᜀ((object)nFreExp.ᜊ())) continue;
+
+                        sKey = nFreExp.ᜊ() + "#" + nFreExp.ᜃ();
+                        if (!string.IsNullOrEmpty(nFreExp.ᜋ()))
+                        {
+                            sKey = sKey + "#" + nFreExp.ᜋ();
+                        }
+
+                        if (TiIndex > 1)   //主键2个
+                        {
+                            object[] keysSave = { nFreExp.ᜊ(), nFreExp.ᜃ() };
+                            mSqlRow = TCurrFareTable.Rows.Find(keysSave);
+                        }
+                        else
+                        {
+                            mSqlRow = TCurrFareTable.Rows.Find(sKey);
+                        }
+
+                        //查找不到则创建
+                        if (mSqlRow == null)
+                        {
+                            mSqlRow = TCurrFareTable.NewRow();
+
+                            if (TiIndex == 1)
+                            {
+                                mSqlRow["ID"] = sKey;
+                            }
+                            mSqlRow["PartID"] = nFreExp.ᜊ();
+                            mSqlRow["QItemID"] = nFreExp.ᜃ();
+                            TCurrFareTable.Rows.Add(mSqlRow);
+                        }
+                        mSqlRow["TermID"] = nFreExp.ᜋ();
+                        mSqlRow["gFareType"] = nFreExp.ᜌ();
+                        mSqlRow["Expressions"] = nFreExp.ᜍ();
+                        mSqlRow["Modulus"] = nFreExp.ᜉ();
+                        mSqlRow["uMark"] = nFreExp.ᜆ();
+                        mSqlRow["PntRule"] = nFreExp.ᜇ();
+                        mSqlRow["BEdit"] = nFreExp.IsEdit;
+                        mSqlRow["bDel"] = false;
+                    }
+                }
+                return true;
+            }
+            catch (Exception E)
+            {
+                MessageBox.Show("保存费用公式发生错误！" + "\n" + E.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
+        }
+        private bool SaveFareTable()
+        {
+            try
+            {
+                if (NowFloor == null) return false;
+                if (NowFloor.__n72e339a6c48df2d7f70e5ceb() == null) return true;
+                if (NowFloor.__n72e339a6c48df2d7f70e5ceb().__n844e20388dd97f9e974f1348() == null)
+                {
+                    NowFloor.__n72e339a6c48df2d7f70e5ceb().ᜆ("0");
+                }
+
+                if (NowFloor.__n72e339a6c48df2d7f70e5ceb().ᜃ())
+                {
+                    SaveFareRecord(NowFloor.__n72e339a6c48df2d7f70e5ceb());
+                    SaveFarePro(NowFloor.__n72e339a6c48df2d7f70e5ceb());
+                    SaveFareDictionary(NowFloor.__n72e339a6c48df2d7f70e5ceb());
+                    NowFloor.__n72e339a6c48df2d7f70e5ceb().ᜃ(false);
+                }
+                if (!SaveFareExpres(NowFloor.__n72e339a6c48df2d7f70e5ceb()))
+                {
+                    return false;
+                }
+
+                return true;
+            }
+            catch (Exception E)
+            {
+                MessageBox.Show("保存费用表发生错误！" + "\n" + E.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
+        }
+
+        private bool SaveFareRecord(cFareTab fareTab)
+        {
+            try
+            {
+                if (fareTab == null) return false;
+                DataRow mDataRowT = null;
+                DataTable TvCurrfarerecord = GetAppointDBTable("farerecord");
+                if (TvCurrfarerecord == null) return false;
+
+                foreach (DataRow nDRow in TvCurrfarerecord.AsEnumerable().Where(dataRow => dataRow.RowState != DataRowState.Deleted))
+                {
+                    nDRow["bDel"] = true;
+                }
+
+                string mStr;
+                mStr = fareTab.__n844e20388dd97f9e974f1348();
+                mDataRowT = TvCurrfarerecord.Rows.Find(mStr);
+                if (mDataRowT == null)
+                {
+                    mDataRowT = TvCurrfarerecord.NewRow();
+                    mDataRowT["QItemID"] = mStr;
+                    mDataRowT["QFareID"] = fareTab.__n844e20388dd97f9e974f1348();
+                    TvCurrfarerecord.Rows.Add(mDataRowT);
+                }
+                mDataRowT["SOrder"] = 0;
+                //费用类型 “0 子目取费标准 1 工程总取费 2 分部取费 3 单行费用 4 分部取费”
+                mDataRowT["fName"] = fareTab.ᜟ();
+                mDataRowT["QType"] = (NowFloor.ᜮ() < 2 ? 1 : 2);
+                mDataRowT["FareStype"] = "1";
+                mDataRowT["Remark"] = "";
+                mDataRowT["fLevel"] = 0;
+                mDataRowT["bDel"] = false;
+
+                //非工程总取费都做删除处理
+                foreach (DataRow nDRow in TvCurrfarerecord.Rows)
+                {
+                    if (nDRow.RowState != DataRowState.Deleted)
+                    {
+                        if (CTools.GetFieldInt(nDRow["fLevel"]) > 0)
+                        {
+                            nDRow["bDel"] = true;
+                        }
+                    }
+                }
+
+                if (fareTab.ᜊ() == null) return true;
+                foreach (cFareItem nFareI in fareTab.ᜊ().Values)
+                {
+                    if (nFareI == null) continue;
+                    mStr = nFareI.ᜂ();
+
+                    if (nFareI.__n6235e2d6b703075f237d6e78())   //删除
+                    {
+                        mDataRowT = TvCurrfarerecord.Rows.Find(mStr);
+                        if (mDataRowT != null)
+                        {
+                            mDataRowT.Delete();
+                        }
+                        continue;
+                    }
+                    else
+                    {
+                        mDataRowT = TvCurrfarerecord.Rows.Find(mStr);
+                        if (mDataRowT == null)
+                        {
+                            mDataRowT = TvCurrfarerecord.NewRow();
+                            mDataRowT["QItemID"] = mStr;
+                            if (ConnType == "WEB")
+                            {
+                                mDataRowT["ProjId"] = NowFloor.ᜠ();
+                            }
+                            TvCurrfarerecord.Rows.Add(mDataRowT);
+                        }
+                        mDataRowT["QFareID"] = fareTab.__n844e20388dd97f9e974f1348();
+                        mDataRowT["bDel"] = false;
+                        mDataRowT["QType"] = 10;
+                        mDataRowT["fName"] = nFareI.ᜎ();
+                        mDataRowT["sCode"] = nFareI.ᜇ();
+                        mDataRowT["FCode"] = nFareI.__n8e460346e8391531988bbcb9();
+                        mDataRowT["SOrder"] = nFareI.ᜯ();
+                        mDataRowT["Expressions"] = nFareI.ᜍ();
+                        mDataRowT["Modulus"] = nFareI.ᜮ();
+                        mDataRowT["FareStype"] = "";
+                        mDataRowT["fLevel"] = nFareI.ᜦ();
+                        mDataRowT["TolBill"] = nFareI.ᜌ();
+                        mDataRowT["TolProj"] = nFareI.__ndaa8f60f065c43639695d66b();
+                        mDataRowT["IsTol"] = nFareI.ᜋ() ? 1 : 0;
+                        mDataRowT["IsStat"] = nFareI.ᜋ();
+                        mDataRowT["ProgramerName"] = nFareI.ᜨ();
+                        mDataRowT["Remark"] = nFareI.ᜅ();
+                        mDataRowT["CalcRule"] = nFareI.__n7e6de8310002e8a3b1672ab1();
+                        mDataRowT["Psymbols"] = nFareI.ᜟ();
+                        mDataRowT["itemType"] = nFareI.ᜀ();
+                    }
+                }
+                return true;
+            }
+            catch (Exception E)
+            {
+                MessageBox.Show("写入取费表错误！" + "\n" + E.Message, "错误提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
+
+        }
+
+        /// <summary>
+        /// 写取费表“取费参数表”
+        /// </summary>
+        private bool SaveFarePro(cFareTab fareTab)
+        {
+            try
+            {
+                DataTable TvCurrfarepro = GetAppointDBTable("farepro");
+                if (TvCurrfarepro == null) return false;
+
+                foreach (DataRow mSdr in TvCurrfarepro.AsEnumerable())
+                {
+                    mSdr["bDel"] = true;
+                }
+
+                if (fareTab == null) return false;
+                if (fareTab.ᜊ() == null) return false;
+                {
+                    int iCount = 1;
+                    DataColumn[] keyColumns = null;
+
+                    if (GetIndexColumns("FarePro") == 1)
+                    {
+                        keyColumns = new DataColumn[1];
+                        keyColumns[0] = TvCurrfarepro.Columns["ID"];
+
+                    }
+                    else
+                    {
+                        iCount = 2;
+                        keyColumns = new DataColumn[2];
+                        keyColumns[0] = TvCurrfarepro.Columns["QFareID"];
+                        keyColumns[1] = TvCurrfarepro.Columns["fCode"];
+                    }
+                    TvCurrfarepro.PrimaryKey = keyColumns;
+
+                    DataRow mDSaveRow = null;
+                    String mSStr = "";
+                    foreach (cFareItem nCFItem in fareTab.ᜊ().Values)
+                    {
+                        if (nCFItem == null) continue;
+                        if (nCFItem.__ne22aa5195d3e052c35b9387e() == null) continue;
+
+                        foreach (cFarePro nP in nCFItem.__ne22aa5195d3e052c35b9387e())
+                        {
+                            //是否有必要保存信息
+                            if (string.IsNullOrEmpty(nP.ᜍ())) continue;
+
+                            mSStr = fareTab.__n844e20388dd97f9e974f1348() + "#" + nP.ᜍ();
+
+                            if (iCount == 2)
+                            {
+                                object[] keysSave = { fareTab.__n844e20388dd97f9e974f1348(), nP.ᜍ() };
+                                mDSaveRow = TvCurrfarepro.Rows.Find(keysSave);
+                            }
+                            else
+                            {
+                                mDSaveRow = TvCurrfarepro.Rows.Find(mSStr);
+                            }
+
+                            //查找不到则创建
+                            if (mDSaveRow == null)
+                            {
+                                mDSaveRow = TvCurrfarepro.NewRow();
+                                if (iCount == 1)
+                                {
+                                    mDSaveRow["ID"] = mSStr;
+                                }
+                                mDSaveRow["QFareID"] = fareTab.__n844e20388dd97f9e974f1348();
+                                mDSaveRow["fCode"] = nP.ᜍ();
+                                TvCurrfarepro.Rows.Add(mDSaveRow);
+                            }
+                            mDSaveRow["fName"] = nP.ᜑ();
+                            mDSaveRow["Expressions"] = nP.ᜋ();
+                            mDSaveRow["CalcRule"] = nP.ᜐ();
+                            mDSaveRow["Condition"] = nP.ᜈ();
+                            mDSaveRow["MBound"] = nP.ᜌ();
+                            mDSaveRow["Modulus"] = nP.__n01485efd6a05ab365aec7ee8();
+                            mDSaveRow["ms"] = nP.ᜏ();
+                            mDSaveRow["ProgramerName"] = nP.ᜅ();
+                            mDSaveRow["bDel"] = false;
+                        }
+                    }
+                }
+                return true;
+            }
+            catch (Exception E)
+            {
+                MessageBox.Show("写入取费参数表错误！" + "\n" + E.Message, "错误提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// 写取费表“标识符字典表”
+        /// </summary>
+        private bool SaveFareDictionary(cFareTab fareTab)
+        {
+            try
+            {
+                DataTable TvCurrpfdictionar = GetAppointDBTable("pfdictionary");
+                if (TvCurrpfdictionar == null) return false;
+
+                foreach (DataRow mSdr in TvCurrpfdictionar.AsEnumerable())
+                {
+                    mSdr["bDel"] = true;
+                }
+
+                if (fareTab == null) return false;
+                if (fareTab.__n01485efd6a05ab365aec7ee8() == null) return false;
+                {
+                    bool HaveIDColumn = !(TvCurrpfdictionar.Columns["ID"] == null);
+
+                    if (TvCurrpfdictionar.PrimaryKey.Length == 0)
+                    {
+                        DataColumn[] keyColumns = null;
+                        if (HaveIDColumn)
+                        {
+                            keyColumns = new DataColumn[1];
+                            keyColumns[0] = TvCurrpfdictionar.Columns["ID"];
+                        }
+                        else
+                        {
+                            keyColumns = new DataColumn[2];
+                            keyColumns[0] = TvCurrpfdictionar.Columns["QFareID"];
+                            keyColumns[1] = TvCurrpfdictionar.Columns["PfCode"];
+                        }
+                        TvCurrpfdictionar.PrimaryKey = keyColumns;
+                    }
+
+                    object[] keysSave = null;
+                    DataRow mDSaveRow = null;
+                    String mSStr = "";
+                    foreach (cFDictionary mDic in fareTab.__n01485efd6a05ab365aec7ee8().Values)
+                    {
+                        if (mDic == null) continue;
+                        if (HaveIDColumn)
+                        {
+                            mSStr = fareTab.__n844e20388dd97f9e974f1348() + "#" + mDic.ᜈ().ToString();
+                            mDSaveRow = TvCurrpfdictionar.Rows.Find(mSStr);
+                        }
+                        else
+                        {
+                            keysSave = new object[] { fareTab.__n844e20388dd97f9e974f1348(), mDic.ᜈ() };
+                            mDSaveRow = TvCurrpfdictionar.Rows.Find(keysSave);
+                        }
+
+                        //查找不到则创建
+                        if (mDSaveRow == null)
+                        {
+                            mDSaveRow = TvCurrpfdictionar.NewRow();
+                            if (HaveIDColumn)
+                            {
+                                mDSaveRow["ID"] = mSStr;
+                            }
+                            mDSaveRow["QFareID"] = fareTab.__n844e20388dd97f9e974f1348();
+                            mDSaveRow["PfCode"] = mDic.ᜈ();
+                            TvCurrpfdictionar.Rows.Add(mDSaveRow);
+                        }
+                        mDSaveRow["PfName"] = mDic.ᜉ();
+                        mDSaveRow["PjV"] = CTools.GetFieldInt(mDic.ᜃ());
+                        mDSaveRow["Proviso"] = "";
+                        mDSaveRow["PfDefault"] = mDic.ᜇ();
+                        mDSaveRow["FareStype"] = mDic.ᜂ();
+                        mDSaveRow["bDel"] = false;
+
+                        if (mDic.ᜆ() != null)
+                        {
+                            foreach (cFDictionary mFDsub in mDic.ᜆ().Values)
+                            {
+                                if (HaveIDColumn)
+                                {
+                                    mSStr = fareTab.__n844e20388dd97f9e974f1348() + "#" + mFDsub.ᜈ().ToString();
+                                    mDSaveRow = TvCurrpfdictionar.Rows.Find(mSStr);
+                                }
+                                else
+                                {
+                                    keysSave = new object[] { fareTab.__n844e20388dd97f9e974f1348(), mFDsub.ᜈ() };
+                                    mDSaveRow = TvCurrpfdictionar.Rows.Find(keysSave);
+                                }
+
+                                //查找不到则创建
+                                if (mDSaveRow == null)
+                                {
+                                    mDSaveRow = TvCurrpfdictionar.NewRow();
+                                    if (HaveIDColumn)
+                                    {
+                                        mDSaveRow["ID"] = mSStr;
+                                    }
+                                    mDSaveRow["QFareID"] = fareTab.__n844e20388dd97f9e974f1348();
+                                    mDSaveRow["PfCode"] = mFDsub.ᜈ();
+                                    TvCurrpfdictionar.Rows.Add(mDSaveRow);
+                                }
+                                mDSaveRow["PfName"] = mFDsub.ᜉ();
+                                mDSaveRow["PjV"] = CTools.GetFieldInt(mFDsub.ᜃ());
+                                mDSaveRow["Proviso"] = "";
+                                mDSaveRow["PfDefault"] = mFDsub.ᜇ();
+                                mDSaveRow["FareStype"] = mFDsub.ᜂ();
+                                mDSaveRow["bDel"] = false;
+                            }
+                        }
+                    }
+                }
+                return true;
+            }
+            catch (Exception E)
+            {
+                MessageBox.Show("写入FareDictionary错误！" + "\n" + E.Message, "错误提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
+        }
+        #endregion
+
+        #endregion
+
+        #region 存储过程表
+        /// <summary>
+        /// 保存工程表
+        /// </summary>
+        public bool SaveProcessDB()
+        {
+            bool mTrue = false;
+            string mStr = "";
+            bool bCharge = false;
+            OleDbTransaction TMkTra = null;
+            string strSave = ConnType;
+            string strBack = MconnString;
+            try
+            {
+                //检查参数
+                if (NowProject == null) return false;
+                if (NowFloor == null) return false;
+                if (NowFloor.fDepts == null) return false;
+                if (NowFloor.ᜋ()) return false;
+
+                //检查文件名称，如果是新开工程，则可能变更了另存为工程名称，需要变更工程存储位置 
+                if (string.IsNullOrEmpty(NowFloor.__ndd235c913ad50da834ff0bb6()))
+                {
+                    return false;
+                }
+
+                switch (NowFloor.ᜌ().ToUpper())
+                {
+                    case "WEB":    //暂时不处理
+                        break;
+                    default:
+                        MconnString = NowFloor.__ndd235c913ad50da834ff0bb6();
+
+                        m_FloorData = new DataSet();
+                        g_SqlQuerys = new List<cOleDBTable>();
+
+                        //写入PJInfo
+                        if (!SavePjInfo(""))
+                        {
+                            MessageBox.Show("保存工程基本信息失败！", "提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                            return false;
+                        }
+
+                        //保存流程表
+                        SaveProceTable();
+
+                        //写节点表
+                        if (!SaveDeptTable())
+                        {
+                            return false;
+                        }
+
+                        //写入工程表
+                        if (!SaveTaskTable())
+                        {
+                            return false;
+                        }
+                        //处理项目资源
+                        if (!SaveResourceTable(false))
+                        {
+                            return false;
+                        }
+
+                        if (!base.DoOpenDB()) return false;
+                        TMkTra = base.DBConn.BeginTransaction();
+                        int intState = 0;
+                        RemoveDelRecord();
+                        foreach (cOleDBTable nSQLT in g_SqlQuerys)
+                        {
+                            if (nSQLT == null) continue;
+
+                            if (nSQLT.m_DbApters == null) continue;
+                            mStr = nSQLT.SqlTable;
+                            OleDbCommandBuilder builder = new OleDbCommandBuilder(nSQLT.m_DbApters);
+                            nSQLT.m_DbApters.SelectCommand.Transaction = TMkTra;
+                            nSQLT.m_DbApters.SelectCommand.Connection = base.DBConn;
+                            intState = intState + nSQLT.m_DbApters.Update(m_FloorData, mStr);
+                        }
+
+                        TMkTra.Commit();
+
+                        mTrue = true;
+                        m_FloorData.AcceptChanges();
+                        base.DoCloseDbConnection();
+                        break;
+                }
+
+                //保存成功
+                if (mTrue == true)
+                {
+                    //保存个人记录表
+                    if (!(base.ConnType.ToUpper() != "XML" && base.ConnType.ToUpper() != "MDB"))
+                    {
+                        cEngineDB TCEngineDB = new cEngineDB();
+                        TCEngineDB.NowProject = NowProject;
+                        TCEngineDB.AddRegister(NowFloor, false);
+                    }
+                }
+                return mTrue;
+            }
+            catch (Exception E)
+            {
+                MessageBox.Show("保存" + mStr + "失败！" + "\n" + E.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return false;
+            }
+            finally
+            {
+
+                if (TMkTra != null)
+                {
+                    if (mTrue == false)
+                    {
+                        TMkTra.Rollback();
+                    }
+                }
+                if (NowProject != null)
+                {
+                    NowProject.IsBusy = bCharge;
+                }
+                base.DoCloseDbConnection();
+
+                base.ConnType = strSave;
+                base.MconnString = strBack;
+            }
+        }
+        /// <summary>
+        /// 保存流程表
+        /// </summary>
+        private bool SaveProceTable()
+        {
+            String strSave = ConnType;
+            String strBack = MconnString;
+            try
+            {
+                //检查参数
+                if (NowProject == null) return false;
+                if (NowFloor == null) return false;
+                if (NowFloor.g_ProceChild == null) return false;
+
+                //写入表
+                cDataXML TCDataBaseXML = new cDataXML();
+                TCDataBaseXML.NowProject = NowProject;
+                TCDataBaseXML.NowFloor = NowFloor;
+                DataTable TvSchePhase = GetAppointDBTable("schephase");
+                if (TvSchePhase == null) return false;
+
+                DataRow mSqlRow = null;
+                String mDStr = "";
+                foreach (cJkProces nProes in NowFloor.g_ProceChild.Values)
+                {
+                    if (nProes == null) continue;
+                    if (NowFloor.GetProceLock(nProes, false)) continue;    //锁定状态不进行保存操作
+                    if (nProes.IsDele)
+                    {
+                        if (!string.IsNullOrEmpty(nProes.PartID))
+                        {
+                            mSqlRow = TvSchePhase.Rows.Find(nProes.PartID);
+                            if (mSqlRow != null)
+                            {
+                                mSqlRow.Delete();
+                            }
+                        }
+                        continue;
+                    }
+                    if (string.IsNullOrEmpty(nProes.PartID))
+                    {
+                        NowFloor.ᜁ(NowFloor.__nf49f21b85715087a7275ff65() + 1);
+                        nProes.PartID = "B" + NowFloor.__nf49f21b85715087a7275ff65();
+                    }
+
+                    mSqlRow = TvSchePhase.Rows.Find(nProes.PartID);
+
+                    //查找不到则创建
+                    if (mSqlRow == null)
+                    {
+                        mSqlRow = TvSchePhase.NewRow();
+                        mSqlRow["TermID"] = nProes.PartID;
+                        TvSchePhase.Rows.Add(mSqlRow);
+                    }
+                    mSqlRow["ProcCode"] = nProes.ShowID;
+                    mSqlRow["Balance"] = nProes.BalanceID;
+                    mSqlRow["FlowUserID"] = nProes.gFlowUserID;
+                    mSqlRow["FlowRole"] = nProes.gFlowRole;
+                    mSqlRow["ProcName"] = nProes.Name;
+                    mSqlRow["proctype"] = (int)nProes.__n9ba8e90e2376b82eff7294a5();
+                    mSqlRow["startdate"] = CTools.GetDatetext(nProes.StartDate);
+                    mSqlRow["finishdate"] = CTools.GetDatetext(nProes.FinishDate);
+                    mSqlRow["TotalFare"] = nProes.CostTotal;
+                    mSqlRow["reportFare"] = nProes.ApplyFare;
+                    mSqlRow["WOrder"] = nProes.vOrder;
+                    mSqlRow["state"] = nProes.uLocked;
+                    mSqlRow["CompleteZJXM"] = nProes.CompleteZJXM;
+                    mSqlRow["CompleteDJXM"] = nProes.CompleteDJXM;
+                    mSqlRow["CompleteAWF"] = nProes.CompleteAWF;
+                    mSqlRow["paycost"] = nProes.CostPay;
+                    mSqlRow["completecost"] = nProes.CostOutput;
+                    mSqlRow["CostPunish"] = nProes.CostPunish;
+                    mSqlRow["CostChange"] = nProes.CostDayWork;
+                    mSqlRow["CostAlter"] = nProes.CostAlter;
+                    mSqlRow["CostCompensate"] = nProes.CostCompensate;
+                    mSqlRow["Ownercost"] = nProes.CostOwner;
+                    mSqlRow["adjustcost"] = nProes.CostAdjust;
+                    mSqlRow["holdcost1"] = nProes.CostBail;
+                    mSqlRow["holdcost2"] = nProes.CostHold2;
+                    mSqlRow["sReMark"] = nProes.gMark;
+
+                    switch (nProes.__n9ba8e90e2376b82eff7294a5())
+                    {
+                        case ProgramState.PrepareChecked:
+                        case ProgramState.Taskovered:
+                            mSqlRow["costvalues"] = "";
+                            continue;
+                    }
+
+                    if (!CheckProceNeedSave(nProes))
+                    {
+                        continue;
+                    }
+                    mDStr = TCDataBaseXML.GetProceXMLResult(nProes);
+                    if (mDStr == null)
+                    {
+                        continue;
+                    }
+                    mSqlRow["costvalues"] = mDStr;
+
+                }
+                return true;
+            }
+            catch (Exception E)
+            {
+                throw E;
+            }
+
+        }
+
+        private bool CheckProceNeedSave(cJkProces proces)
+        {
+            if (proces == null)
+            {
+                return false;
+            }
+
+            //流程加锁不保存
+            if (NowFloor.GetProceLock(proces, false))
+            {
+                return false;
+            }
+
+            //检查保存位置,节点类型才有余地处理
+            if (proces.IsOrdinary())
+            {
+                cDept mDept = NowFloor.ᜀ(proces.PartID);
+
+                if (mDept == null)
+                {
+                    return false;
+                }
+                proces.SaveState = mDept.__n8e460346e8391531988bbcb9();
+            }
+
+            if (proces.SaveState < 6)
+            {
+                return false;
+            }
+
+            return true;
+        }
+
+        private void RemoveDelRecord()
+        {
+            try
+            {
+                if (NowFloor == null)
+                {
+                    return;
+                }
+                if (m_FloorData == null)
+                {
+                    return;
+                }
+
+                if (m_FloorData.Tables == null)
+                {
+                    return;
+                }
+
+                foreach (DataTable tb in m_FloorData.Tables)
+                {
+                    if (tb == null) continue;
+                    if (tb.Rows == null) continue;
+                    if (tb.Columns["bDel"] == null) continue;
+                    foreach (DataRow xr in tb.Rows)
+                    {
+                        if (xr == null) continue;
+                        if (xr.RowState == DataRowState.Deleted) continue;
+                        if (xr["bDel"] == null) continue;
+                        if (xr["bDel"] == System.DBNull.Value) continue;
+                        if (Convert.ToBoolean(xr["bDel"]) == false) continue;
+                        xr.Delete();
+                    }
+                }
+            }
+            catch (Exception TwErr)
+            {
+                throw TwErr;
+            }
+        }
+        #endregion
+
+
+        #endregion
+
+
+        #region --序列化
+        /// <summary>
+        /// 创建序列化数据流
+        /// </summary>
+        /// <param name="mSeriFloor">要序列化的工程对象</param>
+        public byte[] CreateSerializeData(cValidFloor mSeriFloor)
+        {
+            try
+            {
+                if (NowProject == null) return null;
+                if (NowProject.gProgramState >= ProgramState.MarketPriceControl) return null;
+                if (mSeriFloor == null) return null;
+                if (mSeriFloor.ᜋ()) return null;
+                cBasicFloor newForamt = mSeriFloor;
+
+                //实例化一个序列化器，创建对象序列化数据流
+                IFormatter TSeriFormatter = new BinaryFormatter();
+                using (MemoryStream TSeriReader = new MemoryStream())
+                {
+                    TSeriFormatter.Serialize(TSeriReader, newForamt);
+                    byte[] bytes = new byte[TSeriReader.Length];
+
+                    bytes = TSeriReader.ToArray();
+                    TSeriReader.Flush();
+                    return bytes;
+                }
+            }
+            catch (Exception nErr)
+            {
+                throw nErr;
+            }
+        }
+
+        /// <summary>
+        ///  写序列化数据
+        /// </summary>
+        /// <param name="mActiveFloor">要操作的工程</param>
+        /// <param name="FloorBytes">序列化对象，为空则重新构建</param>
+        /// <param name="WriteDB">是否写入数据库</param>
+        public bool WriteSerializeData(cValidFloor mActiveFloor, byte[] FloorBytes, bool WriteDB)
+        {
+            FileStream TmpFs = null;
+            try
+            {
+                if (NowProject == null) return false;
+                if (mActiveFloor == null) return false;
+                if (mActiveFloor.ᜋ()) return false;
+                if (mActiveFloor.fDepts == null) return false;
+
+                if (NowProject.gProgramState >= ProgramState.MarketPriceControl) return false;
+                if (string.IsNullOrEmpty(mActiveFloor.__ndd235c913ad50da834ff0bb6())) return false;
+
+                //备份
+                String strFileName = NowProject.GetSerializeFile(mActiveFloor);
+                String sExtern = NowProject.GetSerializeExtension(mActiveFloor);
+
+                if (!BackupFile(strFileName, sExtern))
+                {
+                    return false;
+                }
+                if (FloorBytes == null)
+                {
+                    FloorBytes = CreateSerializeData(mActiveFloor);
+                }
+                if (FloorBytes == null)
+                {
+                    return false;
+                }
+
+                //写入文件
+                strFileName = Path.GetDirectoryName(mActiveFloor.__ndd235c913ad50da834ff0bb6()) + "\\" + Path.GetFileNameWithoutExtension(mActiveFloor.__ndd235c913ad50da834ff0bb6()) + sExtern;
+                TmpFs = new FileStream(strFileName, FileMode.Create, FileAccess.ReadWrite);
+                TmpFs.Write(FloorBytes, 0, FloorBytes.Length);
+                TmpFs.Close();
+                if (WriteDB)
+                {
+                    WriteSerializeRecord(mActiveFloor, FloorBytes);
+                    mActiveFloor.m_BackFare = mActiveFloor.ᜊ();
+                }
+                return true;
+            }
+            catch (Exception E)
+            {
+                MessageBox.Show("数据备份保存发生错误。" + "\n" + E.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
+            finally
+            {
+                if (NowFloor != null)
+                {
+                    NowFloor.m_BackBytes = null;
+                }
+
+                if (TmpFs != null)
+                {
+                    TmpFs.Dispose();
+                    TmpFs = null;
+                }
+                FloorBytes = null;
+            }
+        }
+
+        /// <summary>
+        /// 备份已经存在的序列化文件
+        /// </summary>
+        private bool BackupFile(string strFileName, string bExtern)
+        {
+            try
+            {
+                //检查工程是否存在
+                if (string.IsNullOrEmpty(strFileName))
+                {
+                    return true;
+                }
+                if (!File.Exists(strFileName))
+                {
+                    return true;
+                }
+
+
+                //检查文件是否可访问
+                if (!ToolFile.CheckAllowOpen(strFileName))
+                {
+                    return false;
+                }
+
+                FileInfo TmpFInfo = new FileInfo(strFileName);
+                DateTime dt = TmpFInfo.CreationTime;
+                string mDt = dt.ToString("yyyyMMddHHmmss");
+                String newFile = Path.GetDirectoryName(strFileName) + "\\" + Path.GetFileNameWithoutExtension(strFileName) + "_" + mDt + bExtern;
+                return ToolFile.CopyFile(strFileName, newFile);
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// 恢复备份记录
+        /// </summary>
+        /// <param name="SerializeID">备份记录id</param>
+        public cValidFloor RecoverSerializeRecord(string SerializeFile, string SerializeID)
+        {
+            String nTypeT = ConnType;
+            String StrPath = MconnString;
+            try
+            {
+                object nObj = null;
+                if (!string.IsNullOrEmpty(SerializeFile))
+                {
+                    return mDeserialize(SerializeFile);
+                }
+
+                if (ConnType.ToLower() != "web")
+                {
+                    if (!CheckDbHaveBackups(NowFloor)) return null;
+                    long nSeriaNum;
+                    if (!long.TryParse(SerializeID, out nSeriaNum)) return null;
+                    nObj = GetExecuteObj("select vData from backups where id =" + nSeriaNum);
+                }
+                if (nObj == null)
+                {
+                    return null;
+                }
+                byte[] tempbyte = (byte[])nObj;
+                byte[] tVB = ZipClass.Decompress(tempbyte);
+
+                return mDeserialize(tVB);
+            }
+            catch (Exception nErr)
+            {
+                MessageBox.Show("读入工程备份信息出现错误。\n" + nErr.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return null;
+            }
+            finally
+            {
+                DoCloseDbConnection();
+                ConnType = nTypeT;
+                MconnString = StrPath;
+            }
+        }
+
+        /// <summary>
+        /// mBytes反序列化
+        /// </summary>
+        public cValidFloor mDeserialize(byte[] vBytes)
+        {
+            IFormatter TSeriFormat = new BinaryFormatter();
+            using (Stream TSeriReader = new MemoryStream(vBytes, 0, vBytes.Length))
+            {
+                cValidFloor mFloor = null;
+                cBasicFloor newFor = null;
+                object TFormat = TSeriFormat.Deserialize(TSeriReader);
+                if (TFormat != null)
+                {
+                    newFor = (cBasicFloor)TFormat;
+                    if (newFor != null)
+                    {
+                        mFloor = ArrangementFloor(newFor);
+                    }
+                }
+
+                TSeriReader.Close();
+                return mFloor;
+            }
+        }
+
+        /// <summary>
+        /// 反序列化（从工程文件恢复工程）。
+        /// </summary>
+        private cValidFloor mDeserialize(string fileName)
+        {
+            try
+            {
+                IFormatter binaryFormatter = new BinaryFormatter();
+                using (FileStream fileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
+                {
+                    cBasicFloor basicFloor = binaryFormatter.Deserialize(fileStream) as cBasicFloor;
+                    fileStream.Close();
+                    if (basicFloor == null)
+                    {
+                        return null;
+                    }
+                    cValidFloor validFloor = ArrangementFloor(basicFloor);
+
+                    if (validFloor != null)
+                    {
+                        validFloor.SetNeedSave(9, true);
+                        return validFloor;
+                    }
+                    return null;
+                }
+            }
+            catch (Exception E)
+            {
+                throw E;
+            }
+        }
+
+        /// <summary>
+        /// 删除备份记录
+        /// </summary>
+        public bool DeleteSerializeRecord(string nSeriaID)
+        {
+            String strSave = ConnType;
+            String strBack = MconnString;
+            try
+            {
+                if (string.IsNullOrEmpty(nSeriaID))
+                {
+                    return false;
+                }
+                string SqlQuery = "";
+                if (ConnType.ToLower() != "web")
+                {
+                    long nSeriaNum;
+                    if (!long.TryParse(nSeriaID, out nSeriaNum)) return false;
+                    SqlQuery = "delete * from backups where ID =" + nSeriaNum;
+                }
+
+                return DoNonQuery(SqlQuery);
+            }
+            catch (Exception nErr)
+            {
+                MessageBox.Show("删除工程备份信息出现错误。\n" + nErr.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return false;
+            }
+            finally
+            {
+                DoCloseDbConnection();
+                ConnType = strSave;
+                MconnString = strBack;
+            }
+        }
+
+        /// <summary>
+        /// 恢复自动保存记录的工程
+        /// 判断自动保存文件时间大于等于工程
+        /// </summary>
+        public cValidFloor RecoverSerializeFile(string SeriFile, string OpenFile)
+        {
+            try
+            {
+                if (string.IsNullOrEmpty(SeriFile))
+                {
+                    return null;
+                }
+                if (!File.Exists(SeriFile))
+                {
+                    return null;
+                }
+                FileInfo TmpSeriFile = new FileInfo(SeriFile);
+                if (string.IsNullOrEmpty(OpenFile))
+                {
+                    return null;
+                }
+                FileInfo TmpOpenFile = new FileInfo(OpenFile);
+                if ((TmpSeriFile.LastWriteTime - TmpOpenFile.LastWriteTime).TotalSeconds < 0)
+                {
+                    return null;
+                }
+                if (MessageBox.Show("工程文件《" + OpenFile + "》\n未正常关闭，是否恢复？", "提示", MessageBoxButtons.YesNo, MessageBoxIcon.Question) ==
+                        DialogResult.No)
+                {
+                    return null;
+                }
+
+                return RecoverSerializeRecord(SeriFile, "");
+            }
+            catch (Exception nErr)
+            {
+                MessageBox.Show("恢复自动保存数据时发生错误，请使用备份文件进行恢复。\n" + nErr.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return null;
+            }
+        }
+
+        private cValidFloor ArrangementFloor(cBasicFloor basicFloor)
+        {
+            try
+            {
+                if (basicFloor == null) return null;
+                cValidFloor validFloor = (cValidFloor)basicFloor;
+                validFloor.NowProject = NowProject;
+                ArrangementFloor(validFloor);
+
+                validFloor.SetNeedSave(7, true);
+                validFloor.ᜀ(4);
+                return validFloor;
+            }
+            catch (Exception E)
+            {
+                throw E;
+            }
+        }
+
+        public cValidFloor ArrangementFloor(cValidFloor vfloor)
+        {
+            try
+            {
+                if (vfloor == null) return null;
+                vfloor.mInfoPriceName = vfloor.ᜪ();
+                if (vfloor.g_DataPath == null)
+                {
+                    NowProject.CorresFloorDBPath(vfloor);
+                }
+                //定额模式时，还原计算功能，如果不是定额计算模式，则重排费用，是为了数据管理不出错
+                if (vfloor.__n72e339a6c48df2d7f70e5ceb() != null)
+                {
+
+                    //只处理定额计算模式
+                    if (vfloor.__n72e339a6c48df2d7f70e5ceb().__n9ba8e90e2376b82eff7294a5() != null)
+                    {
+                        //定额模式，重新连接
+                        vfloor.__n72e339a6c48df2d7f70e5ceb().ᜁ(new Dictionary<string, cFareItem>());
+
+                        foreach (cFareItem subFareI in vfloor.__n72e339a6c48df2d7f70e5ceb().__n9ba8e90e2376b82eff7294a5().OrderBy(fareItem => fareItem.ᜯ()))
+                        {
+                            vfloor.__n72e339a6c48df2d7f70e5ceb().ᜈ(subFareI);
+                        }
+                    }
+                    else
+                    {
+                        if (vfloor.__n72e339a6c48df2d7f70e5ceb().ᜊ() != null)
+                        {
+                            foreach (cFareItem DelFI in vfloor.__n72e339a6c48df2d7f70e5ceb().ᜊ().Values)
+                            {
+                                vfloor.__n72e339a6c48df2d7f70e5ceb().ᜉ(DelFI);
+                            }
+                        }
+                    }
+                    vfloor.SetItemChildCalID(null);
+                }
+                vfloor.NowProject = NowProject;
+                vfloor.ReorganizeData();
+                vfloor.NeedFormatter = 0;
+
+                NowProject.CorresFloorDBPath(vfloor);
+                return vfloor;
+            }
+            catch (Exception E)
+            {
+                throw E;
+            }
+        }
+
+        public DataTable ReadBackDate(cValidFloor mActiveFloor)
+        {
+            String SaveConType = ConnType;
+            String SaveMConnStr = MconnString;
+            try
+            {
+                if (NowProject == null) return null;
+                if (NowProject.gProgramState >= ProgramState.MarketPriceControl) return null;
+
+                DataSet mBackSet = null;
+                
+                if (mActiveFloor.ᜌ().ToLower() != "web")
+                {
+
+                    if (!CheckDbHaveBackups(mActiveFloor)) return null;
+
+                    mBackSet = GetSQLDataSet("select ID, WriteDate,FColligate,xNumber,Ver,vData from backups order by WriteDate ");
+                }
+
+
+
+                if (mBackSet == null)
+                {
+                    return null;
+                }
+
+                return mBackSet.Tables[0];
+            }
+            catch (Exception nErr)
+            {
+                MessageBox.Show("读入工程备份信息出现错误。\n" + nErr.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return null;
+            }
+            finally
+            {
+                DoCloseDbConnection();
+                ConnType = SaveConType;
+                MconnString = SaveMConnStr;
+            }
+
+        }
+
+        /// <summary>
+        /// 写序列化记录
+        /// </summary>
+        private void WriteSerializeRecord(cValidFloor activeFloor, byte[] vSerializeBytes)
+        {
+            byte[] bytes = null;
+            String LeftConType = ConnType;
+            String LeftMConnStr = MconnString;
+            try
+            {
+                if (NowProject == null) return;
+                if (NowProject.gProgramState >= ProgramState.MarketPriceControl) return;
+                if (vSerializeBytes == null) return;
+
+                bytes = ZipClass.Compress(vSerializeBytes);
+
+                string strDt = DateTime.Now.ToString("yyyyMMddHHmmss");
+                int xNumber;
+                string Ver = Application.ProductVersion.ToString();
+
+                xNumber = activeFloor.GetSubstantialityNumber(false);
+
+                //写入新记录
+                if (activeFloor.ᜌ().ToLower() != "web")
+                {
+                    if (!CheckDbHaveBackups(activeFloor)) return;
+
+                    OleDbCommand objCmd = new OleDbCommand("INSERT INTO backups (WriteDate,FColligate,xNumber,Ver,vData)VALUES (@WriteDate,@FColligate,@xNumber,@Ver,@vData)");
+
+                    objCmd.Parameters.AddWithValue("@WriteDate", strDt);
+                    objCmd.Parameters.AddWithValue("@FColligate", activeFloor.ᜊ());
+                    objCmd.Parameters.AddWithValue("@xNumber", xNumber);
+                    objCmd.Parameters.AddWithValue("@Ver", Ver);
+                    objCmd.Parameters.AddWithValue("@vData", bytes);
+                    objCmd.Connection = base.DBConn;
+                    objCmd.ExecuteNonQuery();
+                }
+            }
+            catch (Exception err)
+            {
+                MessageBox.Show("写入备份记录发生错误。\n" + err.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            }
+            finally
+            {
+                bytes = null;
+                DoCloseDbConnection();
+                ConnType = LeftConType;
+                MconnString = LeftMConnStr;
+            }
+        }
+
+        /// <summary>
+        /// 检查备份用数据库是否已经存在
+        /// </summary>
+        private bool CheckDbHaveBackups(cValidFloor activeFloor)
+        {
+            try
+            {
+                if (activeFloor == null) return false;
+                if (string.IsNullOrEmpty(activeFloor.__ndd235c913ad50da834ff0bb6())) return false;
+
+                string TmpCostFile = Path.GetFileNameWithoutExtension(activeFloor.__ndd235c913ad50da834ff0bb6());
+                int Index = TmpCostFile.IndexOf("_");
+                if (Index > 0)
+                {
+                    TmpCostFile = TmpCostFile.Substring(0, Index);
+                }
+
+                string mBakExt = (NowProject.gProgramState == ProgramState.ConstPriceProject ? ".bksh" : ".back");
+                string backFile = Path.GetDirectoryName(activeFloor.__ndd235c913ad50da834ff0bb6()) + "\\" + TmpCostFile + mBakExt;
+
+                if (!File.Exists(backFile))
+                {
+                    CareteOrTidyMDB TCareteOrTidyMDB = new CareteOrTidyMDB();
+                    TCareteOrTidyMDB.CreateBackFile(backFile);
+                }
+
+                MconnString = backFile;
+                ConnType = "MDB";
+                return base.DoOpenDB(); 
+            }
+            catch (Exception nErr)
+            {
+                throw nErr;
+            }
+        }
+        #endregion
+    }
+}
