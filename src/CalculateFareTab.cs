@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using cJKBasicDB;
-using cJKBasicMould;
+using cJKBasicTableMould;
 using cJkBasicObject;
 using System.Data;
 using System.Windows.Forms;

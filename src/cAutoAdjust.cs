@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using cJkBasicObject;
-using cJkTools;
+using cJKTools;
 
 
 namespace evroLio

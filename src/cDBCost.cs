@@ -7,7 +7,7 @@ using System.Data;
 using System.Windows.Forms;
 using cJkBasicObject;
 using cJKTools;
-using cJMProject;
+using cJKBasicPart;
 using cJKBasicPart;
 using System.Data.OleDb;
 using System.Xml;

@@ -104,7 +104,7 @@ namespace evroLio
                     {
                         // The MDB branch replaces NowFloor with a blank floor, so the current
                         // floor is lost to the caller.
-                        base.NowFloor=new cJKBasicPart.cValidFloor();
+                        base.NowFloor=new evroLio.cValidFloor();
                         //使用MDB文件取得模板
                         base.ConnType="MDB";
                         base.MconnString=IndFile;
@@ -251,7 +251,7 @@ namespace evroLio
                     }
                     else
                     {
-                        base.NowFloor=new cJKBasicPart.cValidFloor();
+                        base.NowFloor=new evroLio.cValidFloor();
                         //使用MDB文件取得模板
                         base.ConnType="MDB";
                         base.MconnString=IndFile;
@@ -360,7 +360,7 @@ namespace evroLio
                             }
                             else
                             {
-                                base.NowFloor=new cJKBasicPart.cValidFloor();
+                                base.NowFloor=new evroLio.cValidFloor();
                                 //使用MDB文件取得模板
                                 base.ConnType="MDB";
                                 base.MconnString=IndFile;
@@ -676,7 +676,7 @@ namespace evroLio
                     //临时工作区
                     if(base.NowFloor==null)
                     {
-                        base.NowFloor=new cJKBasicPart.cValidFloor();
+                        base.NowFloor=new evroLio.cValidFloor();
                     }
                     cJkBasicObject.cFareTab FTab=new cJkBasicObject.cFareTab();
                     //切换读取模式
@@ -759,7 +759,7 @@ namespace evroLio
             {
                 if(base.NowFloor==null)
                 {
-                    base.NowFloor=new cJKBasicPart.cValidFloor();
+                    base.NowFloor=new evroLio.cValidFloor();
                 }
                 if(mDBTable==null)
                 {

@@ -6,7 +6,7 @@ using System.Data.OleDb;
 using System.Text;
 using System.Windows.Forms;
 
-using cJkTools.G;
+using cJKTools;
 using cJkBasicObject;
 using cJKTools;
 using cJKBasicDB;
@@ -469,11 +469,6 @@ namespace evroLio
                     base.DoCloseDbConnection();
                 }
             }
-        }
-
-        private static string SqlText(string value)
-        {
-            return value == null ? "" : value.Replace("'", "''");
         }
 
         /// <summary>

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 
 using cJkBasicObject;
-using cJkTools;
+using cJKTools;
 using cJKBasicPart;
 
 

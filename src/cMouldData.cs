@@ -9,7 +9,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.Xml;
 using cJKTools;
-using cJKBasicObject;
+using cJkBasicObject;
 using cJKBasicPart;
 using cJKBasicDB;
 using cJKBasicKey;

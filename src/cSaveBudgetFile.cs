@@ -12,7 +12,7 @@ using cJKBasicPart;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Data.SqlClient;
-using cJKBasicKey.evroLio;
+using cJKBasicKey;
 
 namespace evroLio
 {

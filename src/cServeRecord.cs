@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Text;
-using cJkClass;
+using cJkBasicObject;
 using cJkBasicObject;
 
 namespace evroLio

@@ -3,15 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using cJKTools;
-using cRalveVexExchanger;
-using cJKPublicFile;
-using cJKBasicType;
 using System.Windows.Forms;
 using cJkBasicObject;
 
 namespace evroLio
 {
-    [Serializable]
     public partial class cValidFloor : cBasicFloor
     {
         /// <summary>

@@ -1,0 +1,7 @@
+namespace cJKBasicDB
+{
+    public enum FloorOpenType
+    {
+        CalFactor,
+    }
+}

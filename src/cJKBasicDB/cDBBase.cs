@@ -1,0 +1,6 @@
+namespace cJKBasicDB
+{
+    public class cDBBase
+    {
+    }
+}

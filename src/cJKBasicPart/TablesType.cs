@@ -1,0 +1,12 @@
+namespace cJKBasicPart
+{
+    public enum TablesType
+    {
+        Null,
+        All,
+        CloudList,
+        EquipQuery,
+        FuncAdjustT,
+        ItemTask,
+    }
+}

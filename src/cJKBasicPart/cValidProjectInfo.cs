@@ -1,0 +1,6 @@
+namespace cJKBasicPart
+{
+    public class cValidProjectInfo
+    {
+    }
+}

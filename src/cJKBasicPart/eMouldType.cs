@@ -1,0 +1,8 @@
+namespace cJKBasicPart
+{
+    public enum eMouldType
+    {
+        Print,
+        Analyse,
+    }
+}

@@ -1,0 +1,9 @@
+namespace cJKBasicTableMould
+{
+    public enum cJKTableSSort
+    {
+        Null,
+        FeeFlag,
+        FlowStep,
+    }
+}

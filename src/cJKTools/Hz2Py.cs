@@ -1,0 +1,6 @@
+namespace cJKTools
+{
+    public class Hz2Py
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace cJKTools
+{
+    public class UserComputer
+    {
+    }
+}

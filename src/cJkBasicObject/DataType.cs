@@ -1,0 +1,14 @@
+namespace cJkBasicObject
+{
+    public enum DataType
+    {
+        cBrief,
+        cDept,
+        cDeptProject,
+        cPrice,
+        cRbond,
+        cReTask,
+        cTask,
+        cTaskWork,
+    }
+}

@@ -1,0 +1,9 @@
+namespace cJkBasicObject
+{
+    public enum EInputType
+    {
+        I,
+        E,
+        M,
+    }
+}

@@ -1,0 +1,7 @@
+namespace cJkBasicObject
+{
+    public enum OpenBudgetType
+    {
+        open_nomal,
+    }
+}

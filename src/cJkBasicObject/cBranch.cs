@@ -1,0 +1,10 @@
+namespace cJkBasicObject
+{
+    public class cBranch
+    {
+        public virtual object Clone()
+        {
+            return this.MemberwiseClone();
+        }
+    }
+}

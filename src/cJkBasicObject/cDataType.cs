@@ -1,0 +1,8 @@
+namespace cJkBasicObject
+{
+    public enum cDataType
+    {
+        cDataMine,
+        cLock,
+    }
+}

@@ -1,0 +1,6 @@
+namespace cJkBasicObject
+{
+    public class cEarmark
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace cJkBasicObject
+{
+    public enum cEnumContain
+    {
+        eAllTable,
+    }
+}

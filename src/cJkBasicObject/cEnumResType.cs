@@ -1,0 +1,12 @@
+namespace cJkBasicObject
+{
+    public enum cEnumResType
+    {
+        eDJ,
+        eRG,
+        eCL,
+        eJX,
+        eZC,
+        eSB,
+    }
+}

@@ -1,0 +1,8 @@
+namespace cJkBasicObject
+{
+    public enum cMouldCase
+    {
+        CASE0,
+        CASE1000,
+    }
+}

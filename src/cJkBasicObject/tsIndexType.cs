@@ -1,0 +1,10 @@
+namespace cJkBasicObject
+{
+    public enum tsIndexType
+    {
+        stUnknow,
+        stResource,
+        stTask,
+        stGroup,
+    }
+}

@@ -1,0 +1,6 @@
+namespace ADOX
+{
+    public interface _Collection
+    {
+    }
+}

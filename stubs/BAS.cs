@@ -1,0 +1,6 @@
+namespace cJKBasicDB.WPks
+{
+    public class BAS
+    {
+    }
+}

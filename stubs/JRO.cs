@@ -1,0 +1,6 @@
+namespace JRO
+{
+    public class JetEngine
+    {
+    }
+}
