@@ -54,6 +54,9 @@ namespace evroLio
 
         private cValidFloor nowFloor = null;
 
+        /// <summary>Ratios that override user-variable moduli for this calculation, keyed by variable code.</summary>
+        public Dictionary<string, cUserFare> fUserFarePara;
+
         public bool OnlyTest
         {
             get
@@ -123,7 +126,7 @@ namespace evroLio
                 //
                 if (this.NowFloor.ReadState < 3)
                 {
-                    this.NowFloor.ReadCompleteDB(3, LoadMode.Form);
+                    this.NowFloor.ReadCompleteDB(3, OpenBudgetType.Form);
                 }
                 if (this.NowFloor.fDepts == null) { return false; }
                 // The fee pass only runs when the floor does not report itself as already
@@ -551,7 +554,7 @@ namespace evroLio
         public void CalcultateTotalProceFare()
         {
             if(this.NowFloor != null && this.NowFloor.NowProject!=null
-                && this.NowFloor.NowProject.gProgramState == ProjKeyType.单位工程
+                && this.NowFloor.NowProject.gProgramState == cJKBasicKey.seldaNiaClassAlly.EngineWorkState.Gantt
                 && this.NowFloor.g_ProceChild != null)
             {
                 var toprocee = this.NowFloor.GetAppProces(string.Empty, true);
@@ -1874,8 +1877,8 @@ namespace evroLio
                 // A locked item is not recalculated unless it is a linked (total-measures) item.
                 // Its pending flag is cleared and CalState is capped at 6, so the item is not
                 // picked up again on the next pass.
-                IsStateOfLocking ici = this.NowFloor.GetNodeLockState(aTask, false);
-                if (ici == IsStateOfLocking.Locked && !aTask.IfTotalMeasures(false))
+                cMouldCase ici = this.NowFloor.GetNodeLockState(aTask, false);
+                if (ici == cMouldCase.Locked && !aTask.IfTotalMeasures(false))
                 {
                     aTask.NMoney9 = 0;
                     if (aTask.CalState > 6)

@@ -334,7 +334,7 @@ namespace evroLio
                 }
                 if (m_CalTask != null)
                 {
-                    if (m_CalTask.isDelete())
+                    if (m_CalTask.isDelete)
                     {
                         return;
                     }

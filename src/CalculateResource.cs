@@ -183,7 +183,7 @@ namespace evroLio
                 else
                 {                    
                     // All tables are loaded before the items of a partial department are chosen.
-                    NowFloor.ReadCompleteDB(cEnumDBContain.eAllTable, (cJkBasicObject.cEnumContain)cJkBasicObject.cEnumDBContain.eAllTable);
+                    NowFloor.ReadCompleteDB((int)cEnumDBContain.eAllTable, OpenBudgetType.Form);
                     if (RenDept.Contain == (int)cEnumDataContain.eCollectDB)   //采集数据
                         tkTasks = NowFloor.fTasks.Values.ToList();
                     else tkTasks = NowFloor.GetRenewalTasks(RenDept);

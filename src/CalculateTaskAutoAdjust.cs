@@ -166,7 +166,7 @@ namespace evroLio
                 }
 
 
-                NowFloor.UpdateDeptFareChange(m_Task, 2);
+                NowFloor.UpdateDeptFareChange(m_Task, 2, false);
 
                 return true;
             }
@@ -369,7 +369,7 @@ namespace evroLio
                 // The task is marked as changed and for recomputation even when no line applied.
                 m_Task.SetOpMode(cOpMode.CHANGE_RC);
                 m_Task.bCompute = true;
-                NowFloor.UpdateDeptFareChange(m_Task, 2);
+                NowFloor.UpdateDeptFareChange(m_Task, 2, false);
             }
             catch (Exception e)
             {

@@ -239,7 +239,7 @@ namespace evroLio
                                                                                             // Under 国标清单综合单价 a project "Job.gj" in "C:\Data"
                                                                                             // gets "C:\Data\Job.bksh"; any other mode gets
                                                                                             // "C:\Data\Job.back".
-                                                                                            string text = this.NowProject.gProgramState == ProgramState.国标清单综合单价 ? ".bksh" : ".back";
+                                                                                            string text = this.NowProject.gProgramState == cJKBasicKey.seldaNiaClassAlly.EngineWorkState.Judge ? ".bksh" : ".back";
                                                                                             string text2 = System.IO.Path.GetDirectoryName(sFileName) + "\\" + System.IO.Path.GetFileNameWithoutExtension(sFileName) + text;
                                                                                             // The result of the backup call is ignored, so a
                                                                                             // failed backup still leaves this method returning

@@ -12,7 +12,7 @@ using System.Threading;
 using cJKBasicKey;
 using cJKTools;
 using cJkBasicObject;
-using cJKBasicTableMould;
+using cJKTableSSort = cJKBasicTableMould.TablesType;
 using cJKBasicDB.WPks;
 using cJKBasicPart;
 using Newtonsoft.Json;
@@ -1930,11 +1930,11 @@ namespace evroLio
                     // Valuate groups, so a project file never binds to a group of the other kind.
                     if (gProgramState == seldaNiaClassAlly.EngineWorkState.Valuate)
                     {
-                        if (floorData.DataType != seldaNiaClassAlly.EngineWorkState.Valuate) continue;
+                        if (floorData.DataType != cJKTableSSort.Valuate) continue;
                     }
                     else
                     {
-                        if (floorData.DataType == seldaNiaClassAlly.EngineWorkState.Valuate) continue;
+                        if (floorData.DataType == cJKTableSSort.Valuate) continue;
                     }
 
                     // Once blosharp is true it stays true, and an empty sort code matches the

@@ -383,7 +383,7 @@ namespace evroLio
             {
                 // NowProject must be set. In a network environment periods match by ID; otherwise
                 // they match by name and directory, ignoring case.
-                if (NowProject.gWorkEnvironment == WorkEnvironment.Network)
+                if (NowProject.gWorkEnvironment == cJKBasicKey.seldaNiaClassAlly.UserWorkEnvironment.Network)
                 {
                     if (mFile.ID == nfile.ID)
                     {
@@ -448,9 +448,9 @@ namespace evroLio
                 {
                     // MaxPlanID only rises while existing entries are scanned, so with an empty
                     // list the next ID depends only on the earlier counter.
-                    if (MaxPlanID < vMouth.ID)
+                    if (MaxPlanID < eP.ID)
                     {
-                        MaxPlanID = vMouth.ID;
+                        MaxPlanID = eP.ID;
                     }
                     if ((eP.g_DataType == vMouth.g_DataType) && (eP.PlanKey == vMouth.PlanKey))
                     {

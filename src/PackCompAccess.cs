@@ -74,9 +74,8 @@ namespace evroLio
             {
                 try
                 {
-                    // JRO is created through its COM class identifier at run time. If the
-                    // component is not registered, this throws and the method returns false.
-                    JetEngine jetEngine = (JetEngine)Activator.CreateInstance(System.Type.GetTypeFromCLSID(new Guid("DE88C160-FF2C-11D1-BB6F-00C04FAE22DA")));
+                    // JRO's stand-in is created directly: there is no COM class to activate.
+                    JetEngine jetEngine = new JetEngine();
                     jetEngine.CompactDatabase(sourceConnection, newConnection);
                     // The source is deleted only after compaction succeeds. If the later move
                     // fails, though, the compacted copy is left at newPath and no file remains at

@@ -4,6 +4,7 @@ using cJKBasicPart;
 using cJkBasicObject;
 using cJKTools;
 using System.Data.OleDb;
+using cJKBasicDB;
 using System.Data;
 using System.Linq;
 
@@ -230,7 +231,7 @@ namespace evroLio
                     // project table has no "other" fee column.
                     for (int i = 0; i < 3; i++)
                     {
-                        NowFloor.ReadWorkFareResult(fareTypes[i], NowDept.ID(), ref fareValue, ref comPerValue);
+                        NowFloor.ReadWorkFareResult(fareTypes[i], NowDept.PartID, ref fareValue, ref comPerValue);
                         switch (i)
                         {
                             case 0:
@@ -277,12 +278,12 @@ namespace evroLio
                 foreach (cDept dept in depts)
                 {
                     DataRow row = dataTable.NewRow();
-                    row["id"] = dept.ID(); 	//工程id
-                    row["ParentID"] = dept.ParentID(); 	//
-                    row["BM"] = dept.Code(); 	//
-                    row["MC"] = dept.Name(); 	//
-                    row["sm"] = dept.Remark(); 	//
-                    row["vLevel"] = dept.Level(); 	//
+                    row["id"] = dept.PartID; 	//工程id
+                    row["ParentID"] = dept.ParentID; 	//
+                    row["BM"] = dept.Code; 	//
+                    row["MC"] = dept.Name; 	//
+                    row["sm"] = dept.Remark; 	//
+                    row["vLevel"] = dept.Level; 	//
                     row["HJ"] = dept.Total(); 	//
                     row["LX"] = dept.Class(); 	//
                     row["PLSX"] = dept.ORDERNO(); 	//
@@ -290,7 +291,7 @@ namespace evroLio
                     // Slot 3 and any other index land in QTFHJ through the default branch.
                     for (int i = 0; i < 4; i++)
                     {
-                        NowFloor.ReadWorkFareResult(fareTypes[i], dept.ID(), ref fareValue, ref comPerValue);
+                        NowFloor.ReadWorkFareResult(fareTypes[i], dept.PartID, ref fareValue, ref comPerValue);
                         switch (i)
                         {
                             case 0:
@@ -330,7 +331,7 @@ namespace evroLio
                                     break;
                                 }
                                 
-                                TmpFee = NowFloor.GetPjoFareExpress(NowFloor.Projectsys(), item.FType, dept.ID(), true);
+                                TmpFee = NowFloor.GetPjoFareExpress(NowFloor.Projectsys(), item.FType, dept.PartID, true);
                                 if (TmpFee == null)
                                 {
                                     // Fees with no expression for this dept still take their slot
@@ -342,7 +343,7 @@ namespace evroLio
                                     row["QFHJ" + m_Next.ToString()] = 0;
                                     continue;
                                 }
-                                NowFloor.ReadWorkFareResult(item.FType, dept.ID(), ref fareValue, ref comPerValue);
+                                NowFloor.ReadWorkFareResult(item.FType, dept.PartID, ref fareValue, ref comPerValue);
 
                                 row["QFXM" + m_Next.ToString()] = item.FName;
                                 row["QFGS" + m_Next.ToString()] = TmpFee.Express;
@@ -380,7 +381,7 @@ namespace evroLio
             NowFloor.gCalculateVariable.m_FareRange = "";
             NowFloor.gCalculateVariable.AllowFareResult = true;
             NowFloor.gCalculateVariable.m_Single = false;
-            string getstr = NowFloor.gCalculateVariable.GetObjVarResult(dept, varName);
+            string getstr = NowFloor.gCalculateVariable.GetObjVarResult(dept, varName, "");
             // An empty result counts as 0 instead of being parsed.
             if (string.IsNullOrEmpty(getstr))
             {
@@ -449,24 +450,24 @@ namespace evroLio
                 {
                     mgcf = 0.0;
                     DataRow row = table.NewRow();
-                    row["id"] = dept.ID();
-                    row["BM"] = dept.Code();
-                    row["MC"] = dept.Name();
-                    row["sm"] = dept.Remark();
+                    row["id"] = dept.PartID;
+                    row["BM"] = dept.Code;
+                    row["MC"] = dept.Name;
+                    row["sm"] = dept.Remark;
                     row["GCL"] = dept.sgcl;
-                    row["DW"] = dept.Unit();
+                    row["DW"] = dept.Unit;
                     // The total is rounded to 2 places, for example a unit price of 12.345 at
                     // quantity 10 gives 123.45.
                     row["HJ"] = Math.Round(dept.sdj * dept.sgcl, 2);
                     row["DJ"] = dept.sdj;
                     row["PLSX"] = dept.ORDERNO();
-                    row["ParentID"] = dept.ParentID();
+                    row["ParentID"] = dept.ParentID;
                     
                     // All nine slots are read, but only slots 0-3 are written and summed. Slots
                     // 4-8 only overwrite fareValue.
                     for (int i = 0; i < this.fareTypes.Length; i++)
                     {
-                        this.NowFloor.ReadWorkFareResult(this.fareTypes[i], dept.ID(), ref fareValue, ref comPerValue);
+                        this.NowFloor.ReadWorkFareResult(this.fareTypes[i], dept.PartID, ref fareValue, ref comPerValue);
                         switch (i)
                         {
                             case 0:
@@ -525,10 +526,10 @@ namespace evroLio
                     DataRow row = dataTable.NewRow();
                     tmpI ++;
                     row["id"] = tmpI; 					//id	
-                    row["ZMBH"] = task.Code(); 			//子目编号
-                    row["WBS"] = task.ParentID(); 		//wbs号
-                    row["ZMMC"] = task.Name(); 		//子目名称
-                    row["DW"] = task.Unit(); 			//单位
+                    row["ZMBH"] = task.Code; 			//子目编号
+                    row["WBS"] = task.ParentID; 		//wbs号
+                    row["ZMMC"] = task.Name; 		//子目名称
+                    row["DW"] = task.Unit; 			//单位
                     row["JJ"] = task.sdj; 				//单价
                     row["GCL"] = task.sgcl; 			//工程量
                     row["RGF"] = task.sRgf; 			//人工费
@@ -554,11 +555,11 @@ namespace evroLio
                             {
                                 DataRow row1 = table.NewRow();
                                 row1["id"] = tmpI; 					//id	
-                                row1["GLJBH"] = cR.Code(); 		    //工料机编号
-                                row1["QDID"] = task.Resource().Code();//清单ID
-                                row1["GLJMC"] = cR.Name(); 		    //工料机名称
-                                row1["GLJGG"] = cR.Standard();		//工料机规格
-                                row1["DW"] = cR.Unit(); 			//单位
+                                row1["GLJBH"] = cR.Code; 		    //工料机编号
+                                row1["QDID"] = task.Resource().Code;//清单ID
+                                row1["GLJMC"] = cR.Name; 		    //工料机名称
+                                row1["GLJGG"] = cR.Standard;		//工料机规格
+                                row1["DW"] = cR.Unit; 			//单位
                                 row1["XL"] = reTask.tempQuota;       //消耗量
                                 row1["SCJ"] = cR.Final; 			//市场价
                                 row1["dEJ"] = cR.FinMatP; 			//定额基价
@@ -610,10 +611,10 @@ namespace evroLio
                     if (vRes.Resources().IsSummary())
                     {
                         DataRow dataRow = dataTable.NewRow();
-                        dataRow["id"] = vRes.Resources().Code();
-                        dataRow["GLJMC"] = vRes.Resources().Name();
-                        dataRow["GG"] = vRes.Resources().Standard(); 		
-                        dataRow["DW"] = vRes.Resources().Unit(); 			
+                        dataRow["id"] = vRes.Resources().Code;
+                        dataRow["GLJMC"] = vRes.Resources().Name;
+                        dataRow["GG"] = vRes.Resources().Standard; 		
+                        dataRow["DW"] = vRes.Resources().Unit; 			
                         dataRow["LX"] = vRes.Resources().Class();   
                         dataRow["XL"] = vRes.Resources().Yield;
                         dataRow["Main"] = vRes.Resources().Main();
@@ -622,12 +623,12 @@ namespace evroLio
                         dataTable.Rows.Add(dataRow);
                     }
                     // This is true only for class 0 resources whose unit is exactly "工日".
-                    if (!(vRes.Resources().Class() != 0 || !(vRes.Resources().Unit() == "工日")))//人工工日
+                    if (!(vRes.Resources().Class() != 0 || !(vRes.Resources().Unit == "工日")))//人工工日
                     {
                         DataRow dataRow = table.NewRow();
-                        dataRow["id"] = vRes.Resources().Code();
-                        dataRow["MC"] = vRes.Resources().Name();
-                        dataRow["DW"] = vRes.Resources().Unit(); 			
+                        dataRow["id"] = vRes.Resources().Code;
+                        dataRow["MC"] = vRes.Resources().Name;
+                        dataRow["DW"] = vRes.Resources().Unit; 			
                         dataRow["XL"] = vRes.Resources().Yield; 			
                         dataRow["DJ"] = vRes.Resources().Final; 			
                         // HJ multiplies the quota base price by the quantity, rounded to 2 places,
@@ -640,11 +641,11 @@ namespace evroLio
                     if (vRes.Resources().IsCompute)//暂估
                     {
                         DataRow dataRow = table2.NewRow();
-                        dataRow["id"] = vRes.Resources().Code();
-                        dataRow["GLJMC"] = vRes.Resources().Name();
-                        dataRow["GG"] = vRes.Resources().Standard(); 		
+                        dataRow["id"] = vRes.Resources().Code;
+                        dataRow["GLJMC"] = vRes.Resources().Name;
+                        dataRow["GG"] = vRes.Resources().Standard; 		
                          dataRow["LX"] = vRes.Resources().Class(); 		
-                        dataRow["DW"] = vRes.Resources().Unit(); 			
+                        dataRow["DW"] = vRes.Resources().Unit; 			
                         dataRow["XL"] = vRes.Resources().Yield; 			
                         dataRow["scdj"] = vRes.Resources().Final; 			
                         dataRow["DEDJ"] = vRes.Resources().FinMatP;

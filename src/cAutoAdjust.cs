@@ -35,7 +35,7 @@ namespace evroLio
         private string msReplace = "";
         private int mOrderNum = 0;
         private int mCaclType = 0;
-        private double mCalcValue = 0;
+        private double mCalcValue = 1;
 
 
         public int AdjustID
@@ -406,7 +406,7 @@ namespace evroLio
                                         // 5 gives AdjustObj "(R01)*", OriRID "R01", ComputeChar
                                         // "*" and AdjustValue "1.1".
                                         reResource.AdjustObj = cXinfo[i].Substring(0, j + 1);
-                                        reResource.OriRID = cXinfo[i].Substring(1, j - 2);
+                                        reResource.OriRID = cXinfo[i].Substring(1, Math.Max(0, j - 2));
                                     }
                                     else if (j > nFirst + 3 && nFirst > 2)
                                     {

@@ -55,7 +55,7 @@ namespace evroLio
                     else
                     {
                         cDBCost cost = new cDBCost {
-                            OpenType = cDBObject.tagOpenType.odbNew
+                            OpenType = cJkBasicObject.OpenBudgetType.odbNew
                         };
                         cValidFloor floor2 = new cValidFloor();
                         floor2.cGetBudgetFile(fileName);

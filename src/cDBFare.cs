@@ -37,7 +37,7 @@ namespace evroLio
             string DBTablename;
             // Define-stage projects use the t_Gs table. Every other state, and a null project,
             // uses t_Dq.
-            if(base.NowProject!=null&&base.NowProject.gProgramState==cJKBasicPart.cValidProjectInfo.cProgramState.plDeFine)
+            if(base.NowProject!=null&&base.NowProject.gProgramState==cJKBasicKey.seldaNiaClassAlly.EngineWorkState.Valuate)
             {
                 DBTablename="t_Gs_faretemplate";
             }
@@ -479,7 +479,7 @@ namespace evroLio
                 else
                 {
                     base.MconnString=base.NowFloor.IndFile;
-                    cJkBasicDB.WPks.BAS g_Webs=base.NowProject.g_Webs;
+                    cJKBasicDB.WPks.BAS g_Webs=base.NowProject.g_Webs;
                     if(g_Webs==null)
                     {
                         MessageBox.Show("未能获得网络(Web)服务，没有读入取费表！","提示", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);

@@ -4,6 +4,7 @@ using System.Linq;
 using cJkBasicObject;
 using cJKBasicKey;
 using cJKBasicPart;
+using cJKBasicTableMould;
 using System.Data;
 using cJKTools;
 namespace evroLio{
@@ -501,7 +502,7 @@ namespace evroLio{
                 // can hold a task team for each area.
                 switch (InServeTeam.TeamType)
                 {
-                    case TablesType.FuncAdjustT:
+                    case tsIndexType.stResource:
                         // Each cache list is created on first lookup. CreateCloudTeam relies on
                         // this, because it calls here before it adds to the lists.
                         if (NetResList == null)
@@ -516,7 +517,7 @@ namespace evroLio{
                             NetResList.Remove(mServeBranch);
                         }
                         return mServeBranch;
-                    case TablesType.EquipQuery:
+                    case tsIndexType.stGroup:
                         if (NetBillList == null)
                         {
                             NetBillList = new List<cServeBranch>();
@@ -527,7 +528,7 @@ namespace evroLio{
                             NetBillList.Remove(mServeBranch);
                         }
                         return mServeBranch;
-                    case TablesType.ItemTask:
+                    case tsIndexType.stTask:
                         if (NetTaskList == null)
                         {
                             NetTaskList = new List<cServeBranch>();
@@ -600,13 +601,13 @@ namespace evroLio{
 
                     switch (InServeTeam.TeamType)
                     {
-                        case TablesType.FuncAdjustT:
+                        case tsIndexType.stResource:
                             NetResList.Add(InServeTeam);
                             break;
-                        case TablesType.EquipQuery:
+                        case tsIndexType.stGroup:
                             NetBillList.Add(InServeTeam);
                             break;
-                        case TablesType.ItemTask:
+                        case tsIndexType.stTask:
                             NetTaskList.Add(InServeTeam);
                             break;
                         default:

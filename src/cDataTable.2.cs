@@ -10,6 +10,7 @@ using cJKTools;
 using cJkBasicObject;
 using cJKTools;
 using cJKBasicDB;
+using tTableType = cJKBasicTableMould.TablesType;
 
 namespace evroLio
 {

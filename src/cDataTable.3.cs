@@ -7,6 +7,7 @@ using System.Data.OleDb;
 using System.Windows.Forms;
 using System.Web.Script.Serialization;
 using cJKBasicDB;
+using eqTableType = cJKBasicTableMould.TablesType;
 using cJkBasicObject;
 using cJKTools;
 
@@ -807,12 +808,12 @@ namespace evroLio
                 eDept.unit = CTools.GetFieldString(datarow["Unit"]);
                 if (NowProject != null)
                 {
-                    eDept.Digital = NowProject.GetDigitalNumber(eDept.Type);
+                    eDept.Digital = NowProject.GetDigitalNumber(eDept.unit);
                 }
                 string sExper = CTools.GetFieldString(datarow["Expressions"]);
                 if (!string.IsNullOrEmpty(sExper))
                 {
-                    string sST = m_DBFloor.GetFareSpecialty(m_DBFloor.UserConfigte(FloorVariable.清单专业));
+                    string sST = m_DBFloor.GetFareSpecialty(null);
                     eDept.DeptRule = GetBillExpress("", sExper, sST, "");
                 }
 

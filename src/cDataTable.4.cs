@@ -316,14 +316,14 @@ namespace evroLio {
                     return currentBranch;
                 }
 
-                // A negative Code means the parent has not been looked up yet. The looked-up value
+                // A negative Parent means the parent has not been looked up yet. The looked-up value
                 // is written back into nBill, so later calls skip the query.
-                if (nBill.Code < 0) {
-                    nBill.Code = this.GetBillBranchID(nBill.SaveKey);
+                if (nBill.Parent < 0) {
+                    nBill.Parent = this.GetBillBranchID(nBill.SaveKey);
                 }
-                // Code 0 means no parent was found by id, so the branch is found by the first six
+                // Parent 0 means no parent was found by id, so the branch is found by the first six
                 // characters of the fact key.
-                if (nBill.Code == 0) {
+                if (nBill.Parent == 0) {
                     string sBranchKey = "";
                     // When the fact key does not start with the save key, it is first mapped to a
                     // bill fact id through m_DBFloor.
@@ -352,7 +352,7 @@ namespace evroLio {
                     }
                 }
                 else {
-                    currentBranch = GetAppointBranch(nBill.Code);
+                    currentBranch = GetAppointBranch(nBill.Parent);
                 }
 
                 while (currentBranch != null) {
@@ -631,7 +631,7 @@ namespace evroLio {
                 if (string.IsNullOrEmpty(nDept.factID)) {
                     return false;
                 }
-                string strSQL = "Update " + base.GetTableName() + " set BeWrite = '" + SqlText(Convert.ToString(nDept.eStatusMark)) + "' where id = '" + SqlText(nDept.factID) + "'";
+                string strSQL = "Update " + this.GetTableName() + " set BeWrite = '" + SqlText(Convert.ToString(nDept.eStatusMark)) + "' where id = '" + SqlText(nDept.factID) + "'";
                 flag = base.DoNonQuery(strSQL);
             }
             catch (Exception exception) {
@@ -907,7 +907,7 @@ namespace evroLio {
             get {
                 if (!this.uOpenEarmark) {
                     this.uOpenEarmark = true;
-                    this.method_10("BeWrite");
+                    this.ReadSystemTable("BeWrite");
                 }
                 return this.dataTable_0;
             }
@@ -923,7 +923,7 @@ namespace evroLio {
         public DataTable mCountRuleTable {
             get {
                 if (!this.uOpenRuleTable) {
-                    this.method_10("CountRules");
+                    this.ReadSystemTable("CountRules");
                     this.uOpenRuleTable = true;
                 }
                 return this.dataTable_1;

@@ -606,7 +606,7 @@ namespace evroLio
                 {
                     //是否参与算法(项目费用排序)
                     case "BeWrite":
-                        if (oTabType == ᜊ.FaDb)
+                        if (oTabType == TablesType.Rate)
                             _sqlPath = this.sWebpRefix + "billbewrite";
                         else  ///* 定额库 */
                             _sqlPath = this.sWebpRefix + "billbewrite";
@@ -615,7 +615,7 @@ namespace evroLio
                         break;
                     //（基本版本）工程计数规则
                     case "CountRules":
-                        if (oTabType == ᜊ.FaDb)
+                        if (oTabType == TablesType.Rate)
                             _sqlPath = this.sWebpRefix + "BillCountRule";
                         else  ///* 定额库 */
                             _sqlPath = this.sWebpRefix + "RationCountRule";
@@ -624,9 +624,9 @@ namespace evroLio
                         break;
                     //(基本版本)工作内容
                     case "WorkMatter":
-                        // Bill libraries (FaDb) read the Bill* tables, and all other table types
+                        // Bill libraries (Rate) read the Bill* tables, and all other table types
                         // read the Ration* tables.
-                        if (oTabType == ᜊ.FaDb)
+                        if (oTabType == TablesType.Rate)
                             _sqlPath = this.sWebpRefix + "BillWorkMatter";
                         else  ///* 定额库 */
                             _sqlPath = this.sWebpRefix + "RationWorkMatter";
@@ -773,10 +773,10 @@ namespace evroLio
         {
             try
             {
-                // Only quota libraries (RaDb) are checked, and every other table type reports
+                // Only quota libraries (Fare) are checked, and every other table type reports
                 // true. A set OpenKeyCode means the state row was already read, so it is not read
                 // again.
-                if (oTabType != ᜊ.RaDb)  //非定额库不检查
+                if (oTabType != TablesType.Fare)  //非定额库不检查
                     return true;
 
                 if (!string.IsNullOrEmpty(this.OpenKeyCode))

@@ -282,19 +282,19 @@ namespace evroLio
                 fResu1 = Math.Round(fRResu0 - pTask.GetRResu(), 2, MidpointRounding.AwayFromZero);
                 if (Math.Abs(fResu1) >= 0.01)
                 {
-                    gCalculateResource.AutoPlusRes(pTask, "R*", fResu1, 7); 
+                    gCalculateResource.AutoPlusRes(pTask, "R*", fResu1, 7, "", false); 
                 }
 
                 fResu1 = Math.Round(fCResu0 - pTask.GetCResu(), 2, MidpointRounding.AwayFromZero);
                 if (Math.Abs(fResu1) >= 0.01)
                 {
-                    gCalculateResource.AutoPlusRes(pTask, "C*", fResu1, 7);
+                    gCalculateResource.AutoPlusRes(pTask, "C*", fResu1, 7, "", false);
                 }
 
                 fResu1 = Math.Round(fJResu0 - pTask.GetJResu(), 2, MidpointRounding.AwayFromZero);
                 if (Math.Abs(fResu1) >= 0.01)
                 {
-                    gCalculateResource.AutoPlusRes(pTask, "J*", fResu1, 7);
+                    gCalculateResource.AutoPlusRes(pTask, "J*", fResu1, 7, "", false);
                 }
             }
             catch (Exception E)
@@ -558,9 +558,9 @@ namespace evroLio
                                 aTask.SetReTask(new List<cReTask>());
                             if (aTask.GetReTask().Count == 0 && gCalculateResource != null)
                             {
-                                gCalculateResource.AutoPlusRes(aTask, "CR", fSRo, 10);
-                                gCalculateResource.AutoPlusRes(aTask, "CC", fSQdj, 10);
-                                gCalculateResource.AutoPlusRes(aTask, "CJ", fSCQdj, 10);
+                                gCalculateResource.AutoPlusRes(aTask, "CR", fSRo, 10, "", false);
+                                gCalculateResource.AutoPlusRes(aTask, "CC", fSQdj, 10, "", false);
+                                gCalculateResource.AutoPlusRes(aTask, "CJ", fSCQdj, 10, "", false);
                             }
                         }
                         aTask.SetFareSType("");

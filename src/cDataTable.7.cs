@@ -455,7 +455,7 @@ namespace evroLio
                 if (m_DBFloor == null) { return false; }
                 // The make-up is always rebuilt from the database, replacing any child list the
                 // resource already held.
-                PBResu.ReTasks = GetTaskRechild(FactID, (List<cRecord>)null, PBResu); //强制重新编译子台班
+                PBResu.ReTasks = GetTaskRechild(FactID, (cReTask)null, PBResu); //强制重新编译子台班
                 if (PBResu.ReTasks == null) { return false; }
                 if (PBResu.ReTasks.Count == 0) { return false; }
                 this.gCalculateResource.CalculatePHB(PBResu);
@@ -464,7 +464,7 @@ namespace evroLio
                 PBResu.SaveState = 6; //把台班（内部台班）当出已保存状态
                 // Adds the resource only when the floor data does not yet hold one with this
                 // ResID, which avoids duplicates when it was already added while being read.
-                if (m_DBFloor.GetResource(PBResu.ResID, 1) == null)
+                if (m_DBFloor.GetResource(PBResu.ResID) == null)
                 {
                     m_DBFloor.AddTolRes(PBResu, "");
                 }
@@ -661,7 +661,7 @@ namespace evroLio
                 if (string.IsNullOrEmpty(m_DBFloor.mInfoPriceName)) { return; }
                 if (string.IsNullOrEmpty(this.sWebInfoPriceTab))
                 {
-                    this.sWebInfoPriceTab = NowProject.GetNetTablePrefix(NetTableType.资源) + "InfoPrice";
+                    this.sWebInfoPriceTab = NowProject.GetNetTablePrefix(cJKBasicTableMould.TablesType.pExpert) + "InfoPrice";
                     // The table name is looked up once and cached; when the online table is
                     // missing the marker "no" is stored so later calls return at once without
                     // asking the web service again.
@@ -716,7 +716,7 @@ namespace evroLio
             try
             {
                 if (string.IsNullOrEmpty(sResourceID)) { return null; }
-                string infoPrice = this.NowProject.GetNetTablePrefix(NetTableType.资源) + "InfoPrice";
+                string infoPrice = this.NowProject.GetNetTablePrefix(cJKBasicTableMould.TablesType.pExpert) + "InfoPrice";
                 // Always read as a non-MDB query, because the price table sits in the online
                 // database.
                 DataSet dt = base.GetSQLDataSet("select Parent,Price from " + infoPrice + " where ResouceID = '" + EscapeSqlValue(sResourceID) + "'", false);

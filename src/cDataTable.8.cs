@@ -8,6 +8,7 @@ using cJKBasicDB;
 using cJkBasicObject;
 using cJKTools;
 using cJKBasicPart;
+using cJKBasicTableMould;
 using System.Linq;
 
 namespace evroLio
@@ -62,7 +63,7 @@ namespace evroLio
 		private List<cAutoAdjust> list_3 = null;
 
 		[NonSerialized]
-		private ᜊ ᜊ_0 = ᜊ.Const_0;
+		private TablesType ᜊ_0 = TablesType.Null;
 
 		private string verypath = "";
 
@@ -173,7 +174,7 @@ namespace evroLio
 								{
 									// Every named record that is visited gets this team type, not
 									// only the record that is returned.
-									current.TeamType = ᜊ.Const_1;
+									current.TeamType = tsIndexType.stResource;
 									int conformNumber = current.GetConformNumber(numberForName);
 									if (conformNumber > bestNumber)
 									{
@@ -207,16 +208,16 @@ namespace evroLio
 			try
 			{
 				string mysql = "";
-				ᜊ tabType = this.oTabType;
+				TablesType tabType = this.oTabType;
 				DataSet myDataSet = new DataSet();
 				OleDbDataAdapter myoleDbA = null;
 				List<OleDbDataAdapter> myListDataA = new List<OleDbDataAdapter>();
-				if (tabType == ᜊ.Const_0)
+				if (tabType == TablesType.Null)
 				{
 					tabType = this.GetDBType();
 				}
 
-				if (tabType == ᜊ.Const_2)
+				if (tabType == TablesType.Fare)
 				{
 					DataRow dr;
 					double vValue;
@@ -383,7 +384,7 @@ namespace evroLio
 				}
 				
 			}
-			// Reached when the table type is not Const_2, so nothing is converted and the call
+			// Reached when the table type is not Fare, so nothing is converted and the call
 			// reports failure.
 			return false;
 		}

@@ -3,6 +3,7 @@ namespace evroLio
     using cJkBasicObject;
     using cJKBasicDB;
     using cJKBasicPart;
+    using QHDZNM = cJKBasicTableMould.TablesType;
     using cJKTools;
     using System;
     using System.Collections.Generic;

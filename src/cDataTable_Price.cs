@@ -25,7 +25,7 @@ namespace evroLio
             DataSet BillsDS = null;
             try
             {
-                Prefix = NowProject.GetNetTablePrefix(enumTableMouldType.Cost);
+                Prefix = NowProject.GetNetTablePrefix(cJKBasicTableMould.TablesType.pExpert);
                 // sParentID is an int, so it is concatenated directly and cannot carry quotes.
                 sSQLCMD = "select ResouceID,  Price  from " + Prefix + "InfoPrice where Parent = " + sParentID;
                 BillsDS = GetSQLDataSet(sSQLCMD, false, false);
@@ -77,7 +77,7 @@ namespace evroLio
                 try
                 {
                     string[] Orgins;
-                    String Prefix = this.NowProject.GetNetTablePrefix(enumTableMouldType.Cost);
+                    String Prefix = this.NowProject.GetNetTablePrefix(cJKBasicTableMould.TablesType.pExpert);
                     // A null record returns null before any query runs, while an area with no
                     // origins also returns null instead of an empty list.
                     if (nRecord == null) { return null; }
@@ -304,7 +304,7 @@ namespace evroLio
             string tCMD;
             try
             {
-                 tCMD=NowProject.GetNetTablePrefix(enumTableMouldType.Bill);
+                 tCMD=NowProject.GetNetTablePrefix(cJKBasicTableMould.TablesType.CloudList);
                  if (string.IsNullOrEmpty(tCMD))
                  {
                     return "";
@@ -360,12 +360,12 @@ namespace evroLio
                 switch (WorkDity.TeamType)
                 {
                     // --材料
-                    case enumServeTembType.Mate:
+                    case tsIndexType.stResource:
                         Sqlcmd = "t_cost_Data_Resource";
                         tCMD.Append(" t_cost_Data_Resource.ResourceID as PartID ,");
                         tCMD.Append(" t_cost_Data_Resource.ShowID, t_cost_Data_Resource.Name as sName, t_cost_Data_Resource.RStandard,t_cost_Data_Resource.Unit,t_cost_Data_Resource.Amount, t_cost_Data_Resource.MartPrice as TotalFare, t_cost_Data_Resource.ProjId,t_cost_Data_Resource.FileID ");
                         break;
-                    case enumServeTembType.Bill:
+                    case tsIndexType.stGroup:
                         Sqlcmd = GetWebBillTableName();
                         tCMD.Append(Sqlcmd + ".PartID,");
                         tCMD.Append(Sqlcmd + ".TeamID,");
@@ -379,7 +379,7 @@ namespace evroLio
                         tCMD.Append(Sqlcmd + ".FileID, ");
                         tCMD.Append(Sqlcmd + ".supplyprix," + Sqlcmd + ".statu ");
                         break;
-                    case enumServeTembType.Task:
+                    case tsIndexType.stTask:
                         Sqlcmd = "t_cost_Task_Engine";
                         tCMD.Append(" t_cost_Task_Engine.PartID,  t_cost_Task_Engine.WBSID as ParentID,");
                         tCMD.Append(" t_cost_Task_Engine.RationID as ShowID, t_cost_Task_Engine.Name as sName ,t_cost_Task_Engine.Unit , t_cost_Task_Engine.Amount,t_cost_Task_Engine.TotalFare, t_cost_Task_Engine.ProjId,t_cost_Task_Engine.FileID ");
@@ -402,7 +402,7 @@ namespace evroLio
                 cServeRecord aRecord = null;
                 // Outside tidy mode, bill rows are limited to supplyprix 0, and the filter is
                 // appended to the stored condition itself, so it stays for later calls.
-                if (IsTidy == false && WorkDity.TeamType == enumServeTembType.Bill)
+                if (IsTidy == false && WorkDity.TeamType == tsIndexType.stGroup)
                 {
                     WorkDity.SqlCondition = WorkDity.SqlCondition + " and supplyprix = '0'";
                 }
@@ -448,14 +448,14 @@ namespace evroLio
                     }
                     switch (WorkDity.TeamType)
                     {
-                        case enumServeTembType.Mate:
+                        case tsIndexType.stResource:
                             tTmp = CTools.GetFieldString(aRow["RStandard"]);
                             if (!string.IsNullOrEmpty(tTmp))
                             {
                                 aRecord.Name = aRecord.Name + " " + tTmp;
                             }
                             break;
-                        case enumServeTembType.Bill:
+                        case tsIndexType.stGroup:
                             aRecord.IncNum = CTools.GetFieldInt(aRow["IncNum"]);
                             aRecord.TeamID = CTools.GetFieldInt(aRow["TeamID"]);
                             aRecord.SupplyPrix = CTools.GetFieldInt(aRow["supplyprix"]);
@@ -464,7 +464,7 @@ namespace evroLio
                             if (aRecord.SupplyPrix == 0 && aRecord.IncNum <= 0) { aRecord.IncNum = 1; }
                             aRecord.sTatu = CTools.GetFieldInt(aRow["statu"]);
                             break;
-                        case enumServeTembType.Task:
+                        case tsIndexType.stTask:
                             aRecord.ParentID = CTools.GetFieldString(aRow["ParentID"]);
                             break;
                         default:
@@ -574,7 +574,7 @@ namespace evroLio
                 WorkDity.NewUnit = WorkDity.NewUnit.Replace("㎡", "m2");
                 switch (WorkDity.TeamType)
                 {
-                    case enumServeTembType.Mate:
+                    case tsIndexType.stResource:
                        
                         // The match order is code first, then name with unit, then name alone; a
                         // code match for materials and tasks also needs the unit to be equal.
@@ -593,7 +593,7 @@ namespace evroLio
                             tCondition.Append(" where t_cost_Data_Resource.MartPrice > 0 AND t_cost_Data_Resource.Name like '%" + EscapeSqlText(WorkDity.NewName) + "%'");
                         }
                         break;
-                    case enumServeTembType.Bill:
+                    case tsIndexType.stGroup:
                         string sTableName = this.GetWebBillTableName();
                         if (!string.IsNullOrEmpty(WorkDity.NewID))
                         {
@@ -610,7 +610,7 @@ namespace evroLio
                             tCondition.Append(" where " + sTableName + ".wName like '%" + EscapeSqlText(WorkDity.NewName) + "%'");
                         }
                         break;
-                    case enumServeTembType.Task:
+                    case tsIndexType.stTask:
                         if (!string.IsNullOrEmpty(WorkDity.NewID))
                         {
                             tCondition.Append(" where t_cost_Task_Engine.Unit = '" + EscapeSqlText(WorkDity.NewUnit) + "' and t_cost_Task_Engine.TotalFare > 0 AND t_cost_Task_Engine.MeRationID = '" + EscapeSqlText(WorkDity.NewID) + "'");

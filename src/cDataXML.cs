@@ -1041,7 +1041,7 @@ namespace evroLio
                                 // add fails, the node is skipped together with its tasks.
                                 if (nTak == null)
                                 {
-                                    sPartID=this.NowFloor.AddItemDept(nDept, nDept.ឬ(), __n595c7b38217c1132528da2a7.费用项, 0);                                    
+                                    sPartID=this.NowFloor.AddItemDept(nDept, nDept.ឬ(), DataType.费用项, 0);                                    
                                     if (string.IsNullOrEmpty(sPartID))
                                     {                                        
                                         continue;
@@ -1068,7 +1068,7 @@ namespace evroLio
                                             {
                                                 // Tasks are attached to the bill as it now sits on
                                                 // the floor, and tasks without a PartID are ignored.
-                                                this.NowFloor.AddItemTask(nT, nTak.ផ(), __n595c7b38217c1132528da2a7.定额, 0);
+                                                this.NowFloor.AddItemTask(nT, nTak.ផ(), DataType.定额, 0);
                                             }
                                         }
                                     }                                   

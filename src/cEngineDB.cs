@@ -400,7 +400,7 @@ namespace evroLio
                         s_SQL.Append(",aDecimalt,BulidUserID ,WorkDutyID,vBackColor,JSGZ,GCNR");
                         s_SQL.Append(",LockState,JobLabel,bDel ");
                         s_SQL.Append(",AnalyseBranch,AnalyseItem,Applysemodulus ");
-                        if (this.NowProject.gProgramState == BudgetDefine.c_Catalog)
+                        if (this.NowProject.gProgramState == cJKBasicKey.seldaNiaClassAlly.EngineWorkState.Judge)
                             s_SQL.Append(",ApplyID,ApplyNum,ApplyPrice,ApplyFare,ApplyResult");
 
                         s_SQL.Append(" from " + sWebTable);
@@ -423,7 +423,7 @@ namespace evroLio
                         s_SQL.Append(",aDecimalt,vBackColor,gFareType,mFareType,WOrder,JSGZ,GCNR ");
                         s_SQL.Append(",nTaxFare,StFareKS,MaFareKS,FacilityFareKS,WJJFareKS,WJJFareLS");
                         s_SQL.Append(",DrTotalFare,DrWkFare,DrStFare,DrmaFare,ResultFare");
-                        if (this.NowProject.gProgramState == BudgetDefine.c_Catalog)
+                        if (this.NowProject.gProgramState == cJKBasicKey.seldaNiaClassAlly.EngineWorkState.Judge)
                             s_SQL.Append(",ApplyID,ApplyNum,ApplyPrice,ApplyFare ");
                         s_SQL.Append(" from " + sWebTable);
                         if (!string.IsNullOrEmpty(sPartID))

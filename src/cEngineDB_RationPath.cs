@@ -56,14 +56,14 @@ namespace evroLio
                         mtable.ConnType = "MDB";
                         switch (nRts)
                         {
-                            case 0: mtable.oTabType = BudgetDefine.c_JkMdbDataBase;
+                            case 0: mtable.oTabType = cJKBasicTableMould.TablesType.Null;
                                 break;
-                            case 1: mtable.oTabType = BudgetDefine.c_SnTuDB;
+                            case 1: mtable.oTabType = cJKBasicTableMould.TablesType.Rate;
                                 break;
-                            case 2: mtable.oTabType = BudgetDefine.c_CostDataBase;
+                            case 2: mtable.oTabType = cJKBasicTableMould.TablesType.Fare;
                                 break;
                             default:
-                                mtable.oTabType = (eBfilemark)nRts;
+                                mtable.oTabType = (cJKBasicTableMould.TablesType)nRts;
                                 break;
                         }
                         if (nRts < 10)
@@ -94,8 +94,8 @@ namespace evroLio
                         mtable.DoCloseDbConnection();
                         switch (mtable.oTabType)
                         {
-                            case BudgetDefine.c_CostDataBase :
-                            case BudgetDefine.c_AssessDataBase:
+                            case cJKBasicTableMould.TablesType.pExpert :
+                            case cJKBasicTableMould.TablesType.CloudList:
                                 {
                                     mtable.ConnType = "WEB";
                                     break;

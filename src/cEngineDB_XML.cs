@@ -100,7 +100,7 @@ namespace evroLio
                                         m_DataPath.OppositePath = SearchDir;
                                         m_DataPath.VeryPath = nFind.FullName;
                                         if (Path.GetExtension(sUnitName).ToLower() == ".dsg")
-                                            m_DataPath.DataType = BudgetDefine.c_CheTuDB;
+                                            m_DataPath.DataType = cJKBasicTableMould.TablesType.Valuate;
                                         mUserDbs.Add(m_DataPath);
                                         iAdd++;
                                     }

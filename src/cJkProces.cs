@@ -522,7 +522,7 @@ namespace evroLio
            int nState = SaveState;
            TolMustPay = 0;
            TolRealityPay = 0;
-           base.ApplyFare = 0;
+           ApplyFare = 0;
            CostTotal = 0;
 
 

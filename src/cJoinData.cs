@@ -30,7 +30,7 @@ namespace evroLio
                 if (this.originfloor != value)
                 {
                     this.originfloor = value;
-                    this.OriginState = EditUseType.p_copy;
+                    this.OriginState = DataType.p_copy;
                 }
 
                 return;
@@ -57,8 +57,8 @@ namespace evroLio
             }
             return rValue ;
         }
-        private EditUseType originstate = EditUseType.p_copy ;
-        public EditUseType OriginState
+        private DataType originstate = DataType.p_copy ;
+        public DataType OriginState
         {
             // Every assignment clears PriceResS, even when the value is the same. Later calls
             // rebuild the map before using it.
@@ -133,7 +133,7 @@ namespace evroLio
         public cJoinData()
         {
             this.originfloor = null;
-            this.originstate = EditUseType.p_copy;
+            this.originstate = DataType.p_copy;
             this.targetfloor = null;
             this.m_copydepts = null;
             this.CopyReTasks = new List<vResource>();
@@ -243,7 +243,7 @@ namespace evroLio
                     return null;
                 }
                 //只複製界面
-                if (this.OriginState == EditUseType.o_EditUse_EditHeavyShow && this.OriginFloor == this.TargetFloor)
+                if (this.OriginState == DataType.o_EditUse_EditHeavyShow && this.OriginFloor == this.TargetFloor)
                 {
                     return this.m_CopyDepts;
                 }
@@ -254,7 +254,7 @@ namespace evroLio
                     if (oDept != null)
                     {
                         // In interface mode, disabled depts are kept. Otherwise they are skipped.
-                        if (this.OriginState != EditUseType.o_EditUse_EditHeavyShow)
+                        if (this.OriginState != DataType.o_EditUse_EditHeavyShow)
                         {
                             if (oDept.p_Disable == true)
                             {
@@ -353,7 +353,7 @@ namespace evroLio
                     return null;
                 }
                 //只複製界面
-                if (this.OriginState == EditUseType.o_EditUse_EditHeavyShow)
+                if (this.OriginState == DataType.o_EditUse_EditHeavyShow)
                 {
                     return this.m_CopyDepts[0].m_Tasks;
                 }
@@ -725,7 +725,7 @@ namespace evroLio
         /// <returns></returns>
         public bool CheckRepeatBillCode()
         {
-            if (this.OriginState == EditUseType.o_EditUse_移動工程)
+            if (this.OriginState == DataType.o_EditUse_移動工程)
             {
                 return false;
             }
@@ -753,13 +753,13 @@ namespace evroLio
             {
                 return false;
             }
-            if (this.OriginState == EditUseType.o_EditUse_Edit_EP)
+            if (this.OriginState == DataType.o_EditUse_Edit_EP)
             {
                 return false;
             }
             if (this.OriginFloor == this.TargetFloor)
             {
-                if (this.OriginState == EditUseType.o_EditUse_EditHeavyShow)// 複製界面
+                if (this.OriginState == DataType.o_EditUse_EditHeavyShow)// 複製界面
                 {
                     return false;
                 }
@@ -852,7 +852,7 @@ namespace evroLio
                                 if (oTask.p_Disable == false)
                                 {
                                     cTask newTask = oTask.copy_cTask();
-                                    this.TargetFloor.AddTaskCollection(newTask, OriDept, EditUseType.o_EditUse_拷貝複製, 0);
+                                    this.TargetFloor.AddTaskCollection(newTask, OriDept, DataType.o_EditUse_拷貝複製, 0);
                                     if (oTask.m_Resources != null)
                                     {
                                         foreach (cReTask vReSrc in oTask.m_Resources)
@@ -984,7 +984,7 @@ namespace evroLio
                 cDept wDept1 =null;               
                 cDept wDept = null;
                 List<cDept> wList=null;               
-                if (this.OriginState == EditUseType.o_EditUse_移動工程)
+                if (this.OriginState == DataType.o_EditUse_移動工程)
                 {
                     IOrderedEnumerable<cDept> aSort =
                     from dept in this.OriginFloor.fDepts.Values
@@ -1043,9 +1043,9 @@ namespace evroLio
                 {                    
                     // A same-floor interface paste is switched to a plain copy. Setting
                     // OriginState also clears PriceResS.
-                    if (this.OriginFloor == this.TargetFloor && this.OriginState == EditUseType.o_EditUse_EditHeavyShow)                    
+                    if (this.OriginFloor == this.TargetFloor && this.OriginState == DataType.o_EditUse_EditHeavyShow)                    
                     {
-                        this.OriginState = EditUseType.p_copy;
+                        this.OriginState = DataType.p_copy;
                     }                    
                     foreach (cDept aDept in this.m_CopyDepts)
                     {
@@ -1177,7 +1177,7 @@ namespace evroLio
                     newDept.p_CheckRepeat = true;
                     // Moves do not recurse here, because PasteOriginDepts already visits every
                     // dept in order.
-                    if (this.OriginState != EditUseType.o_EditUse_移動工程)
+                    if (this.OriginState != DataType.o_EditUse_移動工程)
                     {
                         if ((int)this.TargetFloor.p_EditUse >= 120)
                         {
@@ -1268,13 +1268,13 @@ namespace evroLio
                                 {
                                     TransitionJoinRes(task1, false);
                                 }
-                                if (this.OriginFloor == this.TargetFloor && this.OriginState == EditUseType.o_EditUse_EditHeavyShow)
+                                if (this.OriginFloor == this.TargetFloor && this.OriginState == DataType.o_EditUse_EditHeavyShow)
                                 {
-                                    str = this.TargetFloor.AddItemTask(task1, string_0, EditUseType.o_EditUse_AddTask, -1);
+                                    str = this.TargetFloor.AddItemTask(task1, string_0, DataType.o_EditUse_AddTask, -1);
                                 }
                                 else
                                 {
-                                    str = this.TargetFloor.AddItemTask(task1, string_0, EditUseType.o_EditUse_移動工程, -1);
+                                    str = this.TargetFloor.AddItemTask(task1, string_0, DataType.o_EditUse_移動工程, -1);
                                 }
                                 cTask cTask_1 = this.TargetFloor.GetBillCodeTObjWFID (str);
                                 if (cTask_1 == null)

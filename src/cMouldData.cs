@@ -339,7 +339,7 @@ namespace evroLio
                         }
                         // Every row is registered with the project, including rows without XML and
                         // directories.
-                        base.NowProject.AddTemplet(cMouldBasic, this.g_MouldType);
+                        base.NowProject.AddTemplet(cMouldBasic, (seldaNiaClassAlly.EngineWorkState)this.g_MouldType);
                     }
                     // The save only writes items whose GroupType matches the current type and
                     // whose ChangeState is non-zero.
@@ -446,7 +446,7 @@ namespace evroLio
                                     {
                                         base.NowProject.gTabTemplets.Remove(@string);
                                     }
-                                    base.NowProject.AddTemplet(current, this.g_MouldType);
+                                    base.NowProject.AddTemplet(current, (seldaNiaClassAlly.EngineWorkState)this.g_MouldType);
                                 }
                                 // Tables[0] is the table filled from gTableName, the only table in
                                 // this dataset.
@@ -652,7 +652,7 @@ namespace evroLio
                                             {
                                                 base.NowProject.gTabTemplets.Remove(text);
                                             }
-                                            base.NowProject.AddTemplet(current, this.g_MouldType);
+                                            base.NowProject.AddTemplet(current, (seldaNiaClassAlly.EngineWorkState)this.g_MouldType);
                                         }
                                     }
                                     else
@@ -886,13 +886,13 @@ namespace evroLio
                 {
                     // Marks the project busy while loading; finally clears it even on error.
                     base.NowProject.IsBusy = true;
-                    cJKBasicPart.cMouldBasic cMouldBasic = base.NowProject.GetAppTemplet(iTempltID, this.g_MouldType);
+                    cJKBasicPart.cMouldBasic cMouldBasic = base.NowProject.GetAppTemplet(iTempltID, (seldaNiaClassAlly.EngineWorkState)this.g_MouldType);
                     if (cMouldBasic == null)
                     {
                         // Templates not yet in memory are read from the local database with XML,
                         // then looked up again.
                         this.ReadPrintTemplet(0, iTempltID, true);
-                        cMouldBasic = base.NowProject.GetAppTemplet(iTempltID, this.g_MouldType);
+                        cMouldBasic = base.NowProject.GetAppTemplet(iTempltID, (seldaNiaClassAlly.EngineWorkState)this.g_MouldType);
                     }
                     if (cMouldBasic == null)
                     {

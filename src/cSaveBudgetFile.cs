@@ -83,7 +83,7 @@ namespace evroLio
             {
                 //检查参数
                 if (NowProject == null) return false;
-                if (OpenType == OpenMode.OpenMDB_System) return false;
+                if (OpenType == OpenBudgetType.OpenMDB_System) return false;
                 if (NowFloor == null) return false;
                 if (NowFloor.fDepts == null) return false;
                 if (NowFloor.ᜋ()) return false;
@@ -121,7 +121,7 @@ namespace evroLio
                     {
                         CareteOrTidyMDB TCreateOrTidy = new CareteOrTidyMDB();
                         TCreateOrTidy.NowProject = NowProject;
-                        if (!TCreateOrTidy.CreateCostFile(thizDir))
+                        if (!TCreateOrTidy.CreateCostFile(thizDir, false))
                         {
                             return false;
                         }
@@ -232,7 +232,7 @@ namespace evroLio
                 {
                     Directory.CreateDirectory(thizDir);
                 }
-                if (!TCreateOrTidy.CreateCostFile(NowFloor.__ndd235c913ad50da834ff0bb6()))
+                if (!TCreateOrTidy.CreateCostFile(NowFloor.__ndd235c913ad50da834ff0bb6(), false))
                 {
                     MessageBox.Show("新建工程数据库失败！ ", "提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return false;
@@ -353,7 +353,7 @@ namespace evroLio
                     default:
                         if (NowFloor.gCalculateDept != null)
                         {
-                            if (NowProject.gProgramState == ProgramState.MarketPriceControl)
+                            if (NowProject.gProgramState == seldaNiaClassAlly.EngineWorkState.Gantt)
                             {
                                 NowFloor.gCalculateDept.CalcultateTotalProceFare();
                             }
@@ -382,7 +382,7 @@ namespace evroLio
                             mRow["PRemark"] = NowFloor.ᜆ();
                         }
 
-                        if (NowProject.gProgramState == ProgramState.MarketPriceControl)   //市场工程
+                        if (NowProject.gProgramState == seldaNiaClassAlly.EngineWorkState.Gantt)   //市场工程
                         {
                             cJkProces TMarketProce = NowFloor.GetAppProces("", true);
                             if (TMarketProce != null)
@@ -439,11 +439,11 @@ namespace evroLio
                 if (NowFloor.fDepts == null) return false;
 
                 //对应表名
-                DataTable mCurrSqlTable = GetAppointDBTable("dept");
+                DataTable mCurrSqlTable = GetAppointDBTable("dept", "", false);
                 if (mCurrSqlTable == null) return false;
 
                 //切换为有分部分项时，节点表最外层修改为自动对应
-                if (NowProject.gProgramState != ProgramState.MarketPriceControl)
+                if (NowProject.gProgramState != seldaNiaClassAlly.EngineWorkState.Gantt)
                 {
                     if (NowFloor.ᜐ() == 4)
                     {
@@ -470,7 +470,7 @@ namespace evroLio
                     if (nC == null) continue;
                     //已经删除的节点，不处理
                     if (nC.ឝ()) continue;
-                    if (NowProject.gProgramState == ProgramState.MarketPriceControl)  //市场工程，限制是否显示价格
+                    if (NowProject.gProgramState == seldaNiaClassAlly.EngineWorkState.Gantt)  //市场工程，限制是否显示价格
                     {
                         if (nC.ឩ() == 0)
                         {
@@ -479,7 +479,7 @@ namespace evroLio
                     }
                     else
                     {
-                        if (nC.ទ() > ProgramState.MarketPriceControl || !(nC.ᝫ() < 10))   //不是市场工程，不保存市场变化节点
+                        if (nC.ទ() > seldaNiaClassAlly.EngineWorkState.Gantt || !(nC.ᝫ() < 10))   //不是市场工程，不保存市场变化节点
                         {
                             continue;
                         }
@@ -561,7 +561,7 @@ namespace evroLio
                                 mSqlRow["Modulus"] = nC.__n595c7b38217c1132528da2a7();
                                 mSqlRow["qFareType"] = nC.__n12e9d223a7af69a0e4e2179a();
                                 mSqlRow["gCalType"] = nC.__n823a0ecbb35443c3338bbfbd();
-                                mSqlRow["StateID"] = nC.ᝑ();
+                                mSqlRow["StateID"] = nC.StateID;
                                 mSqlRow["ControlFare"] = nC.ឌ();
 
                                 mSqlRow["speciality"] = nC.ង();
@@ -599,7 +599,7 @@ namespace evroLio
                                     mSqlRow["ResultFare"] = TTepTerm.ᜅ();
                                 }
 
-                                if (NowProject.gProgramState == ProgramState.ConstPriceProject)
+                                if (NowProject.gProgramState == seldaNiaClassAlly.EngineWorkState.Judge)
                                 {
                                     mSqlRow["ApplyID"] = nC.ᝍ();
                                     mSqlRow["ApplyNum"] = nC.__n401a3a798fde9aa075a5f331();
@@ -681,12 +681,12 @@ namespace evroLio
                 }
 
                 //对应表名
-                DataTable TvCurrtask = GetAppointDBTable("task");
+                DataTable TvCurrtask = GetAppointDBTable("task", "", false);
                 if (TvCurrtask == null) return false;
 
 
                 //切换为有分部分项时，工程表自动对应
-                if (NowProject.gProgramState != ProgramState.MarketPriceControl)
+                if (NowProject.gProgramState != seldaNiaClassAlly.EngineWorkState.Gantt)
                 {
                     if (NowFloor.ᜐ() == 4)
                     {
@@ -714,7 +714,7 @@ namespace evroLio
                 {
                     if (nC == null || nC.ឝ() || string.IsNullOrEmpty(nC.ផ())) continue;
 
-                    if (NowProject.gProgramState == ProgramState.MarketPriceControl)   //市场工程，限制是否显示价格
+                    if (NowProject.gProgramState == seldaNiaClassAlly.EngineWorkState.Gantt)   //市场工程，限制是否显示价格
                     {
                         if (nC.ឩ() == 0)
                         {
@@ -723,7 +723,7 @@ namespace evroLio
                     }
                     else
                     {
-                        if (nC.ទ() > ProgramState.MarketPriceControl)   //不是市场工程，不保存市场变化节点
+                        if (nC.ទ() > seldaNiaClassAlly.EngineWorkState.Gantt)   //不是市场工程，不保存市场变化节点
                         {
                             continue;
                         }
@@ -819,7 +819,7 @@ namespace evroLio
                                 mSqlRow["FacilityFareKS"] = nC.ᜨ();
                                 mSqlRow["WJJFareLS"] = 0;
                                 //实施招标
-                                if (NowProject.gProgramState == ProgramState.ConstPriceProject)
+                                if (NowProject.gProgramState == seldaNiaClassAlly.EngineWorkState.Judge)
                                 {
                                     mSqlRow["ApplyID"] = nC.ᝍ();
                                     mSqlRow["ApplyNum"] = nC.__n401a3a798fde9aa075a5f331();
@@ -920,7 +920,7 @@ namespace evroLio
             {
                 if (string.IsNullOrEmpty(partID)) return true;
                 //检查工程表
-                DataTable TExpressions = GetAppointDBTable("taskresource");
+                DataTable TExpressions = GetAppointDBTable("taskresource", "", false);
                 if (TExpressions == null) return false;
                 int TiIndex = GetIndexCound("taskresource");
 
@@ -1033,7 +1033,7 @@ namespace evroLio
                     NowFloor.ReorganizeResouce();
                 }
 
-                DataTable TCurrResourceTabale = GetAppointDBTable("PjResource");
+                DataTable TCurrResourceTabale = GetAppointDBTable("PjResource", "", false);
                 if (TCurrResourceTabale == null) return false;
 
                 string TiReID = "";
@@ -1170,7 +1170,7 @@ namespace evroLio
                 //获取公式在数据库中存储类型
                 NowFloor.ᜁ();
                 string sTabName = "";
-                TvCurrGCLGF = GetAppointDBTable("Formulas");
+                TvCurrGCLGF = GetAppointDBTable("Formulas", "", false);
                 sTabName = "Formulas";
                 //出错退出
                 if (TvCurrGCLGF == null) return false;
@@ -1307,7 +1307,7 @@ namespace evroLio
                     return true;
                 }
 
-                DataTable TvCurrTable = GetAppointDBTable("datamark");
+                DataTable TvCurrTable = GetAppointDBTable("datamark", "", false);
                 if (TvCurrTable == null) return false;
 
                 DataRow uSqlRow = null;
@@ -1388,7 +1388,7 @@ namespace evroLio
                 if (fareTab == null) return true;
                 if (fareTab.__ndaa8f60f065c43639695d66b()) return true;
 
-                DataTable TCurrFareTable = GetAppointDBTable("fareexpres");
+                DataTable TCurrFareTable = GetAppointDBTable("fareexpres", "", false);
                 if (TCurrFareTable == null) return false;
 
                 //表格有一个或者2个主键
@@ -1515,7 +1515,7 @@ namespace evroLio
             {
                 if (fareTab == null) return false;
                 DataRow mDataRowT = null;
-                DataTable TvCurrfarerecord = GetAppointDBTable("farerecord");
+                DataTable TvCurrfarerecord = GetAppointDBTable("farerecord", "", false);
                 if (TvCurrfarerecord == null) return false;
 
                 foreach (DataRow nDRow in TvCurrfarerecord.AsEnumerable().Where(dataRow => dataRow.RowState != DataRowState.Deleted))
@@ -1621,7 +1621,7 @@ namespace evroLio
         {
             try
             {
-                DataTable TvCurrfarepro = GetAppointDBTable("farepro");
+                DataTable TvCurrfarepro = GetAppointDBTable("farepro", "", false);
                 if (TvCurrfarepro == null) return false;
 
                 foreach (DataRow mSdr in TvCurrfarepro.AsEnumerable())
@@ -1714,7 +1714,7 @@ namespace evroLio
         {
             try
             {
-                DataTable TvCurrpfdictionar = GetAppointDBTable("pfdictionary");
+                DataTable TvCurrpfdictionar = GetAppointDBTable("pfdictionary", "", false);
                 if (TvCurrpfdictionar == null) return false;
 
                 foreach (DataRow mSdr in TvCurrpfdictionar.AsEnumerable())
@@ -1972,7 +1972,7 @@ namespace evroLio
                 cDataXML TCDataBaseXML = new cDataXML();
                 TCDataBaseXML.NowProject = NowProject;
                 TCDataBaseXML.NowFloor = NowFloor;
-                DataTable TvSchePhase = GetAppointDBTable("schephase");
+                DataTable TvSchePhase = GetAppointDBTable("schephase", "", false);
                 if (TvSchePhase == null) return false;
 
                 DataRow mSqlRow = null;
@@ -2037,8 +2037,8 @@ namespace evroLio
 
                     switch (nProes.__n9ba8e90e2376b82eff7294a5())
                     {
-                        case ProgramState.PrepareChecked:
-                        case ProgramState.Taskovered:
+                        case seldaNiaClassAlly.EngineWorkState.PrepareChecked:
+                        case seldaNiaClassAlly.EngineWorkState.Taskovered:
                             mSqlRow["costvalues"] = "";
                             continue;
                     }
@@ -2047,7 +2047,7 @@ namespace evroLio
                     {
                         continue;
                     }
-                    mDStr = TCDataBaseXML.GetProceXMLResult(nProes);
+                    mDStr = TCDataBaseXML.GetProceXMLResult(nProes, false);
                     if (mDStr == null)
                     {
                         continue;
@@ -2152,7 +2152,7 @@ namespace evroLio
             try
             {
                 if (NowProject == null) return null;
-                if (NowProject.gProgramState >= ProgramState.MarketPriceControl) return null;
+                if (NowProject.gProgramState >= seldaNiaClassAlly.EngineWorkState.Gantt) return null;
                 if (mSeriFloor == null) return null;
                 if (mSeriFloor.ᜋ()) return null;
                 cBasicFloor newForamt = mSeriFloor;
@@ -2191,7 +2191,7 @@ namespace evroLio
                 if (mActiveFloor.ᜋ()) return false;
                 if (mActiveFloor.fDepts == null) return false;
 
-                if (NowProject.gProgramState >= ProgramState.MarketPriceControl) return false;
+                if (NowProject.gProgramState >= seldaNiaClassAlly.EngineWorkState.Gantt) return false;
                 if (string.IsNullOrEmpty(mActiveFloor.__ndd235c913ad50da834ff0bb6())) return false;
 
                 //备份
@@ -2535,7 +2535,7 @@ namespace evroLio
             try
             {
                 if (NowProject == null) return null;
-                if (NowProject.gProgramState >= ProgramState.MarketPriceControl) return null;
+                if (NowProject.gProgramState >= seldaNiaClassAlly.EngineWorkState.Gantt) return null;
 
                 DataSet mBackSet = null;
                 
@@ -2581,7 +2581,7 @@ namespace evroLio
             try
             {
                 if (NowProject == null) return;
-                if (NowProject.gProgramState >= ProgramState.MarketPriceControl) return;
+                if (NowProject.gProgramState >= seldaNiaClassAlly.EngineWorkState.Gantt) return;
                 if (vSerializeBytes == null) return;
 
                 bytes = ZipClass.Compress(vSerializeBytes);
@@ -2638,7 +2638,7 @@ namespace evroLio
                     TmpCostFile = TmpCostFile.Substring(0, Index);
                 }
 
-                string mBakExt = (NowProject.gProgramState == ProgramState.ConstPriceProject ? ".bksh" : ".back");
+                string mBakExt = (NowProject.gProgramState == seldaNiaClassAlly.EngineWorkState.Judge ? ".bksh" : ".back");
                 string backFile = Path.GetDirectoryName(activeFloor.__ndd235c913ad50da834ff0bb6()) + "\\" + TmpCostFile + mBakExt;
 
                 if (!File.Exists(backFile))

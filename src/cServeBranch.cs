@@ -1071,5 +1071,16 @@ namespace evroLio
                 throw eer;
             }
         }
+
+        /// <summary>团队号即班组号（BranchID），TeamId 为逗号分隔的多个班组号</summary>
+        public int TeamID { get { return BranchID; } set { BranchID = value; } }
+        public string TeamId = "";
+        /// <summary>云查询用的编码、名称、单位</summary>
+        public string NewID { get { return BillID; } set { BillID = value; } }
+        public string NewName { get { return Name; } set { Name = value; } }
+        public string NewUnit { get { return Unit; } set { Unit = value; } }
+        [NonSerializedAttribute()] private List<cDept> billsWithTask = null;
+        public List<cDept> GetBillsWithTask() { return billsWithTask; }
+        public void SetBillsWithTask(List<cDept> value) { billsWithTask = value; }
     }
 }

@@ -81,7 +81,7 @@ namespace evroLio
         /// 供应商
         public string Provider = "";
         //工料机类别
-        private TeamType teamtype = TeamType.Null;
+        private tsIndexType teamtype = tsIndexType.stUnknow;
         /// <summary>
         /// TaChild and ReChild start as null, so callers must check before walking them.
         /// </summary>
@@ -415,7 +415,7 @@ namespace evroLio
         /// <summary>
         /// 获取或设置 工料机类别 2015-09-24
         /// </summary>
-        public TeamType TeamType
+        public tsIndexType TeamType
         {
             get { return this.teamtype; }
             set { this.teamtype = value; }

@@ -647,7 +647,7 @@ namespace evroLio
         /// <summary>
         /// Checks a fee table by running a test calculation only, without storing results. An
         /// optional formula override is applied to sItemID first. It returns false when any item
-        /// fails the smethod_23 test afterwards. When the floor has no current department, a
+        /// is marked failed afterwards. When the floor has no current department, a
         /// temporary department with a single task is built so the calculation has a unit to run
         /// against.
         /// </summary>
@@ -740,13 +740,7 @@ namespace evroLio
                     }
                 }
 
-                // The predicate delegate is created once and cached in az for later calls.
-                if (az == null)
-                {
-                    az = new Func<cFareItem, bool>(smethod_23);
-                }
-
-                if (wFareTab.ᜊ().Values.Where(az).Any())
+                if (wFareTab.ᜊ().Values.Where(x => x.ᜄ()).Any())
                 {
                     bPass = false;
                 }
@@ -799,11 +793,10 @@ namespace evroLio
                 // same value.
                 if ((SysItem.__ne22aa5195d3e052c35b9387e() != null) && (SysItem.__ne22aa5195d3e052c35b9387e().Count > 1))
                 {
-                    Class61 DeptFilter = new Class61();
-                    DeptFilter.string_0 = mDept.ក() + ".";
+                    string sPrefix = mDept.ក() + ".";
 
                     ArrayList DoneList = new ArrayList();
-                    foreach (cDept sDept in fDepts.Values.Where(new Func<cDept, bool>(DeptFilter.method_0)))
+                    foreach (cDept sDept in fDepts.Values.Where(d => d.ក() != null && d.ក().StartsWith(sPrefix)))
                     {
                         if (!DoneList.Contains(sDept.ង()))
                         {
@@ -1095,7 +1088,7 @@ namespace evroLio
                         // 2016-09-02 增加检测制度键是否存在
                         if (deptParent.ᜌ() == null)
                         {
-                            method_12(deptParent);
+                            _BuildFareText(deptParent);
                         }
                         // If the node's setup map is still null after the load attempt, the search
                         // stops with null instead of moving on to higher ancestors.

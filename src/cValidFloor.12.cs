@@ -79,11 +79,11 @@ namespace evroLio
                 {
                     text = ᜟ().ក();
                 }
-                // Null and ᜑ() departments are filtered here and again with the class-level
+                // Null and IsInvalid departments are filtered here and again with the class-level
                 // ᜑ(rDept) check below. Both conditions must be false for a department to be
                 // processed.
                 foreach (cDept rDept in (from d in fDepts.Values
-                         where d != null && !d.ᜑ()
+                         where d != null && !d.IsInvalid
                          select d))
                 {
                     if (rDept != null && !ᜑ(rDept))

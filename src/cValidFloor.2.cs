@@ -19,7 +19,7 @@ namespace evroLio
         {
             get
             {
-                cJkProces tProces = GetAppProces("");
+                cJkProces tProces = GetAppProces("", false);
                 // Getters round half away from zero to 2 decimals, so a stored 1.005 would come
                 // back as 1.01 if the double held it exactly. A missing quote reads as 0.
                 return tProces == null ? 0d : Math.Round(tProces.CostOuter, 2, MidpointRounding.AwayFromZero);
@@ -38,7 +38,7 @@ namespace evroLio
         {
             get
             {
-                cJkProces tProces = GetAppProces("");
+                cJkProces tProces = GetAppProces("", false);
                 return tProces == null ? 0d : Math.Round(tProces.CostOutput, 2, MidpointRounding.AwayFromZero);
             }
             set
@@ -54,7 +54,7 @@ namespace evroLio
             {
                 // Unlike the numeric fields, this looks up the quote with null rather than an
                 // empty string.
-                cJkProces tProces = GetAppProces(null);
+                cJkProces tProces = GetAppProces(null, false);
                 return tProces == null ? "" : tProces.InfoPriceName;
             }
             set
@@ -71,7 +71,7 @@ namespace evroLio
         {
             get
             {
-                cJkProces tProces = GetAppProces("");
+                cJkProces tProces = GetAppProces("", false);
                 return tProces == null ? 0d : Math.Round(tProces.CostAdjust, 2, MidpointRounding.AwayFromZero);
             }
             set
@@ -86,7 +86,7 @@ namespace evroLio
         {
             get
             {
-                cJkProces tProces = GetAppProces("");
+                cJkProces tProces = GetAppProces("", false);
                 return tProces == null ? 0d : Math.Round(tProces.CostOwner, 2, MidpointRounding.AwayFromZero);
             }
             set
@@ -380,7 +380,7 @@ namespace evroLio
                 if (NowProject == null) return;
                 // State fixing runs only while the program state is below opensave, so saving or
                 // later states never rewrite CerState.
-                if (NowProject.gProgramState >= EPros.opensave) return;
+                if (NowProject.gProgramState >= seldaNiaClassAlly.EngineWorkState.Gantt) return;
 
 
 
@@ -722,7 +722,7 @@ namespace evroLio
                 if (g_DataPath == null)
                     return null;
 
-                return g_DataPath.GetAppiontTableByCode((cDataTable.EDBType)nType, nSpecialty);
+                return g_DataPath.GetAppiontTableByCode((TablesType)nType, nSpecialty);
             }
             catch { return null; }
         }
@@ -886,7 +886,7 @@ namespace evroLio
 
                 if (bRes)
                 {
-                    cDataTable tmRation = GetAppiotDBTable((int)cDataTable.EDBType.Quota, sCode);
+                    cDataTable tmRation = GetAppiotDBTable((int)TablesType.Fare, sCode);
                     if (tmRation != null)
                     {
                         CurrentDB = tmRation;
@@ -921,7 +921,7 @@ namespace evroLio
                     pDept = pDept.GetParentDept(null);
                 }
                 if (pDept == null)
-                    return GetNodeJobState(eDept.GUID);
+                    return GetNodeJobState(eDept.GUID, false);
                 else
                     return pDept.Specialty;
             }
@@ -961,7 +961,7 @@ namespace evroLio
                     // NoProce skips the lock check on the open quote, so only the global read-only
                     // flag counts.
                     if (OpenProces != null)
-                        return GetProceLock(OpenProces);
+                        return GetProceLock(OpenProces, false);
                 }
 
                 return false;

@@ -262,7 +262,7 @@ namespace evroLio
                     return (from g in fTasks.Values
                             join cdept in tDepts
                             on g.ParentID equals cdept.PartID
-                            where (cdept.ItemID != 0) && (cdept.NodeType == BudgetType.Material)
+                            where (cdept.ItemID != 0) && (cdept.NodeType == cJkBasicObject.BudgetType.Material)
 
                             select g).ToList<cJkBasicObject.cTask>();
 
@@ -551,7 +551,7 @@ namespace evroLio
                             //连接平台数据库
                             cDBBase nDB = new cDBBase();
                             nDB.ConnType = this.ConnType;
-                            nDB.SetConnstring(this.NowProject.GetConnStrinMisc());
+                            nDB.SetConnstring(this.FilePath);
                             // On MDB the property text goes in as a parameter. This UPDATE has no
                             // WHERE clause, so every PJInfo row in that database receives the
                             // values.
@@ -577,7 +577,7 @@ namespace evroLio
                 else
                 {
                     //做个修改标签
-                    SetChangeForm(pjPropertys: 1);
+                    SetChangeForm(2, 1, false);
                 }
                 return true;
             }
@@ -698,7 +698,7 @@ namespace evroLio
         /// <param name="iReadType"></param>
         /// <param name="mOpenType"></param>
         /// <returns></returns>
-        public void ReadCompleteDB(int iReadType, FloorOpenType mOpenType)
+        public void ReadCompleteDB(int iReadType, cJkBasicObject.OpenBudgetType mOpenType)
         {
             try
             {
@@ -722,7 +722,7 @@ namespace evroLio
                 if (ReadState < iReadType)
                 {
                     cDBCost.ReadFloorDB(iReadType);
-                    if (mOpenType == FloorOpenType.CalFactor && !PickAllFormulas)
+                    if (mOpenType == cJkBasicObject.OpenBudgetType.CalFactor && !PickAllFormulas)
                     {
                         cDBCost.DatasetFormulas("");
                     }
@@ -741,7 +741,7 @@ namespace evroLio
 
                 // Process data is read once for each floor, and only when the program state is
                 // Program.
-                if ((NowProject.gProgramState == ProgramState.Program) && (!ReadSchedule))
+                if ((NowProject.gProgramState == cJKBasicKey.seldaNiaClassAlly.EngineWorkState.Gantt) && (!ReadSchedule))
                 {
                     cDBCost.ReadProcessData();
                     ReadSchedule = true;

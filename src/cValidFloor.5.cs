@@ -304,7 +304,7 @@ namespace evroLio
                     }
                     if (bNewTaskID)
                     {
-                        AcTask.SetLinkManInfo(GetNewPartID(true));
+                        AcTask.SetLinkManInfo(GetNewPartID(true, null));
                     }
                     else
                     {
@@ -322,7 +322,7 @@ namespace evroLio
                         // from that section's list so it does not appear in two places.
                         if (!(pParentDept == PaDept || pParentDept.taTask == null))
                         {
-                            TempTask = pParentDept.taTask.Find(FindTaskByJkId);
+                            TempTask = pParentDept.taTask.Find(t => t.ItId() == AcTask.ItId());
                             if (TempTask != null)
                             {
                                 pParentDept.taTask.Remove(TempTask);
@@ -372,7 +372,7 @@ namespace evroLio
                 if (cDataType != DataType.cBrief)
                 {
                     AcTask.SetScheduleAmount(false);
-                    TempTask = PaDept.taTask.Find(FindTaskByID);
+                    TempTask = PaDept.taTask.Find(t => t.ItId() == AcTask.ItId());
                     if (!(TempTask == AcTask))
                     {
                         

@@ -353,7 +353,7 @@ namespace evroLio
             if (string.IsNullOrEmpty(sName)) { sName = GetViewNamne(); }
             aDept.ᝀ(sName);
             aDept.ᜤ("001");
-            if (string.IsNullOrEmpty(sKey)) { aDept.__n69c78427b02d2df401a01d7b(base.GetNewPartID(true, "a")); }
+            if (string.IsNullOrEmpty(sKey)) { aDept.__n69c78427b02d2df401a01d7b(GetNewPartID(true, "a")); }
             else { aDept.__n69c78427b02d2df401a01d7b(sKey); }
             this.fDepts.Add(aDept.ផ(), aDept);
         }
@@ -479,7 +479,7 @@ namespace evroLio
         /// Returns the new division's ID. Returns "LOCK" when the parent is write-protected.
         /// Returns "" when the input is null or the level rules reject it.
         /// </summary>
-        public string AddItemDept(cDept aDept, string sParentID, __n595c7b38217c1132528da2a7 cDataType, int iOrder)
+        public string AddItemDept(cDept aDept, string sParentID, DataType cDataType, int iOrder)
         {
             try
             {
@@ -489,7 +489,7 @@ namespace evroLio
                 bool IsRepeat;
                 string sName;
                 double dValue;
-                __n595c7b38217c1132528da2a7 cAddType;
+                DataType cAddType;
                 cDept oDept = null, zDept = null;
                 oDept = this.ᜀ(sParentID);
                 if (oDept != null)
@@ -500,7 +500,7 @@ namespace evroLio
                     {
                         oDept = oDept.__n19d038114b8b41930381dd60();
                     }
-                    if (cDataType != __n595c7b38217c1132528da2a7.cʰd)
+                    if (cDataType != DataType.cʰd)
                     {
                         if ((int)this.GetNodeLockState(oDept, true) >= 2)
                         {
@@ -508,7 +508,7 @@ namespace evroLio
                             return "LOCK";
                         }
                     }
-                    if (cDataType != __n595c7b38217c1132528da2a7.cʰ2a)
+                    if (cDataType != DataType.cʰ2a)
                     {
                         iLevel = oDept.ᜋ(0, false);
                         // Items at level 50 or above may not go under a parent whose level is
@@ -527,18 +527,18 @@ namespace evroLio
                 cAddType = cDataType;
                 switch (cDataType)
                 {
-                    case __n595c7b38217c1132528da2a7.cʰ1:
+                    case DataType.cʰ1:
                         iDept = aDept;
                         IsRepeat = false;
                         break;
-                    case __n595c7b38217c1132528da2a7.cʰ5:
+                    case DataType.cʰ5:
                         iDept = aDept;
                         iDept.ᜊ((cDept)null);
                         IsRepeat = true;
                         break;
-                    case __n595c7b38217c1132528da2a7.cʰ9:
-                    case __n595c7b38217c1132528da2a7.cʰb:
-                    case __n595c7b38217c1132528da2a7.cʰc:
+                    case DataType.cʰ9:
+                    case DataType.cʰb:
+                    case DataType.cʰc:
                         // These types attach a copy, so aDept itself is not changed. The other
                         // types reuse and modify aDept directly.
                         iDept = aDept.ᜊ(false, true, false);
@@ -546,7 +546,7 @@ namespace evroLio
                         IsRepeat = false;
                         break;
                     default:
-                        cAddType = __n595c7b38217c1132528da2a7.cʰ4;
+                        cAddType = DataType.cʰ4;
                         // Default adds clear the key and are handled as type cʰ4. Their code is
                         // renumbered unless repeated codes are allowed.
                         IsRepeat = !this.m_RepeatBillCode;
@@ -572,7 +572,7 @@ namespace evroLio
                 if (oDept != null)
                 {
                     this.AddDeptCollection(cDataType, iDept, oDept, -1);
-                    if (cDataType != __n595c7b38217c1132528da2a7.cʰ7)
+                    if (cDataType != DataType.cʰ7)
                     {
                         iSameCount = 0;
                         if (oDept.ᜀ != null)
@@ -593,7 +593,7 @@ namespace evroLio
                         //---- 定编号 ----
                         if (IsRepeat)
                         {
-                            iDept.ᝃ(this.method_7(iDept));
+                            iDept.ᝃ(this.GetRepeatHarm(iDept));
                         }
                         if (this.NowProject != null && iDept.__nd1d331877692f8f41256dc49() <= 0)
                         {
@@ -620,7 +620,7 @@ namespace evroLio
                         iDept.ᝃ(iDept.__nbc3f30c93993fced8834cbf4());
                     }
                     iDept.ᜡ(true);
-                    if (cDataType != __n595c7b38217c1132528da2a7.cʰ1)
+                    if (cDataType != DataType.cʰ1)
                     {
                         iDept.ᜐ(true);
                         iDept.__n01485efd6a05ab365aec7ee8(true);
@@ -636,7 +636,7 @@ namespace evroLio
                     {
                         // Raises the state only when it is below 9. Types after cʰ2 get 8, and the
                         // others get 7.
-                        iDept.__n7e6de8310002e8a3b1672ab1(cDataType > __n595c7b38217c1132528da2a7.cʰ2 ? 8 : 7);
+                        iDept.__n7e6de8310002e8a3b1672ab1(cDataType > DataType.cʰ2 ? 8 : 7);
                     }
                 }
                 else

@@ -21,7 +21,7 @@ namespace evroLio
         /// <summary>
         /// 提交清单
         /// </summary>
-        public void AddDeptCollection(cDataType cDataType, cDept AcDept, cDept NowParent, int iOrder)
+        public void AddDeptCollection(DataType cDataType, cDept AcDept, cDept NowParent, int iOrder)
         {
             
             if (AcDept == null) return;
@@ -32,7 +32,7 @@ namespace evroLio
                 cDept Exit = null;
                 if (fDepts == null) fDepts = new Dictionary<string, cDept>();
                 bool NewChange;
-                if (cDataType != cDataType.cLock)
+                if (cDataType != DataType.cLock)
                 {
                     NewChange = false;
                     if (string.IsNullOrEmpty(AcDept.ផ()))
@@ -74,7 +74,7 @@ namespace evroLio
                 }
 
                 cDept XParent;
-                if (cDataType == cDataType.cLock)
+                if (cDataType == DataType.cLock)
                 {
                     // In lock mode any other object under the same ID is fully removed before this
                     // one takes its place in the index.
@@ -90,7 +90,7 @@ namespace evroLio
                     int N1 = AcDept.ᝅ();
                     // Raises the running counter to at least the item's own number, so generated
                     // IDs stay above any loaded item.
-                    if (ᜋ() < N1) ᜁ(N1);
+                    if (m_FormulaSeq < N1) m_FormulaSeq = N1;
                     string sKey = "";
                     if (NowParent != null)
                     {
@@ -184,7 +184,7 @@ namespace evroLio
                         {
                             NowParent.ᜋ(AcDept, false);
                         }
-                        if (cDataType != cDataType.cDataMine) UpdateDeptFareChange(AcDept, 3, false);
+                        if (cDataType != DataType.cDataMine) UpdateDeptFareChange(AcDept, 3, false);
                         // The dictionary path must be updated before the parent link and parent
                         // key change, and both are set here together so they stay consistent.
                         ᜀ(AcDept, NowParent);//修改词典路径
@@ -334,14 +334,14 @@ namespace evroLio
             {
                 if (AddTask == false)
                 {
-                    ᜁ(ᜋ() + 1);
+                    m_FormulaSeq++;
                     if (string.IsNullOrEmpty(XL))
                     {
-                        NextID = g_BadgeID + ᜋ().ToString();
+                        NextID = g_BadgeID + m_FormulaSeq.ToString();
                     }
                     else
                     {
-                        NextID = g_BadgeID + XL + "#" + ᜋ().ToString();
+                        NextID = g_BadgeID + XL + "#" + m_FormulaSeq.ToString();
                     }
                     if (fDepts == null) fDepts = new Dictionary<string, cDept>();
                     if (!fDepts.ContainsKey(NextID)) return NextID;
@@ -760,7 +760,7 @@ namespace evroLio
                 if (ᜌ() == "XML") return;
                 cDBCost aDBCost = new cDBCost();
                 aDBCost.NowProject = NowProject;
-                aDBCost.OpenType = cDBBase.cOpenOrAdd.cOnline;
+                aDBCost.OpenType = OpenBudgetType.cOnline;
                 aDBCost.NowFloor = this;
                 aDBCost.DatasetFormulas(sPartID);
             }
@@ -830,7 +830,7 @@ namespace evroLio
             cDept ybDept = nDept;
             string ReturnStr = "";
             string Adds;
-            Adds = method_5();
+            Adds = GetNumberSeparator();
             List<cDept> List_1;
             List_1 = new List<cDept>();
             // JDMC1 gives the nearest group ancestor, GCMC2 the level-1 ancestor and GCMC0 the

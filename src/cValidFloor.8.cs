@@ -180,7 +180,7 @@ namespace evroLio
             // This scans the whole node table rather than the child lists, keeps only nodes whose
             // value from ឫ() is non-zero, and orders them by ᝑ(), so the order of the result
             // follows ᝑ() and not the tree.
-            foreach (cDept vNode in from c in fDepts.Values where c != null && c.ឫ() != 0 && c.ណ().StartsWith(szStartCode) orderby c.ᝑ() select c)
+            foreach (cDept vNode in from c in fDepts.Values where c != null && c.ឫ() != 0 && c.ណ().StartsWith(szStartCode) orderby c.StateID select c)
             {
                 // A node is a leaf here only when ᜑ is false for it and its level is 50 or above.
                 // A node with nothing matching gives an empty list, not null.
@@ -213,10 +213,10 @@ namespace evroLio
 
                 // Below the App project type, or when there are no child projects, the stored
                 // value is the final state and project locks are not checked.
-                if (vBudget.ទ() < cProTyper.App || g_ProceChild == null)
+                if (vBudget.ទ() < cJKBasicKey.seldaNiaClassAlly.EngineWorkState.Gantt || g_ProceChild == null)
                     return (cMouldCase)vBudget.ᝉ();
 
-                melriVioProces aProj = GetAppProces(vBudget.ផ(), false);
+                cJkProces aProj = GetAppProces(vBudget.ផ(), false);
                 if (aProj != null)
                 {
                     // A lock on the owning project takes priority over the node's stored state.
@@ -248,7 +248,7 @@ namespace evroLio
                 {
                     return mDept.ᜀ;
                 }
-                if (mDept.ទ() == cProTyper.App)
+                if (mDept.ទ() == cJKBasicKey.seldaNiaClassAlly.EngineWorkState.Gantt)
                 {
                     return mDept.ᜀ;
                 }
@@ -321,7 +321,7 @@ namespace evroLio
                             endWor = aCur.ក().Substring(OldWor.Length);
                             aCur.ᜤ(NewWor + endWor);
                         }
-                        if (aCur.ᝑ() == "")
+                        if (aCur.StateID == "")
                         {
                             aCur.ᝃ(aCur.__nbc3f30c93993fced8834cbf4());
                         }

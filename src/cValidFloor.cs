@@ -129,7 +129,7 @@ namespace evroLio
             // without regard to case.
             if (IsWeb)
             {
-                this.DataType = "WEB";
+                this.ConnType = "WEB";
             }
             for (int i = 0; i < 60; i++)
             {
@@ -350,7 +350,7 @@ namespace evroLio
                         costFiling.ShortPathName = array[0] + "\\" + array[1] + "\\" + array[2] + "\\...\\" + Path.GetFileName(this.FilePath);
                     }
                 }
-                costFiling.gFlowState = this.AreaState;
+                costFiling.gFlowState = this.gFState;
                 costFiling.InDate = this.InDate;
                 // This area is a first value; it is overwritten below once the floor has been
                 // added to the filing.
@@ -847,7 +847,7 @@ namespace evroLio
                 string result;
                 if (string.IsNullOrEmpty(this.wdatatype))
                 {
-                    result = base.DataType;
+                    result = base.ConnType;
                 }
                 else
                 {
@@ -974,7 +974,7 @@ namespace evroLio
         public bool CheckDataMDB()
         {
             bool result;
-            if (string.Compare(base.DataType, "web", true) == 0)
+            if (string.Compare(base.ConnType, "web", true) == 0)
             {
                 result = true;
                 return result;
@@ -1023,7 +1023,7 @@ namespace evroLio
                 DateTime dateTime = DateTime.Now;
                 // Web data takes its time stamp from the web service, local data from the machine
                 // clock.
-                if (base.DataType.ToLower() == "web")
+                if (base.ConnType.ToLower() == "web")
                 {
                     dateTime = this.NowProject.g_Webs.GetSysData();
                 }

@@ -63,7 +63,7 @@ namespace evroLio
                 this.cDept_0 = this.ReadFloor.GetDeptByCode("Ba");
                 if (this.cDept_0 == null)
                 {
-                    ReadFloor.AutoAddRootNode(this.ReadFloor.get_sMc(), (object)null);
+                    ReadFloor.AutoAddRootNode(this.ReadFloor.get_sMc(), null);
                     this.cDept_0 = this.ReadFloor.GetDeptByCode("Ba");
                 }
                 XmlElement xmlElement = this.cReadWriteXML_0.cOpenXML(this.string_0, "GCZJWJ");
@@ -161,7 +161,7 @@ namespace evroLio
                         // prefix is always an empty string, and a section code shorter than that
                         // never throws.
                         string str2 = cDept2_1.get_sWbs().Substring(0, num);
-                        str1 = this.ReadFloor.AddItemDept(cDept2_1, cDept_1.get_sCode(), AddNodeType.DeptChild, -1);
+                        str1 = this.ReadFloor.AddItemDept(cDept2_1, cDept_1.get_sCode(), DataType.DeptChild, -1);
                         cDept1 = this.ReadFloor.GetDeptByCode(str1);
                         // Children are only read when the added section could be found again by
                         // the code the floor gave it back.
@@ -298,7 +298,7 @@ namespace evroLio
                     cDept2.set_iItemType(50);
                 else
                     cDept2.set_iItemType(int32);
-                str3 = this.ReadFloor.AddItemDept(cDept2, cDept_1.get_sCode(), AddNodeType.DeptChild, -1);
+                str3 = this.ReadFloor.AddItemDept(cDept2, cDept_1.get_sCode(), DataType.DeptChild, -1);
                 cDept1 = this.ReadFloor.GetDeptByCode(str3);
                 if (cDept1 != null)
                 {
@@ -386,7 +386,7 @@ namespace evroLio
                     cTask_1.set_dBudget(CTools.GetDouble(cReadWriteXML.GetAttriValue(childNode, "HJ")));
                     ++num3;
                     cTask_1.set_iXh(num3);
-                    str1 = this.ReadFloor.AddItemTask(cTask_1, cDept_1.get_sCode(), AddNodeType.TaskChild, -1);
+                    str1 = this.ReadFloor.AddItemTask(cTask_1, cDept_1.get_sCode(), DataType.TaskChild, -1);
                     task = this.ReadFloor.GetTaskByCode(str1);
                     if (task != null)
                     {

@@ -1,22 +1,29 @@
 namespace cJKBasicKey
 {
+    /// <summary>The program's state enums: the work state of the session and its network environment.</summary>
     public class seldaNiaClassAlly
     {
+        /// <summary>Work state (CostProject.gProgramState); the other names the code uses are aliases.</summary>
         public enum EngineWorkState
         {
-            Project,
-            BillEdit,
-            Compo,
-            ManageBasic,
-            Valuate,
-            Produce,
-            Judge,
-            Gantt,
+            Project = 0,
+            BillEdit = 1,
+            Compo = 2,
+            ManageBasic = 3,
+            Valuate = 4,
+            Produce = 5,
+            Judge = 29,
+            Gantt = 90,
+            PrepareChecked = 91,
+            Taskovered = 92,
+            ConstPriceProject = Judge,
+            MarketPriceControl = Gantt,
         }
 
         public enum UserWorkEnvironment
         {
             Netless,
+            Network,
         }
     }
 }

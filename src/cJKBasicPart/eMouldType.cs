@@ -1,8 +1,9 @@
 namespace cJKBasicPart
 {
+    /// <summary>Kind of a report template; the values match seldaNiaClassAlly.EngineWorkState (Analyse is Compo).</summary>
     public enum eMouldType
     {
-        Print,
-        Analyse,
+        Print = 0,
+        Analyse = 2,
     }
 }

@@ -1,5 +1,6 @@
 namespace cJkBasicObject
 {
+    /// <summary>The kind of database a paste comes from.</summary>
     public enum ClipDBType
     {
     }

@@ -1,5 +1,6 @@
 namespace cJkBasicObject
 {
+    /// <summary>How a division's fees are entered.</summary>
     public enum EInputType
     {
         I,

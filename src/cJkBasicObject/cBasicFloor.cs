@@ -1,6 +1,307 @@
+using System;
+using System.Collections.Generic;
+
 namespace cJkBasicObject
 {
+    /// <summary>The base of a unit project: its header, settings, counters, node collections and their lookups.</summary>
+    [Serializable]
     public class cBasicFloor
     {
+        // Divisions and bill items, quota items and resources, each keyed by PartID (resources by their code).
+        public Dictionary<string, cDept> fDepts;
+        public Dictionary<string, cTask> fTasks;
+        public Dictionary<string, cResource> fResources;
+        public List<cJkMark> AllMarks;
+        public cFareTab FareTab;
+
+        // Connection and file.
+        public string ConnType = "MDB";
+        public string FilePath = "";
+        public int ProjID, FileID, GFloorID, m_MouldID;
+
+        // Header (table PJInfo).
+        public string gName = "", gRemarks = "", gPCode = "", PriceAssert, PriceWeight, gUserID = "", Paragraph = "", PriceType;
+        public string EnType = "", gAreaCode = "", gPJInfo = "", gWorkDuty = "", gRaState = "", gPRationPath = "", FloorInfo = "", BZExpress = "";
+        public string Ver = "", AreaName = "", FPassWord = "", CurrentPartID = "", ProjectKey = "", AreaState = "", gPShapeFareType = "", m_InsulationCode = "";
+        public int gPStype, DataState, BuildVerID, gFState, mPerAdvance, mPerBail, mPerManpower, mPerMaterial, mPerMachine;
+        public int QuotaMode, m_BillFact, g_CostVer, TemplateYear, mDifMode, ShareMode, gProjMarkup, gPrintFileState, ErrorLen, UnitMethod;
+        public int EnumOpenType, OpenMode, iWillSave, PriceStyle;
+        public double ProjectArea, gHJF;
+        public bool g_OnlyRead, PickAllRes, PickAllResults, PickAllFormulas, bSimpleCalculate, gIsRequest, IsAppCalculate;
+        public double mDefaultRankResValuePer, mProfitLimit, mTemporaryResLimitPer;
+        public int mFloorDType;
+        public cEnumFactType mPriceSort;
+        public cEnumValidType CalculateSort;
+        public ProjKeyType OwnerValidProjKey;
+        public DateTime CostDate, SaveDate, UpcollectDate, InDate;
+
+        // Counters: division IDs, quota-item IDs, stages, marks, show codes.
+        public int m_FormulaSeq, m_ResultSeq, ProceIndex, gMarkID, GMaxCode;
+
+        // Numeric settings read from the setup file ("P0".."P69"), by index.
+        public int[] m_Parameter = new int[80];
+        public int[] Pnt0504 { get { return m_Parameter; } }
+
+        public int GetUnitType(int i) { return i >= 0 && i < m_Parameter.Length ? m_Parameter[i] : 0; }
+        public void cSetParameter(int i, int v) { if (i >= 0 && i < m_Parameter.Length) m_Parameter[i] = v; }
+        public int GetFloorSetting(int i) { return GetUnitType(i); }
+        public int __n01485efd6a05ab365aec7ee8(int i) { return GetUnitType(i); }
+        public int GetDataContain(int i) { return GetUnitType(i); }
+        public int GetDataContain(cEnumValid i) { return GetUnitType((int)i); }
+        public void SetDataContain(cEnumValid i, int v) { cSetParameter((int)i, v); }
+        public void SetStateFlag(int i, int v) { cSetParameter(i, v); }
+        public int GetiNsFlag(int i) { return GetUnitType(i); }
+        public int GMaxDigital(int i) { return GetUnitType(i); }
+        public int GetBillPriceExpressBuildWork(int i) { return GetUnitType(i); }
+        public int fCodeWidth(int i) { return GetUnitType(i); }
+        public int fCostCode(int i) { return GetUnitType(i); }
+        // The floor's own settings that a library reads, kept after the 70 setup parameters.
+        public int UserConfigte(FloorVariable v) { return GetUnitType(70 + (int)v); }
+
+        // Other names of the connection type.
+        public string DBType { get { return ConnType; } set { ConnType = value; } }
+        public string CalculateType { get { return ConnType; } }
+        public string GetDBConnType() { return ConnType; }
+        public void SetDBConnType(string s) { ConnType = s; }
+        public string getConnType() { return ConnType; }
+        public string ᜌ() { return ConnType; }
+        public string GetFileSource() { return ConnType; }
+        public string GetFloorTypeChar() { return ConnType; }
+        public int GetDataBaseType() { return string.Compare(ConnType, "WEB", true) == 0 ? (int)EnmDataBaseType.Project : (int)EnmDataBaseType.File; }
+
+        // Other names of the file path.
+        public string gPath { get { return FilePath; } set { FilePath = value; } }
+        public string DBSourCeFile { get { return FilePath; } set { FilePath = value; } }
+        public string GetFilePath() { return FilePath; }
+        public string __ndd235c913ad50da834ff0bb6() { return FilePath; }
+        public string GetFullFileName() { return FilePath; }
+        public string GetFloorPathName() { return FilePath; }
+        public string getConnstring() { return FilePath; }
+        public void cGetBudgetFile(string s) { FilePath = s; }
+
+        // Other names of the IDs.
+        public int gProjectID { get { return ProjID; } set { ProjID = value; } }
+        public int WebID { get { return ProjID; } }
+        public int ᜉ() { return ProjID; }
+        public int GetWebFolder() { return ProjID; }
+        public int GetFileID() { return FileID; }
+        public int GetWebFile() { return FileID; }
+        public int ᜠ() { return FileID; }
+        public int GetMouldID() { return m_MouldID; }
+        public void SetMouldID(int i) { m_MouldID = i; }
+        public void ᜈ(int i) { m_MouldID = i; }
+
+        // Other names of the header values: getters as SavePjInfo writes them, setters as the XML reader sets them.
+        public string Name { get { return gName; } set { gName = value; } }
+        public string PjName { get { return gName; } }
+        public string __ndaa8f60f065c43639695d66b() { return gName; }
+        public void ᜅ(string s) { gName = s; }
+        public string get_sMc() { return gName; }
+        public void set_sMc(string s) { gName = s; }
+        public string GetProjectName() { return gName; }
+        public string GetFloorProjectName() { return gName; }
+        public string Projectname() { return gName; }
+        public string ᜆ() { return gRemarks; }
+        public void __ndaa8f60f065c43639695d66b(string s) { gRemarks = s; }
+        public string GetExplainMark() { return gRemarks; }
+        public string __n9ba8e90e2376b82eff7294a5() { return gPCode; }
+        public void __n9ba8e90e2376b82eff7294a5(string s) { PriceAssert = s; }
+        public int __ne2b4ca2484e9486a5fed8934() { return mPerAdvance; }
+        public int ᜄ() { return mPerBail; }
+        public int __n595c7b38217c1132528da2a7() { return mPerManpower; }
+        public int ᜑ() { return mPerMaterial; }
+        public int __ne22aa5195d3e052c35b9387e() { return mPerMachine; }
+        public string __n353581f5e56762bc03effb33() { return PriceWeight; }
+        public int ᜮ() { return gPStype; }
+        public void ᜅ(int i) { gPStype = i; }
+        public int PjType { get { return gPStype; } }
+        public int p_Type { get { return gPStype; } }
+        public int DsType { get { return gPStype; } set { gPStype = value; } }
+        public int GetPjType() { return gPStype; }
+        public int GetProjectType() { return gPStype; }
+        public string ᜭ() { return gUserID; }
+        public void ᜈ(string s) { gUserID = s; }
+        public string GetUserName() { return gUserID; }
+        public string ᜂ() { return Paragraph; }
+        public string __ne73de782351f36465f8d7c26() { return PriceType; }
+        public string ᜯ() { return EnType; }
+        public string ᜫ() { return gAreaCode; }
+        public void __nf49f21b85715087a7275ff65(string s) { gAreaCode = s; }
+        public double ᜰ() { return ProjectArea; }
+        public void ᜅ(double d) { ProjectArea = d; }
+        public double pjArea { get { return ProjectArea; } }
+        public double Modulus { get { return ProjectArea; } set { ProjectArea = value; } }
+        public string pjPropertys { get { return gPJInfo; } set { gPJInfo = value; } }
+        public string ProjectInfo { get { return gPJInfo; } }
+        public string __nc88af6188d74664f0fe4e959() { return gPJInfo; }
+        public void __n844e20388dd97f9e974f1348(string s) { gPJInfo = s; }
+        public string ᜅ() { return gWorkDuty; }
+        public int __n02b80d9cbcd0e97f0f28b523() { return DataState; }
+        public int ᜁ() { return BuildVerID; }
+        public void ᜎ(int i) { BuildVerID = i; }
+        public int GetVersion() { return BuildVerID; }
+        public int g_nVersion { get { return BuildVerID; } }
+        public int Version { get { return BuildVerID; } }
+        public int DataVersion { get { return BuildVerID; } }
+        public int ᜈ() { return gFState; }
+        public double ᜊ() { return gHJF; }
+        public void ᜆ(double d) { gHJF = d; }
+        public double TotalProjectFare { get { return gHJF; } set { gHJF = value; } }
+        public double SumCollectFare { get { return gHJF; } set { gHJF = value; } }
+        public double CollectTotalFare { get { return gHJF; } }
+        public double SubstantialityFare { get { return gHJF; } }
+        public double GetTolFare() { return gHJF; }
+        public double GetCostTotal() { return gHJF; }
+        public double GetTotleAmount() { return gHJF; }
+        public double CountValue() { return gHJF; }
+        public void set_zJ(double d) { gHJF = d; }
+        public string __n8b3ded6986c981496ff2e029() { return gPRationPath; }
+        public void ᜋ(string s) { gPRationPath = s; }
+        public string ᜡ() { return gRaState; }
+        public void SetDBName(string s) { gRaState = s; }
+        public string ᜣ() { return BZExpress; }
+        public string ᜱ() { return FloorInfo; }
+        public string InsulationCode() { return m_InsulationCode; }
+        public int __n7e6de8310002e8a3b1672ab1() { return QuotaMode; }
+        public void ᜊ(int i) { QuotaMode = i; }
+        public int ᝑ() { return m_BillFact; }
+        public int ᜐ() { return OpenMode; }
+        public void ᜀ(int i) { OpenMode = i; }
+
+        // Read-only flag, current stage and current division.
+        public bool IsReadOnly { get { return g_OnlyRead; } set { g_OnlyRead = value; } }
+        public bool ᜋ() { return g_OnlyRead; }
+        public string ᜬ() { return CurrentPartID; }
+        public void __n6235e2d6b703075f237d6e78(string s) { CurrentPartID = s; }
+        public string TermID { get { return CurrentPartID; } }
+        public string ProjTermID { get { return CurrentPartID; } }
+        public string sTableChildDir { get { return CurrentPartID; } }
+        public string p_NowProces { get { return CurrentPartID; } set { CurrentPartID = value; } }
+        public string TempletID { get { return CurrentPartID; } }
+        public int ChangeSeq { get { return iWillSave; } }
+        public bool IsResourceLoaded { get { return PickAllRes; } }
+
+        // Counters.
+        public int FixNumber { get { return m_ResultSeq; } set { m_ResultSeq = value; } }
+        public int ᜋ53() { return m_ResultSeq; }
+        public void ᜉ(int i) { m_ResultSeq = i; }
+        public int __nf49f21b85715087a7275ff65() { return ProceIndex; }
+        public void ᜁ(int i) { ProceIndex = i; }
+        public int ᜩ() { return gMarkID; }
+        public void ᜇ(int i) { gMarkID = i; }
+
+        // Other names of the collections.
+        public Dictionary<string, cResource> m_Resources { get { return fResources; } }
+        public Dictionary<string, cResource> GetResClone() { return fResources == null ? null : new Dictionary<string, cResource>(fResources); }
+        public Dictionary<string, cResource> fResource { get { return fResources; } }
+        public Dictionary<string, cResource> Resources { get { return fResources; } }
+        public Dictionary<string, cResource> ᜧ() { return fResources; }
+        public Dictionary<string, cResource> GetOriACeResource() { return fResources; }
+        public void ᜀ(Dictionary<string, cResource> d) { fResources = d; }
+        public List<cJkMark> fMarks { get { return AllMarks; } set { AllMarks = value; } }
+        public List<cJkMark> pjaNote { get { return AllMarks; } set { AllMarks = value; } }
+        public List<cJkMark> ᜇ() { return AllMarks; }
+        public void ᜀ(List<cJkMark> l) { AllMarks = l; }
+
+        // Other names of the fee table.
+        public cFareTab FareItems { get { return FareTab; } }
+        public cFareTab fareTab { get { return FareTab; } set { FareTab = value; } }
+        public cFareTab BasicFare { get { return FareTab; } }
+        public cFareTab pTemplet { get { return FareTab; } }
+        public cFareTab gFareTab { get { return FareTab; } }
+        public cFareTab p_Fare { get { return FareTab; } }
+        public cFareTab FareTable { get { return FareTab; } }
+        public cFareTab CheckTerm() { return FareTab; }
+        public cFareTab GetFareTab() { return FareTab; }
+        public cFareTab GetFareTable() { return FareTab; }
+        public cFareTab GetPjoFareMould() { return FareTab; }
+        public cFareTab GetFloorDataTab() { return FareTab; }
+        public cFareTab Projectsys() { return FareTab; }
+        public cFareTab SystemServer() { return FareTab; }
+        public cFareTab __n72e339a6c48df2d7f70e5ceb() { return FareTab; }
+        public void AcceptFareTab(cFareTab t) { FareTab = t; }
+        public void ᜀ(cFareTab t) { FareTab = t; }
+        public FloorKind GetFloorKind() { return FareTab == null ? FloorKind.NoFare : FloorKind.Normal; }
+
+        // Lookups by PartID (resources by code); each returns null when the key is not there.
+        public cDept GetDept(string id) { cDept d = null; if (fDepts != null && id != null) fDepts.TryGetValue(id, out d); return d; }
+        public cTask GetTask(string id) { cTask t = null; if (fTasks != null && id != null) fTasks.TryGetValue(id, out t); return t; }
+        public cResource GetResource(string id) { cResource r = null; if (fResources != null && id != null) fResources.TryGetValue(id, out r); return r; }
+        public cBudget GetBudgetmould(string id) { return (cBudget)GetDept(id) ?? GetTask(id); }
+        public cDept ᜀ(string id) { return GetDept(id); }
+        public cDept ᜃ(string id) { return GetDept(id); }
+        public cDept FindDeptByKey(string id) { return GetDept(id); }
+        public cDept GetObjectDept(string id) { return GetDept(id); }
+        public cDept GetEntityDept(string id) { return GetDept(id); }
+        public cDept GetPDept(string id) { return GetDept(id); }
+        public cDept GetPaDeptp(string id, int i = 0) { return GetDept(id); }
+        public cDept GetBillCodeObjWFID(string id) { return GetDept(id); }
+        public cDept GetDeptByCode(string id) { return GetDept(id); }
+        public cDept GetDeptUnitCode(string id) { return GetDept(id); }
+        public cDept GetPjoRootDept(string id) { return GetDept(id); }
+        public cDept Depts(string id) { return GetDept(id); }
+        public cDept GetDepts(string id) { return GetDept(id); }
+        public cDept ResourceDept { get { return GetDept("Ba"); } }
+        public cDept RootDept { get { return GetDept("Ba"); } }
+        public cDept GetBaRes() { return GetDept("Ba"); }
+        public cTask ᜍ(string id) { return GetTask(id); }
+        public cTask FindTaskByKey(string id) { return GetTask(id); }
+        public cTask GetObjectTask(string id) { return GetTask(id); }
+        public cTask GetEntityTask(string id) { return GetTask(id); }
+        public cTask GetChildTk(string id) { return GetTask(id); }
+        public cTask GetBillCodeTObjWFID(string id) { return GetTask(id); }
+        public cTask GetTaskByCode(string id) { return GetTask(id); }
+        public cBudget ᜉ(string id) { return GetBudgetmould(id); }
+        public cResource ᜁ(string id) { return GetResource(id); }
+        public cResource GetResouce(string id) { return GetResource(id); }
+        public cResource Resource(string id) { return GetResource(id); }
+        public cResource FindResource(string id) { return GetResource(id); }
+        public cResource FindResByKey(string id) { return GetResource(id); }
+        public cResource GetPResource(string id) { return GetResource(id); }
+        public cResource GetResourceByID(string id) { return GetResource(id); }
+        public cResource GetReSourceObjWithEp(string id) { return GetResource(id); }
+        public cResource FindResCatrgoryByWbs(string id, int i) { return GetResource(id); }
+        public cDept __n8e460346e8391531988bbcb9(string sOrder) { return GetDeptWithWOrder(sOrder); }
+        public cDept GetDeptWithWOrder(string sOrder)
+        {
+            if (fDepts == null) return null;
+            foreach (cDept d in fDepts.Values) if (d != null && d.vOrder == sOrder) return d;
+            return null;
+        }
+
+        // Puts a division's hierarchical code (WOrder) under its new parent's code, numbering it after the coded children there.
+        public void ᜀ(cDept d, cDept parent)
+        {
+            if (d == null || parent == null) return;
+            string sHead = string.IsNullOrEmpty(parent.vOrder) ? "" : parent.vOrder + ".";
+            if (!string.IsNullOrEmpty(d.vOrder) && d.vOrder.StartsWith(sHead) && d.vOrder.IndexOf('.', sHead.Length) < 0) return;
+            int n = 1;
+            if (parent.ChildDepts != null) foreach (cDept c in parent.ChildDepts) if (c != null && c != d && !string.IsNullOrEmpty(c.vOrder)) n++;
+            d.vOrder = sHead + n;
+        }
+
+        // A node is invalid when it is missing, deleted, or under a deleted node.
+        public bool IsIllBudget(cBudget b)
+        {
+            if (b == null) return true;
+            for (; b != null; b = b.UpBudget) if (b.IsDeleted) return true;
+            return false;
+        }
+        public bool ᜀ(object o) { return IsIllBudget(o as cBudget ?? GetBudgetmould(o as string)); }
+        public bool ᜑ(cBudget b) { return IsIllBudget(b); }
+        public bool ᜇ(cBudget b) { return IsIllBudget(b); }
+        public bool IsBDNovalid(cBudget b) { return IsIllBudget(b); }
+        public bool IsBTNovalid(cBudget b) { return IsIllBudget(b); }
+        public bool IsIllDept(cBudget b) { return IsIllBudget(b); }
+        public bool IsIllTask(cBudget b) { return IsIllBudget(b); }
+        public bool IllegeDeptNode(cBudget b) { return IsIllBudget(b); }
+        public bool IllegeNode(cBudget b) { return IsIllBudget(b); }
+        public bool IsExcluded(cBudget b) { return IsIllBudget(b); }
+        public bool IsHiddenDept(cBudget b) { return b != null && b.UpBudget != null && IsIllBudget(b.UpBudget); }
+        public bool IsHiddenTask(cBudget b) { return IsHiddenDept(b); }
+        public bool TaskIsProject(cTask t) { return t != null && t.NodeType >= 90; }
+        public bool ExistsEntity(cBudget b) { return b != null && GetDept(b.PartID) != null; }
+        public bool IsCollected() { return fDepts != null && fDepts.Count > 0; }
+        public bool BookIsEmptyData() { return fDepts == null || fDepts.Count == 0; }
     }
 }

@@ -1,6 +1,378 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using cJKBasicKey;
+
 namespace cJkBasicObject
 {
+    /// <summary>The shared base of a division or bill item (cDept) and a quota item (cTask): identity, tree links, values, fees, formulas and stage terms.</summary>
     public class cBudget
     {
+        // ---- identity and tree ----
+        public string m_PartID = "";
+        public string PartID { get => m_PartID; set => m_PartID = value ?? ""; }
+        public string yPartID => m_PartID;
+        public string p_bCode { get => m_PartID; set => PartID = value; }
+        public string ផ() => m_PartID;
+        public void __n69c78427b02d2df401a01d7b(string v) => PartID = v;
+        public string ParentID { get; set; } = "";
+        public string m_FareID { get => ParentID; set => ParentID = value; }
+        public string p_UpCode { get => ParentID; set => ParentID = value; }
+        public string ឬ() => ParentID;
+        public void ឰ(string v) => ParentID = v ?? "";
+        public cDept m_ParentDept;
+        public cDept ParentDept { get => m_ParentDept; set => m_ParentDept = value; }
+        public cDept UpBudget => m_ParentDept;
+        public cDept p_ParentDept { get => m_ParentDept; set => m_ParentDept = value; }
+        public cDept __n19d038114b8b41930381dd60() => m_ParentDept;
+        public cDept GetParentDept(object vFloor = null) => m_ParentDept;
+        public int SortLevel { get; set; }
+        public int SortNo { get; set; } = -1;
+        public int ItSort() => SortNo;
+
+        // ---- codes, name, unit, kind ----
+        public string ID { get; set; } = "";
+        public string Code { get => ID; set => ID = value; }
+        public string ឧ() => ID;
+        public void ᝃ(string v) => ID = v ?? "";
+        public string ShowID { get; set; } = "";
+        public string ស() => ShowID;
+        public void __ne2b4ca2484e9486a5fed8934(string v) => ShowID = v ?? "";
+        public string Name { get; set; } = "";
+        public string ល() => Name;
+        public void ᝀ(string v) => Name = v ?? "";
+        public string GetDescrip() => Name;
+        public string Unit { get; set; } = "";
+        public string ប() => Unit;
+        public void __n19d038114b8b41930381dd60(string v) => Unit = v ?? "";
+        public string GetUnit() => Unit;
+        public string GetProjetUnit() => Unit;
+        public string p_Unit { get => Unit; set => Unit = value; }
+        public int pStype { get; set; }
+        public int ឭ() => pStype;
+        public void ᜤ(int v) => pStype = v;
+        public int AppType { get => pStype; set => pStype = value; }
+        public int NodeType { get => pStype; set => pStype = value; }
+        public int TableTypeID { get => pStype; set => pStype = value; }
+        public int p_Level { get => pStype; set => pStype = value; }
+        public int GetNodeType() => pStype;
+        // The node's level as its kind: below 50 a division, 50 and above a bill item.
+        public virtual int GetLevel() => pStype;
+        public EnumDeptType eType => (EnumDeptType)pStype;
+        public int m_DBType;
+        // The data type of the node (written as DBType only when 120 or more).
+        public seldaNiaClassAlly.EngineWorkState ទ() => (seldaNiaClassAlly.EngineWorkState)m_DBType;
+        public seldaNiaClassAlly.EngineWorkState p_EditUse { get => ទ(); set => m_DBType = (int)value; }
+        public string Specialty { get; set; } = "";
+        public string ង() => Specialty;
+        public string Remark { get; set; } = "";
+        public string p_Remark { get => Remark; set => Remark = value; }
+        public string p_RemarkP { get; set; } = "";
+        public string p_Note { get; set; } = "";
+        public double p_EP { get; set; }
+        public double p_AdditOW { get; set; }
+        public int p_TaskNum { get; set; }
+        public int p_TotalAmount { get; set; }
+        public string FactDeptCode { get; set; } = "";
+        public int LinkLevel { get; set; }
+        public string SuperiorLable { get; set; } = "";
+        public string ParentCode { get; set; } = "";
+        public string CalcCode { get; set; } = "";
+        public string ProcessIndex { get; set; } = "";
+        public string p_ProcessID { get; set; } = "";
+        public string p_cProce { get => p_ProcessID; set => p_ProcessID = value; }
+        public string m_UnitID { get; set; } = "";
+        public string ItUser() => ID;
+        public string GetNumber() => ID;
+        public string GetPjXMNumber() => ID;
+        public string GetLinkCode() => FactDeptCode;
+        public string GetSortCode() => Specialty;
+        public int GetRationType() => pStype;
+        public string ORDERNO() => ID;
+
+        // ---- amounts and prices ----
+        public string TermID { get; set; } = "";
+        public string យ() => TermID;
+        public void __ndd235c913ad50da834ff0bb6(string v) => TermID = v ?? "";
+        double m_Amount;
+        // Under a stage term (TermID set) the amount is that term's.
+        public double Amount
+        {
+            get => string.IsNullOrEmpty(TermID) ? m_Amount : (GetBudget(TermID, false)?.Amount ?? 0);
+            set { if (string.IsNullOrEmpty(TermID)) m_Amount = value; else GetBudget(TermID, true).Amount = value; }
+        }
+        public double ᝦ() => Amount;
+        public void __n7d47d6f177ecfcc035affa0d(double v) => Amount = v;
+        public double Quantity { get => Amount; set => Amount = value; }
+        public double GetAmount() => Amount;
+        public double GetDefineGczl() => Amount;
+        public double sgcl => Amount;
+        public double p_TaskAmount { get => Amount; set => Amount = value; }
+        public double get_dWorkAmount() => Amount;
+        public void set_dWorkAmount(double v) => Amount = v;
+        public string Expressions { get; set; } = "";
+        public string AmountExpression { get => Expressions; set => Expressions = value; }
+        public string p_UnitFormula { get => Expressions; set => Expressions = value; }
+        public string __n7d47d6f177ecfcc035affa0d() => Expressions;
+        public void __n31947bfb9e0da96472aaac41(string v) => Expressions = v ?? "";
+        public void __n7d47d6f177ecfcc035affa0d(string v) => Expressions = v ?? "";
+        public void set_dSerNumber(string v) => Expressions = v ?? "";
+        public double xAmount { get; set; }
+        public double __nc88af6188d74664f0fe4e959() => xAmount;
+        public double __ned1d03ea4ab6bd859f3eb143() => xAmount;
+        public void ᜰ(double v) => xAmount = v;
+        public double sdj => xAmount;
+        public double GetSbdj() => xAmount;
+        public double get_dUnitryPrice() => xAmount;
+        public void set_dUnitryPrice(double v) => xAmount = v;
+        public string vXMount => xAmount.ToString();
+        double m_TotalFare;
+        // Under a stage term (TermID set) the total is that term's.
+        public double TotalFare
+        {
+            get => string.IsNullOrEmpty(TermID) ? m_TotalFare : (GetBudget(TermID, false)?.SumFare ?? 0);
+            set { if (string.IsNullOrEmpty(TermID)) m_TotalFare = value; else GetBudget(TermID, true).SumFare = value; }
+        }
+        public double SumFare { get => TotalFare; set => TotalFare = value; }
+        public void ᜱ(double v) => TotalFare = v;
+        public double GetTaskSum() => TotalFare;
+        public void set_dBudget(double v) => TotalFare = v;
+        public double OldTotalFare { get; set; }
+        public double nTaxFare { get; set; }
+        public double __n7a9ae1a3a5905061ad0211bc() => nTaxFare;
+        public double Qt2Fare { get; set; }
+        public double ᝊ() => Qt2Fare;
+        public void ᜡ(double v) => Qt2Fare = v;
+        public double Qt3Fare { get; set; }
+        public double ឋ() => Qt3Fare;
+        public void __nd1d331877692f8f41256dc49(double v) => Qt3Fare = v;
+        public double Modulus { get; set; }
+        public double __n595c7b38217c1132528da2a7() => Modulus;
+        public int FaraDigital { get; set; }
+        public int Digits { get => FaraDigital; set => FaraDigital = value; }
+        public int __nd1d331877692f8f41256dc49() => FaraDigital;
+        public void ᜑ(int v) => FaraDigital = v;
+        public void set_iJdsw(int v) => FaraDigital = v;
+        public int gFareType { get; set; }
+        public int __n12e9d223a7af69a0e4e2179a() => gFareType;
+        public int gCalType { get; set; }
+        public int __n823a0ecbb35443c3338bbfbd() => gCalType;
+        public void __ne22aa5195d3e052c35b9387e(int v) => gCalType = v;
+        public int AnalyseItemID { get; set; }
+        public void ᜣ(int v) => AnalyseItemID = v;
+        public double ApplyNum { get; set; }
+        public double __n401a3a798fde9aa075a5f331() => ApplyNum;
+        public void ᜩ(double v) => ApplyNum = v;
+        public double ApplyPrice { get; set; }
+        public double ត() => ApplyPrice;
+        public double ApplyFare { get; set; }
+        public double __n25c3e08079179a1bda69f77f() => ApplyFare;
+        public void ᜬ(double v) => ApplyFare = v;
+        public string ApplyID { get; set; } = "";
+        public string ᝍ() => ApplyID;
+        public double Ration { get; set; }
+        public double Variable { get; set; } = 1;
+        public int NumberPrec { get; set; } = 2;
+        public int Precision { get; set; }
+        public double UnitFare { get; set; }
+        public double OtherFee { get; set; }
+        public double ExpProFare { get; set; }
+        // A percentage on a division; a quota item takes it as a plain factor.
+        public virtual double CalculateRate { get; set; } = 100;
+        public int BondType { get; set; }
+        public int ProgramCode { get; set; }
+        public int RoundType { get; set; }
+        public int RoundState { get; set; }
+        public double budgetFare { get; set; }
+        public string DeMark { get; set; } = "";
+        public string __nf9249ba311dae75419f78cda() => DeMark;
+        public void ᜯ(string v) => DeMark = v ?? "";
+        public int vBackColor { get; set; }
+        public int ᝁ() => vBackColor;
+        public string PjFareSet { get; set; } = "";
+        public string StrJSGZ { get; set; } = "";
+        public string ᝄ() => StrJSGZ;
+        public string StrGCNR { get; set; } = "";
+        public string ᝠ() => StrGCNR;
+        public string BondKind { get; set; } = "";
+        public string ᝬ() => BondKind;
+        public string BondParent { get; set; } = "";
+        public string ថ() => BondParent;
+        public void ᜠ(string v) => BondParent = v ?? "";
+        // Saved as the bond kind and the bond parents on two lines.
+        public string vExpress
+        {
+            get => string.IsNullOrEmpty(BondParent) ? "" : BondKind + "\n" + BondParent;
+            set { string[] s = (value ?? "").Split('\n'); BondKind = s.Length > 1 ? s[0] : ""; BondParent = s[s.Length - 1]; }
+        }
+        public object ER { get; set; }
+        public cDept OwnerGclxNode { get; set; }
+
+        // ---- state flags ----
+        public bool IsDeleted { get; set; }
+        public bool IsDele { get => IsDeleted; set => IsDeleted = value; }
+        public bool ឞ() => IsDeleted;
+        public bool DeleteState() => IsDeleted;
+        public bool isDelete => IsDeleted;
+        public bool GetIhave() => IsDeleted;
+        public bool IsTemporary { get; set; }
+        public bool ឝ() => IsTemporary;
+        public bool IsInvalid { get; set; }
+        public bool IsNew { get; set; }
+        public bool IsChanged { get; set; }
+        public bool FdChange { get; set; }
+        public bool BTaterCal { get; set; }
+        public bool Sapplication { get; set; }
+        public bool m_RightCode { get; set; }
+        public bool IsConOrProjcet { get; set; }
+        public bool p_Disable { get; set; }
+        public bool p_CheckRepeat { get; set; }
+        public bool IsLoading { get; set; }
+        public void __n7e6de8310002e8a3b1672ab1(bool v) => IsLoading = v;
+        public bool ExpreChanged { get; set; }
+        public void __n31947bfb9e0da96472aaac41(bool v) => ExpreChanged = v;
+        public int WillSave { get; set; }
+        public int វ() => WillSave;
+        public void __n7e6de8310002e8a3b1672ab1(int v) => WillSave = v;
+        public int SaveFlag { get; set; }
+        public void __n956e6de7a9f35b6174829277(int v) => SaveFlag = v;
+        public int RowState { get; set; }
+        public void ᜍ(int v) => RowState = v;
+        public int FareState { get; set; }
+        public void __n8e460346e8391531988bbcb9(int v) => FareState = v;
+        public int CopyState { get; set; }
+        public int HasSave { get; set; }
+        public int CerState { get; set; }
+        public int CalState { get; set; }
+        public int NMoney9 { get; set; }
+        public int Attrib { get; set; }
+        public int ParState { get; set; }
+        public int ᝫ() => ParState;
+        public int ShowPrice { get; set; }
+        public int ឩ() => ShowPrice;
+        public int p_Parents { get; set; }
+        public int LockState { get; set; }
+        public int ᝉ() => LockState;
+        public int Locked() => LockState;
+        public int iChanged { get; set; }
+        public int m_IsFare { get; set; }
+        public int m_tFare { get; set; }
+        public int gScheduleCalType { get; set; } = -1;
+        public string yName => Name;
+        public string yTableID => FactDeptCode;
+        public bool IsUnitDirectory => eType == EnumDeptType.dtnTable;
+        public cBudget RelationBudget { get; set; }
+        public int ChangeUnitDataLength { get; set; }
+        public void InitBudgetState() { IsInvalid = false; CalState = 0; }
+        public bool CanCalculate { get; set; } = true;
+        public void SetCanCalculate(bool v) => CanCalculate = v;
+        public int FareFacType { get; set; }
+        public void SetBudgetFareChanged(int vChange, int vFacType) { iChanged = vChange; FareFacType = vFacType; }
+        public bool IfTotalMeasures(bool b) => !string.IsNullOrEmpty(SuperiorLable) && pStype >= 60 && pStype < 90;
+        public bool IsSetUpValue(bool b) => gCalType == 1;
+        public bool IsTransfValue(bool b) => gCalType == 2;
+        // Whether the node falls in a fee range: CS measures, QT other items, ST bill items, else a specialty prefix.
+        public bool ᜋ(string sRange, int iType)
+        {
+            switch (sRange ?? "")
+            {
+                case "": return true;
+                case "CS": return pStype >= 60 && pStype < 90;
+                case "QT": return pStype >= 90;
+                case "ST": return pStype >= 50 && pStype < 60;
+                default: return (Specialty ?? "").StartsWith(sRange, StringComparison.OrdinalIgnoreCase);
+            }
+        }
+        public cBudget getOlScheduleMoney() => (cBudget)MemberwiseClone();
+        public bool CompareMoneyOfSchedule(cBudget vOld) => vOld == null || Math.Abs(vOld.TotalFare - TotalFare) >= 0.005 || Math.Abs(vOld.UnitFare - UnitFare) >= 0.005;
+
+        // ---- fee values: those of the current stage term (the base term when TermID is empty), keyed FareID + "_" + label ----
+        public Dictionary<string, cFareValue> fFareValue
+        {
+            get => GetBudgetTerm(TermID, false)?.fValues;
+            set { cBudgetTerm t = GetBudgetTerm(TermID, value != null); if (t != null) t.fValues = value; }
+        }
+        public Dictionary<string, cFareValue> FareValues { get => fFareValue; set => fFareValue = value; }
+        public Dictionary<string, cFareValue> GetOwnItemsExtCode() => fFareValue;
+        public void SetFareValues(Dictionary<string, cFareValue> v) => fFareValue = v;
+        public cBudgetTerm GetFareValues(string vTermID, bool bCreate) => GetBudgetTerm(vTermID, bCreate);
+        public double ReturnFareValue(string sFareID, string sLabel, int iMode) => GetTermFareValue(sFareID, sLabel, TermID)?.FareValue ?? 0;
+        public cFareValue GetTermFareValue(string sFareID, string sLabel, string vTermID)
+        {
+            Dictionary<string, cFareValue> d = GetBudgetTerm(vTermID, false)?.fValues;
+            if (d == null || sFareID == null) return null;
+            d.TryGetValue(sFareID + "_" + (sLabel ?? ""), out cFareValue v);
+            return v ?? (string.IsNullOrEmpty(sLabel) ? d.Values.FirstOrDefault(f => f.FareID == sFareID && !f.IsDele) : null);
+        }
+        public double GetFareFee(string sFareID, string sLabel, int iDigit) => Math.Round(GetTermFareValue(sFareID, sLabel, TermID)?.FareValue ?? 0, Math.Max(0, Math.Min(15, iDigit)), MidpointRounding.AwayFromZero);
+        public double ᜊ(string sFareID, string sLabel, int iDigit) => GetFareFee(sFareID, sLabel, iDigit);
+        public void SetFareFileCost(string sFareID, string sLabel, double dValue, bool bCover)
+        {
+            if (string.IsNullOrEmpty(sFareID)) return;
+            cBudgetTerm t = GetBudgetTerm(TermID, true);
+            t.fValues = t.fValues ?? new Dictionary<string, cFareValue>();
+            string k = sFareID + "_" + (sLabel ?? "");
+            if (!t.fValues.TryGetValue(k, out cFareValue v)) t.fValues[k] = v = new cFareValue { FareID = sFareID, gLable = sLabel ?? "" };
+            v.FareValue = bCover ? dValue : v.FareValue + dValue;
+        }
+        public void SetFares(string sFareID, string sLabel, double dValue, bool bCover) => SetFareFileCost(sFareID, sLabel, dValue, bCover);
+        public void SetExistVolumeVal(string sFareID, string sLabel, double dValue, bool bCover) => SetFareFileCost(sFareID, sLabel, dValue, bCover);
+        public void SetValue(string sFareID) { if (sFareID == null) fFareValue = null; else CalLableDel(sFareID, ""); }
+        public void CalLableDel(string sFareID, string sLabel)
+        {
+            if (fFareValue == null) return;
+            foreach (string k in fFareValue.Where(p => (sFareID == null || p.Value.FareID == sFareID) && (string.IsNullOrEmpty(sLabel) || p.Value.gLable == sLabel)).Select(p => p.Key).ToList()) fFareValue.Remove(k);
+        }
+        // The result text goes to its stage term ("" is the base); an applied result is kept apart.
+        public bool ResetResult(string vTermID, string sResult, bool bApply)
+        {
+            if (string.IsNullOrEmpty(sResult)) return false;
+            if (bApply) { ApplyResult = sResult; return true; }
+            return GetBudgetTerm(vTermID, true).ReadXMLString(sResult, true);
+        }
+        public string ApplyResult { get; set; } = "";
+        public void ᜊ(string vTermID, string sResult, bool bApply) => ResetResult(vTermID, sResult, bApply);
+        // A stored result "fee_label" (or a bare fee ID) in the given stage term.
+        public void ᜊ(string vTermID, string sKey, double dValue, bool bApply)
+        {
+            int i = (sKey ?? "").LastIndexOf('_');
+            SetResultFareType(i > 0 ? sKey.Substring(0, i) : sKey, i > 0 ? sKey.Substring(i + 1) : "", vTermID, dValue);
+        }
+        // A fee result read back from the result table: fee ID, label and the stage term it belongs to ("" the base).
+        public cFareValue SetResultFareType(string sFareID, string sLabel, string vTermID, double dValue)
+        {
+            string s = TermID; TermID = vTermID ?? ""; SetFareFileCost(sFareID, sLabel, dValue, true); TermID = s;
+            return GetTermFareValue(sFareID, sLabel, vTermID);
+        }
+        public void GetDeData(ref string sFn, ref int iGroup, ref double dLabour, ref double dMaterial, ref double dMachine, ref string sMark)
+        {
+            sFn = FactDeptCode; iGroup = BondType; sMark = DeMark;
+        }
+
+        // ---- formulas (per stage term) and stage terms ----
+        public Dictionary<string, List<cFormula>> Formulas = new Dictionary<string, List<cFormula>>();
+        public List<cFormula> ᜌ(string vTermID, bool bCreate)
+        {
+            string k = vTermID ?? "";
+            if (!Formulas.TryGetValue(k, out List<cFormula> l) && bCreate) Formulas[k] = l = new List<cFormula>();
+            return l;
+        }
+        public void AddFormula(cFormula vFormula, string vTermID) { if (vFormula != null) ᜌ(vTermID, true).Add(vFormula); }
+        public void ᜊ(cFormula vFormula, string vTermID) => AddFormula(vFormula, vTermID);
+        public void ResetFormulas(string vTermID, List<cFormula> vList) { if (vTermID == null) Formulas.Clear(); else Formulas.Remove(vTermID); if (vList != null) Formulas[vTermID ?? ""] = vList; }
+        public bool __n9d088a6996e792cf3545a42f(string vTermID) => vTermID == null ? Formulas.Values.Any(l => l.Count > 0) : (ᜌ(vTermID, false)?.Count ?? 0) > 0;
+        public bool IsFormula() => __n9d088a6996e792cf3545a42f(null);
+        public Dictionary<string, cBudgetTerm> BudgetProceAll;
+        public cBudgetTerm GetBudgetTerm(string vTermID, bool bCreate)
+        {
+            string k = vTermID ?? "";
+            if (BudgetProceAll == null) { if (!bCreate) return null; BudgetProceAll = new Dictionary<string, cBudgetTerm>(); }
+            if (!BudgetProceAll.TryGetValue(k, out cBudgetTerm t) && bCreate) BudgetProceAll[k] = t = new cBudgetTerm { TermID = k };
+            return t;
+        }
+        public cBudgetTerm GetBudget(string vTermID, bool bCreate) => GetBudgetTerm(vTermID, bCreate);
+        public cBudgetTerm ᜋ(string vTermID, bool bCreate) => GetBudgetTerm(vTermID, bCreate);
+        public void AddBudgetTerm(string vTermID, cBudgetTerm vTerm) { if (vTerm == null) return; GetBudgetTerm(vTermID, true); BudgetProceAll[vTermID ?? ""] = vTerm; }
+        public bool BudgetProceAllAmount(bool b) => BudgetProceAll != null && BudgetProceAll.Count > 1;
     }
 }

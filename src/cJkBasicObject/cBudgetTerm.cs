@@ -1,6 +1,87 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using System.Xml;
+
 namespace cJkBasicObject
 {
+    /// <summary>The amounts and fee values of a node in one stage; its fee values are kept as text in ResultFare.</summary>
     public class cBudgetTerm
     {
+        public string TermID = "";
+        public double Amount = 0;
+        public double Price = 0;
+        public double TotalFare = 0;
+        public double ApplyNum = 0;
+        public double ApplyFare = 0;
+        public double F_901_计算 = 0;
+        public double GCReal = 0;
+        public Dictionary<string, cFareValue> fValues = null;
+
+        public double SumFare { get { return TotalFare; } set { TotalFare = value; } }
+        public double __n6235e2d6b703075f237d6e78() => Amount;
+        public double __ndaa8f60f065c43639695d66b() => Price;
+        public double ᜇ() => TotalFare;
+        public double ᜂ() => ApplyNum;
+        public double ᜉ() => ApplyFare;
+        public void SetFinalValue(double value) { F_901_计算 = value; }
+        public void SetGCReal(double value) { GCReal = value; }
+        public Dictionary<string, cFareValue> GetBudgetFareAfterSave() => fValues;
+
+        /// <summary>The fee values as ResultFare text: &lt;R&gt;&lt;F C="code" L="sort" V="value"/&gt;...&lt;/R&gt;.</summary>
+        public string ᜅ()
+        {
+            if (fValues == null || fValues.Count == 0)
+            {
+                return "";
+            }
+            StringBuilder sb = new StringBuilder("<R>");
+            foreach (cFareValue fv in fValues.Values)
+            {
+                if (fv == null || fv.IsDele || string.IsNullOrEmpty(fv.FareID))
+                {
+                    continue;
+                }
+                sb.Append("<F C=\"" + SecurityElementEscape(fv.FareID) + "\" L=\"" + SecurityElementEscape(fv.gLable) + "\" V=\"" + fv.FareValue.ToString("R", CultureInfo.InvariantCulture) + "\"/>");
+            }
+            return sb.Append("</R>").ToString();
+        }
+
+        /// <summary>Reads ResultFare text written by ᜅ() into fValues, keyed code + "_" + sort.</summary>
+        public bool ReadXMLString(string sText, bool bClear)
+        {
+            if (bClear || fValues == null)
+            {
+                fValues = new Dictionary<string, cFareValue>();
+            }
+            if (string.IsNullOrEmpty(sText) || !sText.StartsWith("<"))
+            {
+                return false;
+            }
+            try
+            {
+                XmlDocument doc = new XmlDocument();
+                doc.LoadXml(sText);
+                foreach (XmlNode xNode in doc.DocumentElement.ChildNodes)
+                {
+                    if (xNode.Attributes == null || xNode.Attributes["C"] == null)
+                    {
+                        continue;
+                    }
+                    cFareValue fv = new cFareValue();
+                    fv.FareID = xNode.Attributes["C"].Value;
+                    fv.gLable = xNode.Attributes["L"] != null ? xNode.Attributes["L"].Value : "";
+                    double.TryParse(xNode.Attributes["V"] != null ? xNode.Attributes["V"].Value : "0", NumberStyles.Float, CultureInfo.InvariantCulture, out fv.FareValue);
+                    fValues[fv.FareID + "_" + fv.gLable] = fv;
+                }
+                return true;
+            }
+            catch (XmlException)
+            {
+                return false;
+            }
+        }
+
+        private static string SecurityElementEscape(string s) => System.Security.SecurityElement.Escape(s ?? "");
     }
 }

@@ -1,6 +1,38 @@
+using System;
+
 namespace cJkBasicObject
 {
+    /// <summary>
+    /// 清单特征（标识符）：特征名、标识文本、同义词与排除词、状态
+    /// </summary>
+    [Serializable]
     public class cEarmark
     {
+        public int ID = 0;
+        public string EarmarkID = "";
+        /// <summary>特征名（BeWrite、WorkMark、RuleMark 文本）</summary>
+        public string eMark = "";
+        /// <summary>标识文本，用于与名称匹配</summary>
+        public string sEarMark = "";
+        public string Description = "";
+        public string Exclusion = "";
+        public string Unit = "";
+        public string optionaValue = "";
+        public bool Delete = false;
+        public bool IsChoose = false;
+        public int eStatus = 0;
+        public int eOldeStatus = 0;
+        public int eObjNumber = 0;
+
+        public string Code { get { return EarmarkID; } set { EarmarkID = value; } }
+        public string ᜌ() { return EarmarkID; }
+        public void ᜄ(string value) { EarmarkID = value; }
+        public string MarkName { get { return eMark; } set { eMark = value; } }
+        public string eNewMark { get { return eMark; } set { eMark = value; } }
+        public string ᜍ() { return eMark; }
+        public void ᜃ(string value) { eMark = value; }
+        public bool ᜆ() { return Delete; }
+        public string Name { get { return sEarMark; } set { sEarMark = value; } }
+        public string Spec { get { return Description; } set { Description = value; } }
     }
 }

@@ -1,6 +1,61 @@
+using System.Collections.Generic;
+
 namespace cJkBasicObject
 {
+    /// <summary>A fee programme of a fee item (FarePro): the expression and modulus that apply when its condition holds.</summary>
     public class cFarePro
     {
+        private static readonly string[] Symbols = { "<>", ">=", "<=", "=", ">", "<", ":" };
+        public string gProName = "";
+        public string gItemCName = "";
+        public string gExpres = "";
+        public double gModulus = 100;
+        public string Rules = "";
+        public string gMeasurements = "";
+        public string gCondition = "";
+        public string PinYin = "";
+        public string MBound = "";
+        public int OrderLevel = 0;
+        public bool gIsErronous = false;
+        public string ProModulCode = "";
+        public string ProModul = "";
+        public int ProClass = 0;
+        public List<cProCondition> Conditions = null;
+        public List<FormatExpre> FVals = null;
+
+        /// <summary>The level of the module code: its length in code widths.</summary>
+        public int ToProClass(int codeWidth) => codeWidth > 0 && ProModulCode != null ? (ProModulCode.Length + codeWidth - 1) / codeWidth : 0;
+
+        /// <summary>Splits gCondition ("yg=3,4;jzmj>=100") into conditions.</summary>
+        public void CreateCondition()
+        {
+            Conditions = new List<cProCondition>();
+            foreach (string sPart in (gCondition ?? "").Split(';', '&'))
+            {
+                foreach (string sym in Symbols)
+                {
+                    int i = sPart.IndexOf(sym);
+                    if (i > 0)
+                    {
+                        Conditions.Add(new cProCondition { uDictionary = sPart.Substring(0, i).Trim(), uSymbol = sym, uValue = sPart.Substring(i + sym.Length).Trim() });
+                        break;
+                    }
+                }
+            }
+        }
+
+        public string ᜍ() => gProName;
+        public string ᜑ() => gItemCName;
+        public string ᜋ() => gExpres;
+        public void ᜁ(string value) { gExpres = value; }
+        public string ᜐ() => Rules;
+        public string ᜈ() => gCondition;
+        public string ᜌ() => MBound;
+        public double __n01485efd6a05ab365aec7ee8() => gModulus;
+        public string ᜏ() => gMeasurements;
+        public string ᜅ() => PinYin;
+        public string ᜆ() => ProModul;
+        public bool ᜃ() => !string.IsNullOrEmpty(gExpres) && (FVals == null || FVals.Count == 0);
+        public void ᜀ(List<FormatExpre> value) { FVals = value; }
     }
 }

@@ -1,6 +1,17 @@
+using System.Collections.Generic;
+
 namespace cJkBasicObject
 {
+    /// <summary>The fee setup of a node: its fee text and the expressions it gives each fee item.</summary>
     public class cFareSet
     {
+        public string fPartID = "";
+        public string fSortID = "";
+        public string m_Fare = "";
+        public Dictionary<string, cFareExpre> Expres = null;
+
+        public string ᜁ() => m_Fare;
+        public Dictionary<string, cFareExpre> ᜂ() => Expres;
+        public void ᜀ(Dictionary<string, cFareExpre> value) { Expres = value; }
     }
 }

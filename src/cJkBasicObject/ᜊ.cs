@@ -1,13 +1,9 @@
 namespace cJkBasicObject
 {
+    /// <summary>Task type: ordinary quota items below 无取费, and the kinds that fee ranges SP, QZ and BG select.</summary>
     public enum ᜊ
     {
-        Const_0,
-        Const_1,
-        Const_2,
-        FaDb,
-        RaDb,
-        无取费,
+        无取费 = 1,
         工程量,
         施工技术项目,
         统一项目,

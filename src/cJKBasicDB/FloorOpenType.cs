@@ -1,7 +1,0 @@
-namespace cJKBasicDB
-{
-    public enum FloorOpenType
-    {
-        CalFactor,
-    }
-}

@@ -1,6 +1,0 @@
-namespace cJKBasicPart
-{
-    public class cValidProjectInfo
-    {
-    }
-}

@@ -1,9 +1,0 @@
-namespace cJKBasicTableMould
-{
-    public enum cJKTableSSort
-    {
-        Null,
-        FeeFlag,
-        FlowStep,
-    }
-}

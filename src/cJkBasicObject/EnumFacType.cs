@@ -1,0 +1,8 @@
+namespace cJkBasicObject
+{
+    /// <summary>How a node's fees are calculated.</summary>
+    public enum EnumFacType
+    {
+        facMarketValue,
+    }
+}

@@ -1,8 +1,0 @@
-namespace cJkBasicObject
-{
-    public enum cDataType
-    {
-        cDataMine,
-        cLock,
-    }
-}

@@ -1,7 +1,0 @@
-namespace cJkBasicObject
-{
-    public enum cEnumContain
-    {
-        eAllTable,
-    }
-}

@@ -1,0 +1,77 @@
+using System;
+using System.IO;
+using cJKBasicKey;
+using cJkBasicObject;
+
+namespace evroLio
+{
+    /// <summary>The unit project's members that need the project, its libraries or its calculators.</summary>
+    public partial class cValidFloor : cBasicFloor
+    {
+        private int mHisMode, mFareKindType;
+        public int gCalculeteWay;
+        public string m_FareHost = "", mClaimDeal = "";
+        public bool m_SilentOpen;
+
+        // Backing fields of PathBillDB, CurrentDB and PathResourceDB.
+        private cDataTable billopendb { get { return cDataTable_0; } set { cDataTable_0 = value; } }
+        private cDataTable gdataopendb { get { return cDataTable_1; } set { cDataTable_1 = value; } }
+        private cDataTable rced { get { return cDataTable_2; } set { cDataTable_2 = value; } }
+
+        // The division being worked on.
+        public cDept CurrentDept { get { return WorkDept; } set { WorkDept = value; } }
+        public cDept ᜟ() { return WorkDept; }
+
+        // The program state the floor is opened under.
+        // The open stage's type; 120 and up is a bill-of-quantities stage.
+        public int p_EditUse { get { return OpenProces == null ? 0 : OpenProces.Type; } }
+        public int iState { get { return NowProject == null ? 0 : (int)NowProject.gProgramState; } }
+
+        // Step between fee items' calculation IDs at the top level; each deeper level divides it by 100.
+        private const int _UnitLevl = 1000000;
+        public string DefaultRootName { get { return string.IsNullOrEmpty(gName) ? "单位工程" : gName; } }
+        // The folder of the quota library, where its resource library is looked for.
+        private string fResTableDir { get { return CurrentDB == null || string.IsNullOrEmpty(CurrentDB.VeryPath) ? "\0" : Path.GetFileName(Path.GetDirectoryName(CurrentDB.VeryPath)); } }
+        // A division with no child divisions has no subtotals to check.
+        private bool CheckDeptSubRtion(cDept nDept) { return nDept.Subs == null || nDept.Subs.Count == 0; }
+
+        public string IndFile { get { return NowProject == null ? "" : NowProject.IndFile; } }
+        public cValidFloor Dirction { get { return this; } }
+        public cValidFloor GetElementControl() { return this; }
+        public double GetTotalArea() { return GetFloorArea(); }
+        public double Projectarea() { return GetFloorArea(); }
+        public double m_Supping { get { return GetFloorArea(); } }
+        public cFareTab UpBill { get { return FareTab; } }
+        public cDataTable ᜦ() { return PathBillDB; }
+        public bool Calculated() { return m_CalculateState; }
+        public string Category() { return GetPjInfoValue("gclb", false); }
+        public string ᜪ() { return mInfoPriceName; }
+        public string GetSortCode() { return gPCode; }
+        public bool IsSilentOpen() { return m_SilentOpen; }
+        public int GetTComplyHisMode() { return mHisMode; }
+        public int GetFareKindType() { return mFareKindType; }
+        public string GetClaimDeal() { return mClaimDeal; }
+        private string Del_P() { return ""; }
+
+        // A division belongs to the worker when it carries no worker or this one.
+        public bool IsNewWorker(cDept nDept, string sWorker, bool bAdd)
+        {
+            return nDept != null && (string.IsNullOrEmpty(nDept.gWorkDuty) || nDept.gWorkDuty == sWorker);
+        }
+
+        // True when the item already holds a live formula of its own for sPartID.
+        private bool GetFareExpressIncode(cFareTab nFTab, cFareItem mItem, string sPartID)
+        {
+            if (mItem == null || mItem.__nb90eea43b1018d208bd0d121() == null) return false;
+            foreach (cFareExpre e in mItem.__nb90eea43b1018d208bd0d121().Values)
+            {
+                if (!e.ᜈ() && string.Compare(e.ᜊ(), sPartID, true) == 0) return true;
+            }
+            return false;
+        }
+
+        private static bool BillPredicate(cDept d) { return d != null && d.WillSave > 0; }
+        private static bool TaskPredicate(cTask t) { return t != null; }
+        private static bool ResourcePredicate(cResource r) { return r != null; }
+    }
+}
