@@ -22,7 +22,6 @@ namespace evroLio
         public cDept CurrentDept { get { return WorkDept; } set { WorkDept = value; } }
         public cDept ᜟ() { return WorkDept; }
 
-        // The program state the floor is opened under.
         // The open stage's type; 120 and up is a bill-of-quantities stage.
         public int p_EditUse { get { return OpenProces == null ? 0 : OpenProces.Type; } }
         public int iState { get { return NowProject == null ? 0 : (int)NowProject.gProgramState; } }

@@ -548,7 +548,7 @@ namespace evroLio
 
                         if (string.Compare(ConnType, "MDB", true) == 0)
                         {
-                            //连接平台数据库
+                            // The PJInfo row is in the floor's own file.
                             cDBBase nDB = new cDBBase();
                             nDB.ConnType = this.ConnType;
                             nDB.SetConnstring(this.FilePath);

@@ -3,7 +3,7 @@ namespace cJKBasicKey
     /// <summary>The program's state enums: the work state of the session and its network environment.</summary>
     public class seldaNiaClassAlly
     {
-        /// <summary>Work state (CostProject.gProgramState); the other names the code uses are aliases.</summary>
+        /// <summary>Work state (CostProject.gProgramState, 29 audit, 90 process); a stage's type is read through it too.</summary>
         public enum EngineWorkState
         {
             Project = 0,
@@ -16,8 +16,6 @@ namespace cJKBasicKey
             Gantt = 90,
             PrepareChecked = 91,
             Taskovered = 92,
-            ConstPriceProject = Judge,
-            MarketPriceControl = Gantt,
         }
 
         public enum UserWorkEnvironment

@@ -18,7 +18,6 @@ namespace cJKBasicTableMould
         EquipQuery = Rate,
         ItemTask = Fare,
         TaskTable = Fare,
-        FuncAdjustT = Resource,
         MaterialTable = Resource,
     }
 }

@@ -59,7 +59,7 @@ namespace cJkBasicObject
         public int UserConfigte(FloorVariable v) { return GetUnitType(70 + (int)v); }
 
         // Other names of the connection type.
-        public string DBType { get { return ConnType; } set { ConnType = value; } }
+        public string DBType { get { return ConnType; } }
         public string CalculateType { get { return ConnType; } }
         public string GetDBConnType() { return ConnType; }
         public void SetDBConnType(string s) { ConnType = s; }
@@ -70,7 +70,7 @@ namespace cJkBasicObject
         public int GetDataBaseType() { return string.Compare(ConnType, "WEB", true) == 0 ? (int)EnmDataBaseType.Project : (int)EnmDataBaseType.File; }
 
         // Other names of the file path.
-        public string gPath { get { return FilePath; } set { FilePath = value; } }
+        public string gPath { get { return FilePath; } }
         public string DBSourCeFile { get { return FilePath; } set { FilePath = value; } }
         public string GetFilePath() { return FilePath; }
         public string __ndd235c913ad50da834ff0bb6() { return FilePath; }
@@ -80,7 +80,7 @@ namespace cJkBasicObject
         public void cGetBudgetFile(string s) { FilePath = s; }
 
         // Other names of the IDs.
-        public int gProjectID { get { return ProjID; } set { ProjID = value; } }
+        public int gProjectID { get { return ProjID; } }
         public int WebID { get { return ProjID; } }
         public int ᜉ() { return ProjID; }
         public int GetWebFolder() { return ProjID; }
@@ -169,7 +169,7 @@ namespace cJkBasicObject
         public void ᜀ(int i) { OpenMode = i; }
 
         // Read-only flag, current stage and current division.
-        public bool IsReadOnly { get { return g_OnlyRead; } set { g_OnlyRead = value; } }
+        public bool IsReadOnly { get { return g_OnlyRead; } }
         public bool ᜋ() { return g_OnlyRead; }
         public string ᜬ() { return CurrentPartID; }
         public void __n6235e2d6b703075f237d6e78(string s) { CurrentPartID = s; }
@@ -205,7 +205,7 @@ namespace cJkBasicObject
 
         // Other names of the fee table.
         public cFareTab FareItems { get { return FareTab; } }
-        public cFareTab fareTab { get { return FareTab; } set { FareTab = value; } }
+        public cFareTab fareTab { get { return FareTab; } }
         public cFareTab BasicFare { get { return FareTab; } }
         public cFareTab pTemplet { get { return FareTab; } }
         public cFareTab gFareTab { get { return FareTab; } }

@@ -44,8 +44,6 @@ namespace cJkBasicObject
         public Dictionary<string, cFareItem> Childs = null;
         private List<FormatExpre> m_FVals = null;
         private string m_Sort = "";
-        private string m_JVal = null;
-        private double? m_JXS = null;
         private string m_LinkCode = null;
         private string m_Mark = "";
         private bool m_Found = false;
@@ -126,29 +124,29 @@ namespace cJkBasicObject
         public bool __n6235e2d6b703075f237d6e78() => p_Disable;
         public bool IsDelete() => p_Disable;
 
-        // the table formula, and the expression and modulus assigned for a node
+        // expression and modulus (a node item built by GetPjoFareExpress carries those of its node)
         public string ᜍ() => gFomul;
         public string __n72e339a6c48df2d7f70e5ceb() => gFomul;
         public string OutputValue => gFomul;
-        public void SetExpressions(string value) { gFomul = value; m_JVal = null; m_FVals = null; }
+        public string GetAssignedJVal() => gFomul;
+        public string GetCheckExpre() => gFomul;
+        public string Express => gFomul;
+        public string m_EntryExpression => gFomul;
+        public void __n01485efd6a05ab365aec7ee8(string value) { gFomul = value; m_FVals = null; }
+        public void SetExpressions(string value) { __n01485efd6a05ab365aec7ee8(value); }
         public double ᜮ() => gModulus;
         public double FareRate => gModulus;
-        public string GetAssignedJVal() => m_JVal ?? gFomul;
-        public string GetCheckExpre() => GetAssignedJVal();
-        public string Express => GetAssignedJVal();
-        public string m_EntryExpression => GetAssignedJVal();
-        public void __n01485efd6a05ab365aec7ee8(string value) { m_JVal = value; m_FVals = null; }
-        public double GetJvalXS() => m_JXS ?? gModulus;
-        public double m_Modulus => GetJvalXS();
-        public double Coefficient => GetJvalXS();
-        public double GetRate() => GetJvalXS();
-        public void ᜀ(double value) { m_JXS = value; }
-        public void ᜂ(double value) { m_JXS = value; }
+        public double GetJvalXS() => gModulus;
+        public double m_Modulus => gModulus;
+        public double Coefficient => gModulus;
+        public double GetRate() => gModulus;
+        public void ᜀ(double value) { gModulus = value; }
+        public void ᜂ(double value) { gModulus = value; }
         public List<FormatExpre> GetFVals() => m_FVals;
         public List<FormatExpre> __n9ba8e90e2376b82eff7294a5() => m_FVals;
         public void SetFVals(List<FormatExpre> value) { m_FVals = value; }
         public void ᜀ(List<FormatExpre> value) { m_FVals = value; }
-        public bool NeedFormat() => !string.IsNullOrEmpty(GetAssignedJVal()) && (m_FVals == null || m_FVals.Count == 0);
+        public bool NeedFormat() => !string.IsNullOrEmpty(gFomul) && (m_FVals == null || m_FVals.Count == 0);
         public bool ᜉ() => NeedFormat();
 
         // programmes, node expressions and child items
@@ -213,8 +211,8 @@ namespace cJkBasicObject
         /// <summary>Counts a child node's expression when it differs from this one and from those counted.</summary>
         public void ᜃ(cFareItem son)
         {
-            string sKey = son.GetAssignedJVal() + "|" + son.GetJvalXS().ToString(CultureInfo.InvariantCulture);
-            if (sKey == GetAssignedJVal() + "|" + GetJvalXS().ToString(CultureInfo.InvariantCulture))
+            string sKey = son.gFomul + "|" + son.gModulus.ToString(CultureInfo.InvariantCulture);
+            if (sKey == gFomul + "|" + gModulus.ToString(CultureInfo.InvariantCulture))
             {
                 return;
             }
