@@ -1,0 +1,72 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace evroLio.Tests
+{
+    /// <summary>Shared test plumbing: scratch folders, database files made from data/ scripts, message boxes answered.</summary>
+    public static class TestSupport
+    {
+        /// <summary>The repository's data/ folder.</summary>
+        public static string DataDir
+        {
+            get
+            {
+                string d = AppDomain.CurrentDomain.BaseDirectory;
+                while (d != null && !Directory.Exists(Path.Combine(d, "data")))
+                {
+                    d = Path.GetDirectoryName(d.TrimEnd('/'));
+                }
+                return Path.Combine(d ?? "", "data");
+            }
+        }
+
+        /// <summary>A new empty folder for one test.</summary>
+        public static string NewDir()
+        {
+            string d = Path.Combine(Path.GetTempPath(), "evroLio-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(d);
+            return d;
+        }
+
+        /// <summary>Makes a database file from an SQL script with sqlite3, as the start command does.</summary>
+        public static string MakeDb(string script, string file)
+        {
+            var p = Process.Start(new ProcessStartInfo("sqlite3", "\"" + file + "\" \".read '" + script + "'\"") { UseShellExecute = false });
+            p.WaitForExit();
+            if (p.ExitCode != 0) throw new InvalidOperationException("sqlite3 failed on " + script);
+            return file;
+        }
+
+        /// <summary>The button that the next message boxes are answered with.</summary>
+        public static DialogResult Answer = DialogResult.Cancel;
+
+        /// <summary>Caption and text of each message box answered so far.</summary>
+        public static System.Collections.Generic.List<string> Messages = new System.Collections.Generic.List<string>();
+
+        [ThreadStatic] private static bool hooked;
+
+        /// <summary>Closes each modal form (message box) that opens on this thread, with <see cref="Answer"/>.</summary>
+        public static void AnswerMessageBoxes(DialogResult answer = DialogResult.Cancel)
+        {
+            Answer = answer;
+            if (hooked) return;
+            hooked = true;
+            Application.Idle += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+                {
+                    if (!f.Modal) continue;
+                    // Mono's message box keeps its text in a private field, not in a control.
+                    var texts = f.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                        .Where(x => x.FieldType == typeof(string)).Select(x => (string)x.GetValue(f));
+                    Messages.Add(f.Text + " " + string.Join(" ", texts));
+                    f.DialogResult = Answer;
+                    f.Close();
+                }
+            };
+        }
+    }
+}
