@@ -56,7 +56,7 @@ namespace evroLio
         {
             string[] mould = { I + "PCode,ParentID,POrder,GroupID,DBType", T + "PName,mFareTemplate,FlowInfo,pSymbol", B + "IsDir,IsGroup", M + "XmlMark,Remark,BeltData" };
             return BuildFile(sFileName, "mPrintTemplate", "PCode", mould) && BuildFile(sFileName, "Analytemplate", "PCode", mould)
-                && BuildFile(sFileName, "mFareTemplate", "PntID", I + "PntID,Parent,FareType", T + "PCode,PName", B + "IsDir", M + "xmlmark");
+                && BuildFile(sFileName, "mFareTemplate", "PntID", I + "PntID,Parent", "INTEGER DEFAULT 0:FareType", T + "PCode,PName", B + "IsDir", M + "xmlmark");
         }
 
         /// <summary>The register of recent files (JkRegister.hist).</summary>
@@ -71,16 +71,17 @@ namespace evroLio
             return BuildFile(sFileName, "backups", "", AutoID + "ID", T + "WriteDate,Ver", D + "FColligate", I + "xNumber", "LONGBINARY:vData");
         }
 
+        // The primary key stays whatever NoIndex says: the saves' command builders need it to update a row.
         private static string Key(bool NoIndex, string sKey)
         {
-            return NoIndex ? "" : sKey;
+            return sKey;
         }
 
         //工程信息
         private bool method_0(bool NoIndex)
         {
-            return Build("PJInfo", Key(NoIndex, "ProjId"), I + "ProjId,PStype,PntType,EnType,BulidVer,gRaState,dState,NowCourse",
-                T + "PName,Paragraph,Ver,PCode,AreaCode,OpenNode,InfoPriceName,Relation,WorkDuty,PastWord,LockID", M + "RationPath,PjInfo,FareInfo,PRemark",
+            return Build("PJInfo", Key(NoIndex, "ProjId"), I + "ProjId,PStype,BulidVer,dState,NowCourse",
+                T + "PName,Paragraph,Ver,PCode,AreaCode,OpenNode,InfoPriceName,Relation,WorkDuty,PastWord,LockID,PntType,EnType,gRaState", M + "RationPath,PjInfo,FareInfo,PRemark",
                 D + "PjArea,HJF,HJD,HJZ,HJB,PerAdvance,PerBail,PerManpower,PerMaterial,PerMachine,PriceWeight");
         }
 
@@ -118,7 +119,7 @@ namespace evroLio
         //评分表
         private bool method_4(bool NoIndex)
         {
-            return Build("PfDictionary", Key(NoIndex, "ID"), T + "ID,QFareID,PfCode,PfName,PjV,Proviso,PfDefault", I + "FareStype", B + "bDel");
+            return Build("PfDictionary", Key(NoIndex, "ID"), T + "ID,QFareID,PfCode,PfName,PjV,Proviso,PfDefault,FareStype", B + "bDel");
         }
 
         //进度阶段
@@ -134,8 +135,8 @@ namespace evroLio
         //费用表
         private bool method_6(bool NoIndex)
         {
-            return Build("Data_FareRecord", Key(NoIndex, "QItemID"), T + "QItemID,QFareID,sCode,QName,FCode,SOrder,dDefault,FareMark,Psymbols,ProgramerName",
-                I + "QType,fLevel,itemType,FareStype", D + "Modulus", M + "Expressions,PntRule", B + "bDel,IsStat,IsTol,TolBill,TolProj,IsPnt");
+            return Build("Data_FareRecord", Key(NoIndex, "QItemID"), T + "QItemID,QFareID,sCode,QName,FCode,SOrder,dDefault,FareMark,Psymbols,ProgramerName,FareStype",
+                I + "QType,fLevel,itemType", D + "Modulus", M + "Expressions,PntRule", B + "bDel,IsStat,IsTol,TolBill,TolProj,IsPnt");
         }
 
         //节点费用公式
@@ -190,10 +191,11 @@ namespace evroLio
         }
 
         //费用文件的费用项目
+        // The original layout that SaveFareTempletMDB writes: no QType, so ReadMDBFareTab reads every row as an item.
         private bool method_16()
         {
-            return Build("FareInfo", "", T + "FCode,sCode,FName,ProgramerName,CalcRule,Psymbols,QItemID,QFareID", I + "QType,itemType,pStype",
-                D + "Modulus", M + "Expressions,Remark", B + "IsTol,TolBill,TolProj,IsShow,IsStat");
+            return Build("FareInfo", "", T + "FCode,sCode,FName,ProgramerName,CalcRule,Psymbols", I + "itemType,pStype",
+                D + "Modulus", M + "Expressions,Remark", B + "IsTol,TolBill,TolProj,IsShow");
         }
 
         // The TPS exchange tables (SaveTPS) and their indexes.

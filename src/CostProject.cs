@@ -1621,7 +1621,7 @@ namespace evroLio
                         string sResult;
 
                         //读取服务器API路径和数据库连接字符参数
-                        string fRegesterFile = SysDBPath + "\\server.txt";
+                        string fRegesterFile = string.IsNullOrEmpty(SysDBPath) ? "" : SysDBPath + "\\server.txt";
                         sResult = GetNetServerSave(sysworkpath, fRegesterFile);
                         if (!string.IsNullOrEmpty(sResult))
                         {
@@ -2800,7 +2800,7 @@ namespace evroLio
                     return aColl.iNumber;
                 }
 
-                CTools.MoveHeadNumber(sUnit);
+                sUnit = CTools.MoveHeadNumber(sUnit);
                 aColl = mDigitalColls.Find(nColl => nColl != null && string.Compare(nColl.tUnit, sUnit, true) == 0);
                 if (aColl != null)
                 {

@@ -124,7 +124,7 @@ namespace evroLio
                         //汇总费用……
                         if (mFiling.AnalyTab != null)
                         {
-                            if (NowFloor.GetFloorDataTab() != null)
+                            if (ch.GetFloorDataTab() != null)
                             {
                                 if (mFiling.AnalyTab.getAllFare() != null)
                                 {
@@ -133,7 +133,7 @@ namespace evroLio
                                         // Each fee code is evaluated for this floor and added to
                                         // the running value, so every fee item ends up as the sum
                                         // over all floors.
-                                        resultFee = ch.GetAnanlyVarResulut(f.GetFareCode(), nowDept, NowFloor.GetFloorDataTab());
+                                        resultFee = ch.GetAnanlyVarResulut(f.GetFareCode(), nowDept, ch.GetFloorDataTab());
                                         f.SetFareValue(f.GetFareValue() + resultFee);
                                     }
                                 }

@@ -354,7 +354,7 @@ namespace evroLio
                     MessageBox.Show("没有检查到有效的软件授权许可！", "提示", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     return null;
                 }
-                string st = this.GetSqltext(sTabName, "", "");
+                string st = this.GetSqltext(sTabName, "", "t_cost_");
                 if (string.IsNullOrEmpty(st)) return null;
                 string mString = "";
                 DataSet m_d = this.NowProject.g_Webs.GetSQLDataSet1(st, false, ref mString);
@@ -577,10 +577,11 @@ namespace evroLio
                 {
                     if (!string.IsNullOrEmpty(sWebTable))
                     {
+                        int iOrder = s_SQL.ToString().IndexOf(" order by");
                         if (s_SQL.ToString().IndexOf("where") > 0)
-                            s_SQL.Append(" and " + sWebTable + ".ProjID = " + this.NowFloor.ProjID);
+                            s_SQL.Insert(iOrder > 0 ? iOrder : s_SQL.Length, " and " + sWebTable + ".ProjID = " + this.NowFloor.ProjID);
                         else
-                            s_SQL.Append(" where " + sWebTable + ".ProjID = " + this.NowFloor.ProjID);
+                            s_SQL.Insert(iOrder > 0 ? iOrder : s_SQL.Length, " where " + sWebTable + ".ProjID = " + this.NowFloor.ProjID);
                     }
                 }
                 #endregion

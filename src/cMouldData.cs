@@ -23,7 +23,8 @@ namespace evroLio
         /// <summary>
         /// Opens the shared remote SQL Server connection lazily and reuses it on later calls. It
         /// only assigns a connection string when none is set, and only opens the connection when it
-        /// is not already open. Returns true or rethrows.
+        /// is not already open. Returns true or rethrows. The server's address is the setting
+        /// 模板服务器/Address of CostSetup.XML.
         /// </summary>
         private bool OpenTempConnection()
         {
@@ -36,7 +37,7 @@ namespace evroLio
                 }
                 if (this.TemSqlConn.ConnectionString.Length == 0)
                 {
-                    this.TemSqlConn.ConnectionString = "server=203.0.113.10,11987;database=ExampleDb;uid=sa;pwd=<password>";
+                    this.TemSqlConn.ConnectionString = "server=" + base.NowProject.mSetup.GetAppointText(null, "模板服务器", "Address") + ";database=ExampleDb;uid=sa;pwd=<password>";
                 }
                 if (this.TemSqlConn.State != ConnectionState.Open)
                 {

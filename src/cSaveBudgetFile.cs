@@ -293,7 +293,7 @@ namespace evroLio
                 }
                 else
                 {
-                    mStrT += ",CommonID,ProjID";
+                    mStrT += ",ID,CommonID,ProjID";
                     mStr = "select " + mStrT + " from T_ZJ_GCXMPERIOD where ProjID =" + NowFloor.ᜉ();
                 }
 

@@ -42,7 +42,8 @@ namespace evroLio
         public double m_Supping { get { return GetFloorArea(); } }
         public cFareTab UpBill { get { return FareTab; } }
         public cDataTable ᜦ() { return PathBillDB; }
-        public bool Calculated() { return m_CalculateState; }
+        // Fees are not recalculated in simple mode (as AllowCalculateFare).
+        public bool Calculated() { return bSimpleCalculate; }
         public string Category() { return GetPjInfoValue("gclb", false); }
         public string ᜪ() { return mInfoPriceName; }
         public string GetSortCode() { return gPCode; }

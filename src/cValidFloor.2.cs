@@ -1124,9 +1124,9 @@ namespace evroLio
             if (nDept == null)
                 nDept = GetRootDept();
 
-            // Uses the department's own Version, unlike GetInpuType, which uses the floor's. For
-            // older departments, or when no department is found, g_CostVer is returned.
-            if ((nDept != null) && (nDept.Version >= (int)EVer.Val900))
+            // As GetInpuType, by the floor's Version. For older floors, or when no department is
+            // found, g_CostVer is returned.
+            if ((nDept != null) && (Version >= (int)EVer.Val900))
             {
                 if (nDept == null)
                     nDept = GetRootDept();

@@ -755,11 +755,10 @@ namespace evroLio
                 return aReso.GetUnitPrice();
             }
             double dVol = aReso.ItValue();
-            // Labour and machine resources return the unit price without multiplying by
-            // consumption or dNum.
+            // Labour and machine resources skip the adjustment below and are scaled by dNum only.
             if (aReso.bondRbondQu().IsLaworMachine(true))
             {
-                return aReso.GetUnitPrice();
+                return aReso.GetUnitPrice() * dNum;
             }
             else
             {

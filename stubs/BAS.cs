@@ -1,11 +1,14 @@
 // Stands in for the maker's web-service client (cJKBasicDB.WPks.BAS and its SOAP header) for a server that
-// cannot be had: the SQL calls run on the local SQLite file that Url names; the sign-in, licence and key calls
-// always refuse, with the answers their callers handle; the other calls do their small part locally.
+// cannot be had: the SQL calls run on the local SQLite file that Url names (its tables: stubs/server.sql); the
+// sign-in, licence and key calls always refuse, with the answers their callers handle; the other calls do their
+// small part locally.
 using System;
 using System.Data;
 using System.Data.OleDb;
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace cJKBasicDB.WPks
 {
@@ -49,12 +52,16 @@ namespace cJKBasicDB.WPks
             return m_Db.GetExecuteObj(sSql);
         }
 
-        /// <summary>The rows changed, or -1 when the statement fails.</summary>
+        /// <summary>The rows changed, or -1 when a statement fails; a T-SQL batch (each statement on a new line) runs
+        /// statement by statement.</summary>
         public int DoNonQuery(string sSql, bool bOption)
         {
             try
             {
-                return Convert.ToInt32(m_Db.RunCommand(sSql, null, false, false));
+                int n = 0;
+                foreach (string s in Regex.Split(sSql, @"\n(?=(?:[^']*'[^']*')*[^']*$)(?=\s*(?:delete|update|insert)\b)", RegexOptions.IgnoreCase))
+                    n += Convert.ToInt32(m_Db.RunCommand(s, null, false, false));
+                return n;
             }
             catch
             {
@@ -141,9 +148,29 @@ namespace cJKBasicDB.WPks
             return "";
         }
 
+        /// <summary>For iHandle 3 (list), the files and folders under the folder sFolder/sLeafPath beside the server's
+        /// database as "&lt;Clouds&gt;" XML; "nofind" when there is no such folder or for another handle.</summary>
         public string HandleWebPath(string sFolder, string sLeafPath, string sFile, int iHandle)
         {
-            return "nofind";
+            try
+            {
+                string sDir = Path.Combine(Path.GetDirectoryName(OleDbConnection.FileName(Url)), sFolder ?? "", sLeafPath ?? "");
+                return iHandle == 3 && Directory.Exists(sDir) ? "<Clouds>" + ListFolder(sDir) + "</Clouds>" : "nofind";
+            }
+            catch
+            {
+                return "nofind";
+            }
+        }
+
+        private static string ListFolder(string sDir)
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (string d in Directory.GetDirectories(sDir))
+                sb.Append("<Folder Name=\"" + System.Security.SecurityElement.Escape(Path.GetFileName(d)) + "\">" + ListFolder(d) + "</Folder>");
+            foreach (string f in Directory.GetFiles(sDir))
+                sb.Append("<File Name=\"" + System.Security.SecurityElement.Escape(Path.GetFileName(f)) + "\"/>");
+            return sb.ToString();
         }
 
         public DateTime GetRenewProgramDate(string sKind, string sFileName)
@@ -176,9 +203,25 @@ namespace cJKBasicDB.WPks
             return "";
         }
 
+        /// <summary>Writes a user's organisation data (not its licence state) to T_SYS_USER, as a new row when its ID
+        /// is 0: the user's ID, or 0 when nothing was written.</summary>
         public int EditUserInfo(string sJson, int iType)
         {
-            return 0;
+            try
+            {
+                cJKBasicPart.cErpUser u = Newtonsoft.Json.JsonConvert.DeserializeObject<cJKBasicPart.cErpUser>(sJson);
+                object[] vs = { u.uName, u.uStatus, u.QuarterID, u.LeadID, u.Mobile, u.g_QQCode, u.WechatCode, u.sMail, u.Parent, u.CompanyID, u.Account, u.ID };
+                OleDbParameter[] ps = Array.ConvertAll(vs, v => new OleDbParameter("@v", v));
+                const string sCols = "UserName,Status,QuarterID,LeadID,Phone,QQCode,WechatCode,Mail,DeptID,CompanyID,Account";
+                if (u.ID > 0)
+                    return Convert.ToInt32(m_Db.RunCommand("update T_SYS_USER set " + sCols.Replace(",", " = ?,") + " = ? where ID = ?", ps, false, false)) > 0 ? u.ID : 0;
+                m_Db.RunCommand("insert into T_SYS_USER (" + sCols + ") values (?,?,?,?,?,?,?,?,?,?,?)", ps.Take(11).ToArray(), false, false);
+                return Convert.ToInt32(m_Db.GetExecuteObj("select max(ID) from T_SYS_USER"));
+            }
+            catch
+            {
+                return 0;
+            }
         }
 
         public bool WriteUserActivityInfo(int iType, int iUserID, string sMachID)

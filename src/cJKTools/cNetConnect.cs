@@ -1,11 +1,12 @@
 namespace cJKTools
 {
-    /// <summary>Internet connection checks; this machine has no network, so they answer as an offline machine does.</summary>
+    /// <summary>Connection checks of this machine, made without calling any address.</summary>
     public class cNetConnect
     {
+        /// <summary>Whether a network interface other than the loopback is up.</summary>
         public static bool IsConnected()
         {
-            return false;
+            return System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable();
         }
 
         /// <summary>The address seen from outside: "" offline.</summary>

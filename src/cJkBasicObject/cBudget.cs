@@ -76,7 +76,7 @@ namespace cJkBasicObject
         public string FactDeptCode { get; set; } = "";
         public int LinkLevel { get; set; }
         public string SuperiorLable { get; set; } = "";
-        public string ParentCode { get; set; } = "";
+        public string ParentCode { get => ParentID; set => ParentID = value; }
         public string CalcCode { get; set; } = "";
         public string ProcessIndex { get; set; } = "";
         public string p_ProcessID { get; set; } = "";
@@ -85,7 +85,8 @@ namespace cJkBasicObject
         public string ItUser() => ID;
         public string GetNumber() => ID;
         public string GetPjXMNumber() => ID;
-        public string GetLinkCode() => FactDeptCode;
+        // The node the fee table is worked for: its PartID (GetPjoFareExpress and GetNodeArea look it up).
+        public string GetLinkCode() => PartID;
         public string GetSortCode() => Specialty;
         public int GetRationType() => pStype;
         public string ORDERNO() => ID;
@@ -171,13 +172,14 @@ namespace cJkBasicObject
         public string ApplyID { get; set; } = "";
         public string ᝍ() => ApplyID;
         public double Ration { get; set; }
-        public double Variable { get; set; } = 1;
+        // The calculation's names for the amount, the unit price (xMount), the other fee (OtherFare) and the total.
+        public double Variable { get => Amount; set => Amount = value; }
         public int NumberPrec { get; set; } = 2;
         public int Precision { get; set; }
-        public double UnitFare { get; set; }
-        public double OtherFee { get; set; }
-        public double ExpProFare { get; set; }
-        // A percentage on a division; a quota item takes it as a plain factor.
+        public double UnitFare { get => xAmount; set => xAmount = value; }
+        public double OtherFee { get => Qt2Fare; set => Qt2Fare = value; }
+        public double ExpProFare { get => TotalFare; set => TotalFare = value; }
+        // A percentage on a division; a quota item takes it as a plain factor (cTask: 1).
         public virtual double CalculateRate { get; set; } = 100;
         public int BondType { get; set; }
         public int ProgramCode { get; set; }
@@ -242,9 +244,10 @@ namespace cJkBasicObject
         public void __n8e460346e8391531988bbcb9(int v) => FareState = v;
         public int CopyState { get; set; }
         public int HasSave { get; set; }
+        // Pending calculation (7 and up: from the resources), as AutoChange marks a floor just read.
         public int CerState { get; set; }
         public int CalState { get; set; }
-        public int NMoney9 { get; set; }
+        public int NMoney9 { get => CerState; set => CerState = value; }
         public int Attrib { get; set; }
         public int ParState { get; set; }
         public int ᝫ() => ParState;
@@ -258,7 +261,8 @@ namespace cJkBasicObject
         public int m_IsFare { get; set; }
         public int m_tFare { get; set; }
         public int gScheduleCalType { get; set; } = -1;
-        public string yName => Name;
+        // The stage (term) a node is priced under; AllowCalculateFare limits staged nodes to formula amounts.
+        public string yName => TermID;
         public string yTableID => FactDeptCode;
         public bool IsUnitDirectory => eType == EnumDeptType.dtnTable;
         public cBudget RelationBudget { get; set; }
@@ -276,7 +280,8 @@ namespace cJkBasicObject
         {
             switch (sRange ?? "")
             {
-                case "": return true;
+                case "":
+                case "All": return true;
                 case "CS": return pStype >= 60 && pStype < 90;
                 case "QT": return pStype >= 90;
                 case "ST": return pStype >= 50 && pStype < 60;
@@ -367,7 +372,7 @@ namespace cJkBasicObject
         {
             string k = vTermID ?? "";
             if (BudgetProceAll == null) { if (!bCreate) return null; BudgetProceAll = new Dictionary<string, cBudgetTerm>(); }
-            if (!BudgetProceAll.TryGetValue(k, out cBudgetTerm t) && bCreate) BudgetProceAll[k] = t = new cBudgetTerm { TermID = k };
+            if (!BudgetProceAll.TryGetValue(k, out cBudgetTerm t) && bCreate) BudgetProceAll[k] = t = new cBudgetTerm { TermID = k, Owner = k == "" ? this : null };
             return t;
         }
         public cBudgetTerm GetBudget(string vTermID, bool bCreate) => GetBudgetTerm(vTermID, bCreate);

@@ -14,7 +14,14 @@ namespace cJkBasicObject
         public double TotalFare = 0;
         public double ApplyNum = 0;
         public double ApplyFare = 0;
-        public double F_901_计算 = 0;
+        // The fee table's result: on a node's base term (Owner set) it is the node's own unit price, or a division's total.
+        public cBudget Owner;
+        double mFinal;
+        public double F_901_计算
+        {
+            get => Owner == null ? mFinal : Owner is cDept && Owner.pStype < 50 ? Owner.TotalFare : Owner.xAmount;
+            set { if (Owner == null) mFinal = value; else if (Owner is cDept && Owner.pStype < 50) Owner.TotalFare = value; else Owner.xAmount = value; }
+        }
         public double GCReal = 0;
         public Dictionary<string, cFareValue> fValues = null;
 

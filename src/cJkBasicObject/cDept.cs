@@ -25,13 +25,14 @@ namespace cJkBasicObject
             if (vDept == null) return;
             m_SubDeptCollection = m_SubDeptCollection ?? new List<cDept>();
             if (!m_SubDeptCollection.Contains(vDept)) m_SubDeptCollection.Add(vDept);
-            if (!bOnlyList) { vDept.m_ParentDept = this; vDept.ParentID = PartID; }
+            if (!bOnlyList) { vDept.m_ParentDept = this; vDept.ParentID = PartID; vDept.Level = Level + 1; }
         }
         public void AddChildDeptOrTask(cDept vDept, bool bOnlyList) => AddChildDept(vDept, bOnlyList);
         public void ᜋ(cDept vDept, bool bOnlyList) => AddChildDept(vDept, bOnlyList);
         public cDept Del_P(string sPartID) => m_SubDeptCollection?.Find(d => d != null && d.PartID == sPartID);
         public int GetChildCount(int i, bool bAll) => m_SubDeptCollection?.Count(d => d != null && (bAll || !d.IsDeleted)) ?? 0;
-        // The largest pStype of the child divisions (0 without any): 50 and above means the children are bill items.
+        // The largest pStype of the child divisions (0 without any): 50 and above means the children are bill items;
+        // the node's kind as CCombinationType, GetDeptKind, GetitExeUnit and GetDeptDepth ask for it.
         public int ᜋ(int i, bool bAll) => m_SubDeptCollection?.Where(d => d != null && (bAll || !d.IsDeleted)).Select(d => d.pStype).DefaultIfEmpty(0).Max() ?? 0;
         public int GetMaxChildLevel(int i, bool bAll) => ᜋ(i, bAll);
         public int GetJminfoValue(int i, bool bAll) => ᜋ(i, bAll);
@@ -72,7 +73,8 @@ namespace cJkBasicObject
         public bool IsTask() => GetTaskCount(null, false) > 0;
         public bool ExitTableorTask(bool b) => GetChildCount(0, false) > 0 || GetTaskCount(null, false) > 0;
         public void ByBooleanClearTask(bool b) { if (b) m_Tasks = null; }
-        public bool IsALLSub => CombinationType >= 100;
+        // A division made to list given quota items (__n844e...(true)) collects the resources of those items only.
+        public bool IsALLSub => ExpreLocked || CombinationType >= 100;
 
         // ---- tree links, depth, order ----
         public cDept ᝑ() => m_ParentDept;
@@ -91,7 +93,7 @@ namespace cJkBasicObject
         public void ᜠ(int v) => Level = v;
         public void __n844e20388dd97f9e974f1348(int v) => Level = v;
         public int DeptLevel { get => Level; set => Level = value; }
-        public int GetDeptDepth(object o) => Level;
+        public int GetDeptDepth(object o) => ᜋ(0, false);
         public int GetCrade() => Level;
         public string vOrder { get; set; } = "";
         public string ក() => vOrder;
@@ -121,9 +123,9 @@ namespace cJkBasicObject
         public int GetDeptType() => DeptType;
         public void SetDeptType(int v) => DeptType = v;
         public int CombinationType { get; set; }
-        public int CCombinationType(int i, bool b) => CombinationType;
-        public int GetDeptKind(int i, bool b) => CombinationType;
-        public int GetitExeUnit(int i, bool b) => CombinationType;
+        public int CCombinationType(int i, bool b) => ᜋ(i, b);
+        public int GetDeptKind(int i, bool b) => ᜋ(i, b);
+        public int GetitExeUnit(int i, bool b) => ᜋ(i, b);
         public int Parent { get; set; }
         public int FixNumber { get; set; }
         // The running number at the end of the PartID (for example 12 in "a12"), or the stored one.
@@ -135,7 +137,8 @@ namespace cJkBasicObject
         public bool IsRemark { get; set; }
         public bool BillChange { get; set; }
         public int DUSed { get; set; }
-        public int ItemID { get; set; }
+        // The item's number (the trailing number of its PartID, as read).
+        public int ItemID { get => FixNumber; set => FixNumber = value; }
         public bool p_IsPrice { get; set; }
         public void ᜐ(bool v) => IsChanged = v;
         public void __n8b3ded6986c981496ff2e029(double v) => ApplyPrice = v;
@@ -207,7 +210,7 @@ namespace cJkBasicObject
         public string bStatus => Specialty ?? "";
         public string ᝋ() => ApplyResult;
         public string NormativeRangeCode { get; set; } = "";
-        public string ParentLink { get => ParentCode; set => ParentCode = value; }
+        public string ParentLink { get; set; } = "";
         public string SourceID { get; set; } = "";
         public string ProfFareLableID { get; set; } = "";
         public string LinkTaskList { get; set; } = "";

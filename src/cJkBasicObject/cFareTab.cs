@@ -20,7 +20,8 @@ namespace cJkBasicObject
         public bool NoExpres = false;
         public bool KeepBase = false;
         public int ChangeState = 1;
-        public int Mode = 0;
+        // The fee areas (sorts "a", "c", ...) that the table's items use: 1 when one area, 2 for bill and project items.
+        public int Mode => gFareItems == null ? 0 : gFareItems.Values.Where(a => a != null && !a.p_Disable && !string.IsNullOrEmpty(a.Sort)).Select(a => a.Sort.ToLower()).Distinct().Count();
         public int gItemEntityFarMaxiD = 0;
         public int i_SerialID = 0;
         public double Factor = 0;

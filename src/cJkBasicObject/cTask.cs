@@ -82,8 +82,10 @@ namespace cJkBasicObject
             fResources.RemoveAll(r => r != null && !string.IsNullOrEmpty(r.ref_ID) && !seen.Add(r.mReParentReId + "|" + r.ref_ID));
         }
 
-        /// <summary>The quantity of a resource per unit of the item: its row's content times factor.</summary>
-        public double GetRtFactNum(cResource vRes) => vRes == null ? 0 : fResources?.Find(r => r != null && !r.IsDele && string.Compare(r.ref_ID, vRes.LObjectID, true) == 0)?.GetUnitPrice() ?? 0;
+        /// <summary>The multiplier of the item's quantity for a resource it uses (1; 0 when it has no row of it): the row's content is applied by GetRtFactAmount.</summary>
+        public double GetRtFactNum(cResource vRes) => vRes != null && fResources != null && fResources.Exists(r => r != null && !r.IsDele && string.Compare(r.ref_ID, vRes.LObjectID, true) == 0) ? 1 : 0;
+        // A quota item's factor on its fees.
+        public override double CalculateRate { get; set; } = 1;
 
         /// <summary>A copy of the item with copies of its resource rows.</summary>
         public cTask copy_cTask()
@@ -204,7 +206,26 @@ namespace cJkBasicObject
         public void SetFareValue(double v) => QuotaUnitFare = v;
         /// <summary>A fee value of the item, by fee key ("FM_" + resource ID, ...).</summary>
         public double ValueFormat(int iDigit, string sFareID, string sDefault) => GetFareFee(sFareID, "", iDigit);
-        public string ᜊ(string sFareID, bool bUnit, int iDigit) => GetFareFee(sFareID, "", iDigit).ToString();
+        // A fee of the item per unit by its code: the standard codes (as CalculateVariable.ConvertFareValue gives them;
+        // ZJF the direct fee as CalculateRecord sums it), else the fee value of that ID.
+        public string ᜊ(string sFareID, bool bUnit, int iDigit)
+        {
+            double d;
+            switch ((sFareID ?? "").ToUpper())
+            {
+                case "RGF": d = LabourFee; break;
+                case "CLF": d = MaterialFee; break;
+                case "JXF": d = MachineFee; break;
+                case "ZCF": d = MainMaterialFee; break;
+                case "SBF": d = EquipmentFee; break;
+                case "QTF": d = OtherFee; break;
+                case "ZJF": d = LabourFee + MaterialFee + MachineFee + ExtraFee1 + ExtraFee2; break;
+                case "DJ": d = UnitFare; break;
+                case "HJ": d = bUnit ? UnitFare : TotalFare; break;
+                default: return GetFareFee(sFareID, "", iDigit).ToString();
+            }
+            return Math.Round(d, Math.Max(0, Math.Min(15, iDigit)), MidpointRounding.AwayFromZero).ToString();
+        }
 
         // ---- "KS" (StFareKS, MaFareKS, WJJFareKS, FacilityFareKS) and tax columns ----
         public double StateFaraKS, MaFareKS, WJJFareKS, FacilityFareKS, ManFareKS;
@@ -393,7 +414,9 @@ namespace cJkBasicObject
         public cProceType ProceType;
         public int CalLabel, SaveState, mModify, fContain, mContain, TaskStyle, nAdjust, OpMode, SetUpValue, TaskType, SortLevelIt, Zmodxs;
         public int ParentLib, BillState, EditAmount, UnitNumber;
-        public bool AutoRound, IsEdit, IsModified, IsSub, CopyChild, FdWork, ModifyState, bCompute, ishboq, emptyName, p_IsPrice;
+        public bool AutoRound, IsEdit, IsModified, IsSub, CopyChild, FdWork, ModifyState, ishboq, emptyName, p_IsPrice;
+        // To be costed again from its resources (pending 7, as AutoChange marks it).
+        public bool bCompute { get => CerState >= 7; set => CerState = value ? Math.Max(CerState, 7) : 0; }
         public bool NeedRelate, ScheduleAmount, ClassGood;
         public string Basisfilename = "", BidType = "", Category = "", CsParent = "", Ordinaria = "", OriginalID = "", TaskIDLsh = "", Mbody = "";
         public string VAuto = "", cost1 = "", sParameter = "", p_BillCode = "", p_BillSign = "", m_ProjID = "", m_Remarks = "", FloorAllSect = "";

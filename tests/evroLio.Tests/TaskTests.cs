@@ -59,7 +59,7 @@ namespace evroLio.Tests
             // Repeated resources are dropped before the conversion rules run.
             task.ReomveDuplication();
             Assert.Single(task.g_Res);
-            Assert.Equal(1.5, task.GetRtFactNum(res));
+            Assert.Equal(1.5, task.g_Res[0].Amount);
         }
 
         [Fact]

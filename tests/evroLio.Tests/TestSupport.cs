@@ -9,18 +9,15 @@ namespace evroLio.Tests
     /// <summary>Shared test plumbing: scratch folders, database files made from data/ scripts, message boxes answered.</summary>
     public static class TestSupport
     {
-        /// <summary>The repository's data/ folder.</summary>
+        /// <summary>The repository's data/ folder (found from this source file's path, so any build folder works).</summary>
         public static string DataDir
         {
-            get
-            {
-                string d = AppDomain.CurrentDomain.BaseDirectory;
-                while (d != null && !Directory.Exists(Path.Combine(d, "data")))
-                {
-                    d = Path.GetDirectoryName(d.TrimEnd('/'));
-                }
-                return Path.Combine(d ?? "", "data");
-            }
+            get { return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(SourcePath()), "..", "..", "data")); }
+        }
+
+        private static string SourcePath([System.Runtime.CompilerServices.CallerFilePath] string path = "")
+        {
+            return path;
         }
 
         /// <summary>A new empty folder for one test.</summary>
