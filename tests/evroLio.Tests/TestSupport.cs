@@ -4,6 +4,9 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 
+// The engine keeps static state (settings beside the program, message-box answers): one test at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace evroLio.Tests
 {
     /// <summary>Shared test plumbing: scratch folders, database files made from data/ scripts, message boxes answered.</summary>
