@@ -15,7 +15,7 @@ INSERT INTO RationItem (id, Name, Unit, SType, FareSType, Parent, fare, OtherFar
   ('5-1', '混凝土垫层', 'm3', 0, 0, 2, 275, 0, 0, 100, 175, 0, '按设计图示尺寸以体积计算', '浇捣、养护', '010501001', 3, 'HNTDC', 0, '', 0),
   ('5-2', '混凝土矩形柱', 'm3', 0, 0, 2, 445, 0, 0, 200, 225, 20, '按设计图示尺寸以体积计算', '浇捣、养护', '010502001', 4, 'HNTJXZ', 0, '', 0);
 CREATE TABLE ration2 (ID INTEGER PRIMARY KEY AUTOINCREMENT, RationID TEXT COLLATE NOCASE, ResourceID TEXT COLLATE NOCASE, Amount DOUBLE, Rtype INTEGER,
-  Supplement BIT, Kind INTEGER, Modulus DOUBLE, IsDelete BIT);
+  Supplement BIT, Kind TEXT COLLATE NOCASE, Modulus DOUBLE, IsDelete BIT);
 INSERT INTO ration2 (RationID, ResourceID, Amount, Rtype, Supplement, Kind, Modulus, IsDelete) VALUES
   ('1-1', '00001', 0.5, 0, 0, 0, 1, 0),
   ('1-2', '00001', 0.1, 0, 0, 0, 1, 0), ('1-2', 'J0001', 0.05, 2, 0, 0, 1, 0),

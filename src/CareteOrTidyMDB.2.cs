@@ -81,24 +81,24 @@ namespace evroLio
         private bool method_0(bool NoIndex)
         {
             return Build("PJInfo", Key(NoIndex, "ProjId"), I + "ProjId,PStype,BulidVer,dState,NowCourse",
-                T + "PName,Paragraph,Ver,PCode,AreaCode,OpenNode,InfoPriceName,Relation,WorkDuty,PastWord,LockID,PntType,EnType,gRaState", M + "RationPath,PjInfo,FareInfo,PRemark",
-                D + "PjArea,HJF,HJD,HJZ,HJB,PerAdvance,PerBail,PerManpower,PerMaterial,PerMachine,PriceWeight");
+                T + "PName,Paragraph,Ver,PCode,AreaCode,OpenNode,InfoPriceName,Relation,WorkDuty,PastWord,LockID,PntType,EnType,gRaState,PriceWeight", M + "RationPath,PjInfo,FareInfo,PRemark",
+                D + "PjArea,HJF,HJD,HJZ,HJB,PerAdvance,PerBail,PerManpower,PerMaterial,PerMachine");
         }
 
         //分部及清单
         private bool method_1(bool NoIndex)
         {
             return Build("PWBSINFO", Key(NoIndex, "PartID"), T + "PartID,WOrder,sWBSID,StateID,Parent,wName,Unit,BOQ,Combination,xMount,gFareType,mFareType,speciality,PjFareSet,deMark,BulidUserID,WorkDutyID,JobLabel,AnalyseBranch,AnalyseItem,ApplyID",
-                I + "pStype,qFareType,gCalType,InputType,NoOpen,aDecimalt,vBackColor,LockState", B + "BlnMain,bDel", M + "Expressions,iBond,JSGZ,GCNR",
-                D + "Amount,TotalFare,FColligate,DeTotalFare,OtherFare,WriteFare,ControlFare,nTaxFare,ZCSBFare,Modulus,FareChange,ResultFare,Applysemodulus,ApplyNum,ApplyPrice,ApplyFare,ApplyResult");
+                I + "pStype,qFareType,gCalType,InputType,NoOpen,aDecimalt,vBackColor,LockState", B + "BlnMain,bDel", M + "Expressions,iBond,JSGZ,GCNR,ResultFare",
+                D + "Amount,TotalFare,FColligate,DeTotalFare,OtherFare,WriteFare,ControlFare,nTaxFare,ZCSBFare,Modulus,FareChange,Applysemodulus,ApplyNum,ApplyPrice,ApplyFare,ApplyResult");
         }
 
         //定额子目
         private bool method_8(bool NoIndex)
         {
             return Build("Task_Engine", Key(NoIndex, "PartID"), T + "PartID,WBSID,RationID,MeRationID,name,Unit,CODE,gFareType,mFareType,WOrder,FareOrigin,TBond,RBond,Remark5,Remark7,TaskMark,ApplyID",
-                I + "stype,qFareType,gCalType,aDecimalt,vBackColor", B + "bDel", M + "Expressions,JSGZ,GCNR",
-                D + "Amount,tModulus,TotalFare,WkFare,WkNum,StFare,MaFare,FacilityFare,WJJFare,OtherFare,WriteFare,ConsuFare1,ConsuFare2,wkModu,maModu,QtModu,stModu,nTaxFare,StFareKS,MaFareKS,FacilityFareKS,WJJFareKS,WJJFareLS,DrTotalFare,DrWkFare,DrStFare,DrmaFare,ResultFare,ApplyNum,ApplyPrice,ApplyFare");
+                I + "stype,qFareType,gCalType,aDecimalt,vBackColor", B + "bDel", M + "Expressions,JSGZ,GCNR,ResultFare",
+                D + "Amount,tModulus,TotalFare,WkFare,WkNum,StFare,MaFare,FacilityFare,WJJFare,OtherFare,WriteFare,ConsuFare1,ConsuFare2,wkModu,maModu,QtModu,stModu,nTaxFare,StFareKS,MaFareKS,FacilityFareKS,WJJFareKS,WJJFareLS,DrTotalFare,DrWkFare,DrStFare,DrmaFare,ApplyNum,ApplyPrice,ApplyFare");
         }
 
         //子目资源
@@ -171,10 +171,10 @@ namespace evroLio
             return Build("Data_ResultFare", "", T + "PartID,QItemID", D + "dResult,dBase", B + "BDel");
         }
 
-        //节点标注
+        //配合比资源 (the mix ratios DatasetPHBRes reads; Data_Node is an old file's table: where it exists, its notes replace the marks)
         private bool method_13(bool NoIndex)
         {
-            return Build("Data_Node", "", T + "PartID,MarkCode,mNode");
+            return Build("PHB_Resource", "", T + "ResourceID,PBRID,OldRID", I + "Rtype,bytAttrib", D + "Amount,rModulus,OldRNum", B + "bDel");
         }
 
         //费用项目计算程序

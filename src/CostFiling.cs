@@ -857,7 +857,7 @@ namespace evroLio
                 }
                 // Errors during the lookup give null here, which AddCostFloor treats as "not
                 // present" and so adds the file.
-                return GetAppointFloor(nCostFloor.GetFilePath(), nCostFloor.wDataType, nCostFloor.GetMouldID(), nCostFloor.GetFileID(), nCostFloor.GetUserName());
+                return GetAppointFloor(nCostFloor.GetFilePath(), nCostFloor.wDataType, nCostFloor.WebID, nCostFloor.GetFileID(), nCostFloor.GetUserName());
             }
             catch
             {

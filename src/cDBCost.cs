@@ -270,6 +270,7 @@ namespace evroLio
                 if (string.Compare(NowFloor.ConnType, "MDB", true) == 0)
                 {
                     base.MconnString = NowFloor.gPath;
+                    sFields = sFields + ",ProjId";
                     sWhere = "Select " + sFields + " from PJInfo";
                 }
                 else
@@ -331,6 +332,8 @@ namespace evroLio
                             {
                                 NowFloor.gUserID = cJKTools.CTools.GetFieldString(fRow["UserID"]);
                             }
+                            else
+                                NowFloor.ProjID = cJKTools.CTools.GetFieldInt(fRow["ProjId"]);   // the row SavePjInfo updates
                             NowFloor.gPStype = cJKTools.CTools.GetFieldInt(fRow["PStype"]);
                             NowFloor.FloorInfo = cJKTools.CTools.GetFieldString(fRow["FareInfo"]);
                             NowFloor.PriceAssert = null;

@@ -26,7 +26,8 @@ namespace evroLio
             }
         }
 
-        public cValidFloor m_DBFloor { get { return cValidFloor_0; } set { cValidFloor_0 = value; } }
+        // The resource calculator of the floor goes with it (machine-shift make-ups, GetPBResFromRationDB).
+        public cValidFloor m_DBFloor { get { return cValidFloor_0; } set { cValidFloor_0 = value; gCalculateResource = value == null ? null : value.gCalculateResource; } }
 
         public TablesType oTabType { get { return ᜊ_0; } set { ᜊ_0 = value; } }
 

@@ -781,7 +781,7 @@ namespace evroLio
                         }
                     }
                 }
-                if (iLastNum > 1)
+                if (iLastNum > 0)
                 {
                     strGroup = strGroup.Substring(0, iLastNum + 1);
                 }

@@ -1022,7 +1022,8 @@ namespace evroLio
 
                 // The term id is given to the first bill read only. After that it is cleared.
                 string T_PartID = vTermID;
-                foreach (XmlNode xNode in xFloorNode.ChildNodes)
+                // The fee table is read first: the writer puts it after the Expre nodes that it holds.
+                foreach (XmlNode xNode in xFloorNode.ChildNodes.Cast<XmlNode>().OrderBy(n => n.Name != "FareTab"))
                 {
                     switch (xNode.Name)
                     {

@@ -274,7 +274,7 @@ namespace evroLio
                         mStrT = "ProjId,PRemark";
                         break;
                     case "schedule":
-                        mStrT = "NowCourse,PCode,PerAdvance,PerBail,PerManpower,PerMaterial,PerMachine,PriceWeight";
+                        mStrT = "ProjId,NowCourse,PCode,PerAdvance,PerBail,PerManpower,PerMaterial,PerMachine,PriceWeight";
                         break;
                     default:
                         mStrT = "ProjId,PjInfo,Ver,PStype,PCode,PastWord,PName,BulidVer,LockID,Paragraph,PntType,EnType,InfoPriceName,FareInfo,pjArea,OpenNode,RationPath,AreaCode,gRaState,Relation,dState,PRemark,WorkDuty,"
@@ -2398,6 +2398,7 @@ namespace evroLio
                 string SqlQuery = "";
                 if (ConnType.ToLower() != "web")
                 {
+                    if (!CheckDbHaveBackups(NowFloor)) return false;
                     long nSeriaNum;
                     if (!long.TryParse(nSeriaID, out nSeriaNum)) return false;
                     SqlQuery = "delete * from backups where ID =" + nSeriaNum;

@@ -356,6 +356,9 @@ namespace evroLio
                 // The unit work's stored name is its dotted path below the single work, so equal
                 // names in different branches can be told apart.
                 dxGCStruct.SetDescrip(GetDwgcMC(dept, dxgc));
+                // The DWGCBJ node is written from this summary: it takes the unit work's fees and total.
+                NowFloor.gCalculateDept.TolFareByChildNode(dept, dxGCStruct, "");
+                dxGCStruct.SetSubTotal(dept.GetSubTotal());
                 rdDXGC.Task.Add(dxGCStruct);
                 //合计到单项工程
                 rdDXGC.SetSubTotal(rdDXGC.GetSubTotal() + dept.GetSubTotal());
@@ -1638,10 +1641,10 @@ namespace evroLio
                             // 12.345 per unit × 10 = 123.45.
                             sTemp2 = Math.Round(cBudget.GetFareFee(_cFareItem.GetFareId(), "a", m_BuildWorkExpress) * cBudget.GetDefineGczl(), 2, MidpointRounding.AwayFromZero);
                             // Grouping nodes (cDept with node type below 50) already carry a total
-                            // ("c"), so the per-unit figure is replaced instead of being scaled by
-                            // a quantity.
+                            // ("c", or "a" in a table of one sort as CalculateDept.cs:904 puts it), so
+                            // the per-unit figure is replaced instead of being scaled by a quantity.
                             if (cBudget is cDept && cBudget.GetNodeType() < 50)
-                                sTemp2 = cBudget.GetFareFee(_cFareItem.GetFareId(), "c", 2);
+                                sTemp2 = cBudget.GetFareFee(_cFareItem.GetFareId(), NowFloor.GetPjoFareMould().Mode == 1 ? "a" : "c", 2);
                             if (dlRate != 0)
                                 sTemp2 = Math.Round(sTemp2 / dlRate * 100, 2);
                             return sTemp2.ToString();
@@ -1650,7 +1653,7 @@ namespace evroLio
                     // summing types.
                     sTemp2 = Math.Round(cBudget.GetFareFee(_cFareItem.GetFareId(), "a", m_BuildWorkExpress) * cBudget.GetDefineGczl(), 2, MidpointRounding.AwayFromZero);
                     if (cBudget is cDept && cBudget.GetNodeType() < 50)
-                        sTemp2 = cBudget.GetFareFee(_cFareItem.GetFareId(), "c", 2);
+                        sTemp2 = cBudget.GetFareFee(_cFareItem.GetFareId(), NowFloor.GetPjoFareMould().Mode == 1 ? "a" : "c", 2);
                     dlHj += sTemp2;
                 }
             }

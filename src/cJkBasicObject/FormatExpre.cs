@@ -3,6 +3,7 @@ using System.Collections.Generic;
 namespace cJkBasicObject
 {
     /// <summary>One part of a fee expression: 0 operator or function, 1 number, 2 variable, 3 fee-item code.</summary>
+    [System.Serializable]
     public class FormatExpre
     {
         public int exType = 0;

@@ -35,8 +35,10 @@ namespace cJkBasicObject
         public ProjKeyType OwnerValidProjKey;
         public DateTime CostDate, SaveDate, UpcollectDate, InDate;
 
-        // Counters: division IDs, quota-item IDs, stages, marks, show codes.
-        public int m_FormulaSeq, m_ResultSeq, ProceIndex, gMarkID, GMaxCode;
+        // Counters: division IDs, quota-item IDs, stages, marks.
+        public int m_FormulaSeq, m_ResultSeq, ProceIndex, gMarkID;
+        // Raised by the codes and stage IDs read (cDBCost), so that new stage IDs do not clash with those read.
+        public int GMaxCode { get { return ProceIndex; } set { ProceIndex = value; } }
 
         // Numeric settings read from the setup file ("P0".."P69"), by index.
         public int[] m_Parameter = new int[80];

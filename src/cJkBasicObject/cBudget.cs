@@ -6,6 +6,7 @@ using cJKBasicKey;
 namespace cJkBasicObject
 {
     /// <summary>The shared base of a division or bill item (cDept) and a quota item (cTask): identity, tree links, values, fees, formulas and stage terms.</summary>
+    [System.Serializable]
     public class cBudget
     {
         // ---- identity and tree ----
@@ -17,7 +18,8 @@ namespace cJkBasicObject
         public void __n69c78427b02d2df401a01d7b(string v) => PartID = v;
         public string ParentID { get; set; } = "";
         public string m_FareID { get => ParentID; set => ParentID = value; }
-        public string p_UpCode { get => ParentID; set => ParentID = value; }
+        // The PartID of the node it was pasted from (cJoinData).
+        public string p_UpCode { get; set; } = "";
         public string ឬ() => ParentID;
         public void ឰ(string v) => ParentID = v ?? "";
         public cDept m_ParentDept;
@@ -84,12 +86,13 @@ namespace cJkBasicObject
         public string m_UnitID { get; set; } = "";
         public string ItUser() => ID;
         public string GetNumber() => ID;
-        public string GetPjXMNumber() => ID;
+        public string GetPjXMNumber() => PartID;
         // The node the fee table is worked for: its PartID (GetPjoFareExpress and GetNodeArea look it up).
         public string GetLinkCode() => PartID;
         public string GetSortCode() => Specialty;
         public int GetRationType() => pStype;
-        public string ORDERNO() => ID;
+        // The order number (SaveTPS writes it to the integer PLSX columns and sorts by it).
+        public int ORDERNO() => (this as cTask)?.OrderNo ?? (this as cDept)?.OrderNo ?? 0;
 
         // ---- amounts and prices ----
         public string TermID { get; set; } = "";
@@ -118,7 +121,14 @@ namespace cJkBasicObject
         public void __n31947bfb9e0da96472aaac41(string v) => Expressions = v ?? "";
         public void __n7d47d6f177ecfcc035affa0d(string v) => Expressions = v ?? "";
         public void set_dSerNumber(string v) => Expressions = v ?? "";
-        public double xAmount { get; set; }
+        double m_xAmount;
+        // Under a stage term (TermID set) the unit price is that term's, as are the applied amount and fare below: a stage's
+        // XML writes the term's Price, ApplyNum and ApplyFare and reads them back through these (cDataXML.WriteProcXmlDept, gFared).
+        public double xAmount
+        {
+            get => string.IsNullOrEmpty(TermID) ? m_xAmount : (GetBudget(TermID, false)?.Price ?? 0);
+            set { if (string.IsNullOrEmpty(TermID)) m_xAmount = value; else GetBudget(TermID, true).Price = value; }
+        }
         public double __nc88af6188d74664f0fe4e959() => xAmount;
         public double __ned1d03ea4ab6bd859f3eb143() => xAmount;
         public void ᜰ(double v) => xAmount = v;
@@ -161,12 +171,13 @@ namespace cJkBasicObject
         public void __ne22aa5195d3e052c35b9387e(int v) => gCalType = v;
         public int AnalyseItemID { get; set; }
         public void ᜣ(int v) => AnalyseItemID = v;
-        public double ApplyNum { get; set; }
+        double m_ApplyNum, m_ApplyFare;
+        public double ApplyNum { get => string.IsNullOrEmpty(TermID) ? m_ApplyNum : (GetBudget(TermID, false)?.ApplyNum ?? 0); set { if (string.IsNullOrEmpty(TermID)) m_ApplyNum = value; else GetBudget(TermID, true).ApplyNum = value; } }
         public double __n401a3a798fde9aa075a5f331() => ApplyNum;
         public void ᜩ(double v) => ApplyNum = v;
         public double ApplyPrice { get; set; }
         public double ត() => ApplyPrice;
-        public double ApplyFare { get; set; }
+        public double ApplyFare { get => string.IsNullOrEmpty(TermID) ? m_ApplyFare : (GetBudget(TermID, false)?.ApplyFare ?? 0); set { if (string.IsNullOrEmpty(TermID)) m_ApplyFare = value; else GetBudget(TermID, true).ApplyFare = value; } }
         public double __n25c3e08079179a1bda69f77f() => ApplyFare;
         public void ᜬ(double v) => ApplyFare = v;
         public string ApplyID { get; set; } = "";
@@ -246,7 +257,8 @@ namespace cJkBasicObject
         public int HasSave { get; set; }
         // Pending calculation (7 and up: from the resources), as AutoChange marks a floor just read.
         public int CerState { get; set; }
-        public int CalState { get; set; }
+        // The calculation marks what it changed with the save state (6, or above 6 when edited: recalculated).
+        public int CalState { get => WillSave; set => WillSave = value; }
         public int NMoney9 { get => CerState; set => CerState = value; }
         public int Attrib { get; set; }
         public int ParState { get; set; }

@@ -6,6 +6,7 @@ using System.Xml;
 namespace cJkBasicObject
 {
     /// <summary>The amounts and fee values of a node in one stage; its fee values are kept as text in ResultFare.</summary>
+    [System.Serializable]
     public class cBudgetTerm
     {
         public string TermID = "";

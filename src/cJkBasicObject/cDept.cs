@@ -5,6 +5,7 @@ using System.Linq;
 namespace cJkBasicObject
 {
     /// <summary>A division (pStype below 50) or bill item (50 and above) of a unit project: its child divisions, its quota items and its own values.</summary>
+    [System.Serializable]
     public class cDept : cBudget
     {
         // ---- child divisions ----
@@ -58,8 +59,9 @@ namespace cJkBasicObject
             if (vTask == null) return;
             m_Tasks = m_Tasks ?? new List<cTask>();
             int i = m_Tasks.FindIndex(t => t == vTask || (t != null && !string.IsNullOrEmpty(t.PartID) && t.PartID == vTask.PartID));
-            if (i >= 0) m_Tasks.RemoveAt(i);
-            if (iOrder >= 0 && iOrder < m_Tasks.Count) m_Tasks.Insert(iOrder, vTask); else if (i >= 0 && iOrder < 0) m_Tasks.Insert(i, vTask); else m_Tasks.Add(vTask);
+            // iOrder 0 or less: no place asked for (readers pass 0 for each item in turn); an item already listed keeps its place.
+            if (i >= 0 && iOrder <= 0) { if (m_Tasks[i] != vTask) m_Tasks[i] = vTask; }
+            else { if (i >= 0) m_Tasks.RemoveAt(i); if (iOrder > 0 && iOrder < m_Tasks.Count) m_Tasks.Insert(iOrder, vTask); else m_Tasks.Add(vTask); }
             if (!bOnlyList) { vTask.m_ParentDept = this; vTask.ParentID = PartID; }
         }
         public void AddChildTask(cTask vTask, bool bOnlyList, int iOrder) => AddTask(vTask, bOnlyList, -1);
@@ -150,10 +152,11 @@ namespace cJkBasicObject
 
         // ---- codes, names and texts ----
         public string p_Code { get => ID; set => ID = value; }
-        public string get_sCode() => ID;
+        // The node's key as convertXML_RHN14 looks nodes up by it (GetDeptByCode("Ba"), AddItemDept's parent): the PartID.
+        public string get_sCode() => PartID;
         public string get_sWbs() => ID;
         public void set_sWbs(string v) => ID = v ?? "";
-        public string get_sParentCode() => m_ParentDept?.ID ?? "";
+        public string get_sParentCode() => ParentID;
         public string DefaultCode => vOrder.Replace(".", "");
         public string __nbc3f30c93993fced8834cbf4() => DefaultCode;
         public string Key { get => ShowID; set => ShowID = value; }
@@ -171,7 +174,7 @@ namespace cJkBasicObject
         public void SetDescrip(string v) => Name = v ?? "";
         public string GetCodeNorm() => Name;
         public void SetNumber(string v) => ID = v ?? "";
-        public void SetPjXMNumber(string v) => ID = v ?? "";
+        public void SetPjXMNumber(string v) => PartID = v ?? "";
         public string unit { get => Unit; set => Unit = value; }
         public string UnitText { get => Unit; set => Unit = value; }
         public void set_sMeoUnit(string v) => Unit = v ?? "";
@@ -264,8 +267,10 @@ namespace cJkBasicObject
         public void ᜯ(double v) => ColligateFare = v;
         public double ᝐ() => TotalFare;
         public double Total() => TotalFare;
-        public double GetSubTotal() => TotalFare;
-        public void SetSubTotal(double v) => TotalFare = v;
+        // The subtotal an export's summary node sums apart from the fees TolFareByChildNode adds (whose total goes to ExpProFare, the TotalFare): else the total.
+        double? m_SubTotal;
+        public double GetSubTotal() => m_SubTotal ?? TotalFare;
+        public void SetSubTotal(double v) => m_SubTotal = v;
         public double get_dBudget() => TotalFare;
         public double vEquivalent { get; set; }
         public double ᝃ() => vEquivalent;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 namespace cJkBasicObject
 {
     /// <summary>An entry of a fee table's parameter dictionary (PfDictionary) with its sub-entries, or a chosen setting.</summary>
+    [System.Serializable]
     public class cFDictionary
     {
         public string pfCode = "";

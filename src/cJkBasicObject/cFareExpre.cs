@@ -3,6 +3,7 @@ using System.Collections.Generic;
 namespace cJkBasicObject
 {
     /// <summary>The expression and modulus a fee item takes on one node and stage (Data_FareExpres), or a resource tax rate.</summary>
+    [System.Serializable]
     public class cFareExpre
     {
         public string PartID = "";

@@ -7,6 +7,7 @@ using System.Reflection;
 namespace cJkBasicObject
 {
     /// <summary>A fee item of a fee table (Data_FareRecord): codes, name, expression, modulus, flags, programmes, node expressions and its value in a calculation.</summary>
+    [System.Serializable]
     public class cFareItem
     {
         public string ItemCode = "";
@@ -67,8 +68,8 @@ namespace cJkBasicObject
         public string __n8e460346e8391531988bbcb9() => ItemName;
         public string GetPJOID() => ItemName;
         public string ᜇ() => ItemShowName;
-        public string GetFareCode() => ItemShowName;
-        public void SetFareCode(string value) { ItemShowName = value; }
+        public string GetFareCode() => PinYin;
+        public void SetFareCode(string value) { PinYin = value; }
         public string GetSeqNo() => ItemShowName;
         public string FName => gItemCName;
         public string ᜎ() => gItemCName;

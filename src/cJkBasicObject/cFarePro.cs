@@ -3,6 +3,7 @@ using System.Collections.Generic;
 namespace cJkBasicObject
 {
     /// <summary>A fee programme of a fee item (FarePro): the expression and modulus that apply when its condition holds.</summary>
+    [System.Serializable]
     public class cFarePro
     {
         private static readonly string[] Symbols = { "<>", ">=", "<=", "=", ">", "<", ":" };

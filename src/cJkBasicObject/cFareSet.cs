@@ -3,6 +3,7 @@ using System.Collections.Generic;
 namespace cJkBasicObject
 {
     /// <summary>The fee setup of a node: its fee text and the expressions it gives each fee item.</summary>
+    [System.Serializable]
     public class cFareSet
     {
         public string fPartID = "";

@@ -5,6 +5,7 @@ using System.Linq;
 namespace cJkBasicObject
 {
     /// <summary>A fee table: its items, parameter dictionary, resource tax rates, node expressions and the expression tokenizer.</summary>
+    [System.Serializable]
     public class cFareTab
     {
         private const string NameStops = "+-*/^(),=<>[]{}%;!&| \t\r\n";

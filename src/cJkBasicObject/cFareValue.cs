@@ -1,6 +1,7 @@
 namespace cJkBasicObject
 {
     /// <summary>A fee value of a node: fee-item code, sort label ("a", "c"), computed value and user input.</summary>
+    [System.Serializable]
     public class cFareValue
     {
         public string FareID = "";

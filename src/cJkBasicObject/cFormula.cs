@@ -1,6 +1,7 @@
 namespace cJkBasicObject
 {
     /// <summary>A quantity formula row of a node (Data_Formulas): name, expression, digits, amount, modulus, order and stage.</summary>
+    [System.Serializable]
     public class cFormula
     {
         public int ChildNum = 0;

@@ -1,6 +1,7 @@
 namespace cJkBasicObject
 {
     /// <summary>A note on a node (DataMarks): id, node, stage, date type, item type, seat and text.</summary>
+    [System.Serializable]
     public class cJkMark
     {
         public int ID = 0;

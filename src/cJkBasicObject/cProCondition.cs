@@ -1,6 +1,7 @@
 namespace cJkBasicObject
 {
     /// <summary>One condition of a fee programme, such as "yg=3,4": dictionary code, comparison and values.</summary>
+    [System.Serializable]
     public class cProCondition
     {
         public string uDictionary = "";

@@ -5,6 +5,7 @@ using System.Linq;
 namespace cJkBasicObject
 {
     /// <summary>A quota item (Task_Engine row) of a unit project, with its resource rows (Task_Resource).</summary>
+    [System.Serializable]
     public class cTask : cBudget
     {
         // ---- resource rows: one list; the other names are aliases ----
@@ -87,10 +88,11 @@ namespace cJkBasicObject
         // A quota item's factor on its fees.
         public override double CalculateRate { get; set; } = 1;
 
-        /// <summary>A copy of the item with copies of its resource rows.</summary>
+        /// <summary>A copy of the item with copies of its resource rows: a new item, without a PartID (as cDept.copy_cDept(false, ...)).</summary>
         public cTask copy_cTask()
         {
             cTask t = (cTask)MemberwiseClone();
+            t.m_PartID = "";
             if (fResources != null) t.fResources = fResources.Select(r => r?.ᜈ()).ToList();
             foreach (cReTask r in t.fResources ?? new List<cReTask>())
             {

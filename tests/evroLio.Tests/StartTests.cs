@@ -90,7 +90,7 @@ namespace evroLio.Tests
             string file = Path.Combine(dir, "unit.pks");
             CareteOrTidyMDB mdb = new CareteOrTidyMDB { NowProject = new CostProject() };
             Assert.True(mdb.CreateCostFile(file, false));
-            foreach (string t in new[] { "PJInfo", "PWBSINFO", "Task_Engine", "Task_Resource", "Data_Resource", "Data_FareRecord", "Data_FareExpres", "Dept_FareSetup", "Data_Formulas", "DataMarks", "PfDictionary", "Sche_Phase", "Sche_Budget", "Sche_Resource", "Data_ResultFare", "FarePro", "ResouceTax", "Data_Node" })
+            foreach (string t in new[] { "PJInfo", "PWBSINFO", "Task_Engine", "Task_Resource", "Data_Resource", "Data_FareRecord", "Data_FareExpres", "Dept_FareSetup", "Data_Formulas", "DataMarks", "PfDictionary", "Sche_Phase", "Sche_Budget", "Sche_Resource", "Data_ResultFare", "FarePro", "ResouceTax", "PHB_Resource" })
             {
                 Assert.True(HasTable(file, t), t);
             }
@@ -153,6 +153,7 @@ namespace evroLio.Tests
                 Assert.Contains("No unit-project file given.", errors.ToString());
                 Assert.Contains("File not found: " + Path.Combine(dir, "none.pks"), errors.ToString());
                 Assert.Equal(4774.0, Convert.ToDouble(new cDBBase { ConnType = "MDB", MconnString = file }.GetExecuteObj("select HJF from PJInfo")));
+                Assert.Equal(4004.0, Convert.ToDouble(new cDBBase { ConnType = "MDB", MconnString = file }.GetExecuteObj("select TotalFare from PWBSINFO where PartID = 'B2'")));
             }
             finally
             {

@@ -40,6 +40,35 @@ namespace evroLio.Tests
             return file;
         }
 
+        /// <summary>A work folder with the libraries of data/ (with more.clk) and the sample unit project (sql, when given, run on it first),
+        /// opened as the start does (cDBCost.ReadFloorDB(3)); pj, when given, is the session it opens in (its work folder).</summary>
+        public static cValidFloor OpenSample(string sql = null, CostProject pj = null, string name = "sample.pks")
+        {
+            AnswerMessageBoxes();
+            string dir = pj == null ? NewDir() : pj.SysWorkPath;
+            if (!File.Exists(Path.Combine(dir, "demo.dsu")))
+            {
+                foreach (string f in new[] { "demo.dsu", "demo.dem", "demo.qdk", "demo.clk" }) MakeDb(Path.Combine(DataDir, f + ".sql"), Path.Combine(dir, f));
+                MakeDb(Path.Combine(DataDir, "more.clk.sql"), Path.Combine(dir, "demo.clk"));
+            }
+            string file = MakeDb(Path.Combine(DataDir, "sample.pks.sql"), Path.Combine(dir, name));
+            if (sql != null)
+            {
+                File.WriteAllText(file + ".sql", sql);
+                MakeDb(file + ".sql", file);
+            }
+            if (pj == null)
+            {
+                pj = new CostProject { gProgramState = cJKBasicKey.seldaNiaClassAlly.EngineWorkState.Project, SysWorkPath = dir };
+                pj.mSetup.SetupFile = Path.Combine(DataDir, "CostSetup.XML");
+            }
+            var floor = new cValidFloor { NowProject = pj };
+            floor.cGetBudgetFile(file);
+            pj.mSetup.ReadDefaultSetUp(floor);
+            if (!new cDBCost { NowProject = pj, NowFloor = floor }.ReadFloorDB(3)) throw new InvalidOperationException("not opened: " + file);
+            return floor;
+        }
+
         /// <summary>The button that the next message boxes are answered with.</summary>
         public static DialogResult Answer = DialogResult.Cancel;
 
