@@ -616,7 +616,7 @@ namespace evroLio
                         dataRow["GG"] = vRes.Resources().Standard; 		
                         dataRow["DW"] = vRes.Resources().Unit; 			
                         dataRow["LX"] = vRes.Resources().Class();   
-                        dataRow["XL"] = vRes.Resources().Yield;
+                        dataRow["XL"] = vRes.GetSumQuantity();
                         dataRow["Main"] = vRes.Resources().Main();
                         dataRow["scdj"] = vRes.Resources().Final; 			
                         dataRow["DEDJ"] = vRes.Resources().FinMatP;
@@ -629,12 +629,12 @@ namespace evroLio
                         dataRow["id"] = vRes.Resources().Code;
                         dataRow["MC"] = vRes.Resources().Name;
                         dataRow["DW"] = vRes.Resources().Unit; 			
-                        dataRow["XL"] = vRes.Resources().Yield; 			
+                        dataRow["XL"] = vRes.GetSumQuantity(); 			
                         dataRow["DJ"] = vRes.Resources().Final; 			
                         // HJ multiplies the quota base price by the quantity, rounded to 2 places,
                         // for example 85.5 × 12.3 = 1051.65. DJ, on the other hand, holds the
                         // market price Final.
-                        dataRow["HJ"] = Math.Round(vRes.Resources().FinMatP * vRes.Resources().Yield,2); 		
+                        dataRow["HJ"] = Math.Round(vRes.Resources().FinMatP * vRes.GetSumQuantity(),2); 		
                         table.Rows.Add(dataRow);
                     }
                     // IsCompute selects the resources written as provisional-price items.
@@ -646,7 +646,7 @@ namespace evroLio
                         dataRow["GG"] = vRes.Resources().Standard; 		
                          dataRow["LX"] = vRes.Resources().Class(); 		
                         dataRow["DW"] = vRes.Resources().Unit; 			
-                        dataRow["XL"] = vRes.Resources().Yield; 			
+                        dataRow["XL"] = vRes.GetSumQuantity(); 			
                         dataRow["scdj"] = vRes.Resources().Final; 			
                         dataRow["DEDJ"] = vRes.Resources().FinMatP;
                         table2.Rows.Add(dataRow);

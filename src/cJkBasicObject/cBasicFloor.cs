@@ -271,7 +271,8 @@ namespace cJkBasicObject
             return null;
         }
 
-        // Puts a division's hierarchical code (WOrder) under its new parent's code, numbering it after the coded children there.
+        // Puts a division's hierarchical code (WOrder) under its new parent's code, numbering it after the coded children there
+        // in three digits, as AddItemDept numbers the roots ("001.002").
         public void ᜀ(cDept d, cDept parent)
         {
             if (d == null || parent == null) return;
@@ -279,7 +280,7 @@ namespace cJkBasicObject
             if (!string.IsNullOrEmpty(d.vOrder) && d.vOrder.StartsWith(sHead) && d.vOrder.IndexOf('.', sHead.Length) < 0) return;
             int n = 1;
             if (parent.ChildDepts != null) foreach (cDept c in parent.ChildDepts) if (c != null && c != d && !string.IsNullOrEmpty(c.vOrder)) n++;
-            d.vOrder = sHead + n;
+            d.vOrder = sHead + n.ToString("000");
         }
 
         // A node is invalid when it is missing, deleted, or under a deleted node.

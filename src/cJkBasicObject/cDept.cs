@@ -32,9 +32,9 @@ namespace cJkBasicObject
         public void ᜋ(cDept vDept, bool bOnlyList) => AddChildDept(vDept, bOnlyList);
         public cDept Del_P(string sPartID) => m_SubDeptCollection?.Find(d => d != null && d.PartID == sPartID);
         public int GetChildCount(int i, bool bAll) => m_SubDeptCollection?.Count(d => d != null && (bAll || !d.IsDeleted)) ?? 0;
-        // The largest pStype of the child divisions (0 without any): 50 and above means the children are bill items;
-        // the node's kind as CCombinationType, GetDeptKind, GetitExeUnit and GetDeptDepth ask for it.
-        public int ᜋ(int i, bool bAll) => m_SubDeptCollection?.Where(d => d != null && (bAll || !d.IsDeleted)).Select(d => d.pStype).DefaultIfEmpty(0).Max() ?? 0;
+        // The kind of the largest child (0 without any): 1-49 divisions, 50 and above bill items, 100 quota items
+        // (CalculateVariable's 工程量表类, GetRenewalTasks' own ChildTasks, AddTask's check), so a bill item is a leaf to GetLeafNode.
+        public int ᜋ(int i, bool bAll) => Math.Max(GetDeptDepth(bAll), GetTaskCount(null, bAll) > 0 ? 100 : 0);
         public int GetMaxChildLevel(int i, bool bAll) => ᜋ(i, bAll);
         public int GetJminfoValue(int i, bool bAll) => ᜋ(i, bAll);
         public int FindMaxLevel(ref int nLevel) { nLevel = Math.Max(nLevel, ᜋ(0, false)); return nLevel; }
@@ -95,7 +95,9 @@ namespace cJkBasicObject
         public void ᜠ(int v) => Level = v;
         public void __n844e20388dd97f9e974f1348(int v) => Level = v;
         public int DeptLevel { get => Level; set => Level = value; }
-        public int GetDeptDepth(object o) => ᜋ(0, false);
+        // The largest pStype of the child divisions (0 without any), which GetFareType and GetInpuType read: a bill item holding
+        // quota items is fare type 0 (its fees a unit of its quantity), one holding bill items 2.
+        public int GetDeptDepth(object o) => m_SubDeptCollection?.Where(d => d != null && (o is bool b && b || !d.IsDeleted)).Select(d => d.pStype).DefaultIfEmpty(0).Max() ?? 0;
         public int GetCrade() => Level;
         public string vOrder { get; set; } = "";
         public string ក() => vOrder;
@@ -120,7 +122,8 @@ namespace cJkBasicObject
         public bool IsBillItem() => pStype >= 50 && pStype < 60;
         public bool IsMeasure() => pStype >= 60 && pStype < 90;
         public bool IsDayWork() => pStype >= 90;
-        public bool IS1Catalog => pStype < 50 && GetChildCount(0, true) > 0;
+        // A catalog node: a division with nothing under it to collect (the root and divisions holding items are summed).
+        public bool IS1Catalog => pStype < 50 && ᜋ(0, false) == 0;
         public int DeptType { get; set; }
         public int GetDeptType() => DeptType;
         public void SetDeptType(int v) => DeptType = v;
@@ -157,7 +160,8 @@ namespace cJkBasicObject
         public string get_sWbs() => ID;
         public void set_sWbs(string v) => ID = v ?? "";
         public string get_sParentCode() => ParentID;
-        public string DefaultCode => vOrder.Replace(".", "");
+        // The code a division takes when it is added or moved (AddItemDept, DisplaceSonWorder): the one it holds (read from a file), else one from its WOrder.
+        public string DefaultCode => string.IsNullOrEmpty(ID) ? vOrder.Replace(".", "") : ID;
         public string __nbc3f30c93993fced8834cbf4() => DefaultCode;
         public string Key { get => ShowID; set => ShowID = value; }
         public string factID { get => ShowID; set => ShowID = value; }

@@ -244,7 +244,6 @@ namespace cJkBasicObject
         public double GetCost() { return RationPrice; }
         public double GetCityTaxRate() { return PerTax; }
         public double GetCityprice() { return TaxDPrice; }
-        public double Yield { get { return Amount; } set { Amount = value; } }
         public bool Main() { return MainR; }
         public bool GetMaterialToHaveBuilt() { return MainR; }
         public bool IsCompute { get { return Mark1; } set { Mark1 = value; } }

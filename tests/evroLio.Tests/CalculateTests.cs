@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -137,6 +138,17 @@ namespace evroLio.Tests
             Assert.Equal(new[] { "ZJF 20", "ZJF 20", "ZJF 10" }, new[] { "B5", "T4", "B4" }.Select(k => f.GetPjoFareExpress(f.FareTab, "F1.2", k, false)).Select(x => x.GetAssignedJVal() + " " + x.GetJvalXS()));
             Assert.True(f.gCalculateDept.RefurbishProject());
             Assert.Equal(new[] { 534d, 1068, 4863 }, new[] { f.fTasks["T4"].UnitFare, f.fDepts["B5"].TotalFare, f.SubstantialityFare });
+        }
+
+        [Fact]
+        public void J10_ResourceSummaryOfTheProjectAndADivision()
+        {
+            // Root: labour 10×0.5 + 10×0.1 + 10×1 + 2×2 = 20; cement 10×0.3 + 2×0.4 = 3.8; sand 10×0.5 + 2×0.5 = 6; dumper 10×0.05 + 2×0.1 = 0.7.
+            // Division 0105 (T3 5-1 ×10, T4 5-2 ×2): labour 10 + 4 = 14, cement 3.8, sand 6, dumper 0.2.
+            cValidFloor f = Calculated();
+            Func<cDept, string[]> sum = d => { Assert.True(f.gCalculateResource.RenewalFloorRes(d, false)); return d.fResources.Values.OrderBy(v => v.ReResU).Select(v => v.ReResU + " " + v.mResource.Unit + " " + Math.Round(v.mFactAmount, 6)).ToArray(); };
+            Assert.Equal(new[] { "00001 工日 20", "C0001 t 3.8", "C0002 m3 6", "J0001 台班 0.7" }, sum(f.fDepts["Ba"]));
+            Assert.Equal(new[] { "00001 工日 14", "C0001 t 3.8", "C0002 m3 6", "J0001 台班 0.2" }, sum(f.fDepts["B2"]));
         }
 
         [Fact]

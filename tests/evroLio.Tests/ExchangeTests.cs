@@ -37,15 +37,15 @@ namespace evroLio.Tests
         // Code, name, unit, quantity, unit price and total of each division, bill item and quota item; each item's resource rows; the resources.
         private static string[] Content(cValidFloor f)
         {
-            return f.fDepts.Values.OrderBy(d => d.PartID).Select(d => $"{d.PartID} {d.ParentID} {(d.pStype < 50 ? "" : d.ID)} {d.Name} {d.Unit} {d.Amount} {d.UnitFare} {d.TotalFare}")
+            return f.fDepts.Values.OrderBy(d => d.PartID).Select(d => $"{d.PartID} {d.ParentID} {d.ID} {d.Name} {d.Unit} {d.Amount} {d.UnitFare} {d.TotalFare}")
                 .Concat(f.fTasks.Values.OrderBy(t => t.PartID).Select(t => $"{t.PartID} {t.ParentID} {t.ID} {t.Name} {t.Unit} {t.Amount} {t.UnitFare} {t.TotalFare} " + string.Join(",", t.ReTasks.Select(r => r.ReResU + "*" + r.Amount))))
                 .Concat(f.fResources.Values.OrderBy(r => r.ID).Select(r => $"{r.ID} {r.Name} {r.Unit} {r.SType} {r.MartPrice}")).ToArray();
         }
 
         private static readonly string[] SampleContent =
         {
-            "B1 Ba  土石方工程  0 0 770", "B2 Ba  混凝土工程  0 0 4004", "B3 B1 010101001001 挖一般土方 m3 10 77 770", "B4 B2 010501001001 垫层 m3 10 302.5 3025",
-            "B5 B2 010502001001 矩形柱 m3 2 489.5 979", "Ba   示例工程  0 0 4774",
+            "B1 Ba 0101 土石方工程  0 0 770", "B2 Ba 0105 混凝土工程  0 0 4004", "B3 B1 010101001001 挖一般土方 m3 10 77 770", "B4 B2 010501001001 垫层 m3 10 302.5 3025",
+            "B5 B2 010502001001 矩形柱 m3 2 489.5 979", "Ba  a 示例工程  0 0 4774",
             "T1 B3 1-1 人工挖土方 m3 10 55 550 00001*0.5", "T2 B3 1-2 土方运输 m3 10 22 220 00001*0.1,J0001*0.05",
             "T3 B4 5-1 混凝土垫层 m3 10 302.5 3025 00001*1,C0001*0.3,C0002*0.5", "T4 B5 5-2 混凝土矩形柱 m3 2 489.5 979 00001*2,C0001*0.4,C0002*0.5,J0001*0.1",
             "00001 综合工日 工日 0 100", "C0001 水泥 t 1 500", "C0002 砂 m3 1 50", "J0001 机动翻斗车 台班 2 200",
@@ -84,6 +84,8 @@ namespace evroLio.Tests
             Assert.True(new cDataXML { NowProject = f.NowProject, NowFloor = g }.ReadFloorXML(null, null, false));
             // 20 % management on T3's direct cost of 275 a m3: 330.
             Assert.Equal(SampleContent.Select(s => s.StartsWith("T3") ? s.Replace("302.5 3025", "330 3300") : s), Content(g));
+            // The hierarchical codes, which the XML does not hold, numbered again as in the file it was saved from.
+            Assert.Equal(new[] { "001", "001.001", "001.002", "001.001.001", "001.002.001", "001.002.002" }, new[] { "Ba", "B1", "B2", "B3", "B4", "B5" }.Select(k => g.fDepts[k].vOrder));
             Assert.Equal(new[] { "建筑工程", "直接费 RG_HJ+CL_HJ+JX_HJ 100", "管理费 ZJF 10", "合计 ZJF+GLF 100" },
                 new[] { g.FareTab.mTabName }.Concat(new[] { "1", "2", "3" }.Select(k => g.FareTab.GetFareItem(k)).Select(i => i.gItemCName + " " + i.gFomul + " " + i.gModulus)));
             Assert.Equal(20, g.FareTab.GetFareExpress("T3", "", "2").Modulus);
@@ -167,6 +169,8 @@ namespace evroLio.Tests
                 Assert.Equal(type == 0 ? "" : "00001,2,4 C0001,0.4,0.8 C0002,0.5,1 J0001,0.1,0.2", at("//XHLBZXM[@XHLBZBH='5-2']/GLJMX", "BH HL SL"));
                 // The fee summary of the unit work: base, rate and amount of each item of its fee table.
                 Assert.Equal("1,直接费,4340,100,4340 2,管理费,4340,10,434 3,合计,4774,100,4774", at("//FYHZ/FYXM", "XH GCNR QFJS QFFL JE"));
+                // The unit work's resource summary: labour 20 工日, cement 3.8 t, sand 6 m3, dumper 0.7 台班 at their prices.
+                Assert.Equal("00001,工日,20,100 C0001,t,3.8,500 C0002,m3,6,50 J0001,台班,0.7,200", at("//RCJHZ/RCJMX", "BM DW SL SCJ"));
             }
 
             // A project without a fee table is refused with the code's message, and no file is written.
@@ -190,9 +194,9 @@ namespace evroLio.Tests
             cValidFloor f = Sample(out string dir, empty, false);
             Assert.True(new convertXML_RHN14 { NowProject = f.NowProject, ReadFloor = f, sXmlFile = Path.Combine(TestSupport.DataDir, "hn14-sample.xml") }.ReadYDB(true));
             Func<cBudget, string> fees = b => string.Join(",", new[] { "F1.1", "F1.2", "F1.3", "F1.4", "F1.5" }.Select(k => b.GetFareFee(k, "", 2)));
-            // Sections total their bill items (unit price × quantity); each bill item's fees are summed into its sections and the root.
-            Assert.Equal(new[] { "B1 Ba 土石方工程 1 770 600,0,100,70,770", "B3 Ba 混凝土工程 1 4004 1400,2200,40,364,4004", "Ba  示例工程 0 4774 2000,2200,140,434,4774" },
-                f.fDepts.Values.Where(d => d.pStype < 50).OrderBy(d => d.PartID).Select(d => $"{d.PartID} {d.ParentID} {d.Name} {d.pStype} {d.TotalFare} " + fees(d)));
+            // Sections keep the file's codes (BH) and total their bill items (unit price × quantity); each bill item's fees are summed into its sections and the root.
+            Assert.Equal(new[] { "B1 Ba 0101 土石方工程 1 770 600,0,100,70,770", "B3 Ba 0105 混凝土工程 1 4004 1400,2200,40,364,4004", "Ba  a 示例工程 0 4774 2000,2200,140,434,4774" },
+                f.fDepts.Values.Where(d => d.pStype < 50).OrderBy(d => d.PartID).Select(d => $"{d.PartID} {d.ParentID} {d.ID} {d.Name} {d.pStype} {d.TotalFare} " + fees(d)));
             Assert.Equal(new[] { "B2 B1 010101001001 挖一般土方 m3 10 77 770 600,0,100,70,770 T1,T2", "B4 B3 010501001001 垫层 m3 10 302.5 3025 1000,1750,0,275,3025 T3", "B5 B3 010502001001 矩形柱 m3 2 489.5 979 400,450,40,89,979 T4" },
                 f.fDepts.Values.Where(d => d.pStype >= 50).OrderBy(d => d.PartID).Select(d => $"{d.PartID} {d.ParentID} {d.ID} {d.Name} {d.Unit} {d.Amount} {d.UnitFare} {d.TotalFare} {fees(d)} " + string.Join(",", d.ChildTasks.Select(t => t.PartID))));
             // Quota items with their fees a unit and resource rows; the resources once each, at their prices.
@@ -234,6 +238,9 @@ namespace evroLio.Tests
             Assert.Equal("00001,010502001001,综合工日,工日,2,100 C0001,010502001001,水泥,t,0.4,500 C0002,010502001001,砂,m3,0.5,50 J0001,010502001001,机动翻斗车,台班,0.1,200",
                 rows("select r.GLJBH, r.QDID, r.GLJMC, r.DW, r.XL, r.SCJ from 子目工料机表 r join 定额子目表 t on t.id = r.id where t.ZMBH = '5-2' order by r.GLJBH"));
 
+            // The resource summary of the project (labour 20 工日, cement 3.8 t, sand 6 m3, dumper 0.7 台班) and its labour (20 × 100).
+            Assert.Equal("00001,工日,20,100 C0001,t,3.8,500 C0002,m3,6,50 J0001,台班,0.7,200 | 00001,20,2000",
+                rows("select id, DW, round(XL, 6), scdj from 工料机汇总表 order by id") + " | " + rows("select id, XL, HJ from 人工汇总表"));
             // A file without the TPS tables is not written.
             string other = Path.Combine(dir, "other.tps");
             TestSupport.MakeDb(Path.Combine(TestSupport.DataDir, "demo.dsu.sql"), other);
