@@ -195,12 +195,12 @@ namespace cJKBasicDB.WPks
 
         public string GetLockKeyInfo(string sKeyNumber, int iType, string sMac)
         {
-            return "";
+            return "error:nofind";
         }
 
         public string GetExplicitLockKeyInfo(string sIP, int iParent, string sAccount, string sMac)
         {
-            return "";
+            return "error:nofind";
         }
 
         /// <summary>Writes a user's organisation data (not its licence state) to T_SYS_USER, as a new row when its ID
