@@ -14,21 +14,7 @@ namespace evroLio.Tests
         // Opens data/sample.pks as the start does; sql, when given, is run on the file first (another input).
         private static cValidFloor Open(string sql = null)
         {
-            TestSupport.AnswerMessageBoxes();
-            string dir = TestSupport.NewDir(), file = Path.Combine(dir, "sample.pks");
-            var pj = new CostProject { gProgramState = seldaNiaClassAlly.EngineWorkState.Project, SysWorkPath = dir };
-            pj.mSetup.SetupFile = Path.Combine(TestSupport.DataDir, "CostSetup.XML");
-            TestSupport.MakeDb(Path.Combine(TestSupport.DataDir, "sample.pks.sql"), file);
-            if (sql != null)
-            {
-                File.WriteAllText(file + ".sql", sql);
-                TestSupport.MakeDb(file + ".sql", file);
-            }
-            var floor = new cValidFloor { NowProject = pj };
-            floor.cGetBudgetFile(file);
-            pj.mSetup.ReadDefaultSetUp(floor);
-            Assert.True(new cDBCost { NowProject = pj, NowFloor = floor }.ReadFloorDB(3));
-            return floor;
+            return TestSupport.OpenSample(sql, libraries: false);
         }
 
         private static cValidFloor Calculated(string sql = null)

@@ -147,7 +147,7 @@ namespace evroLio.Tests
 
             Assert.Equal("nofind", webs.GetUserByMacIP("00-11-22-33-44-55"));
             Assert.Equal("nofind", webs.GetUserKeyInfo("key", "value", ""));
-            Assert.Equal("", webs.GetLockKeyInfo("key", 0, ""));
+            Assert.Equal("error:nofind", webs.GetLockKeyInfo("key", 0, ""));
             Assert.Equal(0, webs.CheckMenuWarrant(0, "过程管理"));
             Assert.Equal(0, webs.EditUserInfo("{}", 1));
             Assert.Equal(DateTime.MinValue, webs.GetRenewProgramDate("Program", "x.zip"));

@@ -14,22 +14,9 @@ namespace evroLio.Tests
         // The sample opened and calculated as the start does; sql, when given, is run on the file first (another input).
         private static cValidFloor Sample(out string dir, string sql = null, bool calculate = true)
         {
-            TestSupport.AnswerMessageBoxes();
             TestSupport.Messages.Clear();
-            dir = TestSupport.NewDir();
-            string file = Path.Combine(dir, "sample.pks");
-            var pj = new CostProject { gProgramState = seldaNiaClassAlly.EngineWorkState.Project, SysWorkPath = dir };
-            pj.mSetup.SetupFile = Path.Combine(TestSupport.DataDir, "CostSetup.XML");
-            TestSupport.MakeDb(Path.Combine(TestSupport.DataDir, "sample.pks.sql"), file);
-            if (sql != null)
-            {
-                File.WriteAllText(file + ".sql", sql);
-                TestSupport.MakeDb(file + ".sql", file);
-            }
-            var floor = new cValidFloor { NowProject = pj };
-            floor.cGetBudgetFile(file);
-            pj.mSetup.ReadDefaultSetUp(floor);
-            Assert.True(new cDBCost { NowProject = pj, NowFloor = floor }.ReadFloorDB(3));
+            cValidFloor floor = TestSupport.OpenSample(sql, libraries: false);
+            dir = floor.NowProject.SysWorkPath;
             Assert.True(!calculate || floor.gCalculateDept.RefurbishProject());
             return floor;
         }

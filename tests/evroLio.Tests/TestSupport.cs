@@ -40,13 +40,13 @@ namespace evroLio.Tests
             return file;
         }
 
-        /// <summary>A work folder with the libraries of data/ (with more.clk) and the sample unit project (sql, when given, run on it first),
+        /// <summary>A work folder with the sample unit project (sql, when given, run on it first) and, unless libraries is false, the libraries of data/ (with more.clk),
         /// opened as the start does (cDBCost.ReadFloorDB(3)); pj, when given, is the session it opens in (its work folder).</summary>
-        public static cValidFloor OpenSample(string sql = null, CostProject pj = null, string name = "sample.pks")
+        public static cValidFloor OpenSample(string sql = null, CostProject pj = null, string name = "sample.pks", bool libraries = true)
         {
             AnswerMessageBoxes();
             string dir = pj == null ? NewDir() : pj.SysWorkPath;
-            if (!File.Exists(Path.Combine(dir, "demo.dsu")))
+            if (libraries && !File.Exists(Path.Combine(dir, "demo.dsu")))
             {
                 foreach (string f in new[] { "demo.dsu", "demo.dem", "demo.qdk", "demo.clk" }) MakeDb(Path.Combine(DataDir, f + ".sql"), Path.Combine(dir, f));
                 MakeDb(Path.Combine(DataDir, "more.clk.sql"), Path.Combine(dir, "demo.clk"));
