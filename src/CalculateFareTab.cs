@@ -1596,10 +1596,9 @@ namespace evroLio
                         {
                             // A matching item that is not yet done makes the reference empty, so
                             // the caller waits and marks the item as failed. In check-only mode it
-                            // counts as 0 instead.
+                            // counts as 0 instead (the referenced item keeps its own failed mark).
                             if (mOlnyCheck == true)
                             {
-                                ffs.SetFailed(false);
                                 return "0";
                             }
                             else

@@ -35,10 +35,8 @@ namespace evroLio
             {
                 try
                 {
-                    // The backup is a move, not a copy, so the source file no longer exists after
-                    // a successful call. If the target already exists, the move throws and the
-                    // method returns false.
-                    System.IO.File.Move(sourcePath, newPath);
+                    // If the target already exists, the copy throws and the method returns false.
+                    System.IO.File.Copy(sourcePath, newPath);
                     result = true;
                 }
                 catch

@@ -50,6 +50,16 @@ namespace evroLio.Tests
         }
 
         [Fact]
+        public void J10_FeeTableCheckRefusesABrokenExpression()
+        {
+            // The bill-item pass ("a") of the sample's table passes; GLF typed as "ZJF+" is refused, though the total ZJF+GLF refers to it; "ZJF*2" passes.
+            cValidFloor f = Open();
+            Assert.True(f.DetectionFareTabExpress(f.FareTab, "a", "", ""));
+            Assert.False(f.DetectionFareTabExpress(f.FareTab, "a", "F1.2", "ZJF+"));
+            Assert.True(f.DetectionFareTabExpress(f.FareTab, "a", "F1.2", "ZJF*2"));
+        }
+
+        [Fact]
         public void J11_ConcreteGradeReplacedAndItsRuleApplied()
         {
             // T4 also takes 1.01 m3 of C20 concrete (grade hb2, 400); the library's C30 (hb3, 450) carries rule

@@ -132,6 +132,10 @@ namespace evroLio.Tests
             Assert.False(File.Exists(m_File + ".tmp"));
             Assert.Equal(2, Count("1 = 1"));
             Assert.False(PackCompAccess.CompressAccess(Path.Combine(m_Dir, "none.mdb"), m_File + ".tmp"));
+            // A backup copy: it opens with the rows, the source stays, an existing copy is not overwritten.
+            Assert.True(PackCompAccess.BackupAccess(m_File, m_File + ".bak"));
+            Assert.Equal(new object[] { 2, 2L }, new object[] { Count("1 = 1"), new cDBBase { ConnType = "MDB", MconnString = m_File + ".bak" }.GetExecuteObj("select count(*) from T") });
+            Assert.False(PackCompAccess.BackupAccess(m_File, m_File + ".bak"));
         }
 
         [Fact]

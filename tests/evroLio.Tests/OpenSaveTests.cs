@@ -78,6 +78,10 @@ namespace evroLio.Tests
             Assert.Equal(new[] { "B4 注" }, g.AllMarks.Select(m => m.PartID + " " + m.mNode));
             Assert.Equal(new object[] { "示例工程", 100d, "120" }, new object[] { g.PjName, g.ProjectArea, g.GetPjInfoValue("JZMJ", false) });
             Assert.Equal(1L, Value(copy, "select count(*) from PJInfo"));
+            // Relinked as after a recovery: the same tree with no child twice, quantities to their unit's digits (m3: 3), precision 6 at least.
+            g.ReorganizeData();
+            Assert.Equal(Content(f), Content(g));
+            Assert.Equal(new[] { 2, 2, 3, 6 }, new[] { g.fDepts["B2"].ChildDepts.Count, g.fDepts["B3"].ChildTasks.Count, g.fTasks["T1"].Digits, g.fDepts["B3"].Precision });
 
             // Read by levels: the tree and items first, their resource rows and formulas when the floor is completed.
             cValidFloor h = Open(Project(dir), copy, 1);
@@ -175,6 +179,10 @@ namespace evroLio.Tests
             Assert.True(f.gCalculateDept.RefurbishProject());
             Assert.True(Saver(f).SavefloorDB(0));
             Assert.Equal(new object[] { "示例工程", file, 4774.0, 100.0 }, new[] { "FName", "FPath", "PSumFare", "PArea" }.Select(c => Value(register, "select " + c + " from OpenFileInfo")));
+            // Removed by its path, registered again by the next save.
+            Assert.True(new cEngineDB { NowProject = f.NowProject }.DeleteRegister(file));
+            Assert.Equal(0L, Value(register, "select count(*) from OpenFileInfo"));
+            Assert.True(Saver(f).SavefloorDB(0));
 
             CostProject pj = Project(dir);
             new cEngineDB { NowProject = pj }.FullRegisterFile("", "");
@@ -221,6 +229,10 @@ namespace evroLio.Tests
             cBudgetFile.ZipCostFile(file, ".zip");
             FileInfo zip = Assert.Single(cBudgetFile.GetZipFiles(file, "sample", ".zip"));
             Assert.StartsWith("sample_", zip.Name);
+            // Unzipped beside the zip as a project file (the intermediate .jkb removed), which opens.
+            string unzipped = new cBudgetFile { NowProject = pj }.GetUnZipFile(zip.FullName, "");
+            Assert.Equal(new[] { true, false }, new[] { File.Exists(unzipped), File.Exists(Path.ChangeExtension(zip.FullName, ".jkb")) });
+            Assert.Equal(Content(Open(Project(dir), file)), Content(Open(Project(dir), unzipped)));
             Assert.Equal(Content(Open(Project(dir), file)), Content(new cBudgetFile { NowProject = Project(dir) }.ActivationBudgetFile(zip.FullName, 3)));
         }
 
