@@ -37,16 +37,19 @@ namespace cJkBasicObject
         public string Code { get => ID; set => ID = value; }
         public string ឧ() => ID;
         public void ᝃ(string v) => ID = v ?? "";
+        public void set_sWbs(string v) => ID = v ?? "";
         public string ShowID { get; set; } = "";
         public string ស() => ShowID;
         public void __ne2b4ca2484e9486a5fed8934(string v) => ShowID = v ?? "";
         public string Name { get; set; } = "";
         public string ល() => Name;
         public void ᝀ(string v) => Name = v ?? "";
+        public void set_sMc(string v) => Name = v ?? "";
         public string GetDescrip() => Name;
         public string Unit { get; set; } = "";
         public string ប() => Unit;
         public void __n19d038114b8b41930381dd60(string v) => Unit = v ?? "";
+        public void set_sMeoUnit(string v) => Unit = v ?? "";
         public string GetUnit() => Unit;
         public string GetProjetUnit() => Unit;
         public string p_Unit { get => Unit; set => Unit = value; }

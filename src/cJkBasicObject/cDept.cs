@@ -158,7 +158,6 @@ namespace cJkBasicObject
         // The node's key as convertXML_RHN14 looks nodes up by it (GetDeptByCode("Ba"), AddItemDept's parent): the PartID.
         public string get_sCode() => PartID;
         public string get_sWbs() => ID;
-        public void set_sWbs(string v) => ID = v ?? "";
         public string get_sParentCode() => ParentID;
         // The code a division takes when it is added or moved (AddItemDept, DisplaceSonWorder): the one it holds (read from a file), else one from its WOrder.
         public string DefaultCode => string.IsNullOrEmpty(ID) ? vOrder.Replace(".", "") : ID;
@@ -174,14 +173,12 @@ namespace cJkBasicObject
         public string p_bName { get; set; } = "";
         public string p_bID => ShowID;
         public string get_sDisplay() => ID + " " + Name;
-        public void set_sMc(string v) => Name = v ?? "";
         public void SetDescrip(string v) => Name = v ?? "";
         public string GetCodeNorm() => Name;
         public void SetNumber(string v) => ID = v ?? "";
         public void SetPjXMNumber(string v) => PartID = v ?? "";
         public string unit { get => Unit; set => Unit = value; }
         public string UnitText { get => Unit; set => Unit = value; }
-        public void set_sMeoUnit(string v) => Unit = v ?? "";
         public string ByUnit { get; set; } = "";
         public double UnitNumber { get; set; }
         public string Expression { get => Expressions; set => Expressions = value; }

@@ -274,7 +274,6 @@ namespace cJkBasicObject
         public void SetID(string v) => ID = v ?? "";
         public void SetTaskCode(string v) => Code = v ?? "";
         public void SetCodeNorm(string v) => ID = v ?? "";
-        public void set_sWbs(string v) => ID = v ?? "";
         public string mReResID { get => ID; set => ID = value; }
         public string __nba79393106d677285481c08a() => ID;
         public string GetRatID() => ShowID;
@@ -282,11 +281,9 @@ namespace cJkBasicObject
         public void SetRatID(string v) => ShowID = v ?? "";
         public string GetFullName() => Name;
         public void SetName(string v) => Name = v ?? "";
-        public void set_sMc(string v) => Name = v ?? "";
         public string ResName => Name;
         public string ReName { get => Name; set => Name = value; }
         public void SetUnit(string v) => Unit = v ?? "";
-        public void set_sMeoUnit(string v) => Unit = v ?? "";
         public string StrUnit { get => Unit; set => Unit = value; }
         public string p_bID => Unit;
         // the item's unit, which the parent bill's unit is compared with
