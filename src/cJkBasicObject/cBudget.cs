@@ -394,5 +394,12 @@ namespace cJkBasicObject
         public cBudgetTerm ᜋ(string vTermID, bool bCreate) => GetBudgetTerm(vTermID, bCreate);
         public void AddBudgetTerm(string vTermID, cBudgetTerm vTerm) { if (vTerm == null) return; GetBudgetTerm(vTermID, true); BudgetProceAll[vTermID ?? ""] = vTerm; }
         public bool BudgetProceAllAmount(bool b) => BudgetProceAll != null && BudgetProceAll.Count > 1;
+
+        /// <summary>Deep copy of this node's stage terms (with their fee values) and formulas onto a copy.</summary>
+        protected void CopyTermsTo(cBudget c)
+        {
+            c.BudgetProceAll = BudgetProceAll?.ToDictionary(p => p.Key, p => new cBudgetTerm { TermID = p.Value.TermID, Amount = p.Value.Amount, Price = p.Value.Price, TotalFare = p.Value.TotalFare, ApplyNum = p.Value.ApplyNum, ApplyFare = p.Value.ApplyFare, fValues = p.Value.fValues?.ToDictionary(f => f.Key, f => new cFareValue { FareID = f.Value.FareID, gLable = f.Value.gLable, FareValue = f.Value.FareValue }) });
+            c.Formulas = Formulas.ToDictionary(p => p.Key, p => p.Value.ToList());
+        }
     }
 }

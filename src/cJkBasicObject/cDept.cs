@@ -337,8 +337,7 @@ namespace cJkBasicObject
             if (!bID) d.m_PartID = "";
             d.m_SubDeptCollection = bChild ? m_SubDeptCollection?.ToList() : null;
             d.m_Tasks = bTask ? m_Tasks?.ToList() : null;
-            d.BudgetProceAll = BudgetProceAll?.ToDictionary(p => p.Key, p => new cBudgetTerm { TermID = p.Value.TermID, Amount = p.Value.Amount, Price = p.Value.Price, TotalFare = p.Value.TotalFare, ApplyNum = p.Value.ApplyNum, ApplyFare = p.Value.ApplyFare, fValues = p.Value.fValues?.ToDictionary(f => f.Key, f => new cFareValue { FareID = f.Value.FareID, gLable = f.Value.gLable, FareValue = f.Value.FareValue }) });
-            d.Formulas = Formulas.ToDictionary(p => p.Key, p => p.Value.ToList());
+            CopyTermsTo(d);
             return d;
         }
         // Takes over the values of vFrom, keeping this node's place in the tree.

@@ -98,8 +98,7 @@ namespace cJkBasicObject
             {
                 if (r?.mReTasks != null) r.mReTasks = r.mReTasks.Select(c => t.fResources.Find(x => x != null && x.ReID == c?.ReID) ?? c?.ᜈ()).ToList();
             }
-            t.Formulas = Formulas.ToDictionary(p => p.Key, p => p.Value.ToList());
-            t.BudgetProceAll = BudgetProceAll?.ToDictionary(p => p.Key, p => new cBudgetTerm { TermID = p.Value.TermID, Amount = p.Value.Amount, Price = p.Value.Price, TotalFare = p.Value.TotalFare, ApplyNum = p.Value.ApplyNum, ApplyFare = p.Value.ApplyFare, fValues = p.Value.fValues?.ToDictionary(f => f.Key, f => new cFareValue { FareID = f.Value.FareID, gLable = f.Value.gLable, FareValue = f.Value.FareValue }) });
+            CopyTermsTo(t);
             return t;
         }
 
