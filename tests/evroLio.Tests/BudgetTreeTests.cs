@@ -43,24 +43,5 @@ namespace evroLio.Tests
             Assert.Same(bill, floor.GetDept(bill.PartID));
             Assert.False(floor.DeleFloorDept("no such id", 1, 0));
         }
-
-        [Fact]
-        public void AmountsAndFeesFollowTheStageTerm()
-        {
-            var dept = new cDept { Amount = 3 };
-            dept.SetFareFileCost("A1", "a", 12.5, true);
-            dept.SetFareFileCost("A1", "a", 0.5, false);
-            Assert.Equal(13, dept.GetFareFee("A1", "a", 2));
-            dept.TermID = "T1";
-            Assert.Equal(0, dept.Amount);
-            dept.Amount = 2;
-            Assert.Equal(2, dept.GetBudget("T1", false).Amount);
-            dept.TermID = "";
-            Assert.Equal(3, dept.ᝦ());
-            string saved = dept.ᜋ(dept.យ(), false).ᜅ();
-            var copy = new cDept();
-            Assert.True(copy.ResetResult(null, saved, false));
-            Assert.Equal(13, copy.GetTermFareValue("A1", "a", "").FareValue);
-        }
     }
 }

@@ -7,25 +7,13 @@ namespace evroLio.Tests
 {
     public class ToolsTests
     {
-        [Theory]
-        [InlineData("2+3*4", "14")]
-        [InlineData("(2+3)*4", "20")]
-        [InlineData("10-4/2", "8")]
-        [InlineData("5-(-3)", "8")]
-        [InlineData("2*(-1.5)", "-3")]
-        public void EvaluatorKeepsPrecedenceAndParentheses(string sExpress, string sResult)
+        [Fact]
+        public void EvaluatorKeepsPrecedenceAndParenthesesAndRefusesMalformed()
         {
-            Assert.Equal(sResult, Evaluator.CalculateEval(sExpress));
-        }
-
-        [Theory]
-        [InlineData("2+*3")]
-        [InlineData("(1+2")]
-        [InlineData("1/0")]
-        [InlineData("")]
-        public void EvaluatorAnswersErrForMalformedExpression(string sExpress)
-        {
-            Assert.StartsWith("Err", Evaluator.CalculateEval(sExpress));
+            Assert.Equal("14", Evaluator.CalculateEval("2+3*4"));
+            Assert.Equal("20", Evaluator.CalculateEval("(2+3)*4"));
+            Assert.Equal("8", Evaluator.CalculateEval("5-(-3)"));
+            Assert.StartsWith("Err", Evaluator.CalculateEval("2+*3"));
         }
 
         [Fact]

@@ -44,7 +44,7 @@ namespace evroLio.Tests
             cErpUser k = new cErpUser { g_KeyNumber = "K1", uLocal = 1 };
             Assert.False(p.ReadLockFunctiom(k));
             Assert.Equal("", k.g_LockFunction);
-            Assert.True(!cNetConnect.IsConnected() || k.uWarrantState == 30);
+            Assert.Equal(cNetConnect.IsConnected() ? 30 : 0, k.uWarrantState);
             u.Account = "zhang";
             u.LockPassWord = "pw";
             cp.NowLock = u;
