@@ -530,10 +530,10 @@ namespace evroLio
         {
             get
             {
-                // The bill table is looked up lazily the first time through, and the result is
-                // cached in billopendb.
-                if (billopendb == null)
-                    billopendb = GetAppiotDBTable(1, null);
+                // The bill table is looked up lazily the first time through, its header read
+                // (GetBOQDBInfo), and the result is cached in billopendb.
+                if (billopendb == null && (billopendb = GetAppiotDBTable(1, null)) != null)
+                    billopendb.GetBOQDBInfo(this);
                 if (billopendb != null)
                     billopendb.m_DBFloor = this;
                 return billopendb;

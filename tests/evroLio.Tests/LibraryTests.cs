@@ -36,6 +36,9 @@ namespace evroLio.Tests
             Assert.Same(dem, f.CurrentDB);
             Assert.Same(group.IncludedTables[0], f.PathBillDB);
             Assert.Same(group.IncludedTables[2], f.PathResourceDB);
+            // Bound, the bill library's header is read (code length 9): a bill code is looked up.
+            cDept bill = new cDept();
+            Assert.True(f.PathBillDB.BillToDept("010502001", bill) && bill.Name == "矩形柱");
 
             // A unit project of another library code: nothing to bind, and CorresFloorDBPath warns.
             f = TestSupport.OpenSample("UPDATE PJInfo SET PCode = 'other';");
