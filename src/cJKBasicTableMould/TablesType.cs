@@ -3,7 +3,7 @@ namespace cJKBasicTableMould
     /// <summary>Kind of a library table (DefRationPath.FileType, catalog kind); the other names the code uses are aliases.</summary>
     public enum TablesType
     {
-        All = -1,
+        All = Null,
         Null = 0,
         Rate = 1,
         Fare = 2,
