@@ -9,7 +9,8 @@ namespace cJkBasicObject
     public class cEarmark
     {
         public int ID = 0;
-        public string EarmarkID = "";
+        // null until stored: UpdateSysBeWrite numbers a new one max+1.
+        public string EarmarkID = null;
         /// <summary>特征名（BeWrite、WorkMark、RuleMark 文本）</summary>
         public string eMark = "";
         /// <summary>标识文本，用于与名称匹配</summary>
