@@ -813,7 +813,7 @@ namespace evroLio
                 string sExper = CTools.GetFieldString(datarow["Expressions"]);
                 if (!string.IsNullOrEmpty(sExper))
                 {
-                    string sST = m_DBFloor.GetFareSpecialty(null);
+                    string sST = m_DBFloor.GetFareSpecialty(m_DBFloor.UserConfigte(FloorVariable.清单专业));
                     eDept.DeptRule = GetBillExpress("", sExper, sST, "");
                 }
 

@@ -51,6 +51,9 @@ namespace evroLio
         public int GetTComplyHisMode() { return mHisMode; }
         public int GetFareKindType() { return mFareKindType; }
         public string GetClaimDeal() { return mClaimDeal; }
+        // The bill specialty setting (FloorVariable.清单专业): a number gives the two-digit code the bill catalogs
+        // store ("01"); unset (0), the root division's specialty.
+        public string GetFareSpecialty(int iSpecialty) { return iSpecialty > 0 ? iSpecialty.ToString("00") : GetFareSpecialty((cDept)null); }
         private string Del_P() { return ""; }
 
         // A division belongs to the worker when it carries no worker or this one.

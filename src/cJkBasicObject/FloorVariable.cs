@@ -5,5 +5,6 @@ namespace cJkBasicObject
     {
         混凝土强度等级,
         预拌混凝土及砂浆强度等级,
+        清单专业,
     }
 }
