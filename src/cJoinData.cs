@@ -852,7 +852,7 @@ namespace evroLio
                                 if (oTask.p_Disable == false)
                                 {
                                     cTask newTask = oTask.copy_cTask();
-                                    this.TargetFloor.AddTaskCollection(newTask, OriDept, DataType.o_EditUse_拷貝複製, 0);
+                                    this.TargetFloor.AddTaskCollection(newTask, newDept, DataType.o_EditUse_拷貝複製, 0);
                                     if (oTask.m_Resources != null)
                                     {
                                         foreach (cReTask vReSrc in oTask.m_Resources)

@@ -272,12 +272,13 @@ namespace cJkBasicObject
         }
 
         // Puts a division's hierarchical code (WOrder) under its new parent's code, numbering it after the coded children there
-        // in three digits, as AddItemDept numbers the roots ("001.002").
+        // in three digits, as AddItemDept numbers the roots ("001.002"). A code that fits and no sibling holds is kept.
         public void ᜀ(cDept d, cDept parent)
         {
             if (d == null || parent == null) return;
             string sHead = string.IsNullOrEmpty(parent.vOrder) ? "" : parent.vOrder + ".";
-            if (!string.IsNullOrEmpty(d.vOrder) && d.vOrder.StartsWith(sHead) && d.vOrder.IndexOf('.', sHead.Length) < 0) return;
+            if (!string.IsNullOrEmpty(d.vOrder) && d.vOrder.StartsWith(sHead) && d.vOrder.IndexOf('.', sHead.Length) < 0
+                && (parent.ChildDepts == null || !parent.ChildDepts.Exists(c => c != null && c != d && c.vOrder == d.vOrder))) return;
             int n = 1;
             if (parent.ChildDepts != null) foreach (cDept c in parent.ChildDepts) if (c != null && c != d && !string.IsNullOrEmpty(c.vOrder)) n++;
             d.vOrder = sHead + n.ToString("000");

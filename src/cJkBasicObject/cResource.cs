@@ -26,8 +26,9 @@ namespace cJkBasicObject
         public string ProcessIndex = "";
         public string TermID = "";
         public string p_NewCode = "";
-        /// <summary>库编码（派生资源的基准编码），空时即本编码</summary>
-        public string mResBaseID = "";
+        /// <summary>库编码（派生资源的基准编码），空时读作本编码"."之前的部分（00001.1 的库编码为 00001）</summary>
+        public string mResBaseID { get { return string.IsNullOrEmpty(m_ResBaseID) ? (ID ?? "").Split('.')[0] : m_ResBaseID; } set { m_ResBaseID = value; } }
+        private string m_ResBaseID = "";
         public int SType = 0;
         public int Parent = 0;
         public int ShtSortID = 0;
@@ -92,7 +93,7 @@ namespace cJkBasicObject
         public void __ne2b4ca2484e9486a5fed8934(string value) { ShowID = value; }
         public string FactID { get { return ShowID; } set { ShowID = value; } }
         // 库编码
-        public string ឡ() { return string.IsNullOrEmpty(mResBaseID) ? ID : mResBaseID; }
+        public string ឡ() { return mResBaseID; }
         public void __ne73de782351f36465f8d7c26(string value) { mResBaseID = value; }
         public string 钢材系数 { get { return ឡ(); } }
         public string SourceCode { get { return mResBaseID; } set { mResBaseID = value; } }

@@ -77,6 +77,11 @@ namespace evroLio.Tests
             Assert.True(new cSaveBudgetFile { NowProject = pj, NowFloor = f }.SavefloorDB(0), string.Join(" | ", TestSupport.Messages));
             g = Reopen(f);
             Assert.False(g.fDepts.ContainsKey("B6") || g.fDepts.ContainsKey("B7") || g.fTasks.ContainsKey("T5"));
+
+            // A copy of B4 added beside it takes a WOrder of its own, after B5's.
+            cDept dup = f.fDepts["B4"].copy_cDept(false, false, false);
+            f.AddItemDept(dup, "B2", DataType.DeptChild, -1);
+            Assert.Equal(new[] { "001.002.001", "001.002.003" }, new[] { f.fDepts["B4"].vOrder, dup.vOrder });
         }
 
         private static cValidFloor Reopen(cValidFloor f)
@@ -194,6 +199,12 @@ namespace evroLio.Tests
             // Pasted as a stage (PasteProcessDepts, a stage below 120): b's items with a's keys take the stage, the pasted ones not.
             Assert.NotNull(jd.PasteProcessDepts(a.fDepts["B5"], "P1"));
             Assert.Equal(new[] { "P1", "P1", "" }, new[] { b.fDepts["B5"].p_cProce, b.fTasks["T4"].p_cProce, pasted.p_cProce });
+
+            // Pasted again with a's labour at 120: it comes in under a code of its own (00001.1), b's own labour keeps 100.
+            a.fResources["00001"].MartPrice = 120;
+            jd.OriginState = DataType.p_copy;
+            jd.PasteOriginDepts("B1", false);
+            Assert.Equal(new[] { 100.0, 120 }, new[] { b.fResources["00001"].MartPrice, b.fResources["00001.1"].MartPrice });
         }
     }
 }
