@@ -2561,9 +2561,7 @@ namespace evroLio
                     if (DelFiling.ActiveFloor != null)
                         vFileName = Path.GetFileNameWithoutExtension(DelFiling.ActiveFloor.GetFullFileName());
 
-                    int LastDirectory = DelFiling.g_Directory.LastIndexOf("\\");
-                    if (LastDirectory > 0)
-                        gDirectory = DelFiling.g_Directory.Substring(LastDirectory + 1);
+                    gDirectory = Path.GetFileName(DelFiling.g_Directory);
 
                     // The whole directory is removed only when two conditions hold. Its name must
                     // equal the file stem, and exactly one file with the current state's extension
@@ -2602,10 +2600,8 @@ namespace evroLio
                     cEngineDB mEngineDB = new cEngineDB();
                     mEngineDB.NowProject = this;
 
-                    // The register key is rebuilt from the directory, PjName and the current
-                    // state's extension. It therefore has to be removed while the program is still
-                    // in the state the file was opened under.
-                    mEngineDB.DeleteRegister(DelFiling.g_Directory + "\\" + DelFiling.PjName + Extension());
+                    // The register key is the active file's path, as AddRegister stored it.
+                    mEngineDB.DeleteRegister(DelFiling.ActiveFloor == null ? "" : DelFiling.ActiveFloor.DBSourCeFile);
 
                     if (ActiveSubject != null)
                     {

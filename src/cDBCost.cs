@@ -275,9 +275,9 @@ namespace evroLio
                 }
                 else
                 {
-                    // Server rows also carry the owner user ID, which is read back only on the WEB
-                    // path.
-                    sFields = sFields + ",UserID";
+                    // Server rows also carry the owner user ID and the row's own ID, which are read
+                    // back only on the WEB path.
+                    sFields = sFields + ",UserID,ID";
                     sWhere = "Select " + sFields + " from T_ZJ_GCXMPERIOD where ProjID = " + NowFloor.gProjectID;
                 }
                 DataSet mds = base.GetSQLDataSet(sWhere, false, false);
@@ -331,6 +331,7 @@ namespace evroLio
                             if (string.Compare(NowFloor.ConnType, "web", true) == 0)
                             {
                                 NowFloor.gUserID = cJKTools.CTools.GetFieldString(fRow["UserID"]);
+                                NowFloor.PeriodID = cJKTools.CTools.GetFieldInt(fRow["ID"]);   // the row SavePjInfo updates
                             }
                             else
                                 NowFloor.ProjID = cJKTools.CTools.GetFieldInt(fRow["ProjId"]);   // the row SavePjInfo updates

@@ -521,7 +521,7 @@ namespace evroLio
         /// <summary>
         /// 数据文件路径
         /// </summary>
-        public cDataPath g_DataPath { get; set; }
+        public cDataPath g_DataPath { get { return cDataPath_0; } set { cDataPath_0 = value; } }
 
         /// <summary>
         /// 造价文件

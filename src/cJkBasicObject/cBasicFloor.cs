@@ -18,6 +18,8 @@ namespace cJkBasicObject
         public string ConnType = "MDB";
         public string FilePath = "";
         public int ProjID, FileID, GFloorID, m_MouldID;
+        // The ID of the server row that the header was read from (T_ZJ_GCXMPERIOD), the row SavePjInfo updates.
+        public int PeriodID;
 
         // Header (table PJInfo).
         public string gName = "", gRemarks = "", gPCode = "", PriceAssert, PriceWeight, gUserID = "", Paragraph = "", PriceType;
@@ -88,7 +90,7 @@ namespace cJkBasicObject
         public int GetWebFolder() { return ProjID; }
         public int GetFileID() { return FileID; }
         public int GetWebFile() { return FileID; }
-        public int ᜠ() { return FileID; }
+        public int ᜠ() { return PeriodID; }
         public int GetMouldID() { return m_MouldID; }
         public void SetMouldID(int i) { m_MouldID = i; }
         public void ᜈ(int i) { m_MouldID = i; }
@@ -304,7 +306,8 @@ namespace cJkBasicObject
         public bool IsHiddenTask(cBudget b) { return IsHiddenDept(b); }
         public bool TaskIsProject(cTask t) { return t != null && t.NodeType >= 90; }
         public bool ExistsEntity(cBudget b) { return b != null && GetDept(b.PartID) != null; }
-        public bool IsCollected() { return fDepts != null && fDepts.Count > 0; }
+        // Each file of a filing takes part in its totals; one whose items are not loaded gives its stored total (CostFiling).
+        public bool IsCollected() { return true; }
         public bool BookIsEmptyData() { return fDepts == null || fDepts.Count == 0; }
     }
 }

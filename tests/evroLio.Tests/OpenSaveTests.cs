@@ -146,6 +146,8 @@ namespace evroLio.Tests
             Assert.Equal(new object[] { "示例工程", dir, 2 }, new object[] { filing.PjName, filing.g_Directory, filing.CheckFloors() });
             filing.CalculateTolFare();
             Assert.Equal(new[] { 9757d, 9757, 150, new FileInfo(fa).Length + new FileInfo(fb).Length }, new[] { filing.CostTotal, filing.GetTolCollectFare(""), filing.GetJZMJ(), filing.GetCollectSize() });
+            // A file listed but not loaded (as the register gives it) counts with its stored total.
+            Assert.Equal(4774d, new cValidFloor { NowProject = pj, DBSourCeFile = fa, SumCollectFare = 4774 }.BulidFiling().GetTolCollectFare(""));
             filing.SetAttribute("JFDW", "业主");
             Assert.Equal(new object[] { "业主", (int)EnmDataSaveState.NeedSaveInfor }, new object[] { filing.OwnerName, filing.SaveState });
 
@@ -201,10 +203,11 @@ namespace evroLio.Tests
         [Fact]
         public void J5_BackupRecoveredCopiedAndZipped()
         {
-            TestSupport.AnswerMessageBoxes(System.Windows.Forms.DialogResult.Yes);
-            string dir = TestSupport.NewDir(), file = Sample(dir);
+            string dir = TestSupport.NewDir(), file = Path.Combine(dir, "sample.pks");
             CostProject pj = Project(dir);
-            cValidFloor f = Open(pj, file);
+            // The sample bound to the libraries of data/ (its PCode names their list).
+            cValidFloor f = TestSupport.OpenSample(pj: pj);
+            TestSupport.AnswerMessageBoxes(System.Windows.Forms.DialogResult.Yes);
             Assert.True(f.gCalculateDept.RefurbishProject());
             cSaveBudgetFile save = Saver(f);
             Assert.True(save.WriteSerializeData(f, null, true));
@@ -217,6 +220,7 @@ namespace evroLio.Tests
             cValidFloor r = save.RecoverSerializeRecord("", back["ID"].ToString());
             Assert.Equal(Content(f), Content(r));
             Assert.Equal(4774d, r.SubstantialityFare);
+            Assert.Same(pj.gDBTableGroups.Single(), r.g_DataPath);   // bound again to the libraries
             Assert.True(r.GetNeedSave(""));
             // The file left behind by an unclosed session, newer than the project file: recovered when the user says yes.
             File.SetLastWriteTime(file, DateTime.Now.AddMinutes(-1));
@@ -234,6 +238,13 @@ namespace evroLio.Tests
             Assert.Equal(new[] { true, false }, new[] { File.Exists(unzipped), File.Exists(Path.ChangeExtension(zip.FullName, ".jkb")) });
             Assert.Equal(Content(Open(Project(dir), file)), Content(Open(Project(dir), unzipped)));
             Assert.Equal(Content(Open(Project(dir), file)), Content(new cBudgetFile { NowProject = Project(dir) }.ActivationBudgetFile(zip.FullName, 3)));
+
+            // Removed for good (a path as this machine writes it): its register row goes, and its folder, named as the file and holding no other.
+            string own = Directory.CreateDirectory(Path.Combine(dir, "sample")).FullName, register = Path.Combine(dir, "JkRegister.hist");
+            Assert.True(new CareteOrTidyMDB().CreateFRegister(register));
+            cValidFloor g = Open(pj, Sample(own));
+            Assert.True(Saver(g).SavefloorDB(0) && pj.DeleOpenedFile(g.BulidFiling(), false));
+            Assert.Equal(new object[] { 0L, false }, new object[] { Value(register, "select count(*) from OpenFileInfo"), Directory.Exists(own) });
         }
 
         [Fact]

@@ -202,6 +202,8 @@ namespace evroLio.Tests
         {
             TestSupport.AnswerMessageBoxes();
             CostProject cp = Session(ServerDb());
+            // The row of project 11 has an ID (5) other than its FileID (1).
+            cp.g_Webs.DoNonQuery("update T_ZJ_GCXMPERIOD set ID = 5 where ProjID = 11", false);
             cValidFloor f = WebFloor(cp);
             Assert.True(new cDBCost { NowProject = cp, NowFloor = f }.ReadFloorDB(2));
             Assert.Equal(new object[] { "一号楼土建", "GB50500", 1205000, "3", "2024-05" }, new object[] { f.gName, f.PriceType, f.BuildVerID, f.gUserID, f.mInfoPriceName });
@@ -221,6 +223,7 @@ namespace evroLio.Tests
             cValidFloor back = WebFloor(Session(cp.g_Webs.Url));
             Assert.True(new cDBCost { NowProject = back.NowProject, NowFloor = back }.ReadFloorDB(0));
             Assert.Equal("一号楼(改)", back.gName);
+            Assert.Equal("一号楼(改)", cp.g_Webs.GetExecuteObj("select PName from T_ZJ_GCXMPERIOD where ID = 5"));
             Assert.Equal(1L, cp.g_Webs.GetExecuteObj("select count(*) from T_ZJ_GCXMPERIOD where ProjID = 11"));
         }
 
