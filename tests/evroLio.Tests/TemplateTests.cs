@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading.Tasks;
 using cJkBasicObject;
 using cJKBasicKey;
 using cJKBasicPart;
@@ -182,24 +179,18 @@ namespace evroLio.Tests
         }
 
         [Fact]
-        public async Task TemplatesGoToTheSqlServerOfTheSettingAndEndInTheErrorPath()
+        public void TemplatesGoToTheTemplateServerOfTheSetting()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            try
-            {
-                // This machine, where no SQL Server answers: the connection is taken and closed.
-                var accepted = Task.Run(() => { using (listener.AcceptTcpClient()) { } });
-                var pj = NewProject("<设置><模板服务器 Address=\"127.0.0.1," + ((IPEndPoint)listener.LocalEndpoint).Port + "\"/></设置>");
-                var rep = new cMouldBasic { ID = 420, mName = "分部分项表", gXmlValue = "<Mould/>", ChangeState = 1 };
-                Assert.False(new cMouldData { NowProject = pj }.SaveTempPrintTemplets(new List<cMouldBasic> { rep }));
-                Assert.Same(accepted, await Task.WhenAny(accepted, Task.Delay(5000)));
-                Assert.Contains(TestSupport.Messages, m => m.Contains("保存网络报表模板出现错误"));
-            }
-            finally
-            {
-                listener.Stop();
-            }
+            string db = TestSupport.MakeDb(Path.Combine(TestSupport.DataDir, "..", "stubs", "template.sql"), Path.Combine(TestSupport.NewDir(), "template.db"));
+            var md = new cMouldData { NowProject = NewProject("<设置><模板服务器 Address=\"" + db + "\"/></设置>") };
+            var a = new cMouldBasic { ID = 420, mName = "分部分项表", gXmlValue = "<Mould v='1'/>", ChangeState = 1 };
+            var b = new cMouldBasic { ID = 421, mName = "措施项目表", gXmlValue = "<Mould/>", ChangeState = 1 };
+            Assert.True(md.SaveTempPrintTemplets(new List<cMouldBasic> { a, b }));
+            // The server's row is found by the template's name and updated.
+            a.gXmlValue = "<Mould v='2'/>";
+            Assert.True(md.SaveTempPrintTemplets(new List<cMouldBasic> { a }));
+            Assert.Equal("1 分部分项表 <Mould v='2'/>|2 措施项目表 <Mould/>", new cJKBasicDB.cDBBase { ConnType = "MDB", MconnString = db }
+                .GetExecuteObj("select group_concat(PCode || ' ' || PName || ' ' || XmlMark, '|') from t_proc_Template"));
         }
     }
 }
