@@ -43,6 +43,8 @@ create table t_Sche_Template (PCode integer primary key, PName text collate noca
   pSymbol text collate nocase, IsDir integer, BCheck integer, FlowInfo text collate nocase, XmlMark text collate nocase);
 create table t_sche_log (ID integer primary key, commonid integer, ProjID integer, TermID integer, State integer, wDatetime datetime,
   UserID integer, Handlers text collate nocase, vRole text collate nocase, ZJLX text collate nocase, remark text collate nocase);
+create table t_cost_CloudCatalog (id integer primary key, parent integer, catalogName text collate nocase, BillID text collate nocase,
+  Unit text collate nocase);
 create table InfoPrice (ID integer primary key, Parent integer, ResouceID text collate nocase, Price double, NTaxPrice double);
 create table t_cost_PWBSINFO (ProjID integer, FileID integer, PartID text collate nocase, WOrder text collate nocase,
   sWBSID text collate nocase, StateID text collate nocase, Parent text collate nocase, wName text collate nocase,
@@ -143,3 +145,7 @@ insert into t_cost_Task_Engine (ProjID, FileID, PartID, WBSID, RationID, name, U
 insert into t_cost_Task_Resource (ProjID, FileID, ID, PartID, ReID, ResourceID, Amount, bDel) values (11, 1, '1', 'T1', '1', 'R2', 5, 0);
 insert into t_cost_Data_Resource (ResourceID, ProjID, FileID, ShowID, Name, Unit, Stype, MartPrice, RationPrice, Amount)
   values ('R2', 11, 1, '00001', '综合人工', '工日', 1, 100, 100, 5);
+insert into t_cost_CloudCatalog values (1, 0, '墙面块料', '011204003', 'm2');
+insert into t_cost_CloudCatalog values (2, 1, '面砖', '011204003', 'm2');
+insert into t_cost_CloudCatalog values (3, 2, '200x300', '011204003', 'm2');
+insert into t_cost_CloudCatalog values (4, 2, '300x600', '011204003', 'm2');

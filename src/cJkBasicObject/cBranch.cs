@@ -38,7 +38,7 @@ namespace cJkBasicObject
         public string InfoPriceFlag = "";
         public string InfoPriceParent = "";
         public string PBValue = "";
-        public string LeafID = "";
+        private string m_LeafID = "";
         public string Spec = "";
         public string sEarMark = "";
         public string RelevanceTasks = "";
@@ -77,6 +77,8 @@ namespace cJkBasicObject
         public List<cRecord> ᜅ() { return Records; }
         public void ᜀ(List<cRecord> value) { Records = value; }
         public List<cBranch> Childs { get { return cBranchList; } set { cBranchList = value; } }
+        /// <summary>The leaf that the branch stands for: as set, or else its own ID when it has no child branches.</summary>
+        public string LeafID { get { return string.IsNullOrEmpty(m_LeafID) && (cBranchList == null || cBranchList.Count == 0) ? ID.ToString() : m_LeafID; } set { m_LeafID = value; } }
 
         public void SetChanged(bool value) { bSave = value; }
         public bool ChangeState() { return bSave; }

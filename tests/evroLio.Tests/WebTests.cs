@@ -335,6 +335,9 @@ namespace evroLio.Tests
             List<cJkBasicObject.cBranch> branches = dp.ReadCloudBranch("010501");
             Assert.Equal(new[] { 1, 2, 4, 3 }, branches.Select(b => b.ID));
             Assert.Equal(3, dp.GetCloudBranch(branches, "C30商品砼泵送", "m3").ID);
+            // The server's catalog of a bill: of the leaves under 面砖, 300x600 fits.
+            cDataPath web = new cDataPath { m_BillCloudDB = new cDataTable { NowProject = cp, ConnType = "WEB", OppositePath = "t_cost_", oTabType = cJKBasicTableMould.TablesType.CloudList } };
+            Assert.Equal(4, web.GetCloudBranch(web.ReadCloudBranch("011204003"), "面砖 300x600", "m2").ID);
         }
     }
 }
