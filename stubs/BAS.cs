@@ -143,9 +143,10 @@ namespace cJKBasicDB.WPks
             }
         }
 
+        /// <summary>The address of the server's files: the folder of the server's database as a file: URL ending in "/".</summary>
         public string GetFileHttp()
         {
-            return "";
+            return new Uri(new Uri(Path.GetFullPath(OleDbConnection.FileName(Url))), "./").AbsoluteUri;
         }
 
         /// <summary>For iHandle 3 (list), the files and folders under the folder sFolder/sLeafPath beside the server's
@@ -173,9 +174,19 @@ namespace cJKBasicDB.WPks
             return sb.ToString();
         }
 
+        /// <summary>The date of a package in the kind's folder beside the server's database (Programs/ for "Program");
+        /// DateTime.MinValue when there is none.</summary>
         public DateTime GetRenewProgramDate(string sKind, string sFileName)
         {
-            return DateTime.MinValue;
+            try
+            {
+                string sFile = Path.Combine(Path.GetDirectoryName(OleDbConnection.FileName(Url)), sKind + "s", sFileName);
+                return File.Exists(sFile) ? File.GetLastWriteTime(sFile) : DateTime.MinValue;
+            }
+            catch
+            {
+                return DateTime.MinValue;
+            }
         }
 
         public int CheckMenuWarrant(int iUserID, string sFunction)

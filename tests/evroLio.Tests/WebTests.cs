@@ -171,15 +171,22 @@ namespace evroLio.Tests
         }
 
         [Fact]
-        public void J26_NoUpdateAndWebDiskFilesListed()
+        public void J26_UpdateFoundAndWebDiskFilesListed()
         {
             string db = ServerDb();
             string disk = Path.Combine(Path.GetDirectoryName(db), "disk", "plans");
             Directory.CreateDirectory(Path.Combine(disk, "old"));
             File.WriteAllText(Path.Combine(disk, "a.pks"), "");
             File.WriteAllText(Path.Combine(disk, "old", "b.pks"), "");
+            // An update package beside the server, a day old: not newer than a.pks, newer than a.pks made two days old.
+            string zip = Path.Combine(Path.GetDirectoryName(db), "Programs", "Cost.zip");
+            Directory.CreateDirectory(Path.GetDirectoryName(zip));
+            File.WriteAllText(zip, "PK");
+            File.SetLastWriteTime(zip, DateTime.Now.AddDays(-1));
             CostProject cp = Session(db);
             Assert.False(cp.CheckUpdateProgram("Cost", Path.Combine(disk, "a.pks"), true));
+            File.SetLastWriteTime(Path.Combine(disk, "a.pks"), DateTime.Now.AddDays(-2));
+            Assert.True(cp.CheckUpdateProgram("Cost", Path.Combine(disk, "a.pks"), true));
             cJkBasicObject.cFileAttach files = cp.GetWebAttachFiles("disk", "plans");
             Assert.True(files.IsDir);
             Assert.Equal(new[] { "old", "a.pks" }, files.ChildFiles.Select(f => f.Name));
