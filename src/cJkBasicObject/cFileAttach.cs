@@ -28,7 +28,7 @@ namespace cJkBasicObject
                 cFileAttach aFile = new cFileAttach();
                 XmlAttribute xName = xChild.Attributes["Name"] ?? xChild.Attributes["name"];
                 aFile.Name = xName != null ? xName.Value : xChild.Name;
-                aFile.IsDir = xChild.HasChildNodes && xChild.FirstChild.NodeType == XmlNodeType.Element;
+                aFile.IsDir = xChild.Name == "Folder";
                 aFile.g_WebFolder = g_WebFolder;
                 aFile.g_WebPath = string.IsNullOrEmpty(g_WebPath) ? aFile.Name : g_WebPath + "/" + aFile.Name;
                 if (aFile.IsDir && bChilds)

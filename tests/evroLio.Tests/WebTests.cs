@@ -176,6 +176,7 @@ namespace evroLio.Tests
             string db = ServerDb();
             string disk = Path.Combine(Path.GetDirectoryName(db), "disk", "plans");
             Directory.CreateDirectory(Path.Combine(disk, "old"));
+            Directory.CreateDirectory(Path.Combine(disk, "empty"));
             File.WriteAllText(Path.Combine(disk, "a.pks"), "");
             File.WriteAllText(Path.Combine(disk, "old", "b.pks"), "");
             // An update package beside the server, a day old: not newer than a.pks, newer than a.pks made two days old.
@@ -189,8 +190,8 @@ namespace evroLio.Tests
             Assert.True(cp.CheckUpdateProgram("Cost", Path.Combine(disk, "a.pks"), true));
             cJkBasicObject.cFileAttach files = cp.GetWebAttachFiles("disk", "plans");
             Assert.True(files.IsDir);
-            Assert.Equal(new[] { "old", "a.pks" }, files.ChildFiles.Select(f => f.Name));
-            Assert.Equal("plans/old/b.pks", files.ChildFiles[0].ChildFiles.Single().g_WebPath);
+            Assert.Equal(new[] { "a.pks:False", "empty:True", "old:True" }, files.ChildFiles.Select(f => f.Name + ":" + f.IsDir).OrderBy(n => n, StringComparer.Ordinal));
+            Assert.Equal("plans/old/b.pks", files.ChildFiles.Single(f => f.Name == "old").ChildFiles.Single().g_WebPath);
             Assert.Null(cp.GetWebAttachFiles("disk", "none"));
         }
 
