@@ -97,17 +97,19 @@ namespace cJKBasicDB.WPks
             }
         }
 
-        /// <summary>"ID=price;" for each of the comma-separated resource IDs that the price table holds
-        /// (the server keeps one price list a name; the local file holds one).</summary>
+        /// <summary>"ID=price;" for each of the comma-separated resource IDs that the price list named sPriceName holds:
+        /// the rows of the price table under the row of that name in the catalog beside it (InfoPrice: InforPriceCatalog).</summary>
         public string GetInfoPrice(string sPriceName, string sTable, string sResList)
         {
             StringBuilder sb = new StringBuilder();
+            string sCatalog = Regex.Replace(sTable ?? "", "InfoPrice$", "InforPriceCatalog", RegexOptions.IgnoreCase);
             foreach (string sID in (sResList ?? "").Split(','))
             {
                 object oPrice;
                 try
                 {
-                    oPrice = m_Db.RunCommand("select NTaxPrice from [" + sTable + "] where ResouceID = ?", new[] { new OleDbParameter("@id", sID.Trim()) }, true, false);
+                    oPrice = m_Db.RunCommand("select NTaxPrice from [" + sTable + "] where ResouceID = ? and Parent in (select ID from [" + sCatalog + "] where CatalogName = ?)",
+                        new[] { new OleDbParameter("@id", sID.Trim()), new OleDbParameter("@name", sPriceName) }, true, false);
                 }
                 catch
                 {
@@ -118,10 +120,21 @@ namespace cJKBasicDB.WPks
             return sb.ToString();
         }
 
-        /// <summary>The server numbers new resources; without it the caller keeps the resource's own ID.</summary>
+        /// <summary>The next free number for a new resource of base sBaseID in project iProjID: sBaseID.1, .2, ...,
+        /// the first that the project's resources on the server do not hold; "error:..." when the server cannot be read.</summary>
         public string GetNewResourceID(string sBaseID, string sName, string sUnit, int iProjID)
         {
-            return "error:noserver";
+            try
+            {
+                int i = 1;
+                while (Convert.ToInt32(m_Db.RunCommand("select count(*) from t_cost_Data_Resource where ProjID = ? and ResourceID = ?",
+                    new[] { new OleDbParameter("@p", iProjID), new OleDbParameter("@id", sBaseID + "." + i) }, true, false)) > 0) i++;
+                return sBaseID + "." + i;
+            }
+            catch
+            {
+                return "error:t_cost_Data_Resource";
+            }
         }
 
         public DateTime GetSysData()

@@ -45,6 +45,7 @@ create table t_sche_log (ID integer primary key, commonid integer, ProjID intege
   UserID integer, Handlers text collate nocase, vRole text collate nocase, ZJLX text collate nocase, remark text collate nocase);
 create table t_cost_CloudCatalog (id integer primary key, parent integer, catalogName text collate nocase, BillID text collate nocase,
   Unit text collate nocase);
+create table InforPriceCatalog (ID integer primary key, parent integer, CatalogName text collate nocase);
 create table InfoPrice (ID integer primary key, Parent integer, ResouceID text collate nocase, Price double, NTaxPrice double);
 create table t_cost_PWBSINFO (ProjID integer, FileID integer, PartID text collate nocase, WOrder text collate nocase,
   sWBSID text collate nocase, StateID text collate nocase, Parent text collate nocase, wName text collate nocase,
@@ -130,6 +131,8 @@ insert into T_ZJ_GCXMPERIOD (ID, CommonID, ProjID, FileID, UserID, PName, PStype
 insert into T_ZJ_GCXMPERIOD (ID, CommonID, ProjID, FileID, UserID, PName, PStype, PntType, BulidVer, FareTabXml)
   values (2, 7, 12, 2, 4, '二号楼安装', 1, 'GB50500', 1205000,
   '<取费模板 ID="8" TabName="安装工程" SuitArea="43" DBName="" print=""><item ID="1" Sort="a" FactID="a1" ShowID="1" Name="直接费" Expres="RGF+CLF" Modulus="100" Variable="ZJF" Type="0" Level="1" /><item ID="2" Sort="a" FactID="a2" ShowID="2" Name="措施费" Expres="RGF" Modulus="5" Variable="CSF" Type="0" Level="1" /><item ID="3" Sort="a" FactID="a3" ShowID="3" Name="合计" Expres="ZJF+CSF" Modulus="100" Variable="HJ" Type="0" Level="1" IsTol="1" /></取费模板>');
+insert into InforPriceCatalog values (5, 0, '2024-05');
+insert into InforPriceCatalog values (6, 0, '2024-06');
 insert into InfoPrice (Parent, ResouceID, Price, NTaxPrice) values (5, 'R1', 4520, 4000);
 insert into InfoPrice (Parent, ResouceID, Price, NTaxPrice) values (5, 'R2', 480, 466);
 insert into InfoPrice (Parent, ResouceID, Price, NTaxPrice) values (6, 'R1', 4600, 4070);

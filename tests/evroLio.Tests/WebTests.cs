@@ -221,6 +221,8 @@ namespace evroLio.Tests
             Assert.Equal("人工平整场地", f.fTasks.Single().Value.Name);
             Assert.Equal(5, f.fTasks["T1"].mReTasks.Single().Amount);
             Assert.Equal(new[] { "R1", "R2" }, f.fResources.Keys.OrderBy(k => k));
+            // A new resource of base R1 takes the project's next free number on the server.
+            Assert.Equal("R1.1", f.gCalculateResource.GetNewResourceID(new cJkBasicObject.cResource { mResBaseID = "R1" }, false));
             // The fee table is the XML kept with the project's row.
             Assert.Equal(new[] { "ZJF", "HJ" }, f.gFareTab.gFareItems.Values.Select(x => x.PinYin));
 
