@@ -43,6 +43,9 @@ create table t_Sche_Template (PCode integer primary key, PName text collate noca
   pSymbol text collate nocase, IsDir integer, BCheck integer, FlowInfo text collate nocase, XmlMark text collate nocase);
 create table t_sche_log (ID integer primary key, commonid integer, ProjID integer, TermID integer, State integer, wDatetime datetime,
   UserID integer, Handlers text collate nocase, vRole text collate nocase, ZJLX text collate nocase, remark text collate nocase);
+create table t_cost_CloudCatalog (id integer primary key, parent integer, catalogName text collate nocase, BillID text collate nocase,
+  Unit text collate nocase);
+create table InforPriceCatalog (ID integer primary key, parent integer, CatalogName text collate nocase);
 create table InfoPrice (ID integer primary key, Parent integer, ResouceID text collate nocase, Price double, NTaxPrice double);
 create table t_cost_PWBSINFO (ProjID integer, FileID integer, PartID text collate nocase, WOrder text collate nocase,
   sWBSID text collate nocase, StateID text collate nocase, Parent text collate nocase, wName text collate nocase,
@@ -128,6 +131,8 @@ insert into T_ZJ_GCXMPERIOD (ID, CommonID, ProjID, FileID, UserID, PName, PStype
 insert into T_ZJ_GCXMPERIOD (ID, CommonID, ProjID, FileID, UserID, PName, PStype, PntType, BulidVer, FareTabXml)
   values (2, 7, 12, 2, 4, '二号楼安装', 1, 'GB50500', 1205000,
   '<取费模板 ID="8" TabName="安装工程" SuitArea="43" DBName="" print=""><item ID="1" Sort="a" FactID="a1" ShowID="1" Name="直接费" Expres="RGF+CLF" Modulus="100" Variable="ZJF" Type="0" Level="1" /><item ID="2" Sort="a" FactID="a2" ShowID="2" Name="措施费" Expres="RGF" Modulus="5" Variable="CSF" Type="0" Level="1" /><item ID="3" Sort="a" FactID="a3" ShowID="3" Name="合计" Expres="ZJF+CSF" Modulus="100" Variable="HJ" Type="0" Level="1" IsTol="1" /></取费模板>');
+insert into InforPriceCatalog values (5, 0, '2024-05');
+insert into InforPriceCatalog values (6, 0, '2024-06');
 insert into InfoPrice (Parent, ResouceID, Price, NTaxPrice) values (5, 'R1', 4520, 4000);
 insert into InfoPrice (Parent, ResouceID, Price, NTaxPrice) values (5, 'R2', 480, 466);
 insert into InfoPrice (Parent, ResouceID, Price, NTaxPrice) values (6, 'R1', 4600, 4070);
@@ -143,3 +148,7 @@ insert into t_cost_Task_Engine (ProjID, FileID, PartID, WBSID, RationID, name, U
 insert into t_cost_Task_Resource (ProjID, FileID, ID, PartID, ReID, ResourceID, Amount, bDel) values (11, 1, '1', 'T1', '1', 'R2', 5, 0);
 insert into t_cost_Data_Resource (ResourceID, ProjID, FileID, ShowID, Name, Unit, Stype, MartPrice, RationPrice, Amount)
   values ('R2', 11, 1, '00001', '综合人工', '工日', 1, 100, 100, 5);
+insert into t_cost_CloudCatalog values (1, 0, '墙面块料', '011204003', 'm2');
+insert into t_cost_CloudCatalog values (2, 1, '面砖', '011204003', 'm2');
+insert into t_cost_CloudCatalog values (3, 2, '200x300', '011204003', 'm2');
+insert into t_cost_CloudCatalog values (4, 2, '300x600', '011204003', 'm2');

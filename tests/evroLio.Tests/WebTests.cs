@@ -171,19 +171,27 @@ namespace evroLio.Tests
         }
 
         [Fact]
-        public void J26_NoUpdateAndWebDiskFilesListed()
+        public void J26_UpdateFoundAndWebDiskFilesListed()
         {
             string db = ServerDb();
             string disk = Path.Combine(Path.GetDirectoryName(db), "disk", "plans");
             Directory.CreateDirectory(Path.Combine(disk, "old"));
+            Directory.CreateDirectory(Path.Combine(disk, "empty"));
             File.WriteAllText(Path.Combine(disk, "a.pks"), "");
             File.WriteAllText(Path.Combine(disk, "old", "b.pks"), "");
+            // An update package beside the server, a day old: not newer than a.pks, newer than a.pks made two days old.
+            string zip = Path.Combine(Path.GetDirectoryName(db), "Programs", "Cost.zip");
+            Directory.CreateDirectory(Path.GetDirectoryName(zip));
+            File.WriteAllText(zip, "PK");
+            File.SetLastWriteTime(zip, DateTime.Now.AddDays(-1));
             CostProject cp = Session(db);
             Assert.False(cp.CheckUpdateProgram("Cost", Path.Combine(disk, "a.pks"), true));
+            File.SetLastWriteTime(Path.Combine(disk, "a.pks"), DateTime.Now.AddDays(-2));
+            Assert.True(cp.CheckUpdateProgram("Cost", Path.Combine(disk, "a.pks"), true));
             cJkBasicObject.cFileAttach files = cp.GetWebAttachFiles("disk", "plans");
             Assert.True(files.IsDir);
-            Assert.Equal(new[] { "old", "a.pks" }, files.ChildFiles.Select(f => f.Name));
-            Assert.Equal("plans/old/b.pks", files.ChildFiles[0].ChildFiles.Single().g_WebPath);
+            Assert.Equal(new[] { "a.pks:False", "empty:True", "old:True" }, files.ChildFiles.Select(f => f.Name + ":" + f.IsDir).OrderBy(n => n, StringComparer.Ordinal));
+            Assert.Equal("plans/old/b.pks", files.ChildFiles.Single(f => f.Name == "old").ChildFiles.Single().g_WebPath);
             Assert.Null(cp.GetWebAttachFiles("disk", "none"));
         }
 
@@ -215,6 +223,8 @@ namespace evroLio.Tests
             Assert.Equal("人工平整场地", f.fTasks.Single().Value.Name);
             Assert.Equal(5, f.fTasks["T1"].mReTasks.Single().Amount);
             Assert.Equal(new[] { "R1", "R2" }, f.fResources.Keys.OrderBy(k => k));
+            // A new resource of base R1 takes the project's next free number on the server.
+            Assert.Equal("R1.1", f.gCalculateResource.GetNewResourceID(new cJkBasicObject.cResource { mResBaseID = "R1" }, false));
             // The fee table is the XML kept with the project's row.
             Assert.Equal(new[] { "ZJF", "HJ" }, f.gFareTab.gFareItems.Values.Select(x => x.PinYin));
 
@@ -338,6 +348,9 @@ namespace evroLio.Tests
             List<cJkBasicObject.cBranch> branches = dp.ReadCloudBranch("010501");
             Assert.Equal(new[] { 1, 2, 4, 3 }, branches.Select(b => b.ID));
             Assert.Equal(3, dp.GetCloudBranch(branches, "C30商品砼泵送", "m3").ID);
+            // The server's catalog of a bill: of the leaves under 面砖, 300x600 fits.
+            cDataPath web = new cDataPath { m_BillCloudDB = new cDataTable { NowProject = cp, ConnType = "WEB", OppositePath = "t_cost_", oTabType = cJKBasicTableMould.TablesType.CloudList } };
+            Assert.Equal(4, web.GetCloudBranch(web.ReadCloudBranch("011204003"), "面砖 300x600", "m2").ID);
         }
     }
 }
