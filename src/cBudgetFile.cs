@@ -175,6 +175,8 @@ namespace evroLio
                     if (File.Exists(fileName))
                     {
                         cJKTools.ToolFile.DeletcFile(fileName);
+                        // That was the newest backup: the new one takes its place and is not compared with it.
+                        sFileInfo = null;
                     }
                     if (cJKTools.ZipClass.Zip(sFile, fileName, ""))
                     {

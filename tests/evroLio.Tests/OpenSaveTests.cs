@@ -231,6 +231,7 @@ namespace evroLio.Tests
 
             // A zipped copy of the file beside it, found by the project's name and opened as a budget file.
             cBudgetFile.ZipCostFile(file, ".zip");
+            cBudgetFile.ZipCostFile(file, ".zip");   // again within the minute: it takes the first one's place
             FileInfo zip = Assert.Single(cBudgetFile.GetZipFiles(file, "sample", ".zip"));
             Assert.StartsWith("sample_", zip.Name);
             // Unzipped beside the zip as a project file (the intermediate .jkb removed), which opens.
