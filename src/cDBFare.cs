@@ -1392,7 +1392,7 @@ namespace evroLio
                         if (!string.IsNullOrEmpty(tmpItem.ItemCode))
                         {
                             // When ItemCode is set, the written ID is gItemID, not ItemCode.
-                            // ReadFareXMLNode ignores the ID attribute on reading.
+                            // ReadFareXMLNode reads it back as the ItemCode.
                             oXmlFardTab.AddAttributes(oDataNode, "ID", tmpItem.gItemID);
                         }
                         else
@@ -1686,9 +1686,10 @@ namespace evroLio
                                     Tmpname = XAttri.Name;
                                     switch (Tmpname)
                                     {
-                                        // The stored ID is ignored on read. Item identity comes
-                                        // from AddFareItem, not from the file.
+                                        // An item keeps the ID it was written with; AddFareItem
+                                        // numbers only items without one.
                                         case "ID":
+                                            tmpFareItem.ItemCode = XAttri.Value;
                                             break;
                                         case "Sort":
                                             tmpFareItem.Sort = XAttri.Value;

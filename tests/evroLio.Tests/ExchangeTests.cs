@@ -41,12 +41,10 @@ namespace evroLio.Tests
         [Fact]
         public void J14_UnitProjectSavedAsXmlAndLoadedBack()
         {
-            // Besides the sample: a quantity formula on B5, the management fee at 20 % on T3 and a note on B3; the fee
-            // items numbered 1, 2, 3 in their table, as the program numbers them (its XML reader gives them those numbers).
+            // Besides the sample: a quantity formula on B5, the management fee at 20 % on T3 (fee item F1.2) and a note on B3.
             string dir;
-            cValidFloor f = Sample(out dir, "UPDATE Data_FareRecord SET QItemID = sCode WHERE QType = 10;"
-                + "INSERT INTO Data_Formulas (FormulaID, PartID, GclName, GclExpress, GclModulus, GclAmount, GclDigital, GclOrder, FormulaType, FloorID, ParenID, vConfirm, ObjType, bDel) VALUES (1, 'B5', '柱', '0.4*0.5*10', 1, 2, 2, 1, 0, 0, 0, 0, 0, 0);"
-                + "INSERT INTO Data_FareExpres (ID, QItemID, PartID, gFareType, TermID, Expressions, Modulus, bDel) VALUES (1, '2', 'T3', '', '', 'ZJF', 20, 0);"
+            cValidFloor f = Sample(out dir, "INSERT INTO Data_Formulas (FormulaID, PartID, GclName, GclExpress, GclModulus, GclAmount, GclDigital, GclOrder, FormulaType, FloorID, ParenID, vConfirm, ObjType, bDel) VALUES (1, 'B5', '柱', '0.4*0.5*10', 1, 2, 2, 1, 0, 0, 0, 0, 0, 0);"
+                + "INSERT INTO Data_FareExpres (ID, QItemID, PartID, gFareType, TermID, Expressions, Modulus, bDel) VALUES (1, 'F1.2', 'T3', '', '', 'ZJF', 20, 0);"
                 + "INSERT INTO DataMarks (ID, PartID, TermID, DateType, ItemType, vSeat, mNode) VALUES (1, 'B3', '', 0, 0, '1', '人工开挖');");
             string xml = Path.Combine(dir, "sample.xml");
             Assert.Equal("ok", new cDataXML { NowProject = f.NowProject, NowFloor = f }.GetFloorXMLResult(true, null, xml));
@@ -61,7 +59,7 @@ namespace evroLio.Tests
             // Each resource's details go with its first row only.
             Assert.Equal(new[] { "00001 0.1 ", "J0001 0.05 机动翻斗车" }, root.SelectNodes("BillID/Task[@PartID='T2']/Resu").Cast<XmlElement>().Select(e => e.GetAttribute("ShowID") + " " + e.GetAttribute("Amount") + " " + e.GetAttribute("Name")));
             Assert.Equal("0.4*0.5*10", ((XmlElement)root.SelectSingleNode("BillID[@PartID='B5']/Formula")).GetAttribute("Express"));
-            Assert.Equal("T3 2 20", string.Join(" ", new[] { "PartID", "QItemID", "Modulus" }.Select(a => ((XmlElement)root.SelectSingleNode("Expre")).GetAttribute(a))));
+            Assert.Equal("T3 F1.2 20", string.Join(" ", new[] { "PartID", "QItemID", "Modulus" }.Select(a => ((XmlElement)root.SelectSingleNode("Expre")).GetAttribute(a))));
             Assert.Equal("人工开挖", ((XmlElement)root.SelectSingleNode("note/B3")).GetAttribute("Result"));
             Assert.Equal(3, root.SelectNodes("FareTab/item").Count);
 
@@ -74,8 +72,9 @@ namespace evroLio.Tests
             // The hierarchical codes, which the XML does not hold, numbered again as in the file it was saved from.
             Assert.Equal(new[] { "001", "001.001", "001.002", "001.001.001", "001.002.001", "001.002.002" }, new[] { "Ba", "B1", "B2", "B3", "B4", "B5" }.Select(k => g.fDepts[k].vOrder));
             Assert.Equal(new[] { "建筑工程", "直接费 RG_HJ+CL_HJ+JX_HJ 100", "管理费 ZJF 10", "合计 ZJF+GLF 100" },
-                new[] { g.FareTab.mTabName }.Concat(new[] { "1", "2", "3" }.Select(k => g.FareTab.GetFareItem(k)).Select(i => i.gItemCName + " " + i.gFomul + " " + i.gModulus)));
-            Assert.Equal(20, g.FareTab.GetFareExpress("T3", "", "2").Modulus);
+                new[] { g.FareTab.mTabName }.Concat(new[] { "F1.1", "F1.2", "F1.3" }.Select(k => g.FareTab.GetFareItem(k)).Select(i => i.gItemCName + " " + i.gFomul + " " + i.gModulus)));
+            // Each fee item keeps the ID it was written with, so the expression that names F1.2 finds it.
+            Assert.Equal(20, g.FareTab.GetFareExpress("T3", "", "F1.2").Modulus);
             cFormula formula = g.fDepts["B5"].ᜌ(null, false).Single();
             Assert.Equal(new object[] { "柱", "0.4*0.5*10", 2.0 }, new object[] { formula.ref_Expre, formula.Express, formula.actualValue });
             Assert.Equal("B3 人工开挖", string.Join(" ", g.AllMarks.Select(m => m.PartID + " " + m.mNode)));
@@ -86,6 +85,13 @@ namespace evroLio.Tests
             var h = new cValidFloor { NowProject = f.NowProject };
             h.cGetBudgetFile(Path.Combine(dir, "none.xml"));
             Assert.False(new cDataXML { NowProject = f.NowProject, NowFloor = h }.ReadFloorXML(null, null, false));
+
+            // Item IDs out of the bills' order (B3 holding T3, B4 holding T1): each bill keeps its own items.
+            File.WriteAllText(xml, File.ReadAllText(xml).Replace("\"T1\"", "\"Tx\"").Replace("\"T3\"", "\"T1\"").Replace("\"Tx\"", "\"T3\""));
+            var k = new cValidFloor { NowProject = f.NowProject };
+            k.cGetBudgetFile(xml);
+            Assert.True(new cDataXML { NowProject = f.NowProject, NowFloor = k }.ReadFloorXML(null, null, false));
+            Assert.Equal("T3 1-1,T2 1-2 | T1 5-1", string.Join(" | ", new[] { "B3", "B4" }.Select(b => string.Join(",", k.fDepts[b].ChildTasks.Select(t => t.PartID + " " + t.ID)))));
         }
 
         [Fact]
