@@ -615,7 +615,7 @@ namespace evroLio
                 // section with its own total and bill list. Only without leaf groups are all bill
                 // items listed directly under the unit-work section.
                 List<cDept> leafList=NowFloor.GetLeafNode(cDeptTask);
-                if (leafList != null)
+                if (leafList != null && leafList.Exists(d => d.GetNodeType() < 50))
                 {
                     foreach (cDept deptParent in leafList)
                     {

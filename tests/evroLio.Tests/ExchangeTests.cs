@@ -166,6 +166,14 @@ namespace evroLio.Tests
                 Assert.Equal("00001,工日,20,100 C0001,t,3.8,500 C0002,m3,6,50 J0001,台班,0.7,200", at("//RCJHZ/RCJMX", "BM DW SL SCJ"));
             }
 
+            // The divisions as unit works, holding their bill items directly: each bill item is listed under its unit work.
+            cValidFloor units = Sample(out dir, "UPDATE PWBSINFO SET speciality = '建筑' WHERE PartID IN ('B1', 'B2');");
+            string hnu = Path.Combine(dir, "units.xml");
+            Assert.True(new convertXML_WHN14 { NowProject = units.NowProject, NowFloor = units, mSaveFile = hnu, XmlType = 2 }.WriteXML());
+            var du = new XmlDocument();
+            du.Load(hnu);
+            Assert.Equal("0101:010101001001 0105:010501001001 0105:010502001001", string.Join(" ", du.SelectNodes("//QDXM").Cast<XmlElement>().Select(e => ((XmlElement)e.SelectSingleNode("ancestor::DWGCBJ")).GetAttribute("BH") + ":" + e.GetAttribute("XMBM"))));
+
             // A project without a fee table is refused with the code's message, and no file is written.
             cValidFloor bare = Sample(out dir, "DELETE FROM Data_FareRecord;", false);
             string none = Path.Combine(dir, "none.xml");
