@@ -323,7 +323,7 @@ namespace evroLio
                     this.Insert_OtherFare(cDept1, "ZHDJ", cDept1.get_dBudget(), "", "", "", true);
                     this.Calc_Task(xmlNode_0, cDept1);
                     // An item with a price but no resources under it gets its whole unit price as
-                    // labour, so the price is not lost from that column.
+                    // its other fee (QTF), so the price is not lost from that column.
                     if (cDept1.get_dUnitryPrice() != 0.0)
                     {
                         if (cDept1.ChdResults == null)

@@ -13,7 +13,7 @@ namespace cJKTools
         [NonSerialized]
         public XmlDocument MyXMLDoc;
 
-        /// <summary>Loads the file; a missing file gives a new document with root sRoot (none when sRoot is empty).</summary>
+        /// <summary>Loads the file; a missing file, or one whose root is not sRoot, gives a new document with root sRoot (none when sRoot is empty).</summary>
         public XmlElement cOpenXML(string sFile, string sRoot)
         {
             if (!File.Exists(sFile))
@@ -24,6 +24,7 @@ namespace cJKTools
             this.FileName = sFile;
             this.MyXMLDoc = new XmlDocument();
             this.MyXMLDoc.Load(sFile);
+            if (!string.IsNullOrEmpty(sRoot) && this.MyXMLDoc.DocumentElement.Name != sRoot) return this.cNewXML(sFile, sRoot);
             return this.MyXMLDoc.DocumentElement;
         }
 

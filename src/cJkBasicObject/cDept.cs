@@ -304,7 +304,7 @@ namespace cJkBasicObject
         public double EngiValue { get; set; }
         public double get_dEngiValue() => EngiValue;
         public void set_dEngiValue(double v) => EngiValue = v;
-        public void set_dLabor(double v) => UnitFare = v;
+        public void set_dLabor(double v) => OtherFee = v;
         public bool PrcLibXmb { get; set; }
         public void set_bPrcLibXmb(bool v) => PrcLibXmb = v;
         public int CalculateItemType => pStype;

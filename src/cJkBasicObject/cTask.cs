@@ -196,7 +196,7 @@ namespace cJkBasicObject
         public void set_dOtherRate(double v) => dOtherRate = v;
         public double get_dZgjPrice() => dZgjPrice;
         public void set_dZgjPrice(double v) => dZgjPrice = v;
-        public void set_dLabor(double v) => UnitFare = v;
+        public void set_dLabor(double v) => OtherFee = v;
         public List<string> get_sSerCodes() => fFareValue?.Keys.ToList();
         // quota library fees (RationItem)
         public void SetOrderFareR(double v) => QuotaLabourFee = v;

@@ -193,7 +193,11 @@ namespace evroLio.Tests
                 + "('F1.3', 'F1', 10, '机械费', 'a3', '3', 'JX_HJ', 100, 0, 0, 1, 0, 'JXF', 0), ('F1.4', 'F1', 10, '利润', 'a4', '4', 'RGF+CLF+JXF', 10, 0, 0, 1, 0, 'ALR', 0),"
                 + "('F1.5', 'F1', 10, '综合单价', 'a5', '5', 'RGF+CLF+JXF+ALR', 100, 0, 1, 1, 0, 'ZHDJ', 0);";
             cValidFloor f = Sample(out string dir, empty, false);
-            Assert.True(new convertXML_RHN14 { NowProject = f.NowProject, ReadFloor = f, sXmlFile = Path.Combine(TestSupport.DataDir, "hn14-sample.xml") }.ReadYDB(true));
+            // 1-1's row also carries an other fee (QTF) of 3 a m3.
+            string hn = Path.Combine(dir, "hn14.xml");
+            File.WriteAllText(hn, File.ReadAllText(Path.Combine(TestSupport.DataDir, "hn14-sample.xml")).Replace("RGF=\"50\" LR=\"5\"", "RGF=\"50\" LR=\"5\" QTF=\"3\""));
+            Assert.True(new convertXML_RHN14 { NowProject = f.NowProject, ReadFloor = f, sXmlFile = hn }.ReadYDB(true));
+            Assert.Equal(new[] { 55d, 3 }, new[] { f.fTasks["T1"].UnitFare, f.fTasks["T1"].OtherFee });
             Func<cBudget, string> fees = b => string.Join(",", new[] { "F1.1", "F1.2", "F1.3", "F1.4", "F1.5" }.Select(k => b.GetFareFee(k, "", 2)));
             // Sections keep the file's codes (BH) and total their bill items (unit price × quantity); each bill item's fees are summed into its sections and the root.
             Assert.Equal(new[] { "B1 Ba 0101 土石方工程 1 770 600,0,100,70,770", "B3 Ba 0105 混凝土工程 1 4004 1400,2200,40,364,4004", "Ba  a 示例工程 0 4774 2000,2200,140,434,4774" },
@@ -213,6 +217,10 @@ namespace evroLio.Tests
             string own = Path.Combine(dir, "own.xml");
             Assert.Equal("ok", new cDataXML { NowProject = f.NowProject, NowFloor = Sample(out _) }.GetFloorXMLResult(true, null, own));
             Assert.False(new convertXML_RHN14 { NowProject = f.NowProject, ReadFloor = f, sXmlFile = own }.ReadYDB(true));
+            // Nor the program's Hunan bid export (root GCLQDJJSJJKBZ), whose GCXMBJ holds the bill items too.
+            string bid = Path.Combine(dir, "bid.xml");
+            Assert.True(new convertXML_WHN14 { NowProject = f.NowProject, NowFloor = Sample(out _, "UPDATE PWBSINFO SET speciality = '建筑' WHERE PartID = 'Ba';"), mSaveFile = bid, XmlType = 2 }.WriteXML());
+            Assert.False(new convertXML_RHN14 { NowProject = f.NowProject, ReadFloor = f, sXmlFile = bid }.ReadYDB(true));
             Assert.Equal("Ba", f.fDepts.Keys.Single());
         }
 
