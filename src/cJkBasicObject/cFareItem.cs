@@ -109,7 +109,8 @@ namespace cJkBasicObject
         public int ᜦ() => ShowLevel;
         public int ᜀ() => ItemKind;
         public int GetItemType() => ItemKind;
-        public int FacID => ItemKind;
+        // The fee-factor kind (EnumFacItemParm) that GetCalculateItemType reads, kept apart from the fee class (itemType).
+        public int FacID { get; set; }
         public int Class => ItemKind;
         public int FeeKind => ItemType;
 

@@ -254,6 +254,14 @@ namespace evroLio.Tests
             string other = Path.Combine(dir, "other.tps");
             TestSupport.MakeDb(Path.Combine(TestSupport.DataDir, "demo.dsu.sql"), other);
             Assert.ThrowsAny<Exception>(() => new SaveTPS { NowProject = f.NowProject, NowFloor = f }.WriteTPS(other));
+
+            // The direct fee marked as of the labour class (itemType 1): the project is calculated as before and the
+            // labour column takes that fee.
+            f = Sample(out dir, "UPDATE Data_FareRecord SET itemType = 1 WHERE QItemID = 'F1.1';");
+            tps = Path.Combine(dir, "kinds.tps");
+            Assert.True(new CareteOrTidyMDB().CreatePKPM9(tps) && new SaveTPS { NowProject = f.NowProject, NowFloor = f }.WriteTPS(tps));
+            db = new cJKBasicDB.cDBBase { ConnType = "MDB", MconnString = tps };
+            Assert.Equal("示例工程,4774,4340", rows("select GCMC, GCZZJ, RGF from 工程属性表"));
         }
     }
 }
