@@ -124,7 +124,7 @@ namespace cJkBasicObject
         public void __n31947bfb9e0da96472aaac41(string v) => Expressions = v ?? "";
         public void __n7d47d6f177ecfcc035affa0d(string v) => Expressions = v ?? "";
         public void set_dSerNumber(string v) => Expressions = v ?? "";
-        double m_xAmount;
+        internal double m_xAmount;
         // Under a stage term (TermID set) the unit price is that term's, as are the applied amount and fare below: a stage's
         // XML writes the term's Price, ApplyNum and ApplyFare and reads them back through these (cDataXML.WriteProcXmlDept, gFared).
         public double xAmount
@@ -387,7 +387,7 @@ namespace cJkBasicObject
         {
             string k = vTermID ?? "";
             if (BudgetProceAll == null) { if (!bCreate) return null; BudgetProceAll = new Dictionary<string, cBudgetTerm>(); }
-            if (!BudgetProceAll.TryGetValue(k, out cBudgetTerm t) && bCreate) BudgetProceAll[k] = t = new cBudgetTerm { TermID = k, Owner = k == "" ? this : null };
+            if (!BudgetProceAll.TryGetValue(k, out cBudgetTerm t) && bCreate) BudgetProceAll[k] = t = new cBudgetTerm { TermID = k, Owner = this };
             return t;
         }
         public cBudgetTerm GetBudget(string vTermID, bool bCreate) => GetBudgetTerm(vTermID, bCreate);

@@ -11,22 +11,25 @@ namespace cJkBasicObject
     {
         public string TermID = "";
         public double Amount = 0;
-        public double Price = 0;
+        double mPrice;
+        // A term without a price of its own (a stage's, UpdateProceAmount sets only its amount) takes its node's unit price.
+        public double Price { get => mPrice != 0 || Owner == null ? mPrice : Owner.m_xAmount; set => mPrice = value; }
         public double TotalFare = 0;
         public double ApplyNum = 0;
         public double ApplyFare = 0;
-        // The fee table's result: on a node's base term (Owner set) it is the node's own unit price, or a division's total.
+        // The node whose term this is. The fee table's result: on a node's base term it is the node's own unit price, or a division's total.
         public cBudget Owner;
         double mFinal;
         public double F_901_计算
         {
-            get => Owner == null ? mFinal : Owner is cDept && Owner.pStype < 50 ? Owner.TotalFare : Owner.xAmount;
-            set { if (Owner == null) mFinal = value; else if (Owner is cDept && Owner.pStype < 50) Owner.TotalFare = value; else Owner.xAmount = value; }
+            get => Owner == null || TermID != "" ? mFinal : Owner is cDept && Owner.pStype < 50 ? Owner.TotalFare : Owner.xAmount;
+            set { if (Owner == null || TermID != "") mFinal = value; else if (Owner is cDept && Owner.pStype < 50) Owner.TotalFare = value; else Owner.xAmount = value; }
         }
         public double GCReal = 0;
         public Dictionary<string, cFareValue> fValues = null;
 
-        public double SumFare { get { return TotalFare; } set { TotalFare = value; } }
+        // Without a sum of its own, a term is worth its amount at its price (GetLastResult, RealitySchedule).
+        public double SumFare { get { return TotalFare != 0 ? TotalFare : Amount * Price; } set { TotalFare = value; } }
         public double __n6235e2d6b703075f237d6e78() => Amount;
         public double __ndaa8f60f065c43639695d66b() => Price;
         public double ᜇ() => TotalFare;

@@ -64,6 +64,8 @@ namespace evroLio.Tests
             f.OpenProces = work;
             f.UpdateProceAmount(work.PartID, b3, 5);
             Assert.Equal(new double[] { 5, 5, 50 }, Schedule(f, b3));
+            // The work done is worth its amount at B3's price: 5 × 77 done, 385 of 770 left.
+            Assert.Equal(new double[] { 385, 385 }, new[] { "CompleteFare", "SurplusFare" }.Select(k => f.RealitySchedule(b3, k, false)));
 
             // Payable: the work at B3's price (5 × 77 = 385), a variation of 200 and day work of 50, less a deduction of 30: 605.
             pay.CostTotal = 5 * b3.UnitFare;
