@@ -41,12 +41,10 @@ namespace evroLio.Tests
         [Fact]
         public void J14_UnitProjectSavedAsXmlAndLoadedBack()
         {
-            // Besides the sample: a quantity formula on B5, the management fee at 20 % on T3 and a note on B3; the fee
-            // items numbered 1, 2, 3 in their table, as the program numbers them (its XML reader gives them those numbers).
+            // Besides the sample: a quantity formula on B5, the management fee at 20 % on T3 (fee item F1.2) and a note on B3.
             string dir;
-            cValidFloor f = Sample(out dir, "UPDATE Data_FareRecord SET QItemID = sCode WHERE QType = 10;"
-                + "INSERT INTO Data_Formulas (FormulaID, PartID, GclName, GclExpress, GclModulus, GclAmount, GclDigital, GclOrder, FormulaType, FloorID, ParenID, vConfirm, ObjType, bDel) VALUES (1, 'B5', '柱', '0.4*0.5*10', 1, 2, 2, 1, 0, 0, 0, 0, 0, 0);"
-                + "INSERT INTO Data_FareExpres (ID, QItemID, PartID, gFareType, TermID, Expressions, Modulus, bDel) VALUES (1, '2', 'T3', '', '', 'ZJF', 20, 0);"
+            cValidFloor f = Sample(out dir, "INSERT INTO Data_Formulas (FormulaID, PartID, GclName, GclExpress, GclModulus, GclAmount, GclDigital, GclOrder, FormulaType, FloorID, ParenID, vConfirm, ObjType, bDel) VALUES (1, 'B5', '柱', '0.4*0.5*10', 1, 2, 2, 1, 0, 0, 0, 0, 0, 0);"
+                + "INSERT INTO Data_FareExpres (ID, QItemID, PartID, gFareType, TermID, Expressions, Modulus, bDel) VALUES (1, 'F1.2', 'T3', '', '', 'ZJF', 20, 0);"
                 + "INSERT INTO DataMarks (ID, PartID, TermID, DateType, ItemType, vSeat, mNode) VALUES (1, 'B3', '', 0, 0, '1', '人工开挖');");
             string xml = Path.Combine(dir, "sample.xml");
             Assert.Equal("ok", new cDataXML { NowProject = f.NowProject, NowFloor = f }.GetFloorXMLResult(true, null, xml));
@@ -61,7 +59,7 @@ namespace evroLio.Tests
             // Each resource's details go with its first row only.
             Assert.Equal(new[] { "00001 0.1 ", "J0001 0.05 机动翻斗车" }, root.SelectNodes("BillID/Task[@PartID='T2']/Resu").Cast<XmlElement>().Select(e => e.GetAttribute("ShowID") + " " + e.GetAttribute("Amount") + " " + e.GetAttribute("Name")));
             Assert.Equal("0.4*0.5*10", ((XmlElement)root.SelectSingleNode("BillID[@PartID='B5']/Formula")).GetAttribute("Express"));
-            Assert.Equal("T3 2 20", string.Join(" ", new[] { "PartID", "QItemID", "Modulus" }.Select(a => ((XmlElement)root.SelectSingleNode("Expre")).GetAttribute(a))));
+            Assert.Equal("T3 F1.2 20", string.Join(" ", new[] { "PartID", "QItemID", "Modulus" }.Select(a => ((XmlElement)root.SelectSingleNode("Expre")).GetAttribute(a))));
             Assert.Equal("人工开挖", ((XmlElement)root.SelectSingleNode("note/B3")).GetAttribute("Result"));
             Assert.Equal(3, root.SelectNodes("FareTab/item").Count);
 
@@ -74,8 +72,9 @@ namespace evroLio.Tests
             // The hierarchical codes, which the XML does not hold, numbered again as in the file it was saved from.
             Assert.Equal(new[] { "001", "001.001", "001.002", "001.001.001", "001.002.001", "001.002.002" }, new[] { "Ba", "B1", "B2", "B3", "B4", "B5" }.Select(k => g.fDepts[k].vOrder));
             Assert.Equal(new[] { "建筑工程", "直接费 RG_HJ+CL_HJ+JX_HJ 100", "管理费 ZJF 10", "合计 ZJF+GLF 100" },
-                new[] { g.FareTab.mTabName }.Concat(new[] { "1", "2", "3" }.Select(k => g.FareTab.GetFareItem(k)).Select(i => i.gItemCName + " " + i.gFomul + " " + i.gModulus)));
-            Assert.Equal(20, g.FareTab.GetFareExpress("T3", "", "2").Modulus);
+                new[] { g.FareTab.mTabName }.Concat(new[] { "F1.1", "F1.2", "F1.3" }.Select(k => g.FareTab.GetFareItem(k)).Select(i => i.gItemCName + " " + i.gFomul + " " + i.gModulus)));
+            // Each fee item keeps the ID it was written with, so the expression that names F1.2 finds it.
+            Assert.Equal(20, g.FareTab.GetFareExpress("T3", "", "F1.2").Modulus);
             cFormula formula = g.fDepts["B5"].ᜌ(null, false).Single();
             Assert.Equal(new object[] { "柱", "0.4*0.5*10", 2.0 }, new object[] { formula.ref_Expre, formula.Express, formula.actualValue });
             Assert.Equal("B3 人工开挖", string.Join(" ", g.AllMarks.Select(m => m.PartID + " " + m.mNode)));
@@ -86,6 +85,13 @@ namespace evroLio.Tests
             var h = new cValidFloor { NowProject = f.NowProject };
             h.cGetBudgetFile(Path.Combine(dir, "none.xml"));
             Assert.False(new cDataXML { NowProject = f.NowProject, NowFloor = h }.ReadFloorXML(null, null, false));
+
+            // Item IDs out of the bills' order (B3 holding T3, B4 holding T1): each bill keeps its own items.
+            File.WriteAllText(xml, File.ReadAllText(xml).Replace("\"T1\"", "\"Tx\"").Replace("\"T3\"", "\"T1\"").Replace("\"Tx\"", "\"T3\""));
+            var k = new cValidFloor { NowProject = f.NowProject };
+            k.cGetBudgetFile(xml);
+            Assert.True(new cDataXML { NowProject = f.NowProject, NowFloor = k }.ReadFloorXML(null, null, false));
+            Assert.Equal("T3 1-1,T2 1-2 | T1 5-1", string.Join(" | ", new[] { "B3", "B4" }.Select(b => string.Join(",", k.fDepts[b].ChildTasks.Select(t => t.PartID + " " + t.ID)))));
         }
 
         [Fact]
@@ -160,6 +166,14 @@ namespace evroLio.Tests
                 Assert.Equal("00001,工日,20,100 C0001,t,3.8,500 C0002,m3,6,50 J0001,台班,0.7,200", at("//RCJHZ/RCJMX", "BM DW SL SCJ"));
             }
 
+            // The divisions as unit works, holding their bill items directly: each bill item is listed under its unit work.
+            cValidFloor units = Sample(out dir, "UPDATE PWBSINFO SET speciality = '建筑' WHERE PartID IN ('B1', 'B2');");
+            string hnu = Path.Combine(dir, "units.xml");
+            Assert.True(new convertXML_WHN14 { NowProject = units.NowProject, NowFloor = units, mSaveFile = hnu, XmlType = 2 }.WriteXML());
+            var du = new XmlDocument();
+            du.Load(hnu);
+            Assert.Equal("0101:010101001001 0105:010501001001 0105:010502001001", string.Join(" ", du.SelectNodes("//QDXM").Cast<XmlElement>().Select(e => ((XmlElement)e.SelectSingleNode("ancestor::DWGCBJ")).GetAttribute("BH") + ":" + e.GetAttribute("XMBM"))));
+
             // A project without a fee table is refused with the code's message, and no file is written.
             cValidFloor bare = Sample(out dir, "DELETE FROM Data_FareRecord;", false);
             string none = Path.Combine(dir, "none.xml");
@@ -179,7 +193,11 @@ namespace evroLio.Tests
                 + "('F1.3', 'F1', 10, '机械费', 'a3', '3', 'JX_HJ', 100, 0, 0, 1, 0, 'JXF', 0), ('F1.4', 'F1', 10, '利润', 'a4', '4', 'RGF+CLF+JXF', 10, 0, 0, 1, 0, 'ALR', 0),"
                 + "('F1.5', 'F1', 10, '综合单价', 'a5', '5', 'RGF+CLF+JXF+ALR', 100, 0, 1, 1, 0, 'ZHDJ', 0);";
             cValidFloor f = Sample(out string dir, empty, false);
-            Assert.True(new convertXML_RHN14 { NowProject = f.NowProject, ReadFloor = f, sXmlFile = Path.Combine(TestSupport.DataDir, "hn14-sample.xml") }.ReadYDB(true));
+            // 1-1's row also carries an other fee (QTF) of 3 a m3.
+            string hn = Path.Combine(dir, "hn14.xml");
+            File.WriteAllText(hn, File.ReadAllText(Path.Combine(TestSupport.DataDir, "hn14-sample.xml")).Replace("RGF=\"50\" LR=\"5\"", "RGF=\"50\" LR=\"5\" QTF=\"3\""));
+            Assert.True(new convertXML_RHN14 { NowProject = f.NowProject, ReadFloor = f, sXmlFile = hn }.ReadYDB(true));
+            Assert.Equal(new[] { 55d, 3 }, new[] { f.fTasks["T1"].UnitFare, f.fTasks["T1"].OtherFee });
             Func<cBudget, string> fees = b => string.Join(",", new[] { "F1.1", "F1.2", "F1.3", "F1.4", "F1.5" }.Select(k => b.GetFareFee(k, "", 2)));
             // Sections keep the file's codes (BH) and total their bill items (unit price × quantity); each bill item's fees are summed into its sections and the root.
             Assert.Equal(new[] { "B1 Ba 0101 土石方工程 1 770 600,0,100,70,770", "B3 Ba 0105 混凝土工程 1 4004 1400,2200,40,364,4004", "Ba  a 示例工程 0 4774 2000,2200,140,434,4774" },
@@ -199,6 +217,10 @@ namespace evroLio.Tests
             string own = Path.Combine(dir, "own.xml");
             Assert.Equal("ok", new cDataXML { NowProject = f.NowProject, NowFloor = Sample(out _) }.GetFloorXMLResult(true, null, own));
             Assert.False(new convertXML_RHN14 { NowProject = f.NowProject, ReadFloor = f, sXmlFile = own }.ReadYDB(true));
+            // Nor the program's Hunan bid export (root GCLQDJJSJJKBZ), whose GCXMBJ holds the bill items too.
+            string bid = Path.Combine(dir, "bid.xml");
+            Assert.True(new convertXML_WHN14 { NowProject = f.NowProject, NowFloor = Sample(out _, "UPDATE PWBSINFO SET speciality = '建筑' WHERE PartID = 'Ba';"), mSaveFile = bid, XmlType = 2 }.WriteXML());
+            Assert.False(new convertXML_RHN14 { NowProject = f.NowProject, ReadFloor = f, sXmlFile = bid }.ReadYDB(true));
             Assert.Equal("Ba", f.fDepts.Keys.Single());
         }
 
@@ -232,6 +254,14 @@ namespace evroLio.Tests
             string other = Path.Combine(dir, "other.tps");
             TestSupport.MakeDb(Path.Combine(TestSupport.DataDir, "demo.dsu.sql"), other);
             Assert.ThrowsAny<Exception>(() => new SaveTPS { NowProject = f.NowProject, NowFloor = f }.WriteTPS(other));
+
+            // The direct fee marked as of the labour class (itemType 1): the project is calculated as before and the
+            // labour column takes that fee.
+            f = Sample(out dir, "UPDATE Data_FareRecord SET itemType = 1 WHERE QItemID = 'F1.1';");
+            tps = Path.Combine(dir, "kinds.tps");
+            Assert.True(new CareteOrTidyMDB().CreatePKPM9(tps) && new SaveTPS { NowProject = f.NowProject, NowFloor = f }.WriteTPS(tps));
+            db = new cJKBasicDB.cDBBase { ConnType = "MDB", MconnString = tps };
+            Assert.Equal("示例工程,4774,4340", rows("select GCMC, GCZZJ, RGF from 工程属性表"));
         }
     }
 }
