@@ -774,6 +774,7 @@ namespace evroLio
                     btlcl = false;
                     //
                     aDept.ProfMeasFare = 0;
+                    aDept.CalLableDel(null, "");
                     //
                     if (this.NowFloor.GetFareType(aDept) == 2)
                     {

@@ -68,6 +68,7 @@ namespace evroLio.Tests
             // Project information: written into the file's header at once, read from the header alone.
             Assert.True(f.WritePjInfoValue("JZMJ", "120", true));
             Assert.Equal(new[] { "120", null }, new[] { Open(Project(dir), file, 0).GetPjInfoValue("jzmj", false), f.GetPjInfoValue("GCZJ", true) });
+            Assert.True(f.gCalculateDept.RefurbishProject());
             f.cGetBudgetFile(copy);
             Assert.True(Saver(f).SaveConvertFile(false));
             Assert.False(f.GetNeedSave(""));
@@ -78,6 +79,8 @@ namespace evroLio.Tests
             Assert.Equal(new[] { "B4 注" }, g.AllMarks.Select(m => m.PartID + " " + m.mNode));
             Assert.Equal(new object[] { "示例工程", 100d, "120" }, new object[] { g.PjName, g.ProjectArea, g.GetPjInfoValue("JZMJ", false) });
             Assert.Equal(1L, Value(copy, "select count(*) from PJInfo"));
+            // Calculated again, the results read back with it are not added to.
+            Assert.Equal(4774d, g.gCalculateDept.RefurbishProject() ? g.SubstantialityFare : 0);
             // Relinked as after a recovery: the same tree with no child twice, quantities to their unit's digits (m3: 3), precision 6 at least.
             g.ReorganizeData();
             Assert.Equal(Content(f), Content(g));
