@@ -144,9 +144,10 @@ namespace evroLio
             }
         }
 
-        /// <summary>Whether the specialty is one of the library's (Spacialty holds them separated by ";").</summary>
+        /// <summary>Whether the specialty is one of the library's (Spacialty holds them separated by ";"); an empty one is the current quota library's.</summary>
         public bool ExistSpacialty(string sSpecialty)
         {
+            if (string.IsNullOrEmpty(sSpecialty)) return m_DBFloor != null && m_DBFloor.CurrentDB == this;
             return (string_0 ?? "").Split(';', ',').Any(s => string.Compare(s.Trim(), sSpecialty, true) == 0);
         }
 

@@ -222,7 +222,9 @@ namespace cJkBasicObject
             set { string[] s = (value ?? "").Split('\n'); BondKind = s.Length > 1 ? s[0] : ""; BondParent = s[s.Length - 1]; }
         }
         public object ER { get; set; }
-        public cDept OwnerGclxNode { get; set; }
+        // The node a costed node marks pending (CalculateDept) and a quota item's fees are shared by: its parent unless set.
+        cDept m_OwnerGclxNode;
+        public cDept OwnerGclxNode { get => m_OwnerGclxNode ?? m_ParentDept; set => m_OwnerGclxNode = value; }
 
         // ---- state flags ----
         public bool IsDeleted { get; set; }
@@ -249,7 +251,8 @@ namespace cJkBasicObject
         public void __n31947bfb9e0da96472aaac41(bool v) => ExpreChanged = v;
         public int WillSave { get; set; }
         public int វ() => WillSave;
-        public void __n7e6de8310002e8a3b1672ab1(int v) => WillSave = v;
+        // An edit (7 to 9: AddItemDept, TaskAddRes) is also pending calculation.
+        public void __n7e6de8310002e8a3b1672ab1(int v) { WillSave = v; if (v > 6 && CerState < v) CerState = v; }
         public int SaveFlag { get; set; }
         public void __n956e6de7a9f35b6174829277(int v) => SaveFlag = v;
         public int RowState { get; set; }
@@ -258,8 +261,10 @@ namespace cJkBasicObject
         public void __n8e460346e8391531988bbcb9(int v) => FareState = v;
         public int CopyState { get; set; }
         public int HasSave { get; set; }
-        // Pending calculation (7 and up: from the resources), as AutoChange marks a floor just read.
-        public int CerState { get; set; }
+        // Pending calculation (7 and up: from the resources), as AutoChange marks a floor just read. A pending node makes its
+        // parents pending (6), whose totals take its values.
+        int m_CerState;
+        public int CerState { get => m_CerState; set { m_CerState = value; if (value > 0 && m_ParentDept != null && m_ParentDept.CerState == 0) m_ParentDept.CerState = 6; } }
         // The calculation marks what it changed with the save state (6, or above 6 when edited: recalculated).
         public int CalState { get => WillSave; set => WillSave = value; }
         public int NMoney9 { get => CerState; set => CerState = value; }
@@ -286,7 +291,7 @@ namespace cJkBasicObject
         public bool CanCalculate { get; set; } = true;
         public void SetCanCalculate(bool v) => CanCalculate = v;
         public int FareFacType { get; set; }
-        public void SetBudgetFareChanged(int vChange, int vFacType) { iChanged = vChange; FareFacType = vFacType; }
+        public void SetBudgetFareChanged(int vChange, int vFacType) { iChanged = vChange; FareFacType = vFacType; if (CerState == 0) CerState = 6; }
         public bool IfTotalMeasures(bool b) => !string.IsNullOrEmpty(SuperiorLable) && pStype >= 60 && pStype < 90;
         public bool IsSetUpValue(bool b) => gCalType == 1;
         public bool IsTransfValue(bool b) => gCalType == 2;

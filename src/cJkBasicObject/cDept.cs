@@ -137,7 +137,8 @@ namespace cJkBasicObject
         public int ᝅ() { if (FixNumber != 0) return FixNumber; string s = new string(PartID.Reverse().TakeWhile(char.IsDigit).Reverse().ToArray()); return int.TryParse(s, out int n) ? n : 0; }
         public int ShowCode => ᝅ();
         public int ا() => OrderNo;
-        public void ᝌ(bool v) => IsDeleted = v;
+        // Deleting or restoring a node is an edit (save state 9) that its parents' totals must take.
+        public void ᝌ(bool v) { if (IsDeleted != v) __n7e6de8310002e8a3b1672ab1(9); IsDeleted = v; }
         public bool isNew() => IsNew;
         public bool IsRemark { get; set; }
         public bool BillChange { get; set; }
@@ -151,7 +152,8 @@ namespace cJkBasicObject
         public List<cDept> ᜇ;
         public bool IsOuter { get; set; }
         public bool ᝧ(bool b) => FareState > 0;
-        public bool CostChange() => FareState > 0 || iChanged > 0;
+        // Also without a resource list (none built yet, or released by the calculation): GetNodeResChange then rebuilds it.
+        public bool CostChange() => FareState > 0 || iChanged > 0 || fResources == null;
 
         // ---- codes, names and texts ----
         public string p_Code { get => ID; set => ID = value; }

@@ -136,8 +136,9 @@ namespace cJkBasicObject
         public void ᜀ(List<cReTask> value) { SubReTask = value; }
         // 资源对象
         public cResource mResource { get { return AppResource; } set { AppResource = value; } }
+        // The resource SetRtModulus resolved for the row when it set a factor (its own link, not AppResource).
+        public cResource TermObj { get; set; }
         public cResource ResouDesc { get { return AppResource; } set { AppResource = value; } }
-        public cResource TermObj { get { return AppResource; } set { AppResource = value; } }
         public cResource reSource { get { return AppResource; } set { AppResource = value; } }
         public cResource p_cResource { get { return AppResource; } set { AppResource = value; } }
         public cResource p_VirCode { get { return AppResource; } set { AppResource = value; } }

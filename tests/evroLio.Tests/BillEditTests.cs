@@ -24,6 +24,7 @@ namespace evroLio.Tests
         {
             cValidFloor f = OpenBound();
             CostProject pj = f.NowProject;
+            Assert.True(f.gCalculateDept.RefurbishProject());
             // A division under the root, then the library's bill 010501001 垫层 under it: numbered after B4's 010501001001.
             string divID = f.AddItemDept(new cDept { Name = "砌筑工程", pStype = 1 }, "Ba", DataType.DeptChild, -1);
             cDept bill = new cDept();
@@ -37,6 +38,10 @@ namespace evroLio.Tests
             cTask t = f.InputTask("5-1 R*1.2", "", null, "", 1);
             Assert.Equal(new object[] { "5-1 R*1.2", "混凝土垫层", "m3", 1.2 }, new object[] { t.Code, t.Name, t.Unit, t.Rmodu });
             Assert.Equal(new[] { "00001:1", "C0001:0.3", "C0002:0.5" }, t.ReTasks.Select(r => r.ref_ID + ":" + r.Amount));
+            // The factor goes onto the labour row.
+            Assert.Equal(new[] { 1.2, 1, 1 }, t.ReTasks.Select(r => r.Modulus));
+            // A code typed as "2" after 5-1 is 5-2 of the same library.
+            Assert.Equal("5-2", f.InputTask("2", "", null, "5-1", 1).Code);
             string taskID = f.AddItemTask(t, billID, DataType.cDept, -1);
             Assert.Equal(new[] { "T5", "B7" }, new[] { taskID, t.ParentID });
             Assert.Same(t, Assert.Single(bill.ChildTasks));
@@ -53,6 +58,8 @@ namespace evroLio.Tests
             Assert.Equal(new[] { "4", "C0003" }, new[] { row.ID, row.ref_ID });
             Assert.Equal(new[] { "标准砖", "千块" }, new[] { f.fResources["C0003"].Name, f.fResources["C0003"].Unit });
             Assert.Same(f.fResources["C0003"], f.RenewResouce("C0003", false));
+            // Costed in the session (checked after the removals below).
+            Assert.True(f.gCalculateDept.RefurbishProject());
 
             Assert.Equal(new[] { 0, 0, -1 }, new[] { f.GetNodeType(f.fDepts["Ba"]), f.GetNodeType(f.fDepts[divID]), f.GetNodeType(bill) });
             Assert.Equal(cMouldCase.CASE0, f.GetNodeLockState(bill, false));
@@ -74,6 +81,8 @@ namespace evroLio.Tests
             Assert.Empty(bill.ChildTasks);
             Assert.True(f.DeleFloorDept(divID, 0, 0));
             Assert.True(f.fDepts[divID].IsDele && bill.IsDele);
+            // Costed after each edit: the bill item took 10 m3 of (1.2×100 + 0.3×500 + 0.5×50 + 0.1×400) + 10 %; deleted, it leaves the project with its division, to be saved.
+            Assert.Equal(new object[] { 3685d, true, 4774d }, new object[] { bill.TotalFare, f.GetNeedSave(""), f.gCalculateDept.RefurbishProject() ? f.SubstantialityFare : 0 });
             Assert.True(new cSaveBudgetFile { NowProject = pj, NowFloor = f }.SavefloorDB(0), string.Join(" | ", TestSupport.Messages));
             g = Reopen(f);
             Assert.False(g.fDepts.ContainsKey("B6") || g.fDepts.ContainsKey("B7") || g.fTasks.ContainsKey("T5"));

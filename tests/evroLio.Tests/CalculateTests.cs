@@ -43,6 +43,8 @@ namespace evroLio.Tests
             Assert.Equal(new double[] { 445, 44.5, 489.5 }, new[] { "F1.1", "F1.2", "F1.3" }.Select(k => t4.GetFareFee(k, "a", 2)));
             AssertTotals(f, new[] { 55, 550, 22, 220, 302.5, 3025, 489.5, 979 }, new[] { 77, 770, 302.5, 3025, 489.5, 979 }, 770, 4004, 4774);
             Assert.Equal(434d, f.fDepts["Ba"].GetFareFee("F1.2", "a", 2));
+            // A division's variable: the labour of T3 and T4 (10×1 + 2×2 工日 at 100).
+            Assert.Equal("1400", f.gCalculateVariable.GetObjVarResult(f.fDepts["B2"], "RG_HJ", ""));
 
             // Cement (3.8 t in all) at 550 instead of 500: T3 direct 290, T4 465, the project 190 × 1.1 = 209 more.
             f = Calculated("UPDATE Data_Resource SET MartPrice = 550 WHERE ResourceID = 'C0001';");
