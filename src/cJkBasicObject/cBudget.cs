@@ -321,7 +321,8 @@ namespace cJkBasicObject
         public Dictionary<string, cFareValue> GetOwnItemsExtCode() => fFareValue;
         public void SetFareValues(Dictionary<string, cFareValue> v) => fFareValue = v;
         public cBudgetTerm GetFareValues(string vTermID, bool bCreate) => GetBudgetTerm(vTermID, bCreate);
-        public double ReturnFareValue(string sFareID, string sLabel, int iMode) => GetTermFareValue(sFareID, sLabel, TermID)?.FareValue ?? 0;
+        // The fee's total on the node (ReadWorkFareResult, the TPS file's 合计 columns): a bill item's fee values are per unit of its quantity.
+        public double ReturnFareValue(string sFareID, string sLabel, int iMode) => (GetTermFareValue(sFareID, sLabel, TermID)?.FareValue ?? 0) * (this is cDept && pStype >= 50 ? Amount : 1);
         public cFareValue GetTermFareValue(string sFareID, string sLabel, string vTermID)
         {
             Dictionary<string, cFareValue> d = GetBudgetTerm(vTermID, false)?.fValues;

@@ -262,6 +262,8 @@ namespace evroLio.Tests
             Assert.True(new CareteOrTidyMDB().CreatePKPM9(tps) && new SaveTPS { NowProject = f.NowProject, NowFloor = f }.WriteTPS(tps));
             db = new cJKBasicDB.cDBBase { ConnType = "MDB", MconnString = tps };
             Assert.Equal("示例工程,4774,4340", rows("select GCMC, GCZZJ, RGF from 工程属性表"));
+            // A bill item's column is its total: the fee a unit times its quantity.
+            Assert.Equal("B3,700 B4,2750 B5,890", rows("select id, RGFHJ from 分部分项工程量清单表 order by id"));
         }
     }
 }
