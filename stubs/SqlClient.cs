@@ -46,43 +46,20 @@ namespace System.Data.SqlClient
         }
     }
 
-    /// <summary>A transaction on an open connection.</summary>
-    public class SqlTransaction : IDisposable
+    /// <summary>A transaction on an open connection, as the OleDb stand-in's.</summary>
+    public class SqlTransaction : OleDbTransaction
     {
-        internal readonly SqliteTransaction Inner;
-
-        internal SqlTransaction(SqliteTransaction tran)
+        internal SqlTransaction(SqliteTransaction tran) : base(tran)
         {
-            Inner = tran;
-        }
-
-        public void Commit()
-        {
-            Inner.Commit();
-        }
-
-        public void Rollback()
-        {
-            Inner.Rollback();
-        }
-
-        public void Dispose()
-        {
-            Inner.Dispose();
         }
     }
 
     /// <summary>A value for an "@name" place in a command, bound by its name as SQL Server does.</summary>
-    public class SqlParameter
+    public class SqlParameter : OleDbParameter
     {
-        public SqlParameter(string name, object value)
+        public SqlParameter(string name, object value) : base(name, value)
         {
-            ParameterName = name;
-            Value = value;
         }
-
-        public string ParameterName { get; set; }
-        public object Value { get; set; }
     }
 
     /// <summary>The parameters of a command.</summary>
