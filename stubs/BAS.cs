@@ -147,7 +147,7 @@ namespace cJKBasicDB.WPks
         {
             try
             {
-                string sFile = Path.Combine(Path.GetDirectoryName(OleDbConnection.FileName(Url)), sUserPath ?? "", sXmlFile ?? "");
+                string sFile = Path.Combine(ServerFolder, sUserPath ?? "", sXmlFile ?? "");
                 return File.Exists(sFile) ? File.ReadAllText(sFile) : "";
             }
             catch
@@ -156,10 +156,16 @@ namespace cJKBasicDB.WPks
             }
         }
 
-        /// <summary>The address of the server's files: the folder of the server's database as a file: URL ending in "/".</summary>
+        /// <summary>The folder of the server's database, which holds the server's files.</summary>
+        private string ServerFolder
+        {
+            get { return Path.GetDirectoryName(Path.GetFullPath(OleDbConnection.FileName(Url))); }
+        }
+
+        /// <summary>The address of the server's files: the server's folder as a file: URL ending in "/".</summary>
         public string GetFileHttp()
         {
-            return new Uri(new Uri(Path.GetFullPath(OleDbConnection.FileName(Url))), "./").AbsoluteUri;
+            return new Uri(ServerFolder + "/").AbsoluteUri;
         }
 
         /// <summary>For iHandle 3 (list), the files and folders under the folder sFolder/sLeafPath beside the server's
@@ -168,7 +174,7 @@ namespace cJKBasicDB.WPks
         {
             try
             {
-                string sDir = Path.Combine(Path.GetDirectoryName(OleDbConnection.FileName(Url)), sFolder ?? "", sLeafPath ?? "");
+                string sDir = Path.Combine(ServerFolder, sFolder ?? "", sLeafPath ?? "");
                 return iHandle == 3 && Directory.Exists(sDir) ? "<Clouds>" + ListFolder(sDir) + "</Clouds>" : "nofind";
             }
             catch
@@ -193,7 +199,7 @@ namespace cJKBasicDB.WPks
         {
             try
             {
-                string sFile = Path.Combine(Path.GetDirectoryName(OleDbConnection.FileName(Url)), sKind + "s", sFileName);
+                string sFile = Path.Combine(ServerFolder, sKind + "s", sFileName);
                 return File.Exists(sFile) ? File.GetLastWriteTime(sFile) : DateTime.MinValue;
             }
             catch
