@@ -1916,8 +1916,8 @@ namespace evroLio
                         {
                             // rowVariables is shared state on the instance and is reset for each
                             // item here. A nested CalculateTaskResu call for a sub-quota replaces
-                            // it too, so rows collected before such a call are lost for the outer
-                            // item.
+                            // it too, so the outer list is saved before that call and put back
+                            // after it.
                             this.rowVariables = new List<RowVariable>();
                             foreach (cReTask crTask in aTask.fResources)
                             {
@@ -1948,19 +1948,21 @@ namespace evroLio
                                                 // it counts as freshly calculated, and its
                                                 // Sapplication ends up true.
                                                 m_Task.CalState = aTask.CalState < 9 ? 9 : aTask.CalState;
-
-                                                if (this.CalculateTaskResu(m_Task, true, Balance))
+                                                m_Task.NMoney9 = 9;
+                                                List<RowVariable> outerRows = this.rowVariables;
+                                                bool nestedDone = this.CalculateTaskResu(m_Task, true, Balance);
+                                                this.rowVariables = outerRows;
+                                                if (nestedDone)
                                                 {
                                                     // For ResType 21 the whole nested cost goes into
-                                                    // material. Only its labour part is scaled by dpro,
-                                                    // while material, machine and other are added
-                                                    // unscaled. For example, with dpro 2 and nested
+                                                    // material. All of its parts are scaled by dpro.
+                                                    // For example, with dpro 2 and nested
                                                     // labour 10, material 5, machine 3 and other 1, the
-                                                    // material fee rises by 2*10+5+3+1 = 29.
+                                                    // material fee rises by 2*(10+5+3+1) = 38.
                                                     if (crTask.ResType == 21)
                                                     {
-                                                        aTask.MaterialFee = aTask.MaterialFee + Math.Round(dpro * m_Task.LabourFee + m_Task.MaterialFee + m_Task.MachineFee + m_Task.OtherFee, 6, MidpointRounding.AwayFromZero);
-                                                        aTask.QuotaMaterialFee = aTask.QuotaMaterialFee + Math.Round(dpro * m_Task.QuotaLabourFee + m_Task.QuotaMaterialFee + m_Task.QuotaMachineFee + m_Task.OtherFee, 6, MidpointRounding.AwayFromZero);
+                                                        aTask.MaterialFee = aTask.MaterialFee + Math.Round(dpro * (m_Task.LabourFee + m_Task.MaterialFee + m_Task.MachineFee + m_Task.OtherFee), 6, MidpointRounding.AwayFromZero);
+                                                        aTask.QuotaMaterialFee = aTask.QuotaMaterialFee + Math.Round(dpro * (m_Task.QuotaLabourFee + m_Task.QuotaMaterialFee + m_Task.QuotaMachineFee + m_Task.OtherFee), 6, MidpointRounding.AwayFromZero);
                                                     }
                                                     else
                                                     {
@@ -1989,22 +1991,21 @@ namespace evroLio
                                             {
                                                 // A percentage resource with ResType 0 is classified
                                                 // by its name: labour gives 15, material gives 11
-                                                // and machine gives 14. IndexOf(...) > 0 needs the
-                                                // keyword to appear after the first character, so a
-                                                // name that starts with the keyword stays at 0.
+                                                // and machine gives 14, wherever the keyword appears
+                                                // in the name.
                                                 if (crTask.AppResource.Unit == "%" && crTask.ResType == 0)
                                                 {
-                                                    if (crTask.AppResource.Name.IndexOf("人工") > 0)
+                                                    if (crTask.AppResource.Name.IndexOf("人工") >= 0)
                                                     {
                                                         crTask.ResType = 15;
                                                     }
                                                     else
                                                     {
-                                                        if (crTask.AppResource.Name.IndexOf("材料") > 0)
+                                                        if (crTask.AppResource.Name.IndexOf("材料") >= 0)
                                                         {
                                                             crTask.ResType = 11;
                                                         }
-                                                        if (crTask.AppResource.Name.IndexOf("机械") > 0)
+                                                        if (crTask.AppResource.Name.IndexOf("机械") >= 0)
                                                         {
                                                             crTask.ResType = 14;
                                                         }
