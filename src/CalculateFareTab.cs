@@ -21,7 +21,7 @@ namespace evroLio
             NowFloor = null;
             QFTab = null;
             m_CalTask = null;
-            m_CalDept = null;
+            m_Dept = null;
             ComeItemResult = null;
             FormateItems = null;
             temExpreResult = null;
@@ -238,22 +238,6 @@ namespace evroLio
                     return false;
                 }
                 string csort = CalcSort;
-                m_DecPlaces = m_NowFloor.GetFloorSetting(35);
-                // Version gate: for the "c" pass in rate modes 3 and above, files at 1207004 or
-                // later always round fee amounts to 2 places, whatever setting 35 holds.
-                if (m_Sort == "c" && this.m_CalculateFare >= 3 && NowFloor.GetVersion() >= 1207004)
-                {
-                    m_DecPlaces = 2;
-                }
-                else
-                {
-                    // Below level 2 of setting 34, rate modes 3 and above fall back to 2 places as
-                    // well; otherwise the value read from setting 35 stands.
-                    if (NowFloor.GetFloorSetting(34) < 2 && this.m_CalculateFare >= 3)
-                    {
-                        m_DecPlaces = 2;
-                    }
-                }
 
                 // With setting 34 below 2, mode 0 and a fare area above 1, both the "a" and "c"
                 // passes run in one call. ItemsDict is then created so that the expression lookups
@@ -281,6 +265,22 @@ namespace evroLio
                 for (int i = 0; i < cd.Length; i++)
                 {
                     m_Sort = cd[i];
+                    m_DecPlaces = m_NowFloor.GetFloorSetting(35);
+                    // Version gate: for the "c" pass in rate modes 3 and above, files at 1207004 or
+                    // later always round fee amounts to 2 places, whatever setting 35 holds.
+                    if (m_Sort == "c" && this.m_CalculateFare >= 3 && NowFloor.GetVersion() >= 1207004)
+                    {
+                        m_DecPlaces = 2;
+                    }
+                    else
+                    {
+                        // Below level 2 of setting 34, rate modes 3 and above fall back to 2 places as
+                        // well; otherwise the value read from setting 35 stands.
+                        if (NowFloor.GetFloorSetting(34) < 2 && this.m_CalculateFare >= 3)
+                        {
+                            m_DecPlaces = 2;
+                        }
+                    }
                     //初始化参数;
                     getCalculateParam();
 
@@ -559,7 +559,8 @@ namespace evroLio
                     }
 
                     // Type 49 is always recalculated. Other items are recalculated only when their
-                    // expression contains a variable factor (exType 2).
+                    // expression holds no variable factor (exType 2); items with one keep the value
+                    // carried in from ComeItemResult.
                     if (QFItem.GetItemType() == 49)
                     {
                         QFItem.SetJS(false);
