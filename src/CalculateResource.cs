@@ -114,10 +114,10 @@ namespace evroLio
                 // Totals are taken only from the "Ba" department. Without it, both totals stay
                 // zero.
                 cJkBasicObject.cDept baDept= NowFloor.Depts("Ba");
-                if (baDept == null) return;
+                if (baDept == null) { NowFloor.SetDataContain(cEnumValid.eIsAnaly, tkm); return; }
                 RenewalFloorRes(baDept, false);
                 if (baDept.fResources == null)
-                    return;
+                { NowFloor.SetDataContain(cEnumValid.eIsAnaly, tkm); return; }
                 foreach (cJkBasicObject.vResource vResu in baDept.fResources.Values)
                 {
                     if (vResu != null)
@@ -768,7 +768,7 @@ namespace evroLio
                 else
                 {
                     if (eResu.mOrigins != null)
-                        UpdateInvolveTask(eResu.mOrigins, OldResuID, NewID, false);
+                        UpdateInvolveTask(eResu.mOrigins, OldResuID, NewID, true);
                     else
                         UpdateInvolveTask(null, OldResuID, NewID, false);
                 }
