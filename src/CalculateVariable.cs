@@ -1491,8 +1491,8 @@ namespace evroLio
                         StructualID = wDept.ផ();
                     }
                     // The resource list of the last department is cached. It is rebuilt only when
-                    // nothing is cached, the cached list is null or empty, or the structure id
-                    // differs.
+                    // nothing is cached, the cached list is null or empty, a task is given, or the
+                    // structure id differs.
                     bool bRenew = false;
                     if (this.mFareDept == null)
                     {
@@ -1508,7 +1508,7 @@ namespace evroLio
                     }
                     else
                     {
-                        bRenew = this.mFareDept.ផ() != StructualID;
+                        bRenew = VarTask != null || this.mFareDept.ផ() != StructualID;
                     }
                     if (bRenew)
                     {
