@@ -404,8 +404,8 @@ namespace evroLio
                     {
                         this.createMdb = new CreateMDB();
                     }
-                    // If the file cannot be created, no tables are built, yet the method still
-                    // returns true. Only an empty name gives false.
+                    // If the file cannot be created, no tables are built and the method
+                    // returns false, as it does for an empty name.
                     bool flag3 = this.createMdb.CreateNewFile(sFileName);
                     if (flag3)
                     {
@@ -437,9 +437,9 @@ namespace evroLio
                         this.method_40();
                         this.method_41();
                     }
-                    // True is reached whether or not CreateNewFile succeeded. Any failure inside a
+                    // The result follows CreateNewFile. Any failure inside a
                     // builder surfaces only as an exception.
-                    result = true;
+                    result = flag3;
                 }
             }
             catch (Exception ex)
