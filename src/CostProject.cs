@@ -1101,7 +1101,7 @@ namespace evroLio
                 cErpDictionary oCatalog = null;  //当前工作岗位；
                 cErpDictionary OthCatalog = null;//默认返回岗位；
                 List<cErpDictionary> nCatalogQuarters = new List<cErpDictionary>();
-                List<cErpDictionary> SubjectQuarters = GetMenuDictionarys(86, true);
+                List<cErpDictionary> SubjectQuarters = GetMenuDictionarys(87, true);
                 if (SubjectQuarters == null) return null;
 
                 // Items are taken in Order. A later name containing "其他" or "其它" replaces an
@@ -1152,7 +1152,8 @@ namespace evroLio
             {
                 // The activity write runs on its own thread so the web call never blocks the
                 // caller, including the finalizer.
-                ParameterizedThreadStart pParameterizedThreadStart = new ParameterizedThreadStart(SendActivityInfo);
+                cErpUser aUser = NowLock;
+                ParameterizedThreadStart pParameterizedThreadStart = new ParameterizedThreadStart(oType => SendActivityInfo(oType, aUser));
                 Thread MyThread = new Thread(pParameterizedThreadStart);
                 MyThread.Start(wType);
             }
@@ -1160,17 +1161,17 @@ namespace evroLio
             { }
         }
 
-        private void SendActivityInfo(object oType)
+        private void SendActivityInfo(object oType, cErpUser aUser)
         {
             try
             {
-                if (NowLock == null) return;
+                if (aUser == null) return;
 
-                if (NowLock.ID == 0) return;
+                if (aUser.ID == 0) return;
 
                 // Only users with uLocal of 3 or more, a non-zero ID, and a live connection have
                 // activity recorded.
-                if (NowLock.uLocal < 3) return;
+                if (aUser.uLocal < 3) return;
 
                 if (!cNetConnect.IsConnected()) return;
 
@@ -1185,7 +1186,7 @@ namespace evroLio
                 {
                     if (IsBusy) return;
 
-                    mWebs.WriteUserActivityInfo(iType, NowLock.ID, "");
+                    mWebs.WriteUserActivityInfo(iType, aUser.ID, "");
                 }
                 else
                 {
@@ -1194,7 +1195,7 @@ namespace evroLio
                         g_MachID = cJKTools.UserComputer.GetMacAddress();
                     }
 
-                    mWebs.WriteUserActivityInfo(0, NowLock.ID, g_MachID);
+                    mWebs.WriteUserActivityInfo(0, aUser.ID, g_MachID);
                 }
             }
             catch { }
