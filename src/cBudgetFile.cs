@@ -136,9 +136,9 @@ namespace evroLio
             }
             finally
             {
-                // The intermediate extract is always removed. For .seri the returned path is this
-                // same file, so the file it names is gone once the method returns.
-                if (File.Exists(unZipFile))
+                // The intermediate extract is removed, except for .seri where the returned path is
+                // this same file.
+                if (File.Exists(unZipFile) && (sExten != ".seri"))
                 {
                     cJKTools.ToolFile.DeletcFile(unZipFile);
                 }
