@@ -84,7 +84,7 @@ namespace evroLio
                     {
                         string fileextension = Path.GetExtension(NowFloor.gPath).ToLower();
                         //检查文件扩展名
-                        NowFloor.ConnType = "MDB";
+                        NowFloor.ConnType = (fileextension == ".xml") ? "XML" : "MDB";
                     }
                     if (string.Compare(NowFloor.ConnType, "xml", true) == 0)
                     {
@@ -506,8 +506,8 @@ namespace evroLio
                 // Specialties are repaired after the items and sub-items are in place, because
                 // repair works through loaded children.
                 RepairDeptSpecialty();
-                // Both marks readers replace AllMarks. On MDB the Data_Node read runs last, so
-                // marks read from the mark table are dropped whenever Data_Node exists.
+                // On MDB the Data_Node read runs last and builds AllMarks only when the mark
+                // table gave no marks.
                 ReadProjectMarks();//读取钉住信息 WORKINFO BASEINFO  20110607
                 if (base.ConnType.ToLower() == "mdb")
                 {
@@ -746,7 +746,7 @@ namespace evroLio
                             // Measure items (type 50 or more) cannot hold children, so the walk
                             // goes up to the nearest ordinary item. It stops at a null parent only
                             // if GetPDept never returns a measure item there.
-                            while (ParDept.Stype >= 50)
+                            while ((ParDept != null) && (ParDept.Stype >= 50))
                             {
                                 ParDept = NowFloor.GetPDept(ParDept.ParentID);
                             }
@@ -1142,6 +1142,10 @@ namespace evroLio
                 {
                     return false;
                 }
+                if ((NowFloor.AllMarks != null) && (NowFloor.AllMarks.Count > 0))
+                {
+                    return true;
+                }
                 NowFloor.AllMarks = new List<cJkBasicObject.cJkMark>();
                 cJkBasicObject.cJkMark item =null;
                 foreach (DataRow row in tabs.Rows)
@@ -1468,9 +1472,8 @@ namespace evroLio
                             vResult = cJKTools.CTools.GetFieldDouble(fRow["dBase"]);
                             if (vResult != 0)
                             {
-                                // The base is tested for non-zero, but the value stored is the
-                                // rounded dResult, not dBase.
-                                fDept.SetResultFareBase(sTermID, sResultID, sStrEnd, dValue);
+                                // A non-zero dBase is stored as the base.
+                                fDept.SetResultFareBase(sTermID, sResultID, sStrEnd, vResult);
                             }
                         }
                     }
