@@ -168,7 +168,7 @@ namespace evroLio
                 if (iProjID == 0)
                     SbSql.Append(" where   CommonID = "+CommonID);
                 else
-                    SbSql.Append(" where ProjID = " + iProjID);
+                    SbSql.Append(" where ProjID = " + iProjID + " and CommonID = " + CommonID);
                 DataSet RRows = GetWriteDataSet(SbSql.ToString(), false);
                 if (RRows == null)
                     return false;
@@ -398,6 +398,7 @@ namespace evroLio
                             iMaxID += 1;
                             EditRow["ID"] = iMaxID;
                             dSet.Tables[0].Rows.Add(EditRow);
+                            item.ID = iMaxID;
                         }
                         EditRow["Parent"] = item.Parent;
                         EditRow["pName"] = item.uName;
@@ -1017,6 +1018,7 @@ namespace evroLio
                             iMaxID += 1;
                             EditRow["ID"] = iMaxID;
                             dSet.Tables[0].Rows.Add(EditRow);
+                            item.ID = iMaxID;
                         }
                         EditRow["Status"] = item.uStatus;
                         EditRow["NameCn"] = item.uName;
@@ -1137,6 +1139,7 @@ namespace evroLio
                             iMaxID += 1;
                             EditRow["ID"] = iMaxID;
                             dSet.Tables[0].Rows.Add(EditRow);
+                            item.ID = iMaxID;
                         }
                         EditRow["LevelID"] = item.Parent;
                         EditRow["QuarterName"] = item.uName;
