@@ -58,6 +58,7 @@ namespace evroLio{
                 if (string.IsNullOrEmpty(value))
                 {
                     sortname = "";
+                    return;
                 }
                 sortname = CTools.ReplaceChart(value, false);
             }
