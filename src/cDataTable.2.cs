@@ -484,9 +484,9 @@ namespace evroLio
                 string InfoPriceTablename = this.NowProject.GetNetTablePrefix(tTableType.pExpert) + "InfoPrice";
                 foreach (cBranch B in this.ChildBranchs.Values)
                 {
-                    // Only branches whose records were loaded and whose DeleteDataChanged reports
-                    // a change are written.
-                    if (B.ChildRecordS == null || !B.DeleteDataChanged())
+                    // Only branches whose records were loaded and whose ChangeState or
+                    // DeleteDataChanged reports a change are written.
+                    if (B.ChildRecordS == null || (!B.ChangeState() && !B.DeleteDataChanged()))
                         continue;
                     S = "select id,ResouceID,Price,nTaxPrice ,iTaxPrice,Parent  from " + InfoPriceTablename + " where Parent =  " + B.BranchID.ToString();
                     DataSet G_DataSet = base.GetWriteDataSet(S, (this.ConnType == "MDB" ? true : false));
