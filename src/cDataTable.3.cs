@@ -600,7 +600,7 @@ namespace evroLio
                             {
                                 if (RT.IsDelete)
                                 {
-                                    dr = dataSet.Tables[0].Rows.Find(RT.ID);
+                                    dr = string.IsNullOrEmpty(RT.ID) ? null : dataSet.Tables[0].Rows.Find(RT.ID);
                                     if (dr != null)
                                         dataSet.Tables[0].Rows.Remove(dr);
                                 }
@@ -623,9 +623,9 @@ namespace evroLio
                                     
                                     dr["RationID"] = item.sID;//别的程序会修改
                                     dr["ResourceID"] = RT.TaskNumber;
-                                    // Amounts are encrypted with modes 2 and 3, matching how
+                                    // Task-table amounts are encrypted with modes 2 and 3, matching how
                                     // GetTaskRechild reads them.
-                                    if (m_DataEncrypt == 2 || m_DataEncrypt == 3)
+                                    if (iTabType == eqTableType.TaskTable && (m_DataEncrypt == 2 || m_DataEncrypt == 3))
                                     {
                                         dr["Amount"] = cEncryption.GetEncryptValue(RT.创建时间, OpenKeyCode);
                                     }
@@ -786,7 +786,7 @@ namespace evroLio
                 string Sql_str = "select b.Name,b.Unit,b.Btype,b.Parent,b.qFareType,b.StateID,b.Expressions,c.Bspecialty from " +
                 sWebpRefix + "BillItem b  INNER JOIN " + sWebpRefix + "BillCatalog c ON b.Parent = c.ID  where b.id = '" + (sid ?? "").Replace("'", "''") + "'";
                 DataSet DataSet_str = GetSQLDataSet(Sql_str, IsMdb, false);
-                if (DataSet_str == null) return false;
+                if (DataSet_str == null || DataSet_str.Tables[0].Rows.Count == 0) return false;
                 DataRow datarow = DataSet_str.Tables[0].Rows[0];
                 if (datarow == null) return false;
                 if (eDept == null) eDept = new cDept();

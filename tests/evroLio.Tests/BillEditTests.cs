@@ -105,9 +105,9 @@ namespace evroLio.Tests
         public void UnknownCodesAndExpressionsThatDoNotEvaluate()
         {
             cValidFloor f = OpenBound();
-            // An unknown quota code gives no item; an unknown bill code throws from BillToDept (no row to read).
+            // An unknown quota code gives no item; an unknown bill code gives false from BillToDept.
             Assert.Null(f.InputTask("9-9 R*1.2", "", null, "", 1));
-            Assert.Throws<IndexOutOfRangeException>(() => f.PathBillDB.BillToDept("010999999", new cDept()));
+            Assert.False(f.PathBillDB.BillToDept("010999999", new cDept()));
 
             cTask t = f.fTasks["T1"];
             Assert.Equal(0, f.gCalculateDept.CalculateTaskAmount(t, "3*", false));
