@@ -107,7 +107,7 @@ namespace evroLio {
                                         }
 
                                         num4 = CTools.GetFieldDouble(where.Substring(3));
-                                        if (num4 >= this.m_DBFloor.m_Height) {
+                                        if (this.m_DBFloor.m_Height >= num4) {
                                             flag2 = true;
                                         }
                                     }
