@@ -490,7 +490,7 @@ namespace evroLio
             {
                 // The adapter is kept in a field so that SaveBillRelevance can write this table
                 // back through it.
-                oleDbDataAdapter_0 = this.GetSQLAdapter("select id,RelevanceBranchs  from BillItem Order by OrderNum");
+                oleDbDataAdapter_0 = this.GetSQLAdapter("select id,RelevanceBranchs  from " + this.sWebpRefix + "BillItem Order by OrderNum");
                 if (oleDbDataAdapter_0 == null)
                 {
                     return;
@@ -733,6 +733,7 @@ namespace evroLio
                     // transaction.
                     dAdapter.SelectCommand.Transaction = myTrans;
                     dAdapter.SelectCommand.Connection = this.DBConn;
+                    dAdapter.AcceptChangesDuringUpdate = false;
                     NoCount += dAdapter.Update(this.dataSet_0, sTable);
                 }
 
@@ -741,7 +742,9 @@ namespace evroLio
                 Ret = true;
                 // AcceptChanges runs only after the commit. If the save fails, rows keep their
                 // pending state and can be saved again.
-                this.dataSet_0.AcceptChanges();
+                foreach (cOleDBTable ocls in this.list_1)
+                    if (ocls != null && this.dataSet_0.Tables[ocls.SqlTable] != null)
+                        this.dataSet_0.Tables[ocls.SqlTable].AcceptChanges();
                 return true;
             }
             catch (Exception ed)

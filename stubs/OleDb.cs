@@ -252,6 +252,12 @@ namespace System.Data.OleDb
             }
         }
 
+        public bool AcceptChangesDuringUpdate
+        {
+            get { return Inner.AcceptChangesDuringUpdate; }
+            set { Inner.AcceptChangesDuringUpdate = value; }
+        }
+
         public int Fill(DataSet ds, string srcTable)
         {
             return Inner.Fill(ds, srcTable);
