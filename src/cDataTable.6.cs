@@ -588,7 +588,7 @@ namespace evroLio
                     return 0;
                 int i = sStrf.IndexOf("%");
                 if(i> 0)
-                    sStrf = sStrf.Substring(0, i - 1);
+                    return CTools.GetFieldDouble(sStrf.Substring(0, i)) / 100;
                 return  CTools.GetFieldDouble(sStrf);
             }
             catch
