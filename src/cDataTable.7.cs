@@ -219,6 +219,7 @@ namespace evroLio
                         }
 
                         mRes = ReadResourceDB(kReids[i]);
+                        if (mRes == null) { continue; }
                         // For SType 1 with no RationPrice, OnlyBasePrice is set to the opposite of
                         // what GetOnlyBasePrice(false) returns.
                         if (mRes.SType == 1)
@@ -263,7 +264,8 @@ namespace evroLio
                     + sWebpRefix + "resource where id = '" + EscapeSqlValue(sReCode) + "'", vIsMDB, false);//一次性把基价 市场价 进价读取 用于计算
                 if (DBds == null) { return null; }
                 // GetSQLDataSet returns a DataSet even when the ID does not exist, in which case
-                // Rows[0] throws and the rethrow sends the error to the caller.
+                // there are no rows and null is returned.
+                if (DBds.Tables[0].Rows.Count == 0) { return null; }
                 DataRow Dr = DBds.Tables[0].Rows[0];
                 int CalMethod = 0;
                 cResource mRes = new cResource();
