@@ -347,6 +347,7 @@ namespace evroLio
                     }
 
                     StringBuilder StrRows = new StringBuilder();
+                    List<cBranch> StagedBranchs = new List<cBranch>();
                     string msql = "select " + Schema.ToString() + " from " + this.GetCatalogName();
                     if (!string.IsNullOrEmpty(condition))
                     {
@@ -400,6 +401,7 @@ namespace evroLio
 
                                     tempRow.Delete();
                                 }
+                                StagedBranchs.Add(cBranch);
                                 cBranch.bSave = false;
                                 continue;
                             }
@@ -465,6 +467,10 @@ namespace evroLio
                             }
                             // bSave is cleared as each row is staged, before UpdateDataSetChange
                             // runs.
+                            if (cBranch.bSave)
+                            {
+                                StagedBranchs.Add(cBranch);
+                            }
                             cBranch.bSave = false;
                         }
                     }
@@ -478,6 +484,10 @@ namespace evroLio
                     rTable.Clear();
                     if (!bSaved)
                     {
+                        foreach (cBranch sBranch in StagedBranchs)
+                        {
+                            sBranch.bSave = true;
+                        }
                         MessageBox.Show("保存数据目录时发生错误！", "提示", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     }
 
