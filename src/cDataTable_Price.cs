@@ -514,9 +514,9 @@ namespace evroLio
                 DataSet BillDetialDataSet = null; 
                 foreach (cServeRecord aRecord in WorkDity.ChildRecord)
                 {
-                    // Each record gets its own query; a match already in the list ends the whole
-                    // loop, not just the current record.
-                    tTmp = " SELECT " + sTableName + ".ID  where FileID = " + aRecord.FileID
+                    // Each record gets its own query; a match already in the list skips only the
+                    // current record.
+                    tTmp = " SELECT " + sTableName + ".ID, " + sTableName + ".WName as Name, " + sTableName + ".Unit from " + sTableName + " where FileID = " + aRecord.FileID
                         + " and WBSID = '" + EscapeSqlText(aRecord.ParentID) + "' and ProjId = " + aRecord.PeriodID;
                     BillDetialDataSet = GetSQLDataSet(tTmp, false, false);
                     if (BillDetialDataSet != null)
@@ -525,7 +525,7 @@ namespace evroLio
                         {
                             if (WorkDity.GetBillsWithTask().Find(Item => Item.Key == BillDetialDataSet.Tables[0].Rows[0]["ID"].ToString()) != null)
                             {
-                                break;
+                                continue;
                             }
                         }
                         cDept ADept = new cDept();                            
@@ -569,9 +569,8 @@ namespace evroLio
                 }
                 System.Text.StringBuilder tCondition = new System.Text.StringBuilder();
                
-                // This runs even when NewUnit is null or empty, so a null NewUnit throws here and
-                // the exception is rethrown.
-                WorkDity.NewUnit = WorkDity.NewUnit.Replace("㎡", "m2");
+                // A null NewUnit is left null here, so the name-only conditions below can apply.
+                WorkDity.NewUnit = WorkDity.NewUnit == null ? null : WorkDity.NewUnit.Replace("㎡", "m2");
                 switch (WorkDity.TeamType)
                 {
                     case tsIndexType.stResource:
