@@ -48,6 +48,10 @@ namespace evroLio
                     m_DocXML = new cReadWriteXML();
                     m_DocXML.cNewXML("", "Bills");
                 }
+                else if (vFloorNode == null)
+                {
+                    m_DocXML.cNewXML("", "Bills");
+                }
                 if (vFloorNode == null)
                 {
                     vFloorNode = m_DocXML.GetRootNode();
@@ -2148,6 +2152,7 @@ namespace evroLio
                     m_DocXML = new cReadWriteXML();
                 }
                 m_DocXML.cNewXML("", "Process");
+                this.nDeptNames = null;
                 XmlNode xmlNode = m_DocXML.GetRootNode();
                 m_DocXML.AddAttributes(xmlNode, "PartID", aProc.PartID);
                 m_DocXML.AddAttributes(xmlNode, "Name", aProc.Name);
