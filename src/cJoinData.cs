@@ -408,25 +408,39 @@ namespace evroLio
                     if ((this.TargetFloor != null) && (this.TargetFloor.NowProject != null))
                         wDept.p_DigitalNumber = this.TargetFloor.NowProject.GetDigitalNumber (wDept.p_bID);
 
+                // All sub-tasks are merged before any task is recalculated, so each team task
+                // still counts its item IDs from zero.
+                List<cTask> mergedTasks = new List<cTask>();
+                foreach (var sTask in wDept.m_Tasks)
+                {
+                    sTask.p_TotalAmount = 0;
+                }
+                foreach (var sTask in wDept.m_Tasks)
+                {
+                    // A sub-task points at its team task through p_BillCode. It is merged only
+                    // when that task exists in this dept and lists it; otherwise it is converted
+                    // like any other task.
+                    if (sTask.p_Level == 209 && !string.IsNullOrEmpty(sTask.p_BillCode))
+                    {
+                        // The matched task is searched across the whole list, so it may come
+                        // before or after sTask.
+                        cTask teamTask = wDept.m_Tasks.Find(md => md != null && md.p_bCode == sTask.p_BillCode);
+                        if (teamTask != null && this.GetSubTask(teamTask, sTask))
+                        {
+                            // The merged sub-task is kept in the list but disabled, so it no
+                            // longer counts on its own.
+                            sTask.p_Disable = true;
+                            mergedTasks.Add(sTask);
+                        }
+                    }
+                }
+
                 for (int i = 0; i < wDept.m_Tasks.Count; i++)
                 {
                     var wTask = wDept.m_Tasks[i];
-                    // A sub-task points at its team task through p_BillCode. It is merged only
-                    // when that task exists in this dept; otherwise it is converted like any other
-                    // task.
-                    if (wTask.p_Level == 209 && !string.IsNullOrEmpty(wTask.p_BillCode))
+                    if (mergedTasks.Contains(wTask))
                     {
-                        // The matched task is searched across the whole list, so it may come
-                        // before or after wTask.
-                        cTask teamTask = wDept.m_Tasks.Find(md => md != null && md.p_bCode == wTask.p_BillCode);
-                        if (teamTask != null)
-                        {
-                            this.GetSubTask(teamTask, wTask);
-                            // The merged sub-task is kept in the list but disabled, so it no
-                            // longer counts on its own.
-                            wTask.p_Disable = true;
-                            continue;
-                        }
+                        continue;
                     }
                     wTask.p_Level = 9;
                     wTask.p_EditType = 10;
