@@ -1097,7 +1097,7 @@ namespace evroLio
                         mCurResRow["RationPrice"] = nR.__nf49f21b85715087a7275ff65();
                         mCurResRow["OriginalPrice"] = nR.ᜐ();
                         mCurResRow["ConsultPrice"] = nR.ᜠ(); //协商价
-                        mCurResRow["IsAppraise"] = nR.ឝ();
+                        if (bIsAppraise) mCurResRow["IsAppraise"] = nR.ឝ();
 
                         mCurResRow["IsOwner"] = nR.ᜭ();
                         mCurResRow["MainR"] = nR.អ();
