@@ -158,7 +158,7 @@ namespace evroLio
             {
                 cResource Nobj = nObject as cResource;
                 base.Name = Nobj.Name;
-                base.sEarMark = Nobj.ProcessIndex;
+                this.sEarMark = base.sEarMark = Nobj.ProcessIndex;
                 base.Unit = Nobj.Unit;
                 this.TeamType = tsIndexType.stResource;
             }
@@ -166,7 +166,7 @@ namespace evroLio
             {
                 cTask Nobj = nObject as cTask;
                 base.Name = Nobj.Name;
-                base.sEarMark = Nobj.ProcessIndex;
+                this.sEarMark = base.sEarMark = Nobj.ProcessIndex;
                 base.Unit = Nobj.Unit;
                 this.TeamType = tsIndexType.stTask;
             }
@@ -174,7 +174,7 @@ namespace evroLio
             {
                 cDept Nobj = nObject as cDept;
                 base.Name = Nobj.Name;
-                base.sEarMark = Nobj.ProcessIndex;
+                this.sEarMark = base.sEarMark = Nobj.ProcessIndex;
                 base.Unit = Nobj.Unit;
                 this.TeamType = tsIndexType.stGroup;
             }
@@ -182,7 +182,7 @@ namespace evroLio
             {
                 cRecord Nobj = nObject as cRecord;
                 base.Name = Nobj.Name;
-                base.sEarMark = Nobj.ProcessIndex;
+                this.sEarMark = base.sEarMark = Nobj.ProcessIndex;
                 base.Unit = Nobj.Unit;
                 this.TeamType = Nobj.NodeType;
             }
@@ -190,7 +190,7 @@ namespace evroLio
             {
                 cBranch Nobj = nObject as cBranch;
                 base.Name = Nobj.Title;
-                base.sEarMark = Nobj.EarMark;
+                this.sEarMark = base.sEarMark = Nobj.EarMark;
                 base.Unit = Nobj.Description;
                 this.TeamType = tsIndexType.stGroup;
             }
@@ -198,7 +198,7 @@ namespace evroLio
             {
                 cServeBranch Nobj = nObject as cServeBranch;
                 base.Name = Nobj.Name;
-                base.sEarMark = Nobj.sEarMark;
+                this.sEarMark = base.sEarMark = Nobj.sEarMark;
                 base.Unit = Nobj.Unit;
                 this.TeamType = Nobj.TeamType;
             }
@@ -528,8 +528,7 @@ namespace evroLio
                                             oldindex = newindex + Marry[j].Length;
                                             // When the alternative starts with a digit and the
                                             // fragment is found just after another digit, the
-                                            // trailing check for this fragment is skipped. The
-                                            // search position has already moved past the fragment.
+                                            // match on this line fails and the next line is tried.
                                             if (newindex > 0)
                                             {
                                                 ssChar = SourceArr[k].Substring(0, 1);
@@ -538,7 +537,7 @@ namespace evroLio
                                                 {
                                                     ddChar = DestArr[i].Substring(newindex - 1, 1);
                                                     if (System.Text.RegularExpressions.Regex.IsMatch(ddChar, @"^\d+$"))
-                                                        continue;
+                                                    { oldindex = 0; break; }
                                                 }
                                             }
                                             // When the alternative ends with a digit and the match
