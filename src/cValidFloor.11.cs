@@ -114,9 +114,9 @@ namespace evroLio
             // The set is keyed by the department's own part ID, so every set built for one
             // department shares the same fSortID.
             fSet.fSortID = cDept.m_PartID;
-            // Builds from fSet.m_Fare on the new set, not from the parsed sFare; the split above
-            // only decides whether a set is built at all.
-            this.CreateNodeFareExpre(fSet, fSet.m_Fare);
+            // Builds from the given sFare; the split above only decides whether a set is built
+            // at all.
+            this.CreateNodeFareExpre(fSet, sFare);
 
             return fSet;
         }
@@ -169,10 +169,10 @@ namespace evroLio
 
                     if (!string.IsNullOrEmpty(uSetText))
                     {
-                        // Text such as "ab=3" takes the number after '='; an '=' at position 2 or
-                        // earlier, or none (-1), parses the whole slot instead.
+                        // Text such as "ab=3" takes the number after '='; a slot with no '=' (-1)
+                        // parses the whole slot instead.
                         int j = xValue[i].IndexOf("=");
-                        if (j <= 2)
+                        if (j < 0)
                             eDiction.field = CTools.GetFieldInt(xValue[i]);
                         else
                             eDiction.field = CTools.GetFieldInt(xValue[i].Substring(j + 1));
@@ -690,6 +690,7 @@ namespace evroLio
                 if (string.IsNullOrEmpty(ReID) && this.gCalculeteWay == 0)
                 {
                     ParentID = CsID;
+                    cDept = this.GetEntityDept(ParentID);
                     while (cDept != null)
                     {
                         cDept = this.GetEntityDept(ParentID);
