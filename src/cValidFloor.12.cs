@@ -295,8 +295,8 @@ namespace evroLio
                 case "LXXMF":
                 case "零星项目费":
                 case "零星项目合计":
-                case " 计日工费":
-                case " 计日工合计":
+                case "计日工费":
+                case "计日工合计":
                     return "LX_HJ";
                 case "YLJ":
                 case "ZLJ":
@@ -848,7 +848,7 @@ namespace evroLio
                     return "JX_JC";
                 case "RCJJC":
                 case "RCJJCHJ":
-                    return "ZR_JC ";
+                    return "ZR_JC";
                 case "JSGRJC":
                 case "JSGR_JC":
                     return "JSGR_JC";
