@@ -605,15 +605,15 @@ namespace evroLio
                 }
                 if (n > 0)
                 {
-                    // The cut is made on the original sCode rather than the upper-cased copy.
-                    // TpCha keeps the user's casing and xCode keeps the adjustment text as typed.
+                    // The cut is made on the trimmed sCode rather than the upper-cased copy.
+                    // TpCha keeps the user's casing and xCode is upper-cased so its markers match.
                     // For example "1-1 R*1.2" gives TpCha "1-1" and xCode " R*1.2".
-                    TpCha = sCode.Substring(0, n);
-                    xCode = sCode.Substring(n);
+                    TpCha = sCode.Trim().Substring(0, n);
+                    xCode = sCode.Trim().Substring(n).ToUpper();
                 }
                 else
                 {
-                    TpCha = sCode;
+                    TpCha = sCode.Trim();
                 }
                 cDataTable TermDB = null;
                 string uFlo = "";
