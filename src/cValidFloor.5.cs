@@ -631,7 +631,7 @@ namespace evroLio
                 }
                 double EstValue;
                 string ReStr;
-                int svAS = 0;
+                int svAS = -1;
                 
                 if (string.IsNullOrEmpty(sExpre))
                 {
