@@ -48,10 +48,10 @@ namespace evroLio
                         }
                         else
                         {
-                            // A fresh ID is generated only when the ID is empty or when this very
-                            // object is already indexed under it. A different object holding the
-                            // same ID keeps its ID and replaces the indexed one further down.
-                            NewChange = Exit == AcDept;
+                            // A fresh ID is generated only when the ID is empty. This very object
+                            // already indexed under it, or a different object holding the same ID,
+                            // keeps its ID and replaces the indexed one further down.
+                            NewChange = false;
                         }
                     }
                     if (NewChange)
