@@ -335,7 +335,7 @@ namespace evroLio
                             // "1.2.00007".
                             aCur.ᜤ(aDad.ក() + "." + SonNum.ToString("00000"));
                         }
-                        else
+                        else if (!string.IsNullOrEmpty(aCur.ក()) && aCur.ក().StartsWith(OldWor))
                         {
                             //后缀部分
                             endWor = aCur.ក().Substring(OldWor.Length);
@@ -845,7 +845,7 @@ namespace evroLio
                         // A null result from the database reaches RenewTolRes, which ignores it,
                         // and null is returned.
                         RenewTolRes(aResource);
-                        return aResource;
+                        return aResource == null ? null : (FindResByKey(aResource.ឧ()) ?? aResource);
                     }
                 }
 
