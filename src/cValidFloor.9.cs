@@ -523,9 +523,9 @@ namespace evroLio
                             sDept = tDept;
                             if (sDept == null) continue;
                             if (IsBDNovalid(sDept)) continue;
-                            if (!AllowCalculateFare(pDept))
+                            if (!AllowCalculateFare(sDept))
                             {
-                                pDept.SetBudgetFareChanged((int)EnumFacExpress.faeNone, (int)EnumFacType.facMarketValue);//设置计算方式
+                                sDept.SetBudgetFareChanged((int)EnumFacExpress.faeNone, (int)EnumFacType.facMarketValue);//设置计算方式
                                 continue;
                             }
                             if (ClearResult) sDept.SetValue(null);         //清除计算结果
@@ -546,9 +546,9 @@ namespace evroLio
                         {
                             if (sTask == null) continue;
                             if (IsBTNovalid(sTask)) continue;
-                            if (!AllowCalculateFare(pDept))
+                            if (!AllowCalculateFare(sTask))
                             {
-                                pDept.SetBudgetFareChanged((int)EnumFacExpress.faeNone, (int)EnumFacType.facMarketValue);//设置计算方式
+                                sTask.SetBudgetFareChanged((int)EnumFacExpress.faeNone, (int)EnumFacType.facMarketValue);//设置计算方式
                                 continue;
                             }
                             if (ClearResult) sTask.SetValue(null);
@@ -567,9 +567,9 @@ namespace evroLio
                     if (pDept.fSubDepts != null)
                         foreach (cDept tDept in pDept.fSubDepts)
                         {
-                            if (!AllowCalculateFare(pDept))
+                            if (!AllowCalculateFare(tDept))
                             {
-                                pDept.SetBudgetFareChanged((int)EnumFacExpress.faeNone, (int)EnumFacType.facMarketValue);//设置计算方式
+                                tDept.SetBudgetFareChanged((int)EnumFacExpress.faeNone, (int)EnumFacType.facMarketValue);//设置计算方式
                                 continue;
                             }
                             if (tDept.iChanged < 0 && (int)tDept.eType >= 50)
