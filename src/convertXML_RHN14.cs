@@ -431,11 +431,12 @@ namespace evroLio
                         // put on the task fetched back from the floor.
                         if (cTask_1.get_dUnitryPrice() != 0.0)
                         {
+                            int num4;
                             if (cTask_1.get_sSerCodes() == null)
-                                num3 = 0;
+                                num4 = 0;
                             else
-                                num3 = cTask_1.get_sSerCodes().Count;
-                            if (num3 == 0)
+                                num4 = cTask_1.get_sSerCodes().Count;
+                            if (num4 == 0)
                                 cTask_1.set_dLabor(cTask_1.get_dUnitryPrice());
                         }
                         // Labour plus main material per task unit is spread over the item's
