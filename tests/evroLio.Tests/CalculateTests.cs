@@ -49,6 +49,11 @@ namespace evroLio.Tests
             // Cement (3.8 t in all) at 550 instead of 500: T3 direct 290, T4 465, the project 190 × 1.1 = 209 more.
             f = Calculated("UPDATE Data_Resource SET MartPrice = 550 WHERE ResourceID = 'C0001';");
             AssertTotals(f, new[] { 55, 550, 22, 220, 319, 3190, 511.5, 1023 }, new[] { 77, 770, 319, 3190, 511.5, 1023 }, 770, 4213, 4983);
+
+            // A percentage resource named after labour adds its share of T1's labour: 10 % of 50.
+            f = Calculated("INSERT INTO Data_Resource (ResourceID, ShowID, Name, Unit, Stype, MartPrice, RationPrice) VALUES ('R0001', 'R0001', '人工费调整', '%', 0, 0, 0);"
+                + "INSERT INTO Task_Resource (ID, PartID, ReID, ResourceID, OldRID, Amount, OldRNum, rModulus, Rtype, bytAttrib, bDel) VALUES ('T1#9', 'T1', '9', 'R0001', 'R0001', 10, 10, 1, 0, 0, 0);");
+            Assert.Equal(55d, f.fTasks["T1"].LabourFee);
         }
 
         [Fact]

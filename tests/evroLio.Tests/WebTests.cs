@@ -87,6 +87,7 @@ namespace evroLio.Tests
             Assert.Equal(2, p.GetChildBranch(1).Count);
             Assert.Equal(new[] { "造价咨询公司", "土建组" }, p.GetBranchCatalogs(1).Select(b => b.uName));
             Assert.Equal(new[] { "审核员", "造价员" }, p.ReadQuartes(2).Select(b => b.uName));
+            Assert.Equal(new[] { "审核员", "造价员", "其他" }, cp.CreateQuarters().Select(q => q.uName));
             Assert.Equal(new[] { "BZ", "SH" }, p.GetProcRoles(1).Select(r => r.ShortCode));
             Assert.Equal(3, p.GetProcRoles(0).Count);
             Assert.False(p.CheckUserName("usercode", "u003", null));
@@ -112,6 +113,11 @@ namespace evroLio.Tests
             dict.Add(new cErpDictionary { uName = "施工单位", ShortCode = "02", OrderCode = "3", ChangeType = 1 });
             Assert.True(p.SaveDictionary(dict, 3));
             Assert.Equal(new[] { "本公司", "建设单位", "施工单位" }, p.ReadDictionarys(3, false).Select(d => d.uName));
+            // The new item keeps the ID it was saved under, so saving it again edits it.
+            dict[3].uName = "施工单位甲";
+            dict[3].ChangeType = 1;
+            Assert.True(p.SaveDictionary(dict, 3));
+            Assert.Equal(new[] { "本公司", "建设单位", "施工单位甲" }, p.ReadDictionarys(3, false).Select(d => d.uName));
             List<cErpCompany> cs = p.GetErpCompany();
             cs.Single(c => c.ID == 1).uName = "建设单位乙";
             cs.Single(c => c.ID == 1).ChangeType = 1;
@@ -333,6 +339,9 @@ namespace evroLio.Tests
                 new cServeRecord { ServeID = "F", Name = "C30现拌泵送", Unit = "m3", UnitPrice = 400 },
             };
             Assert.Equal(new[] { 1, 0, -1, 0, 1, -1 }, quotes.Select(q => c30.TidyBeWrite(q)));
+            // A mark that starts with a digit does not match inside a longer number.
+            var n30 = new cServeBranch { Unit = "m3", BwChild = new List<cJkBasicObject.cEarmark> { new cJkBasicObject.cEarmark { sEarMark = "30" } } };
+            Assert.Equal(0, n30.TidyBeWrite(new cServeRecord { Name = "C130商品砼", Unit = "m3" }));
             c30.AutoMatching(quotes);
             Assert.Equal(new[] { "A", "D" }, c30.ChildRecord.Select(r => r.ServeID));
             Assert.Equal(5, quotes[0].TeamID);
