@@ -10,7 +10,7 @@ using cJKTools;
 
 namespace evroLio
 {
-    /// <summary>The properties of a library over the fields in cDataTable.8.cs, and its catalog tree.</summary>
+    /// <summary>The properties of a library over the fields in cDataTable.FieldsAndEncryption.cs, and its catalog tree.</summary>
     public partial class cDataTable : cDBBase
     {
         [NonSerialized]
