@@ -49,7 +49,7 @@ namespace evroLio
                         RenewProperty();
                         // The default fare type starts at 3 and is only replaced here, when a
                         // non-null floor is set.
-                        nDaseFareType = mNowFloor.__n01485efd6a05ab365aec7ee8(35);
+                        nDaseFareType = mNowFloor.GetFloorSetting(35);
                     }
                 }
             }
@@ -383,16 +383,16 @@ namespace evroLio
             {
                 return 0;
             }
-            if (this.NowFloor.ᜧ() == null)
+            if (this.NowFloor.GetOriACeResource() == null)
             {
                 return 0;
             }
-            // Only the first resource that passes the ឝ test triggers the calculation, and the
+            // Only the first resource that passes the GetZOrDH test triggers the calculation, and the
             // loop then stops. The sum itself covers the whole "ZG" range with "HJ" totals of the
             // department, not just that resource.
-            foreach (cResource resource in this.NowFloor.ᜧ().Values)
+            foreach (cResource resource in this.NowFloor.GetOriACeResource().Values)
             {
-                if (resource.ឝ())
+                if (resource.GetZOrDH())
                 {
                     // The range must be set before the value: setting the range clears uVariable,
                     // and setting the value re-derives m_Single and the formula id from "HJ".
@@ -482,7 +482,7 @@ namespace evroLio
                 }
                 // The task's own quantity is kept so it can be restored after the temporary change
                 // below.
-                double taskBudget = VarTask.ᝦ();
+                double taskBudget = VarTask.GetAmount();
                 string sResult;
                 double dValue = 0;
                 switch (m_FareRange)
@@ -490,15 +490,15 @@ namespace evroLio
                     case "ZZJ"://资助金                     		
                         // For example, a value of 12.345 with a quantity of 10 gives 123.45.
                         // Midpoints round away from zero.
-                        dValue = Math.Round(VarTask.__ned1d03ea4ab6bd859f3eb143() * VarTask.ᝦ(), 2, MidpointRounding.AwayFromZero);
+                        dValue = Math.Round(VarTask.GetSbdj() * VarTask.GetAmount(), 2, MidpointRounding.AwayFromZero);
                         sResult = dValue.ToString();
                         break;
                     case "DFZJ"://地方资金             
                         // The local-fund total is spread over the indicator quantity. For example,
                         // 1000 over 50 units gives 20. If the quantity is zero or negative, the
                         // undivided total is returned.
-                        double nValue = this.NowFloor.GetNodeArea(VarTask.ឬ(), false);   //指标单位数量
-                        dValue = Math.Round(VarTask.__ned1d03ea4ab6bd859f3eb143() * VarTask.ᝦ(), 2, MidpointRounding.AwayFromZero);
+                        double nValue = this.NowFloor.GetNodeArea(VarTask.GetParentID(), false);   //指标单位数量
+                        dValue = Math.Round(VarTask.GetSbdj() * VarTask.GetAmount(), 2, MidpointRounding.AwayFromZero);
                         if (nValue > 0)
                         {
                             sResult = (dValue / nValue).ToString();
@@ -514,7 +514,7 @@ namespace evroLio
                             // A unit price uses a multiplier of 1. A total is multiplied by the
                             // task quantity and rounded to 2 decimals with the default (banker's)
                             // midpoint rounding.
-                            double dMultiple = this.m_Single ? 1 : VarTask.ᝦ();
+                            double dMultiple = this.m_Single ? 1 : VarTask.GetAmount();
                             dValue = VarTask.ᜊ(m_CalculateFareID, "a", nDaseFareType);
                             dValue = Math.Round(dValue * dMultiple, 2);
                         }
@@ -526,9 +526,9 @@ namespace evroLio
                             if (this.IsResourceVariable(m_FareRange) || this.GetVariableStype(3) > 0)
                             {
                                 //资源取费                     
-                                VarTask.__n7d47d6f177ecfcc035affa0d(this.m_Single ? 1 : VarTask.ᝦ());
+                                VarTask.set_dWorkAmount(this.m_Single ? 1 : VarTask.GetAmount());
                                 dValue = this.GetFareFormResources(null, VarTask);
-                                VarTask.__n7d47d6f177ecfcc035affa0d(taskBudget);
+                                VarTask.set_dWorkAmount(taskBudget);
                             }
                             else
                             {
@@ -579,7 +579,7 @@ namespace evroLio
                 //分析关键词
                 AnalyzeVarCode(sFareRange, sFareVar);
                 //所需的特殊处理
-                if (VarDept.ស() == "DaseDept" && this.NowFloor.GetFareType(VarDept) == 2 && this.m_FareValue == "HJ" && (this.m_FareRange == "ST" || this.m_FareRange == "CS") && VarDept.ᜀ != null && VarDept.ᜀ.Count > 0)
+                if (VarDept.GetShowID() == "DaseDept" && this.NowFloor.GetFareType(VarDept) == 2 && this.m_FareValue == "HJ" && (this.m_FareRange == "ST" || this.m_FareRange == "CS") && VarDept.ᜀ != null && VarDept.ᜀ.Count > 0)
                 {
                     //土建取费引用是把钢筋合价算在实体单价了，
                     //所以只需要这里取钢筋合价时，把费率置成1
@@ -592,15 +592,15 @@ namespace evroLio
                 switch (m_FareRange)
                 {
                     case "ZZJ"://资助金
-                        // For departments whose ឭ() is below 50, the value comes from one member;
-                        // from 50 up, it comes from ᝐ().
-                        dDeptFare = VarDept.ឭ() < 50 ? VarDept.__n65fca5c24c56332dea9bb77d() : VarDept.ᝐ();
+                        // For departments whose GetNodeType() is below 50, the value comes from one member;
+                        // from 50 up, it comes from GetTotalFare().
+                        dDeptFare = VarDept.GetNodeType() < 50 ? VarDept.GetColligateFare() : VarDept.GetTotalFare();
                         break;
                     case "DFZJ"://地方资金
-                        dDeptFare = VarDept.ឭ() < 50 ? VarDept.__n65fca5c24c56332dea9bb77d() : VarDept.ᝐ();
+                        dDeptFare = VarDept.GetNodeType() < 50 ? VarDept.GetColligateFare() : VarDept.GetTotalFare();
                         // As in the task version, the value is divided by the indicator quantity
                         // only when that quantity is positive.
-                        double nValue = this.NowFloor.GetNodeArea(VarDept.ផ(), false);   //指标单位数量
+                        double nValue = this.NowFloor.GetNodeArea(VarDept.GetPartID(), false);   //指标单位数量
                         if (nValue > 0)
                         {
                             return (dDeptFare / nValue).ToString();
@@ -641,11 +641,11 @@ namespace evroLio
                         // returns the total unchanged instead of dividing by zero.
                         if (this.m_Single)
                         {
-                            if (VarDept.ᝦ() == 0)
+                            if (VarDept.GetAmount() == 0)
                             {
                                 return dDeptFare.ToString();
                             }
-                            dDeptFare = Math.Round(dDeptFare / VarDept.ᝦ(), 3);
+                            dDeptFare = Math.Round(dDeptFare / VarDept.GetAmount(), 3);
                         }
                         break;
                 }
@@ -773,7 +773,7 @@ namespace evroLio
                 foreach (cDept Item in deptList)
                 {
                     //在工料机表内加一个临时费用看是否显示
-                    if (this.NowFloor.ᜑ(Item)) { continue; }
+                    if (this.NowFloor.IsBDNovalid(Item)) { continue; }
                     /*继续获取计算值
 			        工程量表（暂不考虑计算公式）根据工程量代号，工程量表特殊属性设置为true
 			        取对应的工程量计算值，如果取不到，并且没有费用代码、则赋值工程量表属性中的费用
@@ -800,7 +800,7 @@ namespace evroLio
                             string Specialty = this.GetSpecialty(Item);
                             // Machinery ranges leave out items of specialty "c" whose parent
                             // department only had its resources changed.
-                            if (Specialty == "c" && IsOnlyResourceChanged(Item.__n19d038114b8b41930381dd60()))
+                            if (Specialty == "c" && IsOnlyResourceChanged(Item.GetParentDept()))
                             {
                                 //机械安装工程费不计算
                                 continue;
@@ -836,25 +836,25 @@ namespace evroLio
                         {
                             case "HJ":
                                 // For example, a quantity of 4 and a unit value of 2.5 give 10.00.
-                                dFareValue += Math.Round(Item.ᝦ() * Item.__ned1d03ea4ab6bd859f3eb143(), 2, MidpointRounding.AwayFromZero);
+                                dFareValue += Math.Round(Item.GetAmount() * Item.GetSbdj(), 2, MidpointRounding.AwayFromZero);
                                 break;
                             case "QTF":
                                 // "QTF" follows m_Single. "QTDJ" and "QTHJ" force unit or total
                                 // whatever m_Single is.
                                 if (m_Single)
                                 {
-                                    dFareValue += Math.Round(Item.ᝊ(), 2, MidpointRounding.AwayFromZero);
+                                    dFareValue += Math.Round(Item.GetQt2Fare(), 2, MidpointRounding.AwayFromZero);
                                 }
                                 else
                                 {
-                                    dFareValue += Math.Round(Item.ᝦ() * Item.ᝊ(), 2, MidpointRounding.AwayFromZero);
+                                    dFareValue += Math.Round(Item.GetAmount() * Item.GetQt2Fare(), 2, MidpointRounding.AwayFromZero);
                                 }
                                 break;
                             case "QTDJ":
-                                dFareValue += Math.Round(Item.ᝊ(), 2, MidpointRounding.AwayFromZero);
+                                dFareValue += Math.Round(Item.GetQt2Fare(), 2, MidpointRounding.AwayFromZero);
                                 break;
                             case "QTHJ":
-                                dFareValue += Math.Round(Item.ᝦ() * Item.ᝊ(), 2, MidpointRounding.AwayFromZero);
+                                dFareValue += Math.Round(Item.GetAmount() * Item.GetQt2Fare(), 2, MidpointRounding.AwayFromZero);
                                 break;
                             default:
                                 if (!string.IsNullOrEmpty(m_CalculateFareID))
@@ -868,7 +868,7 @@ namespace evroLio
                                     }
                                     else //累计
                                     {
-                                        dFareValue += Math.Round(dCalculate * Item.ᝦ(), 2);
+                                        dFareValue += Math.Round(dCalculate * Item.GetAmount(), 2);
                                     }
                                 }
                                 else
@@ -927,16 +927,16 @@ namespace evroLio
                         task = (cTask)budget;
                         // A task uses its parent department's code only when the floor's fare type
                         // for that parent is 2.
-                        if (this.NowFloor.GetFareType(task.__n19d038114b8b41930381dd60()) == 2)
+                        if (this.NowFloor.GetFareType(task.GetParentDept()) == 2)
                         {
-                            cparentDept = task.__n19d038114b8b41930381dd60();
+                            cparentDept = task.GetParentDept();
                         }
                         break;
                 }
                 //计算部位
-                if (cparentDept != null && cparentDept.ស().Length > 2 && !string.IsNullOrEmpty(cparentDept.ស()))
+                if (cparentDept != null && cparentDept.GetShowID().Length > 2 && !string.IsNullOrEmpty(cparentDept.GetShowID()))
                 {
-                    string sValue = cparentDept.ស().Substring(0, 2);   //通过部位截取
+                    string sValue = cparentDept.GetShowID().Substring(0, 2);   //通过部位截取
                     switch (sValue)
                     {
                         case "01":
@@ -959,7 +959,7 @@ namespace evroLio
                 }
                 if (task != null)
                 {
-                    return task.ᝥ();
+                    return task.GetRationCode();
                 }
                 return "";
             }
@@ -1022,8 +1022,8 @@ namespace evroLio
                 dAmount = 0;
                 foreach (cTask task in dept.ᜁ)
                 {
-                    // Null tasks and tasks for which the floor's ᜇ test is true are skipped.
-                    if (task != null && !this.NowFloor.ᜇ(task))
+                    // Null tasks and tasks for which the floor's IsBDNovalid test is true are skipped.
+                    if (task != null && !this.NowFloor.IsBDNovalid(task))
                     {
                         // A single task with a different specialty makes the whole department
                         // return "0", discarding the tasks already summed.
@@ -1135,7 +1135,7 @@ namespace evroLio
                     case "JX1":
                     case "JX2":
                     case "JF":
-                        if (Specialty == "c" && IsOnlyResourceChanged(task.__n19d038114b8b41930381dd60()))
+                        if (Specialty == "c" && IsOnlyResourceChanged(task.GetParentDept()))
                         {
                             //机械安装工程费不计算
                             return false;
@@ -1150,13 +1150,13 @@ namespace evroLio
                 }
                 // With fare type 2 the test runs on the parent department, and a task without a
                 // parent is rejected. Otherwise the task itself is tested.
-                if (this.NowFloor.GetFareType(task.__n19d038114b8b41930381dd60()) == 2)
+                if (this.NowFloor.GetFareType(task.GetParentDept()) == 2)
                 {
-                    if (task.__n19d038114b8b41930381dd60() == null)
+                    if (task.GetParentDept() == null)
                     {
                         return false;
                     }
-                    if (!task.__n19d038114b8b41930381dd60().ᜋ(fareRange, swtichType))
+                    if (!task.GetParentDept().ᜋ(fareRange, swtichType))
                     {
                         return false;
                     }
@@ -1191,27 +1191,27 @@ namespace evroLio
                 }
                 // The work part, rate and resource rate are saved before the fare call and written
                 // back after it, so the task keeps its own settings.
-                int workPartID = task.វ();
+                int workPartID = task.GetWillSave();
                 // The specialty filter here compares only the task's own specialty, not the
                 // department-code mapping in GetSpecialty.
-                if (!string.IsNullOrEmpty(m_RationSpecialty) && string.Compare(task.ᝥ(), m_RationSpecialty, true) != 0)
+                if (!string.IsNullOrEmpty(m_RationSpecialty) && string.Compare(task.GetRationCode(), m_RationSpecialty, true) != 0)
                 {
                     return 0;
                 }
                 //保存当前费率
-                double dTaskRate = task.ᜮ();
+                double dTaskRate = task.GetLabourBase();
                 //保存工料机计算率
-                double dFactionGernerRate = task.__ndaa8f60f065c43639695d66b();
+                double dFactionGernerRate = task.GetMachineBase();
                 string sValue = "";
                 // A unit "HJ" request is asked for as "DJ", because the total is rebuilt below
                 // from the actual quantity.
                 if (m_Single && m_FareValue == "HJ")
-                    sValue = task.ᜊ("DJ", true, mNowFloor.__n01485efd6a05ab365aec7ee8(49));
+                    sValue = task.ᜊ("DJ", true, mNowFloor.GetFloorSetting(49));
                 else
-                    sValue = task.ᜊ(m_FareValue, true, mNowFloor.__n01485efd6a05ab365aec7ee8(49));
+                    sValue = task.ᜊ(m_FareValue, true, mNowFloor.GetFloorSetting(49));
                 // The restore must come after the fare call and before any return.
-                task.__n844e20388dd97f9e974f1348(dTaskRate);
-                task.__n01485efd6a05ab365aec7ee8(dFactionGernerRate);
+                task.SetOrderFareR(dTaskRate);
+                task.SetOrderReMark(dFactionGernerRate);
                 //还原
                 task.__n7e6de8310002e8a3b1672ab1(workPartID);
                 if (!string.IsNullOrEmpty(sValue))
@@ -1257,19 +1257,19 @@ namespace evroLio
                 {
                     return 0;
                 }
-                // Departments whose ឭ() is below 50 have no unit rate fee, so a unit request gives
+                // Departments whose GetNodeType() is below 50 have no unit rate fee, so a unit request gives
                 // 0.
-                if (AimDept.ឭ() < 50 && this.m_Single)
+                if (AimDept.GetNodeType() < 50 && this.m_Single)
                 {
                     return 0;
                 }
                 double dRateUnit = 1;
                 // From 50 up, a total is scaled by the department quantity. For example, a rate of
                 // 0.5 on quantity 20 gives 10. A unit request uses 1.
-                if (AimDept.ឭ() >= 50 && !this.m_Single)
+                if (AimDept.GetNodeType() >= 50 && !this.m_Single)
                 {
                     //真实显示为合价
-                    dRateUnit = AimDept.ᝦ();
+                    dRateUnit = AimDept.GetAmount();
                 }
                 return GetFareRateValue(AimDept.ᜮ((string)null), sVariable, dRateUnit);
             }
@@ -1303,7 +1303,7 @@ namespace evroLio
                 {
                     return 0;
                 }
-                if (this.mNowFloor.__n72e339a6c48df2d7f70e5ceb() == null)
+                if (this.mNowFloor.GetFareTab() == null)
                 {
                     return 0;
                 }
@@ -1311,11 +1311,11 @@ namespace evroLio
                 {
                     return 0;
                 }
-                if (this.NowFloor.__n72e339a6c48df2d7f70e5ceb() == null)
+                if (this.NowFloor.GetFareTab() == null)
                 {
                     return 0;
                 }
-                if (this.NowFloor.__n72e339a6c48df2d7f70e5ceb().ᜊ() == null)
+                if (this.NowFloor.GetFareTab().GetFareItems() == null)
                 {
                     return 0;
                 }
@@ -1347,7 +1347,7 @@ namespace evroLio
                 {
                     if (!string.IsNullOrEmpty(strArray[i]))
                     {
-                        value = this.NowFloor.__n72e339a6c48df2d7f70e5ceb().ᜄ(strArray[i]);
+                        value = this.NowFloor.GetFareTab().ᜄ(strArray[i]);
                         // Only parts with a positive fare id are used. If none is found, the
                         // result is 0.
                         if (value > 0)
@@ -1366,7 +1366,7 @@ namespace evroLio
                 }
                 string[] fareIDArray = sFareIDs.Split(',');
                 // Items are matched by id as text against the joined id list.
-                IEnumerable<cFareItem> enumerable = from p in this.NowFloor.__n72e339a6c48df2d7f70e5ceb().ᜊ().Values where fareIDArray.Contains<string>(p.ᜀ().ToString()) select p;
+                IEnumerable<cFareItem> enumerable = from p in this.NowFloor.GetFareTab().GetFareItems().Values where fareIDArray.Contains<string>(p.GetItemType().ToString()) select p;
                 foreach (cFareItem Item in enumerable)
                 {
                     bFound = false;
@@ -1376,7 +1376,7 @@ namespace evroLio
                         fareItemList.Add(Item);
                         continue;
                     }
-                    // An item is skipped when any of its ancestors (reached through ᜤ and ᜈ) is
+                    // An item is skipped when any of its ancestors (reached through GetParentCode and GetNameFareItem) is
                     // already in the list, so a parent and its child are not both counted. The
                     // first item is always kept. The result depends on the order of the
                     // dictionary: a child seen before its parent keeps both.
@@ -1385,7 +1385,7 @@ namespace evroLio
                     {
                         foreach (cFareItem listItem in fareItemList)
                         {
-                            if (listItem.ᜂ() == fareItem.ᜤ())
+                            if (listItem.GetCode() == fareItem.GetParentCode())
                             {
                                 bFound = true;
                                 break;
@@ -1395,7 +1395,7 @@ namespace evroLio
                         {
                             break;
                         }
-                        fareItem = this.NowFloor.__n72e339a6c48df2d7f70e5ceb().ᜈ(fareItem.ᜤ());
+                        fareItem = this.NowFloor.GetFareTab().GetNameFareItem(fareItem.GetParentCode());
                     }
                     if (!bFound)
                     {
@@ -1419,19 +1419,19 @@ namespace evroLio
                 #region 从收费表获义费率systemValue
                 if (fareValueList != null)
                 {
-                    // Only values for the selected items that are not flagged by ᜁ and have a
-                    // non-zero rate are summed. Entries whose ᜄ is non-empty are left out below.
+                    // Only values for the selected items that are not flagged by GetIsDele and have a
+                    // non-zero rate are summed. Entries whose GetLable is non-empty are left out below.
                     IEnumerable<cFareValue> enumValue = from fareValue in fareValueList
-                                                        join itemRow in fareItemList on fareValue.ᜂ() equals itemRow.ᜂ()
-                                                        where !fareValue.ᜁ() && fareValue.ᜃ() != 0
+                                                        join itemRow in fareItemList on fareValue.GetFareID() equals itemRow.GetCode()
+                                                        where !fareValue.GetIsDele() && fareValue.GetYSValue() != 0
                                                         select fareValue;
                     foreach (cFareValue valueItem in enumValue)
                     {
-                        if (string.IsNullOrEmpty(valueItem.ᜄ()))
+                        if (string.IsNullOrEmpty(valueItem.GetLable()))
                         {
                             // Each rate is scaled and rounded separately. For example, 0.125 × 3 =
                             // 0.375 gives 0.38.
-                            dFare += Math.Round(valueItem.ᜃ() * dRateUnit, 2, MidpointRounding.AwayFromZero);
+                            dFare += Math.Round(valueItem.GetYSValue() * dRateUnit, 2, MidpointRounding.AwayFromZero);
                         }
                     }
                 }
@@ -1460,7 +1460,7 @@ namespace evroLio
             try
             {
                 // Returns 0 when there is no floor, or when there is no department and the task is
-                // missing or has no ᜦ.
+                // missing or has no GetReTask.
                 if (this.mNowFloor == null)
                 {
                     return 0;
@@ -1480,15 +1480,15 @@ namespace evroLio
                         {
                             return 0;
                         }
-                        if (VarTask.ᜦ() == null)
+                        if (VarTask.GetReTask() == null)
                         {
                             return 0;
                         }
-                        StructualID = VarTask.ផ();
+                        StructualID = VarTask.GetPartID();
                     }
                     else
                     {
-                        StructualID = wDept.ផ();
+                        StructualID = wDept.GetPartID();
                     }
                     // The resource list of the last department is cached. It is rebuilt only when
                     // nothing is cached, the cached list is null or empty, a task is given, or the
@@ -1498,17 +1498,17 @@ namespace evroLio
                     {
                         bRenew = true;
                     }
-                    else if (this.mFareDept.ᜎ() == null)
+                    else if (this.mFareDept.getResources() == null)
                     {
                         bRenew = true;
                     }
-                    else if (this.mFareDept.ᜎ().Count == 0)
+                    else if (this.mFareDept.getResources().Count == 0)
                     {
                         bRenew = true;
                     }
                     else
                     {
-                        bRenew = VarTask != null || this.mFareDept.ផ() != StructualID;
+                        bRenew = VarTask != null || this.mFareDept.GetPartID() != StructualID;
                     }
                     if (bRenew)
                     {
@@ -1519,21 +1519,21 @@ namespace evroLio
                         {
                             wDept = new cDept();
                             wDept.ᜁ = new List<cTask>();
-                            wDept.__n844e20388dd97f9e974f1348(true);
-                            wDept.ᜊ(VarTask, true, -1);
-                            wDept.__n69c78427b02d2df401a01d7b(VarTask.ផ());
+                            wDept.SetExpreLocked(true);
+                            wDept.AddTaskInfo(VarTask, true, -1);
+                            wDept.SetPartID(VarTask.GetPartID());
                         }
                         this.mFareDept = wDept;
                         // Floor resources are recalculated only when the floor reports a resource
                         // change for this department. The change mark is then cleared with
-                        // ᜐ(false).
+                        // SetIsChanged(false).
                         if (this.NowFloor.GetNodeResChange(wDept))
                         {
                             NowFloor.gCalculateResource.RenewalFloorRes(this.mFareDept, false);
-                            wDept.ᜐ(false);
+                            wDept.SetIsChanged(false);
                         }
                     }
-                    resourceDict = this.mFareDept.ᜎ();
+                    resourceDict = this.mFareDept.getResources();
                     if (resourceDict == null)
                     {
                         return 0;
@@ -1580,8 +1580,8 @@ namespace evroLio
                 if (this.mOlnyCheck)
                 {
                     vRes = new vResource();
-                    vRes.ᜀ(new cResource());
-                    vRes.ᜃ(1);
+                    vRes.SetResource(new cResource());
+                    vRes.SetFactAmount(1);
                     resList.Add(vRes);
                 }
                 else
@@ -1589,7 +1589,7 @@ namespace evroLio
                     foreach (vResource resItem in resourceDict.Values)
                     {
                         vRes = resItem;
-                        if (vRes.ᜍ() == null)
+                        if (vRes.Resources() == null)
                         {
                             continue;
                         }
@@ -1600,30 +1600,30 @@ namespace evroLio
                             case "jx1":
                             case "jx2":
                                 // Machinery ranges use a copy of the resource whose quantity is
-                                // reduced by __n31947bfb9e0da96472aaac41. Resources where that
+                                // reduced by GetFactAmount2. Resources where that
                                 // value equals the full quantity add nothing, and the shared entry
                                 // in the dictionary is not altered.
-                                if (vRes.__n31947bfb9e0da96472aaac41() == vRes.ᜌ() || !vRes.ᜍ().ᜊ(m_FareRange, nValue))
+                                if (vRes.GetFactAmount2() == vRes.GetSumQuantity() || !vRes.Resources().ᜊ(m_FareRange, nValue))
                                 {
                                     continue;
                                 }
                                 vResource cloneRes = vRes.__nb90eea43b1018d208bd0d121();
-                                cloneRes.ᜀ(vRes.ᜍ());
-                                cloneRes.ᜃ(cloneRes.ᜌ() - vRes.__n31947bfb9e0da96472aaac41());
+                                cloneRes.SetResource(vRes.Resources());
+                                cloneRes.SetFactAmount(cloneRes.GetSumQuantity() - vRes.GetFactAmount2());
                                 resList.Add(cloneRes);
                                 break;
                             case "jf":
                             case "jl":
                                 // For "JF" and "JL" the value code, not the range, selects the
                                 // resources.
-                                if (!vRes.ᜍ().ᜊ(m_FareValue, nValue))
+                                if (!vRes.Resources().ᜊ(m_FareValue, nValue))
                                 {
                                     continue;
                                 }
                                 resList.Add(vRes);
                                 break;
                             default:
-                                if (vRes.ᜍ().ᜊ(m_FareRange, nValue))
+                                if (vRes.Resources().ᜊ(m_FareRange, nValue))
                                 {
                                     resList.Add(vRes);
                                 }
@@ -1643,7 +1643,7 @@ namespace evroLio
                 foreach (vResource resItem in resList)
                 {
                     vRes = resItem;
-                    if (vRes.ᜍ() == null)
+                    if (vRes.Resources() == null)
                     {
                         continue;
                     }
@@ -1653,34 +1653,34 @@ namespace evroLio
                     switch (m_FareValue.ToUpper())
                     {
                         case "KSHJ"://考虑损耗后总合价
-                            dValue += vRes.__n01485efd6a05ab365aec7ee8();
+                            dValue += vRes.GetFdj();
                             break;
                         case "DEHJ"://订额总价
-                            dValue += vRes.ᜊ();
+                            dValue += vRes.GetXValue();
                             break;
                         case "DSHJ"://定生总价
-                            dValue += vRes.ᜅ();
+                            dValue += vRes.GetYsj();
                             break;
                         case "XL":
                         case "SL":
                         case "ZHGR":
                             // Quantity codes are multiplied by FiveModus when it is positive, and
                             // by 1 otherwise. For example, 10 with FiveModus 2 gives 20.
-                            dValue += vRes.ᜌ() * (double)(vRes.ᜍ().FiveModus > 0 ? vRes.ᜍ().FiveModus : 1);
+                            dValue += vRes.GetSumQuantity() * (double)(vRes.Resources().FiveModus > 0 ? vRes.Resources().FiveModus : 1);
                             break;
                         case "GR":
-                            if (vRes.ᜍ().__ne73de782351f36465f8d7c26() == null)
+                            if (vRes.Resources().GetPellets() == null)
                             {
                                 continue;
                             }
                             // Working days add each sub-item's rate times the resource quantity,
                             // but only for sub-resources whose unit is 工日.
-                            foreach (cReTask reTask in vRes.ᜍ().__ne73de782351f36465f8d7c26())
+                            foreach (cReTask reTask in vRes.Resources().GetPellets())
                             {
-                                cResource resource = NowFloor.ᜁ(reTask.ᜂ());
-                                if (resource != null && resource.ប() == "工日")
+                                cResource resource = NowFloor.GetResouce(reTask.GetReID());
+                                if (resource != null && resource.GetUnit() == "工日")
                                 {
-                                    dValue += reTask.ᜀ() * vRes.ᜌ();
+                                    dValue += reTask.GetDQuantity() * vRes.GetSumQuantity();
                                 }
                             }
                             break;
@@ -1690,42 +1690,42 @@ namespace evroLio
                         case "DJ":
                             if (string.IsNullOrEmpty(sTemp))
                             {
-                                dSumAmount += vRes.ᜌ();
-                                dValue += vRes.ᜅ();
-                                sTemp = vRes.ᜍ().ប();
+                                dSumAmount += vRes.GetSumQuantity();
+                                dValue += vRes.GetYsj();
+                                sTemp = vRes.Resources().GetUnit();
                                 break;
                             }
-                            if (string.Compare(sTemp, vRes.ᜍ().ប(), true) != 0)
+                            if (string.Compare(sTemp, vRes.Resources().GetUnit(), true) != 0)
                             {
                                 continue;
                             }
-                            dSumAmount += vRes.ᜌ();
-                            dValue += vRes.ᜅ();
-                            sTemp = vRes.ᜍ().ប();
+                            dSumAmount += vRes.GetSumQuantity();
+                            dValue += vRes.GetYsj();
+                            sTemp = vRes.Resources().GetUnit();
                             break;
                         case "JC":
                             switch (m_FareRange)
                             {
                                 case "SPT":
-                                    // For "SPT", only resources whose type ឭ() is 7 or 9 add their
+                                    // For "SPT", only resources whose type GetNodeType() is 7 or 9 add their
                                     // difference.
-                                    if (vRes.ᜍ().ឭ() == 7 || vRes.ᜍ().ឭ() == 9)
+                                    if (vRes.Resources().GetNodeType() == 7 || vRes.Resources().GetNodeType() == 9)
                                     {
-                                        dValue += vRes.ᜑ();
+                                        dValue += vRes.GetYDif();
                                     }
                                     break;
                                 default:
-                                    dValue += vRes.ᜑ();
+                                    dValue += vRes.GetYDif();
                                     break;
                             }
                             break;
                         default:
-                            // Resources whose ᜋ() is 2 are left out of the default total.
-                            if (vRes.ᜋ()== 2)
+                            // Resources whose GetContainer() is 2 are left out of the default total.
+                            if (vRes.GetContainer()== 2)
                             {
                                 continue;
                             }
-                            dValue += vRes.ᜅ();
+                            dValue += vRes.GetYsj();
                             break;
                     }
                 }
@@ -1898,12 +1898,12 @@ namespace evroLio
         {
             // This only runs while AllowFareResult is on and the floor has a fare table with
             // items. A code with no matching item leaves m_CalculateFareID as it was.
-            if (this.bAllowFareResult && this.NowFloor.__n72e339a6c48df2d7f70e5ceb() != null && this.NowFloor.__n72e339a6c48df2d7f70e5ceb().ᜊ() != null)
+            if (this.bAllowFareResult && this.NowFloor.GetFareTab() != null && this.NowFloor.GetFareTab().GetFareItems() != null)
             {
-                cFareItem fareItem = this.NowFloor.__n72e339a6c48df2d7f70e5ceb().ᜂ(m_FareValue);
+                cFareItem fareItem = this.NowFloor.GetFareTab().ᜂ(m_FareValue);
                 if (fareItem != null)
                 {
-                    m_CalculateFareID = fareItem.ᜂ();
+                    m_CalculateFareID = fareItem.GetCode();
                 }
             }
         }

@@ -103,7 +103,7 @@ namespace evroLio
 				{
 					result = null;
 				}
-				else if (dept.ឭ() < 50 || dept.ឭ() > 70)
+				else if (dept.GetNodeType() < 50 || dept.GetNodeType() > 70)
 				{
 					result = null;
 				}
@@ -115,11 +115,11 @@ namespace evroLio
 				{
 					result = null;
 				}
-				else if (string.IsNullOrEmpty(dept.ស()))
+				else if (string.IsNullOrEmpty(dept.GetShowID()))
 				{
 					result = null;
 				}
-				else if (string.IsNullOrEmpty(dept.ប()))
+				else if (string.IsNullOrEmpty(dept.GetUnit()))
 				{
 					result = null;
 				}
@@ -142,7 +142,7 @@ namespace evroLio
 					}
 					else
 					{
-						cBranch cloudBranch = this.NowProject.g_WorkDataTable.GetCloudBranch(serveBranch, recordName, dept.ប());
+						cBranch cloudBranch = this.NowProject.g_WorkDataTable.GetCloudBranch(serveBranch, recordName, dept.GetUnit());
 						if (cloudBranch != null)
 						{
 							// Branch records are matched on a clone, so serveBranch stays

@@ -65,11 +65,11 @@ namespace evroLio
             }
             try
             {
-                DataRow dr = this.dataSet_0.Tables["CountRules"].Rows.Find(eMark.ᜌ());
+                DataRow dr = this.dataSet_0.Tables["CountRules"].Rows.Find(eMark.GetEarmarkID());
                 // A mark flagged this way deletes its row, if there is one. Otherwise the row is
                 // created when missing and its text is set. Changes stay in the DataSet until
                 // SaveBillQuery.
-                if (eMark.ᜆ())
+                if (eMark.GetDelete())
                 {
                     if (dr != null)
                         dr.Delete();
@@ -79,10 +79,10 @@ namespace evroLio
                     if (dr == null)
                     {
                         dr = this.dataSet_0.Tables["CountRules"].NewRow();
-                        dr["id"] = eMark.ᜌ();
+                        dr["id"] = eMark.GetEarmarkID();
                         this.dataSet_0.Tables["CountRules"].Rows.Add(dr);
                     }
-                    dr["RuleMark"] = eMark.ᜍ();
+                    dr["RuleMark"] = eMark.GetMark();
                 }
             }
             catch { }
@@ -206,10 +206,10 @@ namespace evroLio
                 }));
                 if (0 < dataRowArray.Length)
                 {
-                    vMark.ᜄ(sCode);
+                    vMark.SetEarmarkID(sCode);
 
                     if (!(dataRowArray[0]["WorkMark"] is DBNull))
-                        vMark.ᜃ(dataRowArray[0]["WorkMark"].ToString());
+                        vMark.SetMark(dataRowArray[0]["WorkMark"].ToString());
                 }
                 // An ID that is not found still returns an empty, non-null mark. Only empty input,
                 // a missing table or an error return null.
@@ -239,8 +239,8 @@ namespace evroLio
                 if (0 < dataRowArray.Length)
                 {
                     vMark = new cEarmark();
-                    vMark.ᜄ(dataRowArray[0]["ID"].ToString());
-                    vMark.ᜃ(sName);
+                    vMark.SetEarmarkID(dataRowArray[0]["ID"].ToString());
+                    vMark.SetMark(sName);
                 }
                 return vMark;
             }
@@ -285,8 +285,8 @@ namespace evroLio
             }
             try
             {
-                DataRow dr = this.dataSet_0.Tables["WorkMatter"].Rows.Find(eMark.ᜌ());
-                if (eMark.ᜆ())
+                DataRow dr = this.dataSet_0.Tables["WorkMatter"].Rows.Find(eMark.GetEarmarkID());
+                if (eMark.GetDelete())
                 {
                     if (dr != null)
                         dr.Delete();
@@ -296,10 +296,10 @@ namespace evroLio
                     if (dr == null)
                     {
                         dr = this.dataSet_0.Tables["WorkMatter"].NewRow();
-                        dr["id"] = eMark.ᜌ();
+                        dr["id"] = eMark.GetEarmarkID();
                         this.dataSet_0.Tables["WorkMatter"].Rows.Add(dr);
                     }
-                    dr["WorkMark"] = eMark.ᜍ();
+                    dr["WorkMark"] = eMark.GetMark();
                 }
             }
             catch { }
@@ -318,17 +318,17 @@ namespace evroLio
                     this.list_6 = new List<cBranch>();
 
                 cBranch vBranch = null;
-                vBranch = (from a in list_6 where a.ᜍ() == sBillID select a).FirstOrDefault();
+                vBranch = (from a in list_6 where a.GetBspecialty() == sBillID select a).FirstOrDefault();
                 if (vBranch != null)
                     return vBranch;
                 string sCmd = "select RelevanceTasks from " + this.sWebpRefix + "BillItem where id = '" + sBillID.Replace("'", "''") + "'";
                 object o1 = this.GetExecuteObj(sCmd, false);
                 vBranch = new cBranch();
-                vBranch.ᜊ(sBillID);
+                vBranch.SetBspecialty(sBillID);
                 if (o1 == null)
-                    vBranch.ᜆ("");
+                    vBranch.SetRelevanceTasks("");
                 else
-                    vBranch.ᜆ(o1.ToString());
+                    vBranch.SetRelevanceTasks(o1.ToString());
                 this.list_6.Add(vBranch);
                 return vBranch;
 
@@ -352,12 +352,12 @@ namespace evroLio
                 if (vBranch == null) return null;
                 // The record list is built once per cached branch. Empty text returns null without
                 // building it, so it is checked again next time.
-                if (vBranch.ᜅ() == null)
+                if (vBranch.GetRecords() == null)
                 {
-                    if (string.IsNullOrEmpty(vBranch.ᜎ()))
+                    if (string.IsNullOrEmpty(vBranch.GetRelevanceTasks()))
                         return null;
-                    vBranch.ᜀ(new List<cRecord>());
-                    string[] sArray = vBranch.ᜎ().Split(';');
+                    vBranch.SetRecords(new List<cRecord>());
+                    string[] sArray = vBranch.GetRelevanceTasks().Split(';');
                     cRecord vRec = null;
                     // Entries that do not resolve to a record are skipped rather than failing the
                     // whole list.
@@ -366,11 +366,11 @@ namespace evroLio
                         vRec = GetRationBranchRec(sArray[a]);
                         if (vRec != null)
                         {
-                            vBranch.ᜅ().Add(vRec);
+                            vBranch.GetRecords().Add(vRec);
                         }
                     }
                 }
-                return vBranch.ᜅ();
+                return vBranch.GetRecords();
             }
             catch
             {
@@ -564,12 +564,12 @@ namespace evroLio
             {
                 if (vDept == null)
                     return null;
-                string sText = GetBillRelevance(vDept.ស());
+                string sText = GetBillRelevance(vDept.GetShowID());
                 if (string.IsNullOrEmpty(sText))
                 {
-                    cBranch vBranch = GetSpeciallyBranch(vDept.ហ(), "BillCode");
-                    if (vBranch != null && !string.IsNullOrEmpty(vBranch.ᜠ()))
-                        sText = vBranch.ᜠ();
+                    cBranch vBranch = GetSpeciallyBranch(vDept.GetAnalyseItemID(), "BillCode");
+                    if (vBranch != null && !string.IsNullOrEmpty(vBranch.GetRelecatalog()))
+                        sText = vBranch.GetRelecatalog();
                 }
                 if (string.IsNullOrEmpty(sText))
                     return null;
@@ -580,8 +580,8 @@ namespace evroLio
                 int idx = sText.IndexOf(":");
                 if (idx > 0)
                 {
-                    vRec.ᝁ(sText.Substring(0, idx));
-                    vRec.ᜣ(CTools.GetFieldInt(sText.Substring(idx + 1)));
+                    vRec.SetCode(sText.Substring(0, idx));
+                    vRec.SetOrder(CTools.GetFieldInt(sText.Substring(idx + 1)));
                 }
                 return vRec;
             }
@@ -963,19 +963,19 @@ namespace evroLio
                 mrBill.SetCode(CTools.GetFieldString(dr["id"]));
                 mrBill.SetName(CTools.GetFieldString(dr["Name"]));
                 mrBill.SetUnit(CTools.GetFieldString(dr["Unit"]));
-                mrBill.SetReferenceCode(mrBill.ស());
+                mrBill.SetReferenceCode(mrBill.GetRecordCode());
                 mrBill.SetParent(CTools.GetFieldInt(dr["Parent"]));
                 // The fare is rounded to two decimals with midpoint values going away from zero,
                 // so 2.345 becomes 2.35, not the banker's 2.34.
-                mrBill.ᜇ(Math.Round(CTools.GetFieldDouble(dr["fare"]), 2, MidpointRounding.AwayFromZero));
+                mrBill.SetPrice(Math.Round(CTools.GetFieldDouble(dr["fare"]), 2, MidpointRounding.AwayFromZero));
                 mrBill.SetOrder(CTools.GetFieldInt(dr["OrderNum"]));
-                mrBill.SetNewCode(mrBill.ស());
+                mrBill.SetNewCode(mrBill.GetRecordCode());
 
                 // Names are stored encrypted when m_DataEncrypt is 1 or 3 and are decrypted with
                 // OpenKeyCode. Any other value leaves the name as read.
                 if ((m_DataEncrypt == 1) || (m_DataEncrypt == 3))
-                    mrBill.SetName(cEncryption.Decrypt(mrBill.ល(), this.OpenKeyCode));
-                if (string.IsNullOrEmpty(mrBill.ស()))
+                    mrBill.SetName(cEncryption.Decrypt(mrBill.GetRecordName(), this.OpenKeyCode));
+                if (string.IsNullOrEmpty(mrBill.GetRecordCode()))
                     return null;
  
                 // Only codes longer than two characters get a prefixed sort key. The prefix runs
@@ -983,23 +983,23 @@ namespace evroLio
                 // comes first. Its tail is read as a number and padded to two digits, then the
                 // nine-digit order is appended. Example: code "A5-12" with order 37 gives
                 // "A05000000037".
-                if (mrBill.ស().Length > 2)//算式编号
+                if (mrBill.GetRecordCode().Length > 2)//算式编号
                 {
                     string Str = "";
-                    int idx = mrBill.ស().IndexOf("-");
+                    int idx = mrBill.GetRecordCode().IndexOf("-");
                     if (idx <= 0)
                         idx = 2;
-                    Str = mrBill.ស().Substring(0, idx);
+                    Str = mrBill.GetRecordCode().Substring(0, idx);
                     if (Str.Length >1)
                     {
                         int x = CTools.GetFieldInt(Str.Substring(1));
                         Str = Str.Substring(0,1) + x.ToString("00");
                     }
-                    mrBill.SetOrder(Str + mrBill.ឣ().ToString("000000000"));
+                    mrBill.SetOrder(Str + mrBill.GetOrderNum().ToString("000000000"));
                 }
                 else
                 {
-                    mrBill.SetOrder(mrBill.ឣ().ToString("000000000"));
+                    mrBill.SetOrder(mrBill.GetOrderNum().ToString("000000000"));
                 }
                 return mrBill;
             }

@@ -65,16 +65,16 @@ namespace evroLio
                 this.nDeptNames = null;
                 //dept
                 var sDepts = from p in this.NowFloor.fDepts.Values
-                             orderby p.ក()
+                             orderby p.GetXuhao()
                              select p;
                 foreach (cDept nBArow in sDepts)
                 {
 
                     if (nBArow != null)
                     {
-                        if (!(this.NowFloor.ᜑ(nBArow)))
+                        if (!(this.NowFloor.IsBDNovalid(nBArow)))
                         {
-                            if (!nBArow.ឝ())
+                            if (!nBArow.GetIsTemporary())
                             {
                                 this.WriteDeptNode(vFloorNode, nBArow);
                             }
@@ -89,10 +89,10 @@ namespace evroLio
                 this.SaveMarkResultToXml(vFloorNode, "");
 
                 //fare
-                if (this.NowFloor.__n72e339a6c48df2d7f70e5ceb() != null)
+                if (this.NowFloor.GetFareTab() != null)
                 {
                     cDBFare cFareB = new cDBFare();
-                    XmlNode sFareNode = cFareB.SaveFareTempletXML(this.NowFloor.__n72e339a6c48df2d7f70e5ceb(), "", false);
+                    XmlNode sFareNode = cFareB.SaveFareTempletXML(this.NowFloor.GetFareTab(), "", false);
                     if (sFareNode != null)
                     {
                         // The fare table content is copied into a new FareTab node. The table name
@@ -100,7 +100,7 @@ namespace evroLio
                         XmlNode sOldNode = m_DocXML.AddXmlNode(vFloorNode, "FareTab");
 
                         sOldNode.InnerXml = sFareNode.InnerXml;
-                        m_DocXML.AddAttributes(sOldNode, "name", this.NowFloor.__n72e339a6c48df2d7f70e5ceb().ᜟ());
+                        m_DocXML.AddAttributes(sOldNode, "name", this.NowFloor.GetFareTab().GetTabName());
                         foreach (XmlAttribute sAtt in sFareNode.Attributes)
                             m_DocXML.AddAttributes(sOldNode, sAtt.Name, sAtt.Value);
                     }
@@ -142,61 +142,61 @@ namespace evroLio
                     return false;
                 }
                 XmlNode sFeeNode = m_DocXML.AddXmlNode(vFloorNode, "BillID");
-                m_DocXML.AddAttributes(sFeeNode, "ShowID", aDept.ឧ());
-                m_DocXML.AddAttributes(sFeeNode, "PartID", aDept.ផ());
-                m_DocXML.AddAttributes(sFeeNode, "parent", aDept.ឬ());
-                m_DocXML.AddAttributes(sFeeNode, "Name", aDept.ល());
-                m_DocXML.AddAttributes(sFeeNode, "SType", (int)(aDept.ឭ()));
-                m_DocXML.AddAttributes(sFeeNode, "SumFare", aDept.ᝐ());
-                m_DocXML.AddAttributes(sFeeNode, "Collect", aDept.__n65fca5c24c56332dea9bb77d());
+                m_DocXML.AddAttributes(sFeeNode, "ShowID", aDept.GetNumber());
+                m_DocXML.AddAttributes(sFeeNode, "PartID", aDept.GetPartID());
+                m_DocXML.AddAttributes(sFeeNode, "parent", aDept.GetParentID());
+                m_DocXML.AddAttributes(sFeeNode, "Name", aDept.GetDescrip());
+                m_DocXML.AddAttributes(sFeeNode, "SType", (int)(aDept.GetNodeType()));
+                m_DocXML.AddAttributes(sFeeNode, "SumFare", aDept.GetTotalFare());
+                m_DocXML.AddAttributes(sFeeNode, "Collect", aDept.GetColligateFare());
                 // DBType is written only when it is 120 or more, so readers treat a missing DBType
                 // as a lower type.
                 if ((int)aDept.ទ() >= 120)
                 {
                     m_DocXML.AddAttributes(sFeeNode, "DBType", (int)(aDept.ទ()));
                 }
-                if (aDept.ឭ() >= 50)
+                if (aDept.GetNodeType() >= 50)
                 {
-                    m_DocXML.AddAttributes(sFeeNode, "Fact", aDept.ស());
-                    m_DocXML.AddAttributes(sFeeNode, "Unit", aDept.ប());
+                    m_DocXML.AddAttributes(sFeeNode, "Fact", aDept.GetShowID());
+                    m_DocXML.AddAttributes(sFeeNode, "Unit", aDept.GetUnit());
                     // Expre is left out when it matches the amount text, ignoring case. On
                     // reading, the amount is copied back in when no expression is present.
-                    if (String.Compare(aDept.__n7d47d6f177ecfcc035affa0d(), aDept.ᝦ().ToString(), true) != 0)
+                    if (String.Compare(aDept.GetExpressions(), aDept.GetAmount().ToString(), true) != 0)
                     {
-                        m_DocXML.AddAttributes(sFeeNode, "Expre", aDept.__n7d47d6f177ecfcc035affa0d());
+                        m_DocXML.AddAttributes(sFeeNode, "Expre", aDept.GetExpressions());
                     }
-                    m_DocXML.AddAttributes(sFeeNode, "Amount", aDept.ᝦ());
-                    m_DocXML.AddAttributes(sFeeNode, "Price", aDept.__ned1d03ea4ab6bd859f3eb143());
-                    m_DocXML.AddAttributes(sFeeNode, "aDecimalt", aDept.__nd1d331877692f8f41256dc49());
-                    m_DocXML.AddAttributes(sFeeNode, "gType", aDept.__n823a0ecbb35443c3338bbfbd());
-                    m_DocXML.AddAttributes(sFeeNode, "BranchID", aDept.ហ());
-                    m_DocXML.AddAttributes(sFeeNode, "BranchCode", aDept.ឥ());
-                    if (aDept.ᝊ() != 0)
+                    m_DocXML.AddAttributes(sFeeNode, "Amount", aDept.GetAmount());
+                    m_DocXML.AddAttributes(sFeeNode, "Price", aDept.GetSbdj());
+                    m_DocXML.AddAttributes(sFeeNode, "aDecimalt", aDept.GetFaraDigital());
+                    m_DocXML.AddAttributes(sFeeNode, "gType", aDept.GetCalType());
+                    m_DocXML.AddAttributes(sFeeNode, "BranchID", aDept.GetAnalyseItemID());
+                    m_DocXML.AddAttributes(sFeeNode, "BranchCode", aDept.GetBranchCode());
+                    if (aDept.GetQt2Fare() != 0)
                     {
-                        m_DocXML.AddAttributes(sFeeNode, "otherprice", aDept.ᝊ());
+                        m_DocXML.AddAttributes(sFeeNode, "otherprice", aDept.GetQt2Fare());
                     }
-                    if (aDept.ឋ() != 0)
+                    if (aDept.GetQt3Fare() != 0)
                     {
-                        m_DocXML.AddAttributes(sFeeNode, "writefare", aDept.ឋ());
+                        m_DocXML.AddAttributes(sFeeNode, "writefare", aDept.GetQt3Fare());
                     }
-                    if (aDept.__n823a0ecbb35443c3338bbfbd() != 0)
+                    if (aDept.GetCalType() != 0)
                     {
-                        m_DocXML.AddAttributes(sFeeNode, "gCalType", aDept.__n823a0ecbb35443c3338bbfbd());
+                        m_DocXML.AddAttributes(sFeeNode, "gCalType", aDept.GetCalType());
                     }
 
                     // IsMain is written only when set, and the reader sets the flag whenever the
                     // attribute is present.
-                    if (aDept.អ())
+                    if (aDept.GetIsMainMeasures())
                     {
                         m_DocXML.AddAttributes(sFeeNode, "IsMain", "1");
                     }
-                    if (aDept.__n401a3a798fde9aa075a5f331() != 0)
+                    if (aDept.GetApplyNum() != 0)
                     {
-                        m_DocXML.AddAttributes(sFeeNode, "ApplyNum", aDept.__n401a3a798fde9aa075a5f331());
+                        m_DocXML.AddAttributes(sFeeNode, "ApplyNum", aDept.GetApplyNum());
                     }
-                    if (aDept.__n25c3e08079179a1bda69f77f() != 0)
+                    if (aDept.GetApplyFare() != 0)
                     {
-                        m_DocXML.AddAttributes(sFeeNode, "ApplyFare", aDept.__n25c3e08079179a1bda69f77f());
+                        m_DocXML.AddAttributes(sFeeNode, "ApplyFare", aDept.GetApplyFare());
                     }
 
 
@@ -204,11 +204,11 @@ namespace evroLio
                 }
                 else
                 {
-                    m_DocXML.AddAttributes(sFeeNode, "FareSet", aDept.__n01485efd6a05ab365aec7ee8());
-                    m_DocXML.AddAttributes(sFeeNode, "ApplyFare", aDept.__n25c3e08079179a1bda69f77f());
+                    m_DocXML.AddAttributes(sFeeNode, "FareSet", aDept.GetPjFareSet());
+                    m_DocXML.AddAttributes(sFeeNode, "ApplyFare", aDept.GetApplyFare());
 
                 }
-                cJkBasicObject.cBudgetTerm sBterm = aDept.ᜋ(aDept.យ(), false);
+                cJkBasicObject.cBudgetTerm sBterm = aDept.GetFareValues(aDept.GetTermID(), false);
                 if (sBterm != null)
                 {
                     string vStr = sBterm.ᜅ();
@@ -233,41 +233,41 @@ namespace evroLio
                 }
                 // Floor-level attributes go on the root node. Optional string values are written
                 // only when they are non-empty.
-                m_DocXML.AddAttributes(xRoot, "PStype", this.NowFloor.ᜮ());
-                m_DocXML.AddAttributes(xRoot, "pName", this.NowFloor.__ndaa8f60f065c43639695d66b());
-                m_DocXML.AddAttributes(xRoot, "BulidVer", this.NowFloor.ᜁ());
+                m_DocXML.AddAttributes(xRoot, "PStype", this.NowFloor.GetPjType());
+                m_DocXML.AddAttributes(xRoot, "pName", this.NowFloor.GetProjectName());
+                m_DocXML.AddAttributes(xRoot, "BulidVer", this.NowFloor.GetVersion());
 
                 if (this.NowFloor.ParentFiling != null)
                 {
                     m_DocXML.AddAttributes(xRoot, "ModoID", this.NowFloor.ParentFiling.gMouldID);
                 }
-                if (!string.IsNullOrEmpty(this.NowFloor.__n8b3ded6986c981496ff2e029()))
+                if (!string.IsNullOrEmpty(this.NowFloor.GetPRationPath()))
                 {
-                    m_DocXML.AddAttributes(xRoot, "DBTable", this.NowFloor.__n8b3ded6986c981496ff2e029());
+                    m_DocXML.AddAttributes(xRoot, "DBTable", this.NowFloor.GetPRationPath());
                 }
-                if (!string.IsNullOrEmpty(this.NowFloor.ᜭ()))
+                if (!string.IsNullOrEmpty(this.NowFloor.GetUserName()))
                 {
-                    m_DocXML.AddAttributes(xRoot, "UserID", this.NowFloor.ᜭ());
+                    m_DocXML.AddAttributes(xRoot, "UserID", this.NowFloor.GetUserName());
                 }
-                if (!string.IsNullOrEmpty(this.NowFloor.ᜫ()))
+                if (!string.IsNullOrEmpty(this.NowFloor.GetAreaCode()))
                 {
-                    m_DocXML.AddAttributes(xRoot, "Area", this.NowFloor.ᜫ());
+                    m_DocXML.AddAttributes(xRoot, "Area", this.NowFloor.GetAreaCode());
                 }
                 if (!string.IsNullOrEmpty(this.NowFloor.mInfoPriceName))
                 {
                     m_DocXML.AddAttributes(xRoot, "InfoPrice", this.NowFloor.mInfoPriceName);
                 }
-                if (this.NowFloor.ᜰ() != 0)
+                if (this.NowFloor.GetProjectArea() != 0)
                 {
-                    m_DocXML.AddAttributes(xRoot, "JZMJ", this.NowFloor.ᜰ());
+                    m_DocXML.AddAttributes(xRoot, "JZMJ", this.NowFloor.GetProjectArea());
                 }
                 m_DocXML.AddAttributes(xRoot, "HJF", this.NowFloor.GetCollectFareFromDepts());
 
-                m_DocXML.AddAttributes(xRoot, "Info", this.NowFloor.__nc88af6188d74664f0fe4e959());
-                m_DocXML.AddAttributes(xRoot, "TzSet", this.NowFloor.ᜱ());
-                if (!string.IsNullOrEmpty(this.NowFloor.ᜆ()))
+                m_DocXML.AddAttributes(xRoot, "Info", this.NowFloor.GetPJInfo());
+                m_DocXML.AddAttributes(xRoot, "TzSet", this.NowFloor.GetFloorInfo());
+                if (!string.IsNullOrEmpty(this.NowFloor.GetExplainMark()))
                 {
-                    m_DocXML.AddAttributes(xRoot, "Mark", this.NowFloor.ᜆ());
+                    m_DocXML.AddAttributes(xRoot, "Mark", this.NowFloor.GetExplainMark());
                 }
             }
             catch (Exception ex)
@@ -310,197 +310,197 @@ namespace evroLio
                 {
                     if (pTask != null)
                     {
-                        if (!(this.NowFloor.ᜇ(pTask)))
+                        if (!(this.NowFloor.IsBDNovalid(pTask)))
                         {
                             xmlTask = m_DocXML.AddXmlNode(RootNode, "Task");
-                            m_DocXML.AddAttributes(xmlTask, "PartID", pTask.ផ());
-                            m_DocXML.AddAttributes(xmlTask, "ShowID", pTask.ឧ());
-                            m_DocXML.AddAttributes(xmlTask, "Fact", pTask.ស());
-                            m_DocXML.AddAttributes(xmlTask, "Name", pTask.ល());
-                            m_DocXML.AddAttributes(xmlTask, "Unit", pTask.ប());
-                            m_DocXML.AddAttributes(xmlTask, "Expre", pTask.__n7d47d6f177ecfcc035affa0d());
-                            m_DocXML.AddAttributes(xmlTask, "Amount", pTask.ᝦ());
-                            m_DocXML.AddAttributes(xmlTask, "Price", pTask.__ned1d03ea4ab6bd859f3eb143());
-                            m_DocXML.AddAttributes(xmlTask, "aDecimalt", pTask.__nd1d331877692f8f41256dc49());
-                            m_DocXML.AddAttributes(xmlTask, "SType", (int)(pTask.ឭ()));
+                            m_DocXML.AddAttributes(xmlTask, "PartID", pTask.GetPartID());
+                            m_DocXML.AddAttributes(xmlTask, "ShowID", pTask.GetNumber());
+                            m_DocXML.AddAttributes(xmlTask, "Fact", pTask.GetShowID());
+                            m_DocXML.AddAttributes(xmlTask, "Name", pTask.GetDescrip());
+                            m_DocXML.AddAttributes(xmlTask, "Unit", pTask.GetUnit());
+                            m_DocXML.AddAttributes(xmlTask, "Expre", pTask.GetExpressions());
+                            m_DocXML.AddAttributes(xmlTask, "Amount", pTask.GetAmount());
+                            m_DocXML.AddAttributes(xmlTask, "Price", pTask.GetSbdj());
+                            m_DocXML.AddAttributes(xmlTask, "aDecimalt", pTask.GetFaraDigital());
+                            m_DocXML.AddAttributes(xmlTask, "SType", (int)(pTask.GetNodeType()));
 
-                            m_DocXML.AddAttributes(xmlTask, "DrTotalFare", pTask.__n18f0819133e0d581d93c0327());
+                            m_DocXML.AddAttributes(xmlTask, "DrTotalFare", pTask.GetBasePrice());
                             // Zero fare values are left out, and the reader leaves the field at
                             // its default when the attribute is missing.
-                            if (pTask.ᜮ() != 0)
+                            if (pTask.GetLabourBase() != 0)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "DrWkFare", pTask.ᜮ());
+                                m_DocXML.AddAttributes(xmlTask, "DrWkFare", pTask.GetLabourBase());
                             }
-                            if (pTask.__n31947bfb9e0da96472aaac41() != 0)
+                            if (pTask.GetMaterialBase() != 0)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "DrStFare", pTask.__n31947bfb9e0da96472aaac41());
+                                m_DocXML.AddAttributes(xmlTask, "DrStFare", pTask.GetMaterialBase());
                             }
-                            if (pTask.__ndaa8f60f065c43639695d66b() != 0)
+                            if (pTask.GetMachineBase() != 0)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "DrMaFare", pTask.__ndaa8f60f065c43639695d66b());
+                                m_DocXML.AddAttributes(xmlTask, "DrMaFare", pTask.GetMachineBase());
                             }
-                            if (pTask.ᜍ() != 0)
+                            if (pTask.GetRResu() != 0)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "ScWkFare", pTask.ᜍ());
+                                m_DocXML.AddAttributes(xmlTask, "ScWkFare", pTask.GetRResu());
                             }
-                            if (pTask.ᜭ() != 0)
+                            if (pTask.GetCResu() != 0)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "ScStFare", pTask.ᜭ());
+                                m_DocXML.AddAttributes(xmlTask, "ScStFare", pTask.GetCResu());
                             }
-                            if (pTask.__n7e6de8310002e8a3b1672ab1() != 0)
+                            if (pTask.GetJResu() != 0)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "ScMaFare", pTask.__n7e6de8310002e8a3b1672ab1());
+                                m_DocXML.AddAttributes(xmlTask, "ScMaFare", pTask.GetJResu());
                             }
 
-                            if (pTask.ᝡ() != 0)
+                            if (pTask.GetZCSBFare() != 0)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "ZCSBFare", pTask.ᝡ());
+                                m_DocXML.AddAttributes(xmlTask, "ZCSBFare", pTask.GetZCSBFare());
                             }
-                            if (pTask.ᝐ() != 0)
+                            if (pTask.GetTotalFare() != 0)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "sumfare", pTask.ᝐ());
+                                m_DocXML.AddAttributes(xmlTask, "sumfare", pTask.GetTotalFare());
                             }
-                            if (pTask.__n7a9ae1a3a5905061ad0211bc() != 0)
+                            if (pTask.GetTaxFare() != 0)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "xTaxFare", pTask.__n7a9ae1a3a5905061ad0211bc());
+                                m_DocXML.AddAttributes(xmlTask, "xTaxFare", pTask.GetTaxFare());
                             }
-                            if (pTask.__ndd235c913ad50da834ff0bb6() != 0)
+                            if (pTask.GetManFareKS() != 0)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "xManFare", pTask.__ndd235c913ad50da834ff0bb6());
+                                m_DocXML.AddAttributes(xmlTask, "xManFare", pTask.GetManFareKS());
                             }
-                            if (pTask.__n6235e2d6b703075f237d6e78() != 0)
+                            if (pTask.GetStateFaraKS() != 0)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "xStFare", pTask.__n6235e2d6b703075f237d6e78());
+                                m_DocXML.AddAttributes(xmlTask, "xStFare", pTask.GetStateFaraKS());
                             }
-                            if (pTask.ᜡ() != 0)
+                            if (pTask.GetMaFareKS() != 0)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "xMaFare", pTask.ᜡ());
+                                m_DocXML.AddAttributes(xmlTask, "xMaFare", pTask.GetMaFareKS());
                             }
-                            if (pTask.ᜨ() != 0)
+                            if (pTask.GetFacilityFareKS() != 0)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "xFacility", pTask.ᜨ());
+                                m_DocXML.AddAttributes(xmlTask, "xFacility", pTask.GetFacilityFareKS());
                             }
-                            if (pTask.__n401a3a798fde9aa075a5f331() != 0)
+                            if (pTask.GetApplyNum() != 0)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "ApplyNum", pTask.__n401a3a798fde9aa075a5f331());
+                                m_DocXML.AddAttributes(xmlTask, "ApplyNum", pTask.GetApplyNum());
                             }
-                            if (pTask.__n25c3e08079179a1bda69f77f() != 0)
+                            if (pTask.GetApplyFare() != 0)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "ApplyFare", pTask.__n25c3e08079179a1bda69f77f());
+                                m_DocXML.AddAttributes(xmlTask, "ApplyFare", pTask.GetApplyFare());
                             }
-                            if (pTask.ᝊ() != 0)
+                            if (pTask.GetQt2Fare() != 0)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "OtherFare", pTask.ᝊ());
+                                m_DocXML.AddAttributes(xmlTask, "OtherFare", pTask.GetQt2Fare());
                             }
-                            if (pTask.ឋ() != 0)
+                            if (pTask.GetQt3Fare() != 0)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "WriteFare", pTask.ឋ());
+                                m_DocXML.AddAttributes(xmlTask, "WriteFare", pTask.GetQt3Fare());
                             }
-                            if (pTask.__ne22aa5195d3e052c35b9387e() != 0)
+                            if (pTask.GetExtraFee1() != 0)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "ConsuFare1", pTask.__ne22aa5195d3e052c35b9387e());
+                                m_DocXML.AddAttributes(xmlTask, "ConsuFare1", pTask.GetExtraFee1());
                             }
-                            if (pTask.__n956e6de7a9f35b6174829277() != 0)
+                            if (pTask.GetExtraFee2() != 0)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "ConsuFare2", pTask.__n956e6de7a9f35b6174829277());
+                                m_DocXML.AddAttributes(xmlTask, "ConsuFare2", pTask.GetExtraFee2());
                             }
-                            if (pTask.__n823a0ecbb35443c3338bbfbd() != 0)
+                            if (pTask.GetCalType() != 0)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "gCalType", pTask.__n823a0ecbb35443c3338bbfbd());
+                                m_DocXML.AddAttributes(xmlTask, "gCalType", pTask.GetCalType());
                             }
-                            if (pTask.__n12e9d223a7af69a0e4e2179a() != 0)
+                            if (pTask.GetFareType() != 0)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "qFareType", pTask.__n12e9d223a7af69a0e4e2179a());
+                                m_DocXML.AddAttributes(xmlTask, "qFareType", pTask.GetFareType());
                             }
                             // Modulus attributes default to 1 and are written only when they
                             // differ from 1.
-                            if (pTask.__n595c7b38217c1132528da2a7() != 1)
+                            if (pTask.GetModulus() != 1)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "tModulus", pTask.__n595c7b38217c1132528da2a7());
+                                m_DocXML.AddAttributes(xmlTask, "tModulus", pTask.GetModulus());
                             }
-                            if (pTask.ᜊ() != 1)
+                            if (pTask.GetRmodu() != 1)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "wkModu", pTask.ᜊ());
+                                m_DocXML.AddAttributes(xmlTask, "wkModu", pTask.GetRmodu());
                             }
-                            if (pTask.ᜢ() != 1)
+                            if (pTask.GetCmodu() != 1)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "stModu", pTask.ᜢ());
+                                m_DocXML.AddAttributes(xmlTask, "stModu", pTask.GetCmodu());
                             }
-                            if (pTask.ᜣ() != 1)
+                            if (pTask.GetJmodu() != 1)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "maModu", pTask.ᜣ());
+                                m_DocXML.AddAttributes(xmlTask, "maModu", pTask.GetJmodu());
                             }
-                            if (pTask.__n01485efd6a05ab365aec7ee8() != 1)
+                            if (pTask.GetDispModu() != 1)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "QtModu", pTask.__n01485efd6a05ab365aec7ee8());
+                                m_DocXML.AddAttributes(xmlTask, "QtModu", pTask.GetDispModu());
                             }
 
-                            if (!string.IsNullOrEmpty(pTask.ថ()))
+                            if (!string.IsNullOrEmpty(pTask.GetBondParent()))
                             {
-                                m_DocXML.AddAttributes(xmlTask, "RBond", pTask.ថ());
+                                m_DocXML.AddAttributes(xmlTask, "RBond", pTask.GetBondParent());
                             }
-                            if (!string.IsNullOrEmpty(pTask.ᝬ()))
+                            if (!string.IsNullOrEmpty(pTask.GetBondKind()))
                             {
-                                m_DocXML.AddAttributes(xmlTask, "baseNode", pTask.ᝬ());
+                                m_DocXML.AddAttributes(xmlTask, "baseNode", pTask.GetBondKind());
                             }
-                            if (!string.IsNullOrEmpty(pTask.__ne2b4ca2484e9486a5fed8934()))
+                            if (!string.IsNullOrEmpty(pTask.GetBond()))
                             {
-                                m_DocXML.AddAttributes(xmlTask, "TBond", pTask.__ne2b4ca2484e9486a5fed8934());
+                                m_DocXML.AddAttributes(xmlTask, "TBond", pTask.GetBond());
                             }
-                            if (!string.IsNullOrEmpty(pTask.__nf1d07b80994e46a0992108fb()))
+                            if (!string.IsNullOrEmpty(pTask.GetAdjustInfo()))
                             {
-                                m_DocXML.AddAttributes(xmlTask, "AdjustInfo", pTask.__nf1d07b80994e46a0992108fb());
+                                m_DocXML.AddAttributes(xmlTask, "AdjustInfo", pTask.GetAdjustInfo());
                             }
                             // A task with no fact id is flagged as "supply". On reading, the flag
                             // stops a fact id from being derived from ShowID.
-                            if (string.IsNullOrEmpty(pTask.ស()))
+                            if (string.IsNullOrEmpty(pTask.GetShowID()))
                             {
                                 m_DocXML.AddAttributes(xmlTask, "supply", "true");
                             }
-                            if (!string.IsNullOrEmpty(pTask.ᝥ()))
+                            if (!string.IsNullOrEmpty(pTask.GetRationCode()))
                             {
-                                m_DocXML.AddAttributes(xmlTask, "RationCode", pTask.ᝥ());
+                                m_DocXML.AddAttributes(xmlTask, "RationCode", pTask.GetRationCode());
                             }
 
-                            if (pTask.ហ() > 0)
+                            if (pTask.GetAnalyseItemID() > 0)
                             {
-                                m_DocXML.AddAttributes(xmlTask, "BranchID", pTask.ហ());
+                                m_DocXML.AddAttributes(xmlTask, "BranchID", pTask.GetAnalyseItemID());
                             }
-                            if (!string.IsNullOrEmpty(pTask.ᜐ()))
+                            if (!string.IsNullOrEmpty(pTask.GetM1()))
                             {
-                                m_DocXML.AddAttributes(xmlTask, "m1", pTask.ᜐ());
+                                m_DocXML.AddAttributes(xmlTask, "m1", pTask.GetM1());
                             }
-                            if (!string.IsNullOrEmpty(pTask.ᜯ()))
+                            if (!string.IsNullOrEmpty(pTask.GetM3()))
                             {
-                                m_DocXML.AddAttributes(xmlTask, "m3", pTask.ᜯ());
+                                m_DocXML.AddAttributes(xmlTask, "m3", pTask.GetM3());
                             }
-                            if (!string.IsNullOrEmpty(pTask.__n844e20388dd97f9e974f1348()))
+                            if (!string.IsNullOrEmpty(pTask.GetM4()))
                             {
-                                m_DocXML.AddAttributes(xmlTask, "m4", pTask.__n844e20388dd97f9e974f1348());
+                                m_DocXML.AddAttributes(xmlTask, "m4", pTask.GetM4());
                             }
-                            if (!string.IsNullOrEmpty(pTask.__ne73de782351f36465f8d7c26()))
+                            if (!string.IsNullOrEmpty(pTask.GetPjFareSet()))
                             {
-                                m_DocXML.AddAttributes(xmlTask, "m5", pTask.__ne73de782351f36465f8d7c26());
+                                m_DocXML.AddAttributes(xmlTask, "m5", pTask.GetPjFareSet());
                             }
-                            if (!string.IsNullOrEmpty(pTask.__n9d088a6996e792cf3545a42f()))
+                            if (!string.IsNullOrEmpty(pTask.GetM6()))
                             {
-                                m_DocXML.AddAttributes(xmlTask, "m6", pTask.__n9d088a6996e792cf3545a42f());
+                                m_DocXML.AddAttributes(xmlTask, "m6", pTask.GetM6());
                             }
-                            if (!string.IsNullOrEmpty(pTask.ᜧ()))
+                            if (!string.IsNullOrEmpty(pTask.GetInfoType()))
                             {
-                                m_DocXML.AddAttributes(xmlTask, "m7", pTask.ᜧ());
+                                m_DocXML.AddAttributes(xmlTask, "m7", pTask.GetInfoType());
                             }
-                            if (pTask.ᜦ() != null)
+                            if (pTask.GetReTask() != null)
                             {
                                 //add 资材数据
-                                this.AddAllRes(xmlTask, pTask.ᜦ(), wCloud);
+                                this.AddAllRes(xmlTask, pTask.GetReTask(), wCloud);
                             }
                             // Formulas are left out in cloud mode.
                             if (!wCloud)
                             {
                                 this.gEngXMLressult(pTask, xmlTask);
                             }
-                            cJkBasicObject.cBudgetTerm sBterm = pTask.ᜋ(pTask.យ(), false);
+                            cJkBasicObject.cBudgetTerm sBterm = pTask.GetFareValues(pTask.GetTermID(), false);
                             if (sBterm != null)
                             {
                                 string vStr = sBterm.ᜅ();
@@ -533,41 +533,41 @@ namespace evroLio
                 {
                     if (reTask != null)
                     {
-                        if (!reTask.ᜉ())
+                        if (!reTask.GetIhave())
                         {
                             XmlNode tmpRNode = m_DocXML.AddXmlNode(xParent, "Resu");
                             m_DocXML.AddAttributes(tmpRNode, "RtID", reTask.ᜋ());
-                            m_DocXML.AddAttributes(tmpRNode, "ShowID", reTask.ᜂ());//资源序号
-                            m_DocXML.AddAttributes(tmpRNode, "Amount", reTask.ᜀ());
-                            if (reTask.ᜅ() > 0)
+                            m_DocXML.AddAttributes(tmpRNode, "ShowID", reTask.GetReID());//资源序号
+                            m_DocXML.AddAttributes(tmpRNode, "Amount", reTask.GetDQuantity());
+                            if (reTask.GetResType() > 0)
                             {
-                                m_DocXML.AddAttributes(tmpRNode, "Rtype", reTask.ᜅ());
+                                m_DocXML.AddAttributes(tmpRNode, "Rtype", reTask.GetResType());
                             }
-                            if (reTask.ᜏ() != 1)
+                            if (reTask.GetModulus() != 1)
                             {
-                                m_DocXML.AddAttributes(tmpRNode, "Modulus", reTask.ᜏ());
+                                m_DocXML.AddAttributes(tmpRNode, "Modulus", reTask.GetModulus());
                             }
-                            if (reTask.ᜌ() > 0)
+                            if (reTask.GetAttrib() > 0)
                             {
-                                m_DocXML.AddAttributes(tmpRNode, "bytAttrib", reTask.ᜌ());
+                                m_DocXML.AddAttributes(tmpRNode, "bytAttrib", reTask.GetAttrib());
                             }
 
 
                             // An empty old id is written as an empty attribute. An old id equal to
                             // ShowID (ignoring case) is left out, and a different one marks a
                             // substitute.
-                            if (string.IsNullOrEmpty(reTask.ᜃ()))
+                            if (string.IsNullOrEmpty(reTask.GetRNumber()))
                             {
                                 m_DocXML.AddAttributes(tmpRNode, "OldRID", "");
                             }
-                            else if (String.Compare(reTask.ᜃ(), reTask.ᜂ(), true) != 0)
+                            else if (String.Compare(reTask.GetRNumber(), reTask.GetReID(), true) != 0)
                             {//是替代资源
-                                m_DocXML.AddAttributes(tmpRNode, "OldRID", reTask.ᜃ());
+                                m_DocXML.AddAttributes(tmpRNode, "OldRID", reTask.GetRNumber());
                             }
                             //替代资源系数
-                            if (Math.Abs(reTask.ᜀ() - reTask.ᜎ()) >= 0.0001)
+                            if (Math.Abs(reTask.GetDQuantity() - reTask.GetNum1()) >= 0.0001)
                             {
-                                m_DocXML.AddAttributes(tmpRNode, "OldNum", reTask.ᜎ());
+                                m_DocXML.AddAttributes(tmpRNode, "OldNum", reTask.GetNum1());
                             }
                             if (this.nDeptNames == null)
                             {
@@ -575,71 +575,71 @@ namespace evroLio
                             }
                             // Rows with an empty ShowID never fill the cache, so they never get
                             // resource details.
-                            if (!this.nDeptNames.Keys.Contains(reTask.ᜂ()) && !string.IsNullOrEmpty(reTask.ᜂ()))
+                            if (!this.nDeptNames.Keys.Contains(reTask.GetReID()) && !string.IsNullOrEmpty(reTask.GetReID()))
                             {
-                                if (reTask.ᜆ() == null)
+                                if (reTask.GetResource() == null)
                                 {
                                     // A missing resource is fetched from the floor before its
                                     // details are written.
-                                    reTask.ᜀ(this.NowFloor.RenewResouce(reTask.ᜂ(), false));
+                                    reTask.SetResource(this.NowFloor.RenewResouce(reTask.GetReID(), false));
                                 }
-                                if (reTask.ᜆ() != null)
+                                if (reTask.GetResource() != null)
                                 {
                                     // Fact is written only when it differs from the ShowID.
-                                    if (String.Compare(reTask.ᜆ().ស(), reTask.ᜂ(), true) != 0)
+                                    if (String.Compare(reTask.GetResource().GetStandardindex(), reTask.GetReID(), true) != 0)
                                     { //不是资源库编号
-                                        m_DocXML.AddAttributes(tmpRNode, "Fact", reTask.ᜆ().ស());
+                                        m_DocXML.AddAttributes(tmpRNode, "Fact", reTask.GetResource().GetStandardindex());
                                     }
-                                    m_DocXML.AddAttributes(tmpRNode, "Name", reTask.ᜆ().ល());
-                                    m_DocXML.AddAttributes(tmpRNode, "Unit", reTask.ᜆ().ប());
-                                    m_DocXML.AddAttributes(tmpRNode, "Ration", reTask.ᜆ().__nf49f21b85715087a7275ff65());
-                                    m_DocXML.AddAttributes(tmpRNode, "SType", (int)(reTask.ᜆ().ឭ()));
-                                    if (reTask.ᜆ().ᜩ() != reTask.ᜆ().__nf49f21b85715087a7275ff65())
+                                    m_DocXML.AddAttributes(tmpRNode, "Name", reTask.GetResource().GetDescrip());
+                                    m_DocXML.AddAttributes(tmpRNode, "Unit", reTask.GetResource().GetUnit());
+                                    m_DocXML.AddAttributes(tmpRNode, "Ration", reTask.GetResource().GetCost());
+                                    m_DocXML.AddAttributes(tmpRNode, "SType", (int)(reTask.GetResource().GetNodeType()));
+                                    if (reTask.GetResource().GetPrice() != reTask.GetResource().GetCost())
                                     {
-                                        m_DocXML.AddAttributes(tmpRNode, "Price", reTask.ᜆ().ᜩ());
+                                        m_DocXML.AddAttributes(tmpRNode, "Price", reTask.GetResource().GetPrice());
                                     }
-                                    if (reTask.ᜆ().ᜨ() > 0)
+                                    if (reTask.GetResource().GetFiveCode() > 0)
                                     {
-                                        m_DocXML.AddAttributes(tmpRNode, "fivecode", reTask.ᜆ().ᜨ());
+                                        m_DocXML.AddAttributes(tmpRNode, "fivecode", reTask.GetResource().GetFiveCode());
                                     }
-                                    if (reTask.ᜆ().ᜰ() != 0)
+                                    if (reTask.GetResource().GetCityTaxRate() != 0)
                                     {
-                                        m_DocXML.AddAttributes(tmpRNode, "pertax", reTask.ᜆ().ᜰ());
+                                        m_DocXML.AddAttributes(tmpRNode, "pertax", reTask.GetResource().GetCityTaxRate());
                                     }
-                                    if (reTask.ᜆ().ᜫ() != reTask.ᜆ().ᜩ())
+                                    if (reTask.GetResource().GetCityprice() != reTask.GetResource().GetPrice())
                                     {
-                                        m_DocXML.AddAttributes(tmpRNode, "ntaxprice", reTask.ᜆ().ᜫ());
+                                        m_DocXML.AddAttributes(tmpRNode, "ntaxprice", reTask.GetResource().GetCityprice());
                                     }
-                                    if (reTask.ᜆ().ᜎ() != 0)
+                                    if (reTask.GetResource().GetTaxD() != 0)
                                     {
-                                        m_DocXML.AddAttributes(tmpRNode, "ntaxkind", reTask.ᜆ().ᜎ());
+                                        m_DocXML.AddAttributes(tmpRNode, "ntaxkind", reTask.GetResource().GetTaxD());
                                     }
-                                    if (!reTask.ᜆ().__n844e20388dd97f9e974f1348())
+                                    if (!reTask.GetResource().GetPerTax())
                                     {
                                         m_DocXML.AddAttributes(tmpRNode, "ntaxmul", "false");
                                     }
 
-                                    if (reTask.ᜆ().__n7d47d6f177ecfcc035affa0d())
+                                    if (reTask.GetResource().GetIsCalComprehensive())
                                     {
                                         m_DocXML.AddAttributes(tmpRNode, "WJJ", "1");
                                     }
                                     // Substitute rows take priority over the resource's own
                                     // composition. The composition is written only outside cloud
                                     // mode.
-                                    if (reTask.ᜍ() != null)//替代人材机
+                                    if (reTask.GetSubReTask() != null)//替代人材机
                                     {
-                                        AddAllRes(tmpRNode, reTask.ᜍ(), wCloud);
+                                        AddAllRes(tmpRNode, reTask.GetSubReTask(), wCloud);
                                     }
-                                    else if (reTask.ᜆ().__ne73de782351f36465f8d7c26() != null)
+                                    else if (reTask.GetResource().GetPellets() != null)
                                     {
                                         if (!wCloud)
                                         {
-                                            AddAllRes(tmpRNode, reTask.ᜆ().__ne73de782351f36465f8d7c26(), wCloud);
+                                            AddAllRes(tmpRNode, reTask.GetResource().GetPellets(), wCloud);
                                         }
                                     }
                                     // Adding the resource to the cache after writing its details
                                     // keeps nested repeats from being written again.
-                                    this.nDeptNames.Add(reTask.ᜂ(), reTask.ᜆ());
+                                    this.nDeptNames.Add(reTask.GetReID(), reTask.GetResource());
                                 }
                             }
                         }
@@ -675,29 +675,29 @@ namespace evroLio
                 {
                     if (nFormula != null)
                     {
-                        if (!(nFormula.ᜋ()))
+                        if (!(nFormula.GetIsNote()))
                         {
                             xeNode = m_DocXML.AddXmlNode(xParent, "Formula");
-                            m_DocXML.AddAttributes(xeNode, "Floor", nFormula.__n9ba8e90e2376b82eff7294a5());
-                            m_DocXML.AddAttributes(xeNode, "Name", nFormula.ᜀ());
-                            m_DocXML.AddAttributes(xeNode, "Express", nFormula.ᜉ());
-                            m_DocXML.AddAttributes(xeNode, "Digital", nFormula.ᜍ());
+                            m_DocXML.AddAttributes(xeNode, "Floor", nFormula.GetFloorID());
+                            m_DocXML.AddAttributes(xeNode, "Name", nFormula.GetRef_Expre());
+                            m_DocXML.AddAttributes(xeNode, "Express", nFormula.GetExpress());
+                            m_DocXML.AddAttributes(xeNode, "Digital", nFormula.GetDigitalLen());
                             m_DocXML.AddAttributes(xeNode, "Amount", nFormula.actualValue);
-                            if (!(nFormula.ᜈ()))
+                            if (!(nFormula.GetIsPanel()))
                             {
                                 m_DocXML.AddAttributes(xeNode, "valid", "0");
                             }
-                            if (nFormula.__nb90eea43b1018d208bd0d121() != 1)
+                            if (nFormula.GetModulus() != 1)
                             {
-                                m_DocXML.AddAttributes(xeNode, "Modulus", nFormula.__nb90eea43b1018d208bd0d121());
+                                m_DocXML.AddAttributes(xeNode, "Modulus", nFormula.GetModulus());
                             }
-                            if (!string.IsNullOrEmpty(nFormula.__n6235e2d6b703075f237d6e78()))
+                            if (!string.IsNullOrEmpty(nFormula.GetMark()))
                             {
-                                m_DocXML.AddAttributes(xeNode, "Mark", nFormula.__n6235e2d6b703075f237d6e78());
+                                m_DocXML.AddAttributes(xeNode, "Mark", nFormula.GetMark());
                             }
-                            if (nFormula.ᜑ() != 0)
+                            if (nFormula.GetBackColor() != 0)
                             {
-                                m_DocXML.AddAttributes(xeNode, "Color", nFormula.ᜑ());
+                                m_DocXML.AddAttributes(xeNode, "Color", nFormula.GetBackColor());
                             }
                         }
                     }
@@ -719,37 +719,37 @@ namespace evroLio
             {
                 // A missing fare table, a table flagged by the check below, or a table without
                 // items writes nothing and still returns true.
-                var sFareTab = this.NowFloor.__n72e339a6c48df2d7f70e5ceb();
+                var sFareTab = this.NowFloor.GetFareTab();
                 if (sFareTab == null)
                 {
                     return true;
                 }
-                if (sFareTab.__ndaa8f60f065c43639695d66b())
+                if (sFareTab.GetNoExpres())
                 {
                     return true;
                 }
-                if (sFareTab.ᜊ() == null)
+                if (sFareTab.GetFareItems() == null)
                 {
                     return true;
                 }
                 cJkBasicObject.cDept nDept = null;
                 cJkBasicObject.cTask nTask = null;
                 XmlNode xExpre = null;
-                foreach (cJkBasicObject.cFareItem pItem in sFareTab.ᜊ().Values)
+                foreach (cJkBasicObject.cFareItem pItem in sFareTab.GetFareItems().Values)
                 {
-                    if (pItem == null || pItem.__n6235e2d6b703075f237d6e78() || pItem.__nb90eea43b1018d208bd0d121() == null)
+                    if (pItem == null || pItem.IsDelete() || pItem.GetFareExpres() == null)
                     {
                         continue;
                     }
-                    foreach (cJkBasicObject.cFareExpre pExpre in pItem.__nb90eea43b1018d208bd0d121().Values)
+                    foreach (cJkBasicObject.cFareExpre pExpre in pItem.GetFareExpres().Values)
                     {
-                        if (pExpre == null || pExpre.ᜈ() || string.IsNullOrEmpty(pExpre.ᜊ()))
+                        if (pExpre == null || pExpre.GetIsDelete() || string.IsNullOrEmpty(pExpre.GetPartID()))
                         {
                             continue;
                         }
                         if (!string.IsNullOrEmpty(vPartID))
                         {
-                            nDept = this.NowFloor.ᜀ(pExpre.ᜊ());
+                            nDept = this.NowFloor.GetObjectDept(pExpre.GetPartID());
                             if (nDept != null)
                             {
                                 if (!this.NowFloor.IncludeChild(nDept, vPartID))
@@ -759,7 +759,7 @@ namespace evroLio
                             }
                             else
                             {
-                                nTask = this.NowFloor.ᜍ(pExpre.ᜊ());
+                                nTask = this.NowFloor.GetObjectTask(pExpre.GetPartID());
                                 if (nTask == null || !this.NowFloor.IncludeChild(nTask, vPartID))
                                 {
                                     continue;
@@ -767,21 +767,21 @@ namespace evroLio
                             }
                         }
                         xExpre = m_DocXML.AddXmlNode(xParent, "Expre");
-                        m_DocXML.AddAttributes(xExpre, "PartID", pExpre.ᜊ());
-                        m_DocXML.AddAttributes(xExpre, "QItemID", pExpre.ᜃ());
-                        m_DocXML.AddAttributes(xExpre, "Express", pExpre.ᜍ());
-                        m_DocXML.AddAttributes(xExpre, "Modulus", pExpre.ᜉ());
-                        if (!string.IsNullOrEmpty(pExpre.ᜋ()))
+                        m_DocXML.AddAttributes(xExpre, "PartID", pExpre.GetPartID());
+                        m_DocXML.AddAttributes(xExpre, "QItemID", pExpre.GetItemID());
+                        m_DocXML.AddAttributes(xExpre, "Express", pExpre.GetExpressStr());
+                        m_DocXML.AddAttributes(xExpre, "Modulus", pExpre.GetModulus());
+                        if (!string.IsNullOrEmpty(pExpre.GetTermID()))
                         {
-                            m_DocXML.AddAttributes(xExpre, "TermID", pExpre.ᜋ());
+                            m_DocXML.AddAttributes(xExpre, "TermID", pExpre.GetTermID());
                         }
-                        if (!string.IsNullOrEmpty(pExpre.ᜆ()))
+                        if (!string.IsNullOrEmpty(pExpre.GetPrintText()))
                         {
-                            m_DocXML.AddAttributes(xExpre, "Mark", pExpre.ᜆ());
+                            m_DocXML.AddAttributes(xExpre, "Mark", pExpre.GetPrintText());
                         }
-                        if (!string.IsNullOrEmpty(pExpre.ᜇ()))
+                        if (!string.IsNullOrEmpty(pExpre.GetPntRule()))
                         {
-                            m_DocXML.AddAttributes(xExpre, "Rule", pExpre.ᜇ());
+                            m_DocXML.AddAttributes(xExpre, "Rule", pExpre.GetPntRule());
                         }
                     }
                 }
@@ -800,11 +800,11 @@ namespace evroLio
         {
             try
             {
-                if (this.NowFloor.ᜇ() == null)
+                if (this.NowFloor.GetAllMarks() == null)
                 {
                     return true;
                 }
-                if (this.NowFloor.ᜇ().Count == 0)
+                if (this.NowFloor.GetAllMarks().Count == 0)
                 {
                     return true;
                 }
@@ -813,20 +813,20 @@ namespace evroLio
                 cJkBasicObject.cTask nTask = null;
                 // The note node is created even if every mark is later skipped.
                 XmlNode xNote = m_DocXML.AddXmlNode(xParent, "note");
-                foreach (cJkBasicObject.cJkMark pMark in this.NowFloor.ᜇ())
+                foreach (cJkBasicObject.cJkMark pMark in this.NowFloor.GetAllMarks())
                 {
                     if (pMark == null)
                     {
                         continue;
                     }
-                    nBudget = this.NowFloor.ᜉ(pMark.ᜈ());
-                    if (nBudget == null || nBudget.ឞ() || string.IsNullOrEmpty(pMark.ᜃ()))
+                    nBudget = this.NowFloor.ᜉ(pMark.GetPartID());
+                    if (nBudget == null || nBudget.GetIhave() || string.IsNullOrEmpty(pMark.GetNode()))
                     {
                         continue;
                     }
                     if (!string.IsNullOrEmpty(vPartID))
                     {
-                        nDept = this.NowFloor.ᜀ(pMark.ᜈ());
+                        nDept = this.NowFloor.GetObjectDept(pMark.GetPartID());
                         if (nDept != null)
                         {
                             if (!this.NowFloor.IncludeChild(nDept, vPartID))
@@ -836,7 +836,7 @@ namespace evroLio
                         }
                         else
                         {
-                            nTask = this.NowFloor.ᜍ(pMark.ᜈ());
+                            nTask = this.NowFloor.GetObjectTask(pMark.GetPartID());
                             if (nTask == null || !this.NowFloor.IncludeChild(nTask, vPartID))
                             {
                                 continue;
@@ -845,14 +845,14 @@ namespace evroLio
                     }
                     // Each element is named after the mark's PartID, and gMarkFromXml uses that
                     // element name to find the budget again.
-                    XmlNode xMark = m_DocXML.AddXmlNode(xNote, pMark.ᜈ());
-                    m_DocXML.AddAttributes(xMark, "id", pMark.ᜁ());
-                    m_DocXML.AddAttributes(xMark, "PartID", pMark.ᜈ());
-                    m_DocXML.AddAttributes(xMark, "TermID", pMark.ᜅ());
-                    m_DocXML.AddAttributes(xMark, "DateType", pMark.ᜇ());
-                    m_DocXML.AddAttributes(xMark, "ItemType", pMark.ᜄ());
-                    m_DocXML.AddAttributes(xMark, "vSeat", pMark.ᜀ());
-                    m_DocXML.AddAttributes(xMark, "Result", pMark.ᜃ());
+                    XmlNode xMark = m_DocXML.AddXmlNode(xNote, pMark.GetPartID());
+                    m_DocXML.AddAttributes(xMark, "id", pMark.GetID());
+                    m_DocXML.AddAttributes(xMark, "PartID", pMark.GetPartID());
+                    m_DocXML.AddAttributes(xMark, "TermID", pMark.GetRemark());
+                    m_DocXML.AddAttributes(xMark, "DateType", pMark.GetDateType());
+                    m_DocXML.AddAttributes(xMark, "ItemType", pMark.GetItemType());
+                    m_DocXML.AddAttributes(xMark, "vSeat", pMark.GetSeat());
+                    m_DocXML.AddAttributes(xMark, "Result", pMark.GetNode());
                 }
                 return true;
             }
@@ -881,7 +881,7 @@ namespace evroLio
                 this.NowProject.IsBusy = true;
                 // The quota mode is kept before reading and applied again at the end, after the
                 // attributes below have been applied.
-                int vQuotaMode = this.NowFloor.__n7e6de8310002e8a3b1672ab1();
+                int vQuotaMode = this.NowFloor.GetQuotaMode();
                 if (vFloorNode == null)
                 {
                     if (m_DocXML == null)
@@ -891,11 +891,11 @@ namespace evroLio
                     if (string.IsNullOrEmpty(XmlResult))
                     {
 
-                        if (string.IsNullOrEmpty(this.NowFloor.__ndd235c913ad50da834ff0bb6()))
+                        if (string.IsNullOrEmpty(this.NowFloor.GetFilePath()))
                         {
                             return false;
                         }
-                        vFloorNode = m_DocXML.cOpenXML(this.NowFloor.__ndd235c913ad50da834ff0bb6(), "");
+                        vFloorNode = m_DocXML.cOpenXML(this.NowFloor.GetFilePath(), "");
                     }
                     else
                     {
@@ -917,46 +917,46 @@ namespace evroLio
                     switch (sAttr.Name)
                     {
                         case "PStype":
-                            this.NowFloor.ᜅ(CTools.GetFieldInt(sAttr.Value));
+                            this.NowFloor.SetPStype(CTools.GetFieldInt(sAttr.Value));
                             break;
                         case "pName":
-                            this.NowFloor.ᜅ(sAttr.Value);
+                            this.NowFloor.SetName(sAttr.Value);
                             break;
                         case "BulidVer":
-                            this.NowFloor.ᜎ(CTools.GetFieldInt(sAttr.Value));
+                            this.NowFloor.SetBuildVerID(CTools.GetFieldInt(sAttr.Value));
                             break;
                         case "DBTable":
-                            this.NowFloor.ᜋ(sAttr.Value);
+                            this.NowFloor.SetPRationPath(sAttr.Value);
                             break;
                         case "Area":
-                            this.NowFloor.__nf49f21b85715087a7275ff65(sAttr.Value);
+                            this.NowFloor.SetAreaCode(sAttr.Value);
                             break;
                         case "InfoPrice":
                             this.NowFloor.mInfoPriceName = sAttr.Value;
                             break;
                         case "JZMJ":
-                            this.NowFloor.ᜅ(CTools.GetDouble(sAttr.Value));
+                            this.NowFloor.SetProjectArea(CTools.GetDouble(sAttr.Value));
                             break;
                         case "HJF":
-                            this.NowFloor.ᜆ(CTools.GetDouble(sAttr.Value));
+                            this.NowFloor.SetHJF(CTools.GetDouble(sAttr.Value));
                             break;
                         case "Info":
-                            this.NowFloor.__n844e20388dd97f9e974f1348(sAttr.Value);
+                            this.NowFloor.SetPJInfo(sAttr.Value);
                             break;
                         case "ModoID":
-                            this.NowFloor.ᜈ(CTools.GetFieldInt(sAttr.Value));
+                            this.NowFloor.SetMouldID(CTools.GetFieldInt(sAttr.Value));
                             break;
                         case "UserID":
-                            this.NowFloor.ᜈ(sAttr.Value);
+                            this.NowFloor.SetUserID(sAttr.Value);
                             break;
                         case "TzSet":
                             this.NowFloor.FloorInfo = sAttr.Value;
                             // Setting the floor info is followed by clearing the related value
                             // with null.
-                            NowFloor.__n9ba8e90e2376b82eff7294a5((string)null);
+                            NowFloor.SetPriceAssert((string)null);
                             break;
                         case "Mark":
-                            this.NowFloor.__ndaa8f60f065c43639695d66b(sAttr.Value);
+                            this.NowFloor.SetRemarks(sAttr.Value);
                             break;
                     }
                 }
@@ -986,7 +986,7 @@ namespace evroLio
                         this.ReadUserFareType("");
                     }
                 }
-               this.NowFloor.ᜊ(vQuotaMode);//定额模型
+               this.NowFloor.SetQuotaMode(vQuotaMode);//定额模型
 
                 return true;
             }
@@ -1037,21 +1037,21 @@ namespace evroLio
                             {
                                 if (!string.IsNullOrEmpty(T_PartID))
                                 {
-                                    nDept.__n69c78427b02d2df401a01d7b(T_PartID);
+                                    nDept.SetPartID(T_PartID);
                                     T_PartID = "";
                                 }
 
-                                nTak = this.NowFloor.ᜀ(nDept.ផ());
+                                nTak = this.NowFloor.GetObjectDept(nDept.GetPartID());
                                 // A bill not yet on the floor is added under its parent. If the
                                 // add fails, the node is skipped together with its tasks.
                                 if (nTak == null)
                                 {
-                                    sPartID=this.NowFloor.AddItemDept(nDept, nDept.ឬ(), DataType.费用项, 0);                                    
+                                    sPartID=this.NowFloor.AddItemDept(nDept, nDept.GetParentID(), DataType.费用项, 0);                                    
                                     if (string.IsNullOrEmpty(sPartID))
                                     {                                        
                                         continue;
                                     }                                    
-                                    nTak = this.NowFloor.ᜀ(sPartID );
+                                    nTak = this.NowFloor.GetObjectDept(sPartID );
                                     if (nTak == null)
                                     {
                                         continue;
@@ -1069,18 +1069,18 @@ namespace evroLio
                                     {
                                         if (nT != null)
                                         {
-                                            if (!string.IsNullOrEmpty(nT.ផ()))
+                                            if (!string.IsNullOrEmpty(nT.GetPartID()))
                                             {
                                                 // Tasks are attached to the bill as it now sits on
                                                 // the floor, and tasks without a PartID are ignored.
-                                                this.NowFloor.AddItemTask(nT, nTak.ផ(), DataType.定额, 0);
+                                                this.NowFloor.AddItemTask(nT, nTak.GetPartID(), DataType.定额, 0);
                                             }
                                         }
                                     }                                   
                                 }
                                 nTak.__n7e6de8310002e8a3b1672ab1(9);
-                                nTak.__n8e460346e8391531988bbcb9(9);
-                                nTak.ᜍ(9);
+                                nTak.SetFareState(9);
+                                nTak.SetRowState(9);
 
                             }
                             break;
@@ -1148,7 +1148,7 @@ namespace evroLio
                 // The term id is set before any values, so that the values read below go to that
                 // term.
                 neag.__ndd235c913ad50da834ff0bb6(vTermID);
-                neag.__n7e6de8310002e8a3b1672ab1(true);
+                neag.SetIsLoading(true);
                 foreach (XmlAttribute sAtxtr in xBillNode.Attributes)
                 {
                     v1 = sAtxtr.Name.ToLower();
@@ -1159,78 +1159,78 @@ namespace evroLio
                             {
                                 break;
                             }
-                            neag.ᝃ(sAtxtr.Value);
+                            neag.set_sWbs(sAtxtr.Value);
                             break;
                         case "partid":
-                            neag.__n69c78427b02d2df401a01d7b(sAtxtr.Value);
+                            neag.SetPartID(sAtxtr.Value);
                             break;
                         case "fact":
                             neag.__ne2b4ca2484e9486a5fed8934(sAtxtr.Value);
                              break;
                         case "name":
-                            neag.ᝀ(sAtxtr.Value);
+                            neag.set_sMc(sAtxtr.Value);
                              break;
                         case "unit":
-                            neag.__n19d038114b8b41930381dd60(sAtxtr.Value);
+                            neag.set_sMeoUnit(sAtxtr.Value);
                             break;
                         case "amount":
-                            neag.__n7d47d6f177ecfcc035affa0d(CTools.GetDouble(sAtxtr.Value));
+                            neag.set_dWorkAmount(CTools.GetDouble(sAtxtr.Value));
                             break;
                         case "price":
-                            neag.ᜰ(CTools.GetDouble(sAtxtr.Value));
+                            neag.set_dUnitryPrice(CTools.GetDouble(sAtxtr.Value));
                             break;
                         case "adecimalt":
-                            neag.ᜑ(CTools.GetFieldInt(sAtxtr.Value));
+                            neag.SetFaraDigital(CTools.GetFieldInt(sAtxtr.Value));
                              break;
                         case "stype":
-                            neag.ᜤ(CTools.GetFieldInt(sAtxtr.Value));
+                            neag.SetStype(CTools.GetFieldInt(sAtxtr.Value));
                              break;
                         case "parent":
                             neag.__n353581f5e56762bc03effb33(sAtxtr.Value);                             
                             break;
                         case "order":
-                            neag.ᜤ(sAtxtr.Value);
+                            neag.SetXuhao(sAtxtr.Value);
                             break;                      
                         case "gcaltype":
-                            neag.__ne22aa5195d3e052c35b9387e(CTools.GetFieldInt(sAtxtr.Value));
+                            neag.SetCalType(CTools.GetFieldInt(sAtxtr.Value));
                             break;
                         case "ismain":
-                            neag.ᜟ(true);
+                            neag.SetIsMainMeasures(true);
                             break;
                         case "expre":
-                            neag.__n31947bfb9e0da96472aaac41(sAtxtr.Value);                             
+                            neag.set_dSerNumber(sAtxtr.Value);                             
                             break;
                         case "branchid":
-                            neag.ᜣ(CTools.GetFieldInt(sAtxtr.Value));
+                            neag.SetAnalyseItemID(CTools.GetFieldInt(sAtxtr.Value));
                             break;
                         case "branchcode":
                             neag.ᝁ(sAtxtr.Value);
                             break;                  
                         case "sumfare":
-                            neag.ᜱ(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetTotalFare(CTools.GetDouble(sAtxtr.Value));
                             break;
                         case "writefare":
-                            neag.__nd1d331877692f8f41256dc49(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetQt3Fare(CTools.GetDouble(sAtxtr.Value));
                             break;
                         case "otherprice":
-                            neag.ᜡ(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetQt2Fare(CTools.GetDouble(sAtxtr.Value));
                             break;
                         case "dbtype":
                             int vt = CTools.GetFieldInt(sAtxtr.Value);
                             neag.ᜊ((ᜊ)vt);
                             break;
                         case "collect":
-                            neag.ᜯ(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetColligateFare(CTools.GetDouble(sAtxtr.Value));
                             break;
                         case "fareset":
                             neag.ᜋ(sAtxtr.Value);
                             break;
 
                         case "applynum":
-                            neag.ᜩ(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetApplyNum(CTools.GetDouble(sAtxtr.Value));
                             break;
                         case "applyfare":
-                           neag.ᜬ(CTools.GetDouble(sAtxtr.Value));
+                           neag.SetApplyFare(CTools.GetDouble(sAtxtr.Value));
                              break;
                         case "resultfare":
                             if (!string.IsNullOrEmpty(sAtxtr.Value))
@@ -1242,11 +1242,11 @@ namespace evroLio
                 }
                 // Mirrors the writer: a bill with SType 50 or more and no expression gets its
                 // amount text as the expression.
-                if ((neag.ឭ()) >= 50)
+                if ((neag.GetNodeType()) >= 50)
                 {
-                    if (string.IsNullOrEmpty(neag.__n7d47d6f177ecfcc035affa0d()))
+                    if (string.IsNullOrEmpty(neag.GetExpressions()))
                     {
-                        neag.__n31947bfb9e0da96472aaac41(neag.ᝦ().ToString());
+                        neag.set_dSerNumber(neag.GetAmount().ToString());
                     }
                 }
                 cJkBasicObject.cTask wt;
@@ -1264,9 +1264,9 @@ namespace evroLio
                         case "Task":
                         case "TaskID":
                             wt = this.GetXmlTask(xmpp, vTermID,false);
-                            if (wt != null && !string.IsNullOrEmpty(wt.ផ()))
+                            if (wt != null && !string.IsNullOrEmpty(wt.GetPartID()))
                             {
-                                neag.ᜊ(wt, false, 0);
+                                neag.AddTaskInfo(wt, false, 0);
                             }
                             break;
                         case "Formula":
@@ -1285,11 +1285,11 @@ namespace evroLio
                            
 
                 // The bill's flags are reset after all values and children have been read.
-                neag.__n31947bfb9e0da96472aaac41(false);                
+                neag.SetExpreChanged(false);                
                 neag.__n7e6de8310002e8a3b1672ab1(0);
-                neag.__n8e460346e8391531988bbcb9(0);
+                neag.SetFareState(0);
 
-                neag.__n7e6de8310002e8a3b1672ab1(false);                
+                neag.SetIsLoading(false);                
                 return neag;
             }
             catch (Exception ex)
@@ -1331,14 +1331,14 @@ namespace evroLio
                         if (this.NowFloor.fTasks.ContainsKey(sUniquid))
                         {
                             neag = this.NowFloor.fTasks[sUniquid];
-                            neag.ᜊ((List<cReTask>)null);
-                            neag.ᜐ(true);
+                            neag.SetReTask((List<cReTask>)null);
+                            neag.SetHasRes(true);
 
                         }
                     }
                 }
                 neag.__ndd235c913ad50da834ff0bb6(vTermID);
-                neag.__n7e6de8310002e8a3b1672ab1(true);
+                neag.SetIsLoading(true);
                 // Both bond values are cleared, so a missing attribute does not keep an old value.
                 neag.ᜬ("");
                 neag.ᜠ("");
@@ -1350,95 +1350,95 @@ namespace evroLio
                     switch (vName)
                     {
                         case "partid":
-                            neag.__n69c78427b02d2df401a01d7b(sAtxtr.Value);
+                            neag.SetPartID(sAtxtr.Value);
                             break;
                         case "showid":
-                            neag.ᝃ(sAtxtr.Value);
+                            neag.set_sWbs(sAtxtr.Value);
                             break;
                         case "fact":
                             neag.__ne2b4ca2484e9486a5fed8934(sAtxtr.Value);
                             break;
                         case "name":
-                            neag.ᝀ(sAtxtr.Value);
+                            neag.set_sMc(sAtxtr.Value);
                             break;
                         case "unit":
-                            neag.__n19d038114b8b41930381dd60(sAtxtr.Value);
+                            neag.set_sMeoUnit(sAtxtr.Value);
                             break;
                         case "expre":
-                            neag.__n31947bfb9e0da96472aaac41(sAtxtr.Value);
+                            neag.set_dSerNumber(sAtxtr.Value);
                             break;
                         case "amount":
-                            neag.__n7d47d6f177ecfcc035affa0d(CTools.GetDouble(sAtxtr.Value));
+                            neag.set_dWorkAmount(CTools.GetDouble(sAtxtr.Value));
                             break;
                         case "price":
-                            neag.ᜰ(CTools.GetDouble(sAtxtr.Value));
+                            neag.set_dUnitryPrice(CTools.GetDouble(sAtxtr.Value));
                             break;
                         case "adecimalt":
                             neag.ᜑ(CTools.GetFieldInt(sAtxtr.Value));
                              break;
                         case "stype":
-                            neag.ᜤ(CTools.GetFieldInt(sAtxtr.Value));
+                            neag.SetStype(CTools.GetFieldInt(sAtxtr.Value));
                             break;                     
                         case "gcaltype":
                             neag.__ne22aa5195d3e052c35b9387e(CTools.GetFieldInt(sAtxtr.Value));
                             break;
                         case "sumfare":
-                            neag.ᜱ(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetTotalFare(CTools.GetDouble(sAtxtr.Value));
                             break;
                         
                         case "drtotalfare":
-                            neag.__n02b80d9cbcd0e97f0f28b523(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetFareValue(CTools.GetDouble(sAtxtr.Value));
                             break;
                         case "drwkfare":
-                            neag.__n844e20388dd97f9e974f1348(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetOrderFareR(CTools.GetDouble(sAtxtr.Value));
                             break;
                         case "scwkfare":
-                            neag.__n7e6de8310002e8a3b1672ab1(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetLabourFee(CTools.GetDouble(sAtxtr.Value));
                             break;
                         case "scmafare":
-                            neag.__nf49f21b85715087a7275ff65(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetMachineFee(CTools.GetDouble(sAtxtr.Value));
                             break;
                         case "scstfare":
-                            neag.__ndaa8f60f065c43639695d66b(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetMaterialFee(CTools.GetDouble(sAtxtr.Value));
                             break;
                         case "zcsbfare":
-                            neag.ᜦ(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetZCSBFare(CTools.GetDouble(sAtxtr.Value));
                              break;
                         case "drstfare":
-                            neag.ᜏ(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetOrderFareC(CTools.GetDouble(sAtxtr.Value));
                             break;
                         case "drmafare":
-                            neag.__n01485efd6a05ab365aec7ee8(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetOrderReMark(CTools.GetDouble(sAtxtr.Value));
                             break;                      
                         case "otherfare":
-                            neag.ᜡ(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetQt2Fare(CTools.GetDouble(sAtxtr.Value));
                             break;
                         case "writefare":
-                            neag.__nd1d331877692f8f41256dc49(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetQt3Fare(CTools.GetDouble(sAtxtr.Value));
                             break;
                         case "consufare1":
-                            neag.ᜋ(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetOrderFareJ(CTools.GetDouble(sAtxtr.Value));
                             break;
                         case "consufare2":
-                            neag.__ne22aa5195d3e052c35b9387e(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetExtraFee2(CTools.GetDouble(sAtxtr.Value));
                             break;
                         case "qfaretype":
-                            neag.__ndaa8f60f065c43639695d66b(CTools.GetFieldInt(sAtxtr.Value));
+                            neag.SetFareType(CTools.GetFieldInt(sAtxtr.Value));
                             break;
                         case "tmodulus":
-                            neag.__nf1d07b80994e46a0992108fb(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetModulus(CTools.GetDouble(sAtxtr.Value));
                             break;
                        case "wkmodu":
-                            neag.ᜊ(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetRmodu(CTools.GetDouble(sAtxtr.Value));
                             break;
                        case "stmodu":
-                            neag.__n8e460346e8391531988bbcb9(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetCmodu(CTools.GetDouble(sAtxtr.Value));
                             break;
                        case "mamodu":
-                            neag.ᜐ(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetJmodu(CTools.GetDouble(sAtxtr.Value));
                             break;
                        case "qtmodu":
-                            neag.__nb90eea43b1018d208bd0d121(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetDispModu(CTools.GetDouble(sAtxtr.Value));
                             break;
                        case "basenode":
                            neag.ᜟ(sAtxtr.Value);
@@ -1453,34 +1453,34 @@ namespace evroLio
                             neag.__ndaa8f60f065c43639695d66b(sAtxtr.Value);
                             break;
                         case "rationcode":
-                            neag.__nf1d07b80994e46a0992108fb(sAtxtr.Value);
+                            neag.SetSysCode(sAtxtr.Value);
                             break;
                         case "supply":
-                            neag.ᜢ(true);
+                            neag.SetSupply(true);
                             break;
                         case "xtaxfare":                          
-                            neag.__n9d088a6996e792cf3545a42f(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetTaxFare(CTools.GetDouble(sAtxtr.Value));
                             break;
                         case "xmanfare":                           
-                            neag.__n6235e2d6b703075f237d6e78(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetManFareKS(CTools.GetDouble(sAtxtr.Value));
                             break;
                         case "xstfare":                          
-                                neag.ᜎ(CTools.GetDouble(sAtxtr.Value));
+                                neag.SetStateFaraKS(CTools.GetDouble(sAtxtr.Value));
                             break;                       
                         case "xmafare":                           
-                            neag.ᜍ(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetMaFareKS(CTools.GetDouble(sAtxtr.Value));
                             break;
                         case "xfacility":                            
-                            neag.ᜑ(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetFacilityFareKS(CTools.GetDouble(sAtxtr.Value));
                             break;
                         case "applynum":                           
-                            neag.ᜩ(CTools.GetDouble(sAtxtr.Value));
+                            neag.SetApplyNum(CTools.GetDouble(sAtxtr.Value));
                             break;
                         case "applyfare":                             
-                                neag.ᜬ(CTools.GetDouble(sAtxtr.Value));
+                                neag.SetApplyFare(CTools.GetDouble(sAtxtr.Value));
                             break;                     
                         case "branchid":                          
-                            neag.ᜣ(CTools.GetFieldInt(sAtxtr.Value));
+                            neag.SetAnalyseItemID(CTools.GetFieldInt(sAtxtr.Value));
                             break;
                         case "m1":                            
                             neag.ᜌ(sAtxtr.Value);
@@ -1492,7 +1492,7 @@ namespace evroLio
                             neag.__n6235e2d6b703075f237d6e78(sAtxtr.Value);
                             break;
                         case "m5":                                                    
-                            neag.ᜊ(sAtxtr.Value);
+                            neag.SetFareSCode(sAtxtr.Value);
                             break;
                         case "m6":                           
                             neag.ᜐ(sAtxtr.Value);
@@ -1510,8 +1510,8 @@ namespace evroLio
                     }
                 }
                 // With no fact id and no supply flag, the fact id is derived from the ShowID.
-                if (string.IsNullOrEmpty(neag.ស()) && !neag.ឲ())
-                { neag.__ne2b4ca2484e9486a5fed8934(CTools.GetFactID(neag.ឧ())); }
+                if (string.IsNullOrEmpty(neag.GetShowID()) && !neag.GetSupply())
+                { neag.__ne2b4ca2484e9486a5fed8934(CTools.GetFactID(neag.GetNumber())); }
                 if (eNode.ChildNodes == null)
                 {
                     return neag;
@@ -1536,14 +1536,14 @@ namespace evroLio
                             neag1 = this.GetReTask1(p,vTermID);
                             if (neag1 != null)
                             {
-                                neag.ᜊ(neag1, null, false);
+                                neag.Add3QdResources(neag1, null, false);
                             }
                             break;
                         case "Formula":
                             re = this.GetFormulaFromXML(p);
                             if (re != null)
                             {
-                                neag.ᜊ(re, neag.យ());
+                                neag.ᜊ(re, neag.GetTermID());
                             }
                             break;
                         case "money":
@@ -1553,7 +1553,7 @@ namespace evroLio
                     }
                 }
                    
-                neag.__n31947bfb9e0da96472aaac41(false);             
+                neag.SetExpreChanged(false);             
                 neag.__n7e6de8310002e8a3b1672ab1(0);
                 neag.__n8e460346e8391531988bbcb9(0);              
 
@@ -1588,9 +1588,9 @@ namespace evroLio
                 }
                 // The floor's resource dictionary is created if needed, because registration at
                 // the end depends on it.
-                if (NowFloor.ᜧ() == null)
+                if (NowFloor.GetOriACeResource() == null)
                 {
-                    NowFloor.ᜀ(new Dictionary<string, cResource>());
+                    NowFloor.SetResources(new Dictionary<string, cResource>());
                 }
           
                 string vrid;
@@ -1601,14 +1601,14 @@ namespace evroLio
                 if (sAttr != null)
                 {
                     vrid = sAttr.Value;
-                    if (NowFloor.ᜧ() != null)
-                    if (NowFloor.ᜧ().ContainsKey(vrid))
+                    if (NowFloor.GetOriACeResource() != null)
+                    if (NowFloor.GetOriACeResource().ContainsKey(vrid))
                     {
-                        neag = NowFloor.ᜧ()[vrid];
+                        neag = NowFloor.GetOriACeResource()[vrid];
                     }
                    
                 }
-                neag.__ndd235c913ad50da834ff0bb6(vTermID);
+                neag.SetTermID(vTermID);
                 cJkBasicObject.cReTask neag1 = new cJkBasicObject.cReTask();
                
                 int BytAttrib = 0;
@@ -1622,72 +1622,72 @@ namespace evroLio
                         switch (v1)
                         {
                             case "RtID":
-                                neag1.ᜄ(sAtxtr.Value);
+                                neag1.SetReID(sAtxtr.Value);
                                 break;
                             case "ShowID":
-                                neag1.ᜂ(sAtxtr.Value);
+                                neag1.SetRef_ID(sAtxtr.Value);
                                 // ShowID first copies the id the resource held before, and then
                                 // gives the resource the new ShowID.
-                                neag1.ᜀ(neag.ឧ());
-                                neag.ᝃ(sAtxtr.Value);
+                                neag1.SetIntro(neag.GetID());
+                                neag.SetID(sAtxtr.Value);
                                 break;
                             case "Amount":
-                                neag1.ᜁ(CTools.GetDouble(sAtxtr.Value));
+                                neag1.SetDQuantity(CTools.GetDouble(sAtxtr.Value));
                                 // Amount also sets the old number. A following OldNum attribute
                                 // overrides it, because the writer puts OldNum after Amount.
-                                neag1.ᜂ(neag1.ᜀ());//数量
+                                neag1.SetNum1(neag1.GetDQuantity());//数量
                                 break;
                             case "OldRID":
-                                neag1.ᜀ(sAtxtr.Value);
+                                neag1.SetIntro(sAtxtr.Value);
                                 break;
                             case "OldNum":
-                                neag1.ᜂ(CTools.GetDouble(sAtxtr.Value));
+                                neag1.SetNum1(CTools.GetDouble(sAtxtr.Value));
                                 break;
                             case "Modulus":
-                                neag1.ᜃ(CTools.GetDouble(sAtxtr.Value));
+                                neag1.SetModulus(CTools.GetDouble(sAtxtr.Value));
                                 break;
                             case "bytAttrib":
                                 BytAttrib = CTools.GetFieldInt(sAtxtr.Value);
                                 break;
                             case "Fact":
-                                neag.__ne2b4ca2484e9486a5fed8934(sAtxtr.Value);
+                                neag.SetShowID(sAtxtr.Value);
                                 break;
                             case "Name":
-                                neag.ᝀ(sAtxtr.Value);
+                                neag.SetName(sAtxtr.Value);
                                 break;
                             case "Unit":
-                                neag.__n19d038114b8b41930381dd60(sAtxtr.Value);
+                                neag.set_sMeoUnit(sAtxtr.Value);
                                 break;
                             case "Ration":
-                                neag.ᜏ(CTools.GetDouble(sAtxtr.Value));
-                                neag.ᜊ(neag.__nf49f21b85715087a7275ff65());
+                                neag.SetRationPrice(CTools.GetDouble(sAtxtr.Value));
+                                neag.ᜊ(neag.GetCost());
                                 break;
                             case "fivecode":
-                                neag.ᜎ(CTools.GetFieldInt(sAtxtr.Value));
+                                neag.SetFiveCode(CTools.GetFieldInt(sAtxtr.Value));
                                 break;
                             case "pertax":
-                                neag.ᜐ(CTools.GetDouble(sAtxtr.Value));
+                                neag.SetPerTax(CTools.GetDouble(sAtxtr.Value));
                                 break;
                             case "ntaxkind":
-                                neag.ᜍ(CTools.GetFieldInt(sAtxtr.Value));
+                                neag.SetTaxD(CTools.GetFieldInt(sAtxtr.Value));
                                 break;
                             case "ntaxmul":
-                                neag.ᜐ(CTools.GetFileBoolean(sAtxtr.Value));
+                                neag.SetPerTax(CTools.GetFileBoolean(sAtxtr.Value));
                                 break;
                             case "ntaxprice":
-                                neag.ᜑ(CTools.GetDouble(sAtxtr.Value));
+                                neag.SetTaxDPrice(CTools.GetDouble(sAtxtr.Value));
                                 break;
                             case "SType":
-                                neag.ᜤ(CTools.GetFieldInt(sAtxtr.Value));
+                                neag.SetSType(CTools.GetFieldInt(sAtxtr.Value));
                                 break;
                             case "Rtype":
-                                neag1.ᜀ(CTools.GetFieldInt(sAtxtr.Value));
+                                neag1.SetRType(CTools.GetFieldInt(sAtxtr.Value));
                                 break;
                             case "Price":
                                 neag.ᜊ(CTools.GetDouble(sAtxtr.Value));
                                 break;
                             case "WJJ":
-                                neag.ᜎ((sAtxtr.Value == "1"));
+                                neag.SetIsCalComprehensive((sAtxtr.Value == "1"));
                                 break;
                         }
                     }
@@ -1696,19 +1696,19 @@ namespace evroLio
                 // zero old number becomes the amount.
                 if (BytAttrib == 0)//define res
                 {
-                    if (string.IsNullOrEmpty(neag1.ᜃ()))
+                    if (string.IsNullOrEmpty(neag1.GetRNumber()))
                     {
-                        neag1.ᜀ(neag.ឧ());
+                        neag1.SetIntro(neag.GetID());
                     }
-                    if (neag1.ᜎ() == 0)
+                    if (neag1.GetNum1() == 0)
                     {
-                        neag1.ᜂ(neag1.ᜀ());
+                        neag1.SetNum1(neag1.GetDQuantity());
                     }
                 }
                 // A resource with no fact id takes its ShowID as the fact id.
-                if (string.IsNullOrEmpty(neag.ស()))
+                if (string.IsNullOrEmpty(neag.GetStandardindex()))
                 {
-                    neag.__ne2b4ca2484e9486a5fed8934(neag.ឧ());
+                    neag.SetShowID(neag.GetID());
                 }
 
                 if (xResNode.ChildNodes != null)
@@ -1716,7 +1716,7 @@ namespace evroLio
                     {
                         // An Rtype of 20 to 23 makes the children substitutes of this row. Any
                         // other Rtype makes them part of the shared resource's composition.
-                        if ((neag1.ᜅ()>=20 && neag1.ᜅ()<=23))
+                        if ((neag1.GetResType()>=20 && neag1.GetResType()<=23))
                         {
                             gREAllDeqDatas(xResNode, neag1, vTermID);
 
@@ -1728,16 +1728,16 @@ namespace evroLio
                               
                     }
                 // Only named resources are registered, and only once for each ShowID.
-                if ((!string.IsNullOrEmpty(neag.ល())))
+                if ((!string.IsNullOrEmpty(neag.GetDescrip())))
                 {
-                    if (!(NowFloor.ᜧ().Keys.Contains(neag.ឧ())))
+                    if (!(NowFloor.GetOriACeResource().Keys.Contains(neag.GetID())))
                     {
                         NowFloor.AddTolRes(neag, "");
                     }
                 }
 
                 // bytAttrib is applied last, after the defaults above have been decided.
-                neag1.ᜁ(BytAttrib);
+                neag1.SetAttrib(BytAttrib);
 
                 return neag1;
             }
@@ -1772,11 +1772,11 @@ namespace evroLio
                     cReTask reR = this.GetReTask1(p, vTermID);
                     if (reR != null)
                     {
-                        if (aResource.__ne73de782351f36465f8d7c26() == null)
+                        if (aResource.GetPellets() == null)
                         {
-                            aResource.ᜊ(new List<cReTask>());
+                            aResource.SetReTasks(new List<cReTask>());
                         }
-                        aResource.__ne73de782351f36465f8d7c26().Add(reR);
+                        aResource.GetPellets().Add(reR);
                     }
                 }
             }
@@ -1811,13 +1811,13 @@ namespace evroLio
                     cReTask reR = this.GetReTask1(p, vTermID);
                     if (reR != null)
                     {
-                        if (aReTask.ᜍ() == null)
+                        if (aReTask.GetSubReTask() == null)
                         {
-                            aReTask.ᜀ(new List<cReTask>());
+                            aReTask.SetSubReTask(new List<cReTask>());
                         }
                         // Each child row is tagged with the parent row's RtID.
-                        reR.ᜃ(aReTask.ᜋ());//组成资料对应ID
-                        aReTask.ᜍ().Add(reR);
+                        reR.SetParentReID(aReTask.ᜋ());//组成资料对应ID
+                        aReTask.GetSubReTask().Add(reR);
                     }
                 }
             }
@@ -1855,32 +1855,32 @@ namespace evroLio
                     switch (sAtxtr.Name)
                     {
                         case ("Floor"):
-                            nFormula.ᜃ(CTools.GetFieldInt(sAtxtr.Value));
+                            nFormula.SetFloorID(CTools.GetFieldInt(sAtxtr.Value));
                             break;
                         case ("Name"):
-                            nFormula.ᜈ(sAtxtr.Value);
+                            nFormula.SetRef_Expre(sAtxtr.Value);
                             break;
                         case ("Express"):
-                            nFormula.ᜁ(sAtxtr.Value);
+                            nFormula.SetExpress(sAtxtr.Value);
                             break;
                         case ("Mark"):
-                            nFormula.ᜀ(sAtxtr.Value);
+                            nFormula.SetMark(sAtxtr.Value);
                             break;
                         case ("Digital"):
-                            nFormula.ᜁ(CTools.GetFieldInt(sAtxtr.Value) );
+                            nFormula.SetDigitalLen(CTools.GetFieldInt(sAtxtr.Value) );
                             break;
                         case ("Amount"):
                             nFormula.actualValue = CTools.GetDouble(sAtxtr.Value);
                             break;
                         case ("Modulus"):
-                            nFormula.ᜃ(CTools.GetDouble(sAtxtr.Value));
+                            nFormula.SetModulus(CTools.GetDouble(sAtxtr.Value));
                             break;
                         case ("Color"):
-                            nFormula.ᜅ(CTools.GetFieldInt(sAtxtr.Value) );
+                            nFormula.SetBackColor(CTools.GetFieldInt(sAtxtr.Value) );
                             break;
                         case ("Type"):
                         case ("valid"):
-                            nFormula.ᜃ((sAtxtr.Value == "1"));
+                            nFormula.SetIsPanel((sAtxtr.Value == "1"));
                             break;
                     }
                 }
@@ -1904,7 +1904,7 @@ namespace evroLio
                 try
                 {
                     cJkBasicObject.cFareExpre neag = new cJkBasicObject.cFareExpre();
-                    if (this.NowFloor.__n72e339a6c48df2d7f70e5ceb() == null)
+                    if (this.NowFloor.GetFareTab() == null)
                     {
                         return;
                     }
@@ -1915,36 +1915,36 @@ namespace evroLio
                             case "PartID":
                                 if (!string.IsNullOrEmpty(vTermID))
                                 {
-                                    neag.ᜄ(vTermID);
+                                    neag.SetPartID(vTermID);
                                 }
                                 else
                                 {
-                                    neag.ᜄ(sAtxtr1.Value);
+                                    neag.SetPartID(sAtxtr1.Value);
                                 }
                                 break;
                             case "QItemID":
-                                neag.ᜆ(sAtxtr1.Value);
+                                neag.SetItemID(sAtxtr1.Value);
                                 break;
                             case "Express":
                                 neag.ᜅ(sAtxtr1.Value);
                                 break;
                             case "Modulus":
-                                neag.ᜀ(CTools.GetDouble(sAtxtr1.Value));
+                                neag.SetModulus(CTools.GetDouble(sAtxtr1.Value));
                                 break;
                             case "TermID":
-                                neag.ᜀ(sAtxtr1.Value);
+                                neag.SetTermID(sAtxtr1.Value);
                                 break;
                             case "Rule":
-                                neag.ᜁ(sAtxtr1.Value);
+                                neag.SetRuleData(sAtxtr1.Value);
                                 break;
                             case "Mark":
-                                neag.ᜃ(sAtxtr1.Value);
+                                neag.SetPrintText(sAtxtr1.Value);
                                 break;
                         }
 
 
                     }
-                    this.NowFloor.__n72e339a6c48df2d7f70e5ceb().ᜀ(neag);
+                    this.NowFloor.GetFareTab().AddFareExpre(neag);
                 }
                 catch (Exception ex)
                 {
@@ -1997,14 +1997,14 @@ namespace evroLio
                                         switch (sAtxtr11.Name)
                                         {
                                             case "V":
-                                                nR.ᜂ(CTools.GetDouble(sAtxtr11.Value));
+                                                nR.SetFareValue(CTools.GetDouble(sAtxtr11.Value));
                                                 break;
                                             case "L":
-                                                nR.ᜀ(sAtxtr11.Value);
+                                                nR.SetLable(sAtxtr11.Value);
                                                 break;
                                         }
                                     }
-                                        aBudget.ᜊ(aBudget.យ(), nR.ᜄ(), nR.ᜃ(), false);
+                                        aBudget.ᜊ(aBudget.GetTermID(), nR.GetLable(), nR.GetYSValue(), false);
                                 }
                         }
                     
@@ -2042,7 +2042,7 @@ namespace evroLio
                 {
                     return;
                 }
-                NowFloor.ᜀ(new List<cJkBasicObject.cJkMark>());
+                NowFloor.SetAllMarks(new List<cJkBasicObject.cJkMark>());
                 cJkBasicObject.cBudget cb;
                 string sV;
                 cJkBasicObject.cJkMark tmpMark = null;
@@ -2053,46 +2053,46 @@ namespace evroLio
                         cb = this.NowFloor.ᜉ(p.Name);
                         if (cb != null)
                         {
-                            if (!cb.ឞ())
+                            if (!cb.GetIhave())
                             {
                                 tmpMark = new cJkBasicObject.cJkMark();
-                                tmpMark.ᜃ(p.Name);
+                                tmpMark.SetPartID(p.Name);
                                 foreach (XmlAttribute sAt in p.Attributes)
                                 {
                                     sV = sAt.Name.ToLower();
                                     switch (sV)
                                     {
                                         case "id":
-                                            tmpMark.ᜁ(CTools.GetFieldInt(sAt.Value));
+                                            tmpMark.SetID(CTools.GetFieldInt(sAt.Value));
                                             break;
                                         case "result":
-                                            tmpMark.ᜂ(sAt.Value);
+                                            tmpMark.SetNode(sAt.Value);
                                             break;                                       
                                         case "partid":
-                                            tmpMark.ᜃ(sAt.Value);
+                                            tmpMark.SetPartID(sAt.Value);
                                             break;
                                         case "termid":
-                                            tmpMark.ᜀ(sAt.Value);
+                                            tmpMark.SetRemark(sAt.Value);
                                             break;
                                         case "datetype":
-                                            tmpMark.ᜀ(CTools.GetFieldInt(sAt.Value));
+                                            tmpMark.SetDateType(CTools.GetFieldInt(sAt.Value));
                                             break;
                                         case "itemtype":
-                                            tmpMark.ᜃ(CTools.GetFieldInt(sAt.Value));
+                                            tmpMark.SetItemType(CTools.GetFieldInt(sAt.Value));
                                             break;
                                         case "vseat":
-                                            tmpMark.ᜁ(sAt.Value);
+                                            tmpMark.SetSeat(sAt.Value);
                                             break;
                                     }
                                     // The floor's mark counter is kept at the highest id read so
                                     // far, so later marks get new ids.
-                                    if (tmpMark.ᜁ() > NowFloor.ᜩ())
+                                    if (tmpMark.GetID() > NowFloor.GetMarkID())
                                     {
-                                        NowFloor.ᜇ(tmpMark.ᜁ());
+                                        NowFloor.SetMarkID(tmpMark.GetID());
                                     }
                                 }
                                 //添加进模型的Mark
-                                NowFloor.ᜇ().Add(tmpMark);
+                                NowFloor.GetAllMarks().Add(tmpMark);
 
                             }
                         }
@@ -2120,7 +2120,7 @@ namespace evroLio
                 if (cFareB.ReadFareXMLNode(xFareNode, neag))
                 {
                     this.NowFloor.AcceptFareTab(neag, true);
-                    this.NowFloor.ᜀ(neag);
+                    this.NowFloor.AcceptFareTab(neag);
                 }
              
             }
@@ -2140,7 +2140,7 @@ namespace evroLio
         {
             // The floor's current term is saved here and put back in the finally block. The
             // ordinary branch below switches the term to aProc.PartID.
-            var orign = this.NowFloor.ᜬ();
+            var orign = this.NowFloor.GetCurrentPartID();
             try
             {
                 if (aProc == null)
@@ -2184,15 +2184,15 @@ namespace evroLio
                         // Only bills whose DBType is below 90 are sent, in display order.
                         var neb = from p in this.NowFloor.fDepts.Values
                                   where ((int)p.ទ() < 90)
-                                  orderby p.ក()
+                                  orderby p.GetXuhao()
                                   select p;
                         foreach (var nA in neb)
                         {
                             if (nA != null)
                             {
-                                if (!(this.NowFloor.ᜑ(nA)))
+                                if (!(this.NowFloor.IsBDNovalid(nA)))
                                 {
-                                    if (!nA.ឝ())
+                                    if (!nA.GetIsTemporary())
                                     {
                                         this.WriteProcXmlDept(nxml, nA, aProc.PartID);
                                     }
@@ -2205,16 +2205,16 @@ namespace evroLio
                         XmlNode neu = m_DocXML.AddXmlNode(xmlNode, "Tasks");
                         var nbu = from p in this.NowFloor.fTasks.Values
                                   where ((int)p.ទ() < 90)
-                                  orderby p.ក()
+                                  orderby p.GetOrder()
                                   select p;
 
                         foreach (var pw in nbu)
                         {
                             if (pw != null)
                             {
-                                if (!(this.NowFloor.ᜇ(pw)))
+                                if (!(this.NowFloor.IsBDNovalid(pw)))
                                 {
-                                    if (!pw.ឝ())
+                                    if (!pw.GetIsTemporary())
                                     {
                                         this.WriteProcTask(neu, pw, aProc.PartID);
                                     }
@@ -2222,10 +2222,10 @@ namespace evroLio
                             }
                         }
                     }
-                    if (this.NowFloor.ᜧ() != null)
+                    if (this.NowFloor.GetOriACeResource() != null)
                     {
                         XmlNode xmlNode1z = m_DocXML.AddXmlNode(xmlNode, "Resouce");
-                        foreach (var pd in this.NowFloor.ᜧ().Values)
+                        foreach (var pd in this.NowFloor.GetOriACeResource().Values)
                         {
                             this.AddProResourceStang(xmlNode1z, pd, aProc.PartID);
                         }
@@ -2233,7 +2233,7 @@ namespace evroLio
                 }
                 else
                 {
-                    cJkBasicObject.cDept nDept = this.NowFloor.ᜀ(aProc.PartID );
+                    cJkBasicObject.cDept nDept = this.NowFloor.GetObjectDept(aProc.PartID );
                     // An ordinary return needs an existing bill that has tasks or child bills.
                     // Otherwise the result is null.
                     if (nDept == null)
@@ -2242,11 +2242,11 @@ namespace evroLio
                     {
                         return null;
                     }
-                    this.NowFloor.__n6235e2d6b703075f237d6e78(aProc.PartID);
+                    this.NowFloor.SetCurrentPartID(aProc.PartID);
                     this.WriteDeptNode(xmlNode, nDept);                  
                     // Expressions and notes are limited to those that belong under this bill.
-                    this.SaveFareExpreToXml(xmlNode, nDept.ផ());
-                    this.SaveMarkResultToXml(xmlNode, nDept.ផ());
+                    this.SaveFareExpreToXml(xmlNode, nDept.GetPartID());
+                    this.SaveMarkResultToXml(xmlNode, nDept.GetPartID());
                 }
 
 
@@ -2258,7 +2258,7 @@ namespace evroLio
             }
             finally
             {
-                this.NowFloor.__n6235e2d6b703075f237d6e78(orign);
+                this.NowFloor.SetCurrentPartID(orign);
             }
         }
         /// <summary>
@@ -2273,7 +2273,7 @@ namespace evroLio
                 {
                     return false;
                 }
-                cJkBasicObject.cBudgetTerm sBterm = aDept.ᜋ(vTermID, false);
+                cJkBasicObject.cBudgetTerm sBterm = aDept.GetFareValues(vTermID, false);
                 if (sBterm == null)
                 {
                     return false;
@@ -2282,7 +2282,7 @@ namespace evroLio
                 // checked depends on the bill kind and on the schedule calculation type.
                 if (aDept.__ne22aa5195d3e052c35b9387e(false))
                 {
-                    if (sBterm.ᜇ() == 0)
+                    if (sBterm.GetTotalFare() == 0)
                     {
                         return false;
                     }
@@ -2291,45 +2291,45 @@ namespace evroLio
                 {
                     if (this.NowFloor.SetgScheduleCalType(aDept) > 0)
                     {
-                        if (sBterm.__ndaa8f60f065c43639695d66b() == 0)
+                        if (sBterm.GetPrice() == 0)
                         {
                             return false;
                         }
                     }
                     else
                     {
-                        if (sBterm.__n6235e2d6b703075f237d6e78() == 0)
+                        if (sBterm.GetAmount() == 0)
                         {
                             return false;
                         }
                     }             
                 }
                 XmlNode xmlFNode = m_DocXML.AddXmlNode(xParent, "Bill");
-                m_DocXML.AddAttributes(xmlFNode, "PartID", aDept.ផ());
-                if (!string.IsNullOrEmpty(aDept.__nf9249ba311dae75419f78cda()))
+                m_DocXML.AddAttributes(xmlFNode, "PartID", aDept.GetPartID());
+                if (!string.IsNullOrEmpty(aDept.GetDeMark()))
                 {
-                    m_DocXML.AddAttributes(xmlFNode, "Mark", aDept.__nf9249ba311dae75419f78cda());
+                    m_DocXML.AddAttributes(xmlFNode, "Mark", aDept.GetDeMark());
                 }
                 // A bill that carries amounts sends its term amount, price and formulas. A summary
                 // bill sends its totals and the serialized term result.
                 if (!(aDept.__ne22aa5195d3e052c35b9387e(false)))
                 {
-                    m_DocXML.AddAttributes(xmlFNode, "Amount", sBterm.__n6235e2d6b703075f237d6e78());
-                    m_DocXML.AddAttributes(xmlFNode, "Price", sBterm.__ndaa8f60f065c43639695d66b());
-                    if (sBterm.ᜂ() != 0)
+                    m_DocXML.AddAttributes(xmlFNode, "Amount", sBterm.GetAmount());
+                    m_DocXML.AddAttributes(xmlFNode, "Price", sBterm.GetPrice());
+                    if (sBterm.GetApplyNum() != 0)
                     {
-                        m_DocXML.AddAttributes(xmlFNode, "ApplyNum", sBterm.ᜂ());
+                        m_DocXML.AddAttributes(xmlFNode, "ApplyNum", sBterm.GetApplyNum());
                     }
-                    if (sBterm.ᜉ() != 0)
+                    if (sBterm.GetApplyFare() != 0)
                     {
-                        m_DocXML.AddAttributes(xmlFNode, "ApplyFare", sBterm.ᜉ());
+                        m_DocXML.AddAttributes(xmlFNode, "ApplyFare", sBterm.GetApplyFare());
                     }
                     gEngXMLressult(aDept, xmlFNode);
                 }
                 else
                 {
-                    m_DocXML.AddAttributes(xmlFNode, "SumFare", aDept.ᝐ());
-                    m_DocXML.AddAttributes(xmlFNode, "Collect", aDept.__n65fca5c24c56332dea9bb77d());
+                    m_DocXML.AddAttributes(xmlFNode, "SumFare", aDept.GetTotalFare());
+                    m_DocXML.AddAttributes(xmlFNode, "Collect", aDept.GetColligateFare());
                     string vStr = sBterm.ᜅ();
                     m_DocXML.AddAttributes(xmlFNode, "ResultFare", vStr);
                 }
@@ -2354,7 +2354,7 @@ namespace evroLio
                 {
                     return false;
                 }
-                cJkBasicObject.cBudgetTerm nterm = aTask.ᜋ(vTermID, false );
+                cJkBasicObject.cBudgetTerm nterm = aTask.GetFareValues(vTermID, false );
                 if (nterm == null)
                 {
                     return false;
@@ -2363,36 +2363,36 @@ namespace evroLio
                 // checks the amount value. A zero in the checked value skips the task.
                 if (this.NowFloor.SetgScheduleCalType(aTask) > 0)
                 {
-                    if (nterm.__ndaa8f60f065c43639695d66b() == 0)
+                    if (nterm.GetPrice() == 0)
                     {
                         return false;
                     }
                 }
                 else
                 {
-                    if (nterm.__n6235e2d6b703075f237d6e78() == 0)
+                    if (nterm.GetAmount() == 0)
                     {
                         return false;
                     }
                 }                
                     
                 XmlNode xmlCNode = m_DocXML.AddXmlNode(xParent, "Task");
-                m_DocXML.AddAttributes(xmlCNode, "PartID", aTask.ផ());
+                m_DocXML.AddAttributes(xmlCNode, "PartID", aTask.GetPartID());
                 
-                m_DocXML.AddAttributes(xmlCNode, "Amount", nterm.__n6235e2d6b703075f237d6e78());
-                m_DocXML.AddAttributes(xmlCNode, "Price", nterm.__ndaa8f60f065c43639695d66b());
-                if (nterm.ᜂ() != 0)
+                m_DocXML.AddAttributes(xmlCNode, "Amount", nterm.GetAmount());
+                m_DocXML.AddAttributes(xmlCNode, "Price", nterm.GetPrice());
+                if (nterm.GetApplyNum() != 0)
                 {
-                    m_DocXML.AddAttributes(xmlCNode, "ApplyNum", nterm.ᜂ());
+                    m_DocXML.AddAttributes(xmlCNode, "ApplyNum", nterm.GetApplyNum());
                 }
-                if (nterm.ᜉ() != 0)
+                if (nterm.GetApplyFare() != 0)
                 {
-                    m_DocXML.AddAttributes(xmlCNode, "ApplyFare", nterm.ᜉ());
+                    m_DocXML.AddAttributes(xmlCNode, "ApplyFare", nterm.GetApplyFare());
                 }
                 gEngXMLressult(aTask, xmlCNode);
-                if (!string.IsNullOrEmpty(aTask.__nf9249ba311dae75419f78cda()))
+                if (!string.IsNullOrEmpty(aTask.GetDeMark()))
                 {
-                    m_DocXML.AddAttributes(xmlCNode, "Mark", aTask.__nf9249ba311dae75419f78cda());
+                    m_DocXML.AddAttributes(xmlCNode, "Mark", aTask.GetDeMark());
                 }
 
                 return true;
@@ -2416,13 +2416,13 @@ namespace evroLio
                     return;
                 }
                 // Only resources with a non-zero term price are written.
-                if (aEr.__ndaa8f60f065c43639695d66b()==0)
+                if (aEr.GetUnitPrice()==0)
                 {
                     return;
                 }
                 XmlNode tmpRNode = m_DocXML.AddXmlNode(xParent, "Resouce");
-                m_DocXML.AddAttributes(tmpRNode, "PartID", aResource.ឧ());
-                m_DocXML.AddAttributes(tmpRNode, "Price", aEr.__ndaa8f60f065c43639695d66b());
+                m_DocXML.AddAttributes(tmpRNode, "PartID", aResource.GetID());
+                m_DocXML.AddAttributes(tmpRNode, "Price", aEr.GetUnitPrice());
             }
             catch (Exception ex)
             {
@@ -2521,14 +2521,14 @@ namespace evroLio
                     {
                         // A new term id is the counter plus one with a "J" prefix. For example, a
                         // counter of 4 becomes 5 and gives "J5".
-                        NowFloor.ᜁ(NowFloor.__nf49f21b85715087a7275ff65()+1);
-                        nBPit.PartID="J" + NowFloor.__nf49f21b85715087a7275ff65();
+                        NowFloor.SetProceIndex(NowFloor.GetProceIndex()+1);
+                        nBPit.PartID="J" + NowFloor.GetProceIndex();
                     }
                 }
 
                 // Earlier data for the term is cleared before the new values are read into it.
                 NowFloor.ClearTermDatas(nBPit.PartID, uReceive);
-                NowFloor.__n6235e2d6b703075f237d6e78(nBPit.PartID);
+                NowFloor.SetCurrentPartID(nBPit.PartID);
                 // A DBType of 120 or more carries full bill nodes and is parsed as a floor. Lower
                 // types carry only attribute updates by PartID.
                 if ((int)nBPit.__n9ba8e90e2376b82eff7294a5() >= 120)//是否属于工程量清单模式
@@ -2613,7 +2613,7 @@ namespace evroLio
                                             switch (mName)
                                             {
                                                 case "partid":
-                                                    nBill = NowFloor.ᜀ(xMl.Value);
+                                                    nBill = NowFloor.GetObjectDept(xMl.Value);
                                                     if (nBill != null)
                                                     {
                                                         nBill.__ndd235c913ad50da834ff0bb6(vTermID);
@@ -2646,7 +2646,7 @@ namespace evroLio
                                             switch (mName)
                                             {
                                                 case "partid":
-                                                    nTak = NowFloor.ᜍ(xMl.Value);
+                                                    nTak = NowFloor.GetObjectTask(xMl.Value);
                                                     if (nTak != null)
                                                     {
                                                         nTak.__ndd235c913ad50da834ff0bb6(vTermID);
@@ -2677,12 +2677,12 @@ namespace evroLio
                                                     // A resource must be looked up by PartID before its
                                                     // price can be applied. A price that comes before
                                                     // PartID is ignored.
-                                                    nRe = this.NowFloor.ᜁ(xMl.Value);
+                                                    nRe = this.NowFloor.GetResouce(xMl.Value);
                                                     break;
                                                 case "price":
                                                     if (nRe != null)
                                                     {
-                                                        nRe.__ndd235c913ad50da834ff0bb6(vTermID);
+                                                        nRe.SetTermID(vTermID);
                                                         nRe.ᜊ(CTools.GetDouble(xMl.Value));
                                                     }
                                                     break;
@@ -2714,22 +2714,22 @@ namespace evroLio
             switch (vstr)
             {
                 case "amount":
-                    aDept.__n7d47d6f177ecfcc035affa0d(CTools.GetDouble(vValue));
+                    aDept.set_dWorkAmount(CTools.GetDouble(vValue));
                     break;
                 case "price":
-                    aDept.ᜰ(CTools.GetDouble(vValue));
+                    aDept.set_dUnitryPrice(CTools.GetDouble(vValue));
                     break;
                 case "sumfare":
-                    aDept.ᜱ(CTools.GetDouble(vValue));
+                    aDept.SetTotalFare(CTools.GetDouble(vValue));
                     break;
                 case "collect":
-                    aDept.ᜯ(CTools.GetDouble(vValue));
+                    aDept.SetColligateFare(CTools.GetDouble(vValue));
                     break;
                 case "applynum":
-                    aDept.ᜩ(CTools.GetDouble(vValue));
+                    aDept.SetApplyNum(CTools.GetDouble(vValue));
                     break;
                 case "applyfare":
-                    aDept.ᜬ(CTools.GetDouble(vValue));
+                    aDept.SetApplyFare(CTools.GetDouble(vValue));
                     break;
                 case "mark":
                     aDept.ᜯ(vValue);
@@ -2755,16 +2755,16 @@ namespace evroLio
             switch (vstr)
             {
                 case "amount":
-                    aTask.__n7d47d6f177ecfcc035affa0d(CTools.GetDouble(vValue));
+                    aTask.set_dWorkAmount(CTools.GetDouble(vValue));
                     break;
                 case "price":
-                    aTask.ᜰ(CTools.GetDouble(vValue));
+                    aTask.set_dUnitryPrice(CTools.GetDouble(vValue));
                     break;
                 case "applynum":
-                    aTask.ᜩ(CTools.GetDouble(vValue));
+                    aTask.SetApplyNum(CTools.GetDouble(vValue));
                     break;
                 case "applyfare":
-                    aTask.ᜬ(CTools.GetDouble(vValue));
+                    aTask.SetApplyFare(CTools.GetDouble(vValue));
                     break;
                 case "mark":
                     aTask.ᜯ(vValue);
@@ -2867,23 +2867,23 @@ namespace evroLio
                             // keeps its own amount unchanged.
                             if (nRecord.Amount == 0)
                             {
-                                pTask.ᜠ(pTask.ᝦ());
+                                pTask.SetShare(pTask.GetAmount());
                             }
                             else
                             {
                                 // The task's share is its amount times the per-record factor,
                                 // divided by the record amount, rounded to 4 places with halves
                                 // away from zero. For example, 3 × 4 / 6 = 2.0000.
-                                pTask.ᜠ(Math.Round(pTask.ᝦ() * pTask.__n69c78427b02d2df401a01d7b() / nRecord.Amount, 4, MidpointRounding.AwayFromZero));
+                                pTask.SetShare(Math.Round(pTask.GetAmount() * pTask.GetTeamFactor() / nRecord.Amount, 4, MidpointRounding.AwayFromZero));
                                 // A share within 0.0001 of 1 is stored as exactly 1, so that
                                 // rounding noise such as 0.99995 does not show up as a non-unit
                                 // share.
-                                if (Math.Abs(pTask.ᜥ() - 1) <= 0.0001)
+                                if (Math.Abs(pTask.GetShare() - 1) <= 0.0001)
                                 {
-                                    pTask.ᜠ(1);
+                                    pTask.SetShare(1);
                                 }
                             }
-                            pTask.__n31947bfb9e0da96472aaac41(pTask.ᜫ());
+                            pTask.set_dSerNumber(pTask.ᜫ());
                         }
                     }
                 }

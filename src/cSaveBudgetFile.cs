@@ -86,10 +86,10 @@ namespace evroLio
                 if (OpenType == OpenBudgetType.OpenMDB_System) return false;
                 if (NowFloor == null) return false;
                 if (NowFloor.fDepts == null) return false;
-                if (NowFloor.ᜋ()) return false;
+                if (NowFloor.GetG_OnlyRead()) return false;
 
                 bool bSaveDB = true;
-                switch (NowFloor.ᜌ().ToUpper())
+                switch (NowFloor.GetDBConnType().ToUpper())
                 {
                     case "WEB":
                         bSaveDB = false;
@@ -98,7 +98,7 @@ namespace evroLio
                         cDataXML TCDataBaseXML = new cDataXML();
                         TCDataBaseXML.NowProject = NowProject;
                         TCDataBaseXML.NowFloor = NowFloor;
-                        String mDBCon = TCDataBaseXML.GetFloorXMLResult(true, null, NowFloor.__ndd235c913ad50da834ff0bb6());
+                        String mDBCon = TCDataBaseXML.GetFloorXMLResult(true, null, NowFloor.GetFilePath());
                         mTrue = mDBCon.StartsWith("ok");
                         bSaveDB = false;
                         break;
@@ -107,17 +107,17 @@ namespace evroLio
                 if (bSaveDB)
                 {
                     //检查文件名称，如果是新开工程，则可能变更了另存为工程名称，需要变更工程存储位置 
-                    if (NowFloor.ᜋ())
+                    if (NowFloor.GetG_OnlyRead())
                     {
                         return false;
                     }
 
-                    if (string.IsNullOrEmpty(NowFloor.__ndd235c913ad50da834ff0bb6()))
+                    if (string.IsNullOrEmpty(NowFloor.GetFilePath()))
                     {
                         return false;
                     }
-                    String thizDir = NowFloor.__ndd235c913ad50da834ff0bb6();
-                    if (!File.Exists(NowFloor.__ndd235c913ad50da834ff0bb6()))
+                    String thizDir = NowFloor.GetFilePath();
+                    if (!File.Exists(NowFloor.GetFilePath()))
                     {
                         CareteOrTidyMDB TCreateOrTidy = new CareteOrTidyMDB();
                         TCreateOrTidy.NowProject = NowProject;
@@ -125,9 +125,9 @@ namespace evroLio
                         {
                             return false;
                         }
-                        NowFloor.ᜎ(NowFloor.GetVerNumber(Application.ProductVersion.ToString()));
+                        NowFloor.SetBuildVerID(NowFloor.GetVerNumber(Application.ProductVersion.ToString()));
                     }
-                    MconnString = NowFloor.__ndd235c913ad50da834ff0bb6();
+                    MconnString = NowFloor.GetFilePath();
 
                     m_FloorData = new DataSet();
                     g_SqlQuerys = new List<cOleDBTable>();
@@ -141,7 +141,7 @@ namespace evroLio
                     if (NowFloor.fDepts != null)
                     {
                         //更新主要用户信息，这部分虽然保存slavefloor里面，但是为避免引起信息错误，所以保存DataBase中
-                        NowFloor.__n6235e2d6b703075f237d6e78("");
+                        NowFloor.SetCurrentPartID("");
                         //写入节点表
                         if (!SaveDeptTable()) return false;
                         //写入工程表
@@ -223,21 +223,21 @@ namespace evroLio
             try
             {
                 if (NowFloor == null) return false;
-                if (NowFloor.ᜋ()) return false;
+                if (NowFloor.GetG_OnlyRead()) return false;
 
                 TCreateOrTidy = new CareteOrTidyMDB();
                 TCreateOrTidy.NowProject = NowProject;
-                String thizDir = Path.GetDirectoryName(NowFloor.__ndd235c913ad50da834ff0bb6());
+                String thizDir = Path.GetDirectoryName(NowFloor.GetFilePath());
                 if (!Directory.Exists(thizDir))
                 {
                     Directory.CreateDirectory(thizDir);
                 }
-                if (!TCreateOrTidy.CreateCostFile(NowFloor.__ndd235c913ad50da834ff0bb6(), false))
+                if (!TCreateOrTidy.CreateCostFile(NowFloor.GetFilePath(), false))
                 {
                     MessageBox.Show("新建工程数据库失败！ ", "提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return false;
                 }
-                NowFloor.ᜎ(NowFloor.GetVerNumber(Application.ProductVersion.ToString()));
+                NowFloor.SetBuildVerID(NowFloor.GetVerNumber(Application.ProductVersion.ToString()));
                 NowFloor.SetNeedSave(9, true);
                 return SavefloorDB(0);
             }
@@ -262,9 +262,9 @@ namespace evroLio
             try
             {
                 if (NowFloor == null) return false;
-                if (NowFloor.ᜋ()) return false;
+                if (NowFloor.GetG_OnlyRead()) return false;
 
-                if (string.Compare(NowFloor.ᜌ(), "xml", true) == 0) return true;
+                if (string.Compare(NowFloor.GetDBConnType(), "xml", true) == 0) return true;
 
                 if (!base.DoOpenDB()) return false;
                 string mStrT = "";
@@ -287,14 +287,14 @@ namespace evroLio
                 {
                     if (string.IsNullOrEmpty(MconnString))
                     {
-                        MconnString = NowFloor.__ndd235c913ad50da834ff0bb6();
+                        MconnString = NowFloor.GetFilePath();
                     }
                     mStr = "select " + mStrT + " from PJInfo ";
                 }
                 else
                 {
                     mStrT += ",ID,CommonID,ProjID";
-                    mStr = "select " + mStrT + " from T_ZJ_GCXMPERIOD where ProjID =" + NowFloor.ᜉ();
+                    mStr = "select " + mStrT + " from T_ZJ_GCXMPERIOD where ProjID =" + NowFloor.GetWebFolder();
                 }
 
                 DataSet TSinDataSet = new DataSet();
@@ -310,11 +310,11 @@ namespace evroLio
                 {
                     keyColumnsload[0] = TCurrTa.Columns["ProjId"];
                     TCurrTa.PrimaryKey = keyColumnsload;
-                    mRow = TCurrTa.Rows.Find(NowFloor.ᜉ());
+                    mRow = TCurrTa.Rows.Find(NowFloor.GetWebFolder());
                     if (mRow == null)
                     {
                         mRow = TCurrTa.NewRow();
-                        mRow["ProjId"] = NowFloor.ᜉ();
+                        mRow["ProjId"] = NowFloor.GetWebFolder();
                         TCurrTa.Rows.Add(mRow);
                     }
                 }
@@ -322,12 +322,12 @@ namespace evroLio
                 {
                     keyColumnsload[0] = TCurrTa.Columns["ID"];
                     TCurrTa.PrimaryKey = keyColumnsload;
-                    mRow = TCurrTa.Rows.Find(NowFloor.ᜠ());
+                    mRow = TCurrTa.Rows.Find(NowFloor.GetPeriodID());
                     if (mRow == null)
                     {
                         mRow = TCurrTa.NewRow();
-                        mRow["CommonID"] = NowFloor.ᜠ();
-                        mRow["ProjID"] = NowFloor.ᜉ();
+                        mRow["CommonID"] = NowFloor.GetPeriodID();
+                        mRow["ProjID"] = NowFloor.GetWebFolder();
                         TCurrTa.Rows.Add(mRow);
                     }
                 }
@@ -335,19 +335,19 @@ namespace evroLio
                 switch (SaveItem.ToLower())
                 {
                     case "mark":
-                        mRow["PRemark"] = NowFloor.ᜆ();
+                        mRow["PRemark"] = NowFloor.GetExplainMark();
                         break;
                     case "schedule":
                         mRow["NowCourse"] = 90;
-                        mRow["PCode"] = NowFloor.__n9ba8e90e2376b82eff7294a5();
-                        mRow["PerAdvance"] = NowFloor.__ne2b4ca2484e9486a5fed8934();
-                        mRow["PerBail"] = NowFloor.ᜄ();
-                        mRow["PerManpower"] = NowFloor.__n595c7b38217c1132528da2a7();
-                        mRow["PerMaterial"] = NowFloor.ᜑ();
-                        mRow["PerMachine"] = NowFloor.__ne22aa5195d3e052c35b9387e();
-                        if (NowFloor.__n353581f5e56762bc03effb33() != null)
+                        mRow["PCode"] = NowFloor.GetPCode();
+                        mRow["PerAdvance"] = NowFloor.GetPerAdvance();
+                        mRow["PerBail"] = NowFloor.GetPerBail();
+                        mRow["PerManpower"] = NowFloor.GetPerManpower();
+                        mRow["PerMaterial"] = NowFloor.GetPerMaterial();
+                        mRow["PerMachine"] = NowFloor.GetPerMachine();
+                        if (NowFloor.GetPriceWeight() != null)
                         {
-                            mRow["PriceWeight"] = NowFloor.__n353581f5e56762bc03effb33();
+                            mRow["PriceWeight"] = NowFloor.GetPriceWeight();
                         }
                         break;
                     default:
@@ -364,22 +364,22 @@ namespace evroLio
                         }
 
                         mRow["Ver"] = Application.ProductVersion.ToString();
-                        mRow["PStype"] = NowFloor.ᜮ();
-                        mRow["PCode"] = NowFloor.__n9ba8e90e2376b82eff7294a5();
+                        mRow["PStype"] = NowFloor.GetPjType();
+                        mRow["PCode"] = NowFloor.GetPCode();
                         mRow["PastWord"] = NowFloor.FPassWord;
-                        mRow["pName"] = NowFloor.__ndaa8f60f065c43639695d66b();
-                        mRow["LockID"] = NowFloor.ᜭ();
-                        mRow["Paragraph"] = NowFloor.ᜂ();
-                        mRow["PntType"] = NowFloor.__ne73de782351f36465f8d7c26();
-                        mRow["EnType"] = NowFloor.ᜯ();
-                        mRow["AreaCode"] = NowFloor.ᜫ();
-                        mRow["pjArea"] = NowFloor.ᜰ();
-                        mRow["PjInfo"] = NowFloor.__nc88af6188d74664f0fe4e959();
-                        mRow["WorkDuty"] = NowFloor.ᜅ();
-                        mRow["dState"] = NowFloor.__n02b80d9cbcd0e97f0f28b523();
-                        if (!string.IsNullOrEmpty(NowFloor.ᜆ()))
+                        mRow["pName"] = NowFloor.GetProjectName();
+                        mRow["LockID"] = NowFloor.GetUserName();
+                        mRow["Paragraph"] = NowFloor.GetParagraph();
+                        mRow["PntType"] = NowFloor.GetPriceType();
+                        mRow["EnType"] = NowFloor.GetEnType();
+                        mRow["AreaCode"] = NowFloor.GetAreaCode();
+                        mRow["pjArea"] = NowFloor.GetProjectArea();
+                        mRow["PjInfo"] = NowFloor.GetPJInfo();
+                        mRow["WorkDuty"] = NowFloor.GetWorkDuty();
+                        mRow["dState"] = NowFloor.GetDataState();
+                        if (!string.IsNullOrEmpty(NowFloor.GetExplainMark()))
                         {
-                            mRow["PRemark"] = NowFloor.ᜆ();
+                            mRow["PRemark"] = NowFloor.GetExplainMark();
                         }
 
                         if (NowProject.gProgramState == seldaNiaClassAlly.EngineWorkState.Gantt)   //市场工程
@@ -394,16 +394,16 @@ namespace evroLio
                         }
                         else
                         {
-                            mRow["BulidVer"] = NowFloor.ᜁ();
-                            mRow["NowCourse"] = NowFloor.ᜈ();
-                            mRow["HJF"] = NowFloor.ᜊ();
-                            mRow["RationPath"] = NowFloor.__n8b3ded6986c981496ff2e029();
-                            mRow["gRaState"] = NowFloor.ᜡ();
-                            mRow["Relation"] = NowFloor.ᜣ();
+                            mRow["BulidVer"] = NowFloor.GetVersion();
+                            mRow["NowCourse"] = NowFloor.GetFState();
+                            mRow["HJF"] = NowFloor.GetTolFare();
+                            mRow["RationPath"] = NowFloor.GetPRationPath();
+                            mRow["gRaState"] = NowFloor.GetRaState();
+                            mRow["Relation"] = NowFloor.GetBZExpress();
                             mRow["InfoPriceName"] = NowFloor.mInfoPriceName;
-                            mRow["FareInfo"] = NowFloor.ᜱ();
+                            mRow["FareInfo"] = NowFloor.GetFloorInfo();
                         }
-                        mRow["OpenNode"] = (NowFloor.ᜟ() == null ? "" : NowFloor.ᜟ().ផ());
+                        mRow["OpenNode"] = (NowFloor.GetWorkDept() == null ? "" : NowFloor.GetWorkDept().GetPartID());
 
                         break;
                 }
@@ -445,7 +445,7 @@ namespace evroLio
                 //切换为有分部分项时，节点表最外层修改为自动对应
                 if (NowProject.gProgramState != seldaNiaClassAlly.EngineWorkState.Gantt)
                 {
-                    if (NowFloor.ᜐ() == 4)
+                    if (NowFloor.GetOpenMode() == 4)
                     {
                         foreach (DataRow mDr in mCurrSqlTable.AsEnumerable())
                         {
@@ -469,25 +469,25 @@ namespace evroLio
                 {
                     if (nC == null) continue;
                     //已经删除的节点，不处理
-                    if (nC.ឝ()) continue;
+                    if (nC.GetIsTemporary()) continue;
                     if (NowProject.gProgramState == seldaNiaClassAlly.EngineWorkState.Gantt)  //市场工程，限制是否显示价格
                     {
-                        if (nC.ឩ() == 0)
+                        if (nC.GetShowPrice() == 0)
                         {
                             continue;
                         }
                     }
                     else
                     {
-                        if (nC.ទ() > seldaNiaClassAlly.EngineWorkState.Gantt || !(nC.ᝫ() < 10))   //不是市场工程，不保存市场变化节点
+                        if (nC.ទ() > seldaNiaClassAlly.EngineWorkState.Gantt || !(nC.GetParState() < 10))   //不是市场工程，不保存市场变化节点
                         {
                             continue;
                         }
                     }
-                    if (string.IsNullOrEmpty(nC.ផ())) continue;
+                    if (string.IsNullOrEmpty(nC.GetPartID())) continue;
                     mPjfareSet = false;
-                    sPartID = nC.ផ();
-                    if (NowFloor.ᜑ(nC))
+                    sPartID = nC.GetPartID();
+                    if (NowFloor.IsBDNovalid(nC))
                     {
                         tnCDel.Add(nC);
                         //删除计算式
@@ -495,10 +495,10 @@ namespace evroLio
                         {
                             return false;
                         }
-                        mSqlRow = mCurrSqlTable.Rows.Find(nC.ផ());
+                        mSqlRow = mCurrSqlTable.Rows.Find(nC.GetPartID());
                         if (mSqlRow != null)
                         {
-                            nC.ᜍ(0);
+                            nC.SetRowState(0);
                             mSqlRow.Delete();
                         }
                     }
@@ -511,14 +511,14 @@ namespace evroLio
                             mSqlRow["PartID"] = sPartID;
                             mCurrSqlTable.Rows.Add(mSqlRow);
                             nC.__n7e6de8310002e8a3b1672ab1(9);
-                            nC.ᜍ(9);
+                            nC.SetRowState(9);
                         }
-                        if (nC.វ() > 0)
+                        if (nC.GetWillSave() > 0)
                         {
-                            if (nC.ឩ() > 0)
+                            if (nC.GetShowPrice() > 0)
                             {
-                                mSqlRow["xMount"] = nC.__nc88af6188d74664f0fe4e959();
-                                mPjfareSet = nC.ᝫ() >= 10;
+                                mSqlRow["xMount"] = nC.GetSbdj();
+                                mPjfareSet = nC.GetParState() >= 10;
                             }
                             else
                             {
@@ -527,52 +527,52 @@ namespace evroLio
 
                             if (mPjfareSet)
                             {
-                                if (nC.__n19d038114b8b41930381dd60() != null)
+                                if (nC.GetParentDept() != null)
                                 {
-                                    nC.__n353581f5e56762bc03effb33(nC.__n19d038114b8b41930381dd60().ផ());
+                                    nC.__n353581f5e56762bc03effb33(nC.GetParentDept().GetPartID());
                                 }
-                                mSqlRow["Parent"] = nC.ឬ();
-                                mSqlRow["sWBSID"] = nC.ឧ();
-                                mSqlRow["WOrder"] = nC.ក();
-                                mSqlRow["WName"] = nC.ល().Trim();
-                                mSqlRow["Amount"] = nC.ᝦ();
-                                mSqlRow["xMount"] = nC.__nc88af6188d74664f0fe4e959();
-                                mSqlRow["Unit"] = nC.ប();
-                                mSqlRow["pStype"] = nC.ឭ();
-                                mSqlRow["BlnMain"] = nC.អ();
-                                mSqlRow["Expressions"] = nC.__n7d47d6f177ecfcc035affa0d();
-                                mSqlRow["BOQ"] = nC.ស();
-                                mSqlRow["aDecimalt"] = nC.__nd1d331877692f8f41256dc49();
-                                if (nC.ឭ() < 50)
+                                mSqlRow["Parent"] = nC.GetParentID();
+                                mSqlRow["sWBSID"] = nC.GetNumber();
+                                mSqlRow["WOrder"] = nC.GetXuhao();
+                                mSqlRow["WName"] = nC.GetDescrip().Trim();
+                                mSqlRow["Amount"] = nC.GetAmount();
+                                mSqlRow["xMount"] = nC.GetSbdj();
+                                mSqlRow["Unit"] = nC.GetUnit();
+                                mSqlRow["pStype"] = nC.GetNodeType();
+                                mSqlRow["BlnMain"] = nC.GetIsMainMeasures();
+                                mSqlRow["Expressions"] = nC.GetExpressions();
+                                mSqlRow["BOQ"] = nC.GetShowID();
+                                mSqlRow["aDecimalt"] = nC.GetFaraDigital();
+                                if (nC.GetNodeType() < 50)
                                 {
-                                    mSqlRow["TotalFare"] = nC.ᝐ();
+                                    mSqlRow["TotalFare"] = nC.GetTotalFare();
                                 }
                                 else
                                 {
-                                    mSqlRow["TotalFare"] = nC.__ned1d03ea4ab6bd859f3eb143();
+                                    mSqlRow["TotalFare"] = nC.GetSbdj();
                                 }
-                                mSqlRow["nTaxFare"] = nC.__n7a9ae1a3a5905061ad0211bc();
-                                mSqlRow["DeTotalFare"] = nC.ᝃ();
-                                mSqlRow["FColligate"] = nC.__n65fca5c24c56332dea9bb77d();
-                                mSqlRow["OtherFare"] = nC.ᝊ();
-                                mSqlRow["WriteFare"] = nC.ឋ();
-                                mSqlRow["ZCSBFare"] = nC.ᝡ();
+                                mSqlRow["nTaxFare"] = nC.GetTaxFare();
+                                mSqlRow["DeTotalFare"] = nC.GetEquivalent();
+                                mSqlRow["FColligate"] = nC.GetColligateFare();
+                                mSqlRow["OtherFare"] = nC.GetQt2Fare();
+                                mSqlRow["WriteFare"] = nC.GetQt3Fare();
+                                mSqlRow["ZCSBFare"] = nC.GetQtHFare();
 
-                                mSqlRow["Modulus"] = nC.__n595c7b38217c1132528da2a7();
-                                mSqlRow["qFareType"] = nC.__n12e9d223a7af69a0e4e2179a();
-                                mSqlRow["gCalType"] = nC.__n823a0ecbb35443c3338bbfbd();
+                                mSqlRow["Modulus"] = nC.GetModulus();
+                                mSqlRow["qFareType"] = nC.GetFareType();
+                                mSqlRow["gCalType"] = nC.GetCalType();
                                 mSqlRow["StateID"] = nC.StateID;
-                                mSqlRow["ControlFare"] = nC.ឌ();
+                                mSqlRow["ControlFare"] = nC.GetQtCFare();
 
-                                mSqlRow["speciality"] = nC.ង();
-                                mSqlRow["WorkDutyID"] = nC.ᝩ();
+                                mSqlRow["speciality"] = nC.GetSortCode();
+                                mSqlRow["WorkDutyID"] = nC.GetWorkDuty();
 
-                                mSqlRow["LockState"] = nC.ᝨ();
-                                mSqlRow["NoOpen"] = nC.__nf49f21b85715087a7275ff65();
+                                mSqlRow["LockState"] = nC.GetLockState();
+                                mSqlRow["NoOpen"] = nC.GetNoOpen();
 
                                 mSqlRow["bDel"] = false;
 
-                                noSid = nC.__n01485efd6a05ab365aec7ee8();
+                                noSid = nC.GetPjFareSet();
                                 if (noSid != null)
                                 {
                                     mSqlRow["PjFareSet"] = noSid;
@@ -580,20 +580,20 @@ namespace evroLio
 
                                 //公共属性
 
-                                if (string.IsNullOrEmpty(nC.ថ()))
+                                if (string.IsNullOrEmpty(nC.GetBondParent()))
                                 {
                                     mSqlRow["iBond"] = "";
                                 }
                                 else
                                 {
-                                    mSqlRow["iBond"] = nC.ᝬ() + "\n" + nC.ថ();
+                                    mSqlRow["iBond"] = nC.GetBondKind() + "\n" + nC.GetBondParent();
                                 }
 
-                                mSqlRow["FareChange"] = nC.__ndcfadfc9f81c1e15de8b3b68();
-                                mSqlRow["vBackColor"] = nC.ᝁ();
-                                mSqlRow["deMark"] = nC.__nf9249ba311dae75419f78cda();
+                                mSqlRow["FareChange"] = nC.GetFareState();
+                                mSqlRow["vBackColor"] = nC.GetBackColor();
+                                mSqlRow["deMark"] = nC.GetDeMark();
 
-                                TTepTerm = nC.ᜋ(nC.យ(), false);
+                                TTepTerm = nC.GetFareValues(nC.GetTermID(), false);
                                 if (TTepTerm != null)
                                 {
                                     mSqlRow["ResultFare"] = TTepTerm.ᜅ();
@@ -601,38 +601,38 @@ namespace evroLio
 
                                 if (NowProject.gProgramState == seldaNiaClassAlly.EngineWorkState.Judge)
                                 {
-                                    mSqlRow["ApplyID"] = nC.ᝍ();
-                                    mSqlRow["ApplyNum"] = nC.__n401a3a798fde9aa075a5f331();
-                                    mSqlRow["ApplyPrice"] = nC.ត();
-                                    mSqlRow["ApplyFare"] = nC.__n25c3e08079179a1bda69f77f();
-                                    if (!string.IsNullOrEmpty(nC.ᝋ()))
+                                    mSqlRow["ApplyID"] = nC.GetApplyID();
+                                    mSqlRow["ApplyNum"] = nC.GetApplyNum();
+                                    mSqlRow["ApplyPrice"] = nC.GetApplyPrice();
+                                    mSqlRow["ApplyFare"] = nC.GetApplyFare();
+                                    if (!string.IsNullOrEmpty(nC.GetApplyResult()))
                                     {
-                                        mSqlRow["ApplyResult"] = nC.ᝋ();
+                                        mSqlRow["ApplyResult"] = nC.GetApplyResult();
                                     }
                                 }
                                 //费用分析
-                                mSqlRow["AnalyseBranch"] = nC.ᜢ();
-                                mSqlRow["AnalyseItem"] = nC.ᜣ();
-                                mSqlRow["Applysemodulus"] = nC.ᜑ();
+                                mSqlRow["AnalyseBranch"] = nC.GetAnalyseBranch();
+                                mSqlRow["AnalyseItem"] = nC.GetAnalyseItem();
+                                mSqlRow["Applysemodulus"] = nC.GetApplySeModulus();
                                 //工程重点难点
                                 if (HaveJsGz)
                                 {
-                                    if (nC.ᝄ() != null)
+                                    if (nC.GetStrJSGZ() != null)
                                     {
-                                        mSqlRow["JSGZ"] = nC.ᝄ();
+                                        mSqlRow["JSGZ"] = nC.GetStrJSGZ();
                                     }
                                 }
                                 if (HaveGcNr)
                                 {
-                                    if (nC.ᝠ() != null)
+                                    if (nC.GetStrGCNR() != null)
                                     {
-                                        mSqlRow["GCNR"] = nC.ᝠ();
+                                        mSqlRow["GCNR"] = nC.GetStrGCNR();
                                     }
                                 }
                             }
 
                             //保存工程量表达式
-                            if ((nC.ឭ() >= 50))
+                            if ((nC.GetNodeType() >= 50))
                             {
                                 if (nC.__n9d088a6996e792cf3545a42f(null))
                                 {
@@ -643,7 +643,7 @@ namespace evroLio
                                 }
                             }
                         }
-                        nC.__n956e6de7a9f35b6174829277(0);
+                        nC.SetSaveFlag(0);
                         nC.__n7e6de8310002e8a3b1672ab1(0);
                     }
                 }
@@ -688,7 +688,7 @@ namespace evroLio
                 //切换为有分部分项时，工程表自动对应
                 if (NowProject.gProgramState != seldaNiaClassAlly.EngineWorkState.Gantt)
                 {
-                    if (NowFloor.ᜐ() == 4)
+                    if (NowFloor.GetOpenMode() == 4)
                     {
                         foreach (DataRow mDr1 in TvCurrtask.AsEnumerable())
                         {
@@ -712,11 +712,11 @@ namespace evroLio
                 DataRow mSqlRow = null;
                 foreach (cTask nC in NowFloor.fTasks.Values)
                 {
-                    if (nC == null || nC.ឝ() || string.IsNullOrEmpty(nC.ផ())) continue;
+                    if (nC == null || nC.GetIsTemporary() || string.IsNullOrEmpty(nC.GetPartID())) continue;
 
                     if (NowProject.gProgramState == seldaNiaClassAlly.EngineWorkState.Gantt)   //市场工程，限制是否显示价格
                     {
-                        if (nC.ឩ() == 0)
+                        if (nC.GetShowPrice() == 0)
                         {
                             continue;
                         }
@@ -730,8 +730,8 @@ namespace evroLio
                     }
 
                     mPjfareSet = false;
-                    sPartID = nC.ផ();
-                    if (NowFloor.ᜇ(nC))    //清空子目
+                    sPartID = nC.GetPartID();
+                    if (NowFloor.IsBDNovalid(nC))    //清空子目
                     {
                         tnCDel.Add(nC);
                         //删除计算式
@@ -740,7 +740,7 @@ namespace evroLio
                             return false;
                         }
                         //将资源分配表同时保存
-                        SaveTaskResource(null, nC.ផ(), null, 2);
+                        SaveTaskResource(null, nC.GetPartID(), null, 2);
                         mSqlRow = TvCurrtask.Rows.Find(sPartID);
                         if (mSqlRow != null)
                         {
@@ -757,16 +757,16 @@ namespace evroLio
                             mSqlRow["PartID"] = sPartID;
                             TvCurrtask.Rows.Add(mSqlRow);
                             nC.__n7e6de8310002e8a3b1672ab1(9);
-                            nC.ᜐ(true);
+                            nC.SetHasRes(true);
                             nC.ᜍ(9);
                         }
 
-                        if (nC.វ() > 0)
+                        if (nC.GetWillSave() > 0)
                         {
-                            if (nC.ឩ() > 0)
+                            if (nC.GetShowPrice() > 0)
                             {
-                                mSqlRow["xMount"] = nC.__nc88af6188d74664f0fe4e959();
-                                if (!(nC.ᝫ() < 10))
+                                mSqlRow["xMount"] = nC.GetSbdj();
+                                if (!(nC.GetParState() < 10))
                                 {
                                     mPjfareSet = true;
                                 }
@@ -778,99 +778,99 @@ namespace evroLio
 
                             if (mPjfareSet)
                             {
-                                mSqlRow["vBackColor"] = nC.ᝁ();
-                                mSqlRow["RationID"] = nC.ឧ();
-                                mSqlRow["Name"] = nC.ល().Trim();
-                                mSqlRow["Unit"] = nC.ប().Trim();
-                                mSqlRow["Amount"] = nC.ᝦ();
-                                mSqlRow["aDecimalt"] = nC.__nd1d331877692f8f41256dc49();
-                                mSqlRow["TotalFare"] = nC.__ned1d03ea4ab6bd859f3eb143();
-                                mSqlRow["WkFare"] = nC.ᜍ();
-                                mSqlRow["StFare"] = nC.ᜭ();
-                                mSqlRow["MaFare"] = nC.__n7e6de8310002e8a3b1672ab1();
-                                mSqlRow["FacilityFare"] = nC.ᜟ();
-                                mSqlRow["WBSID"] = nC.ឬ();
-                                mSqlRow["WOrder"] = nC.ឣ();
-                                mSqlRow["MeRationID"] = nC.ស();
+                                mSqlRow["vBackColor"] = nC.GetBackColor();
+                                mSqlRow["RationID"] = nC.GetNumber();
+                                mSqlRow["Name"] = nC.GetDescrip().Trim();
+                                mSqlRow["Unit"] = nC.GetUnit().Trim();
+                                mSqlRow["Amount"] = nC.GetAmount();
+                                mSqlRow["aDecimalt"] = nC.GetFaraDigital();
+                                mSqlRow["TotalFare"] = nC.GetSbdj();
+                                mSqlRow["WkFare"] = nC.GetRResu();
+                                mSqlRow["StFare"] = nC.GetCResu();
+                                mSqlRow["MaFare"] = nC.GetJResu();
+                                mSqlRow["FacilityFare"] = nC.GetEquipmentPrice();
+                                mSqlRow["WBSID"] = nC.GetParentID();
+                                mSqlRow["WOrder"] = nC.GetOrder();
+                                mSqlRow["MeRationID"] = nC.GetShowID();
 
-                                mSqlRow["WkNum"] = nC.__n72e339a6c48df2d7f70e5ceb();
-                                mSqlRow["SType"] = nC.ឭ();
+                                mSqlRow["WkNum"] = nC.GetLabourAmount();
+                                mSqlRow["SType"] = nC.GetNodeType();
 
-                                mSqlRow["Expressions"] = nC.__n7d47d6f177ecfcc035affa0d();
+                                mSqlRow["Expressions"] = nC.GetExpressions();
 
-                                mSqlRow["DrTotalFare"] = nC.__n18f0819133e0d581d93c0327();
-                                mSqlRow["DrWkFare"] = nC.ᜮ();
-                                mSqlRow["DrStFare"] = nC.__n31947bfb9e0da96472aaac41();
-                                mSqlRow["DrMaFare"] = nC.__ndaa8f60f065c43639695d66b();
+                                mSqlRow["DrTotalFare"] = nC.GetBasePrice();
+                                mSqlRow["DrWkFare"] = nC.GetLabourBase();
+                                mSqlRow["DrStFare"] = nC.GetMaterialBase();
+                                mSqlRow["DrMaFare"] = nC.GetMachineBase();
 
-                                mSqlRow["WJJFare"] = nC.ᜤ();
-                                mSqlRow["qFareType"] = nC.__n12e9d223a7af69a0e4e2179a();
-                                mSqlRow["WriteFare"] = nC.ឋ();
-                                mSqlRow["OtherFare"] = nC.ᝊ();
+                                mSqlRow["WJJFare"] = nC.GetMainMaterialPrice();
+                                mSqlRow["qFareType"] = nC.GetFareType();
+                                mSqlRow["WriteFare"] = nC.GetQt3Fare();
+                                mSqlRow["OtherFare"] = nC.GetQt2Fare();
 
-                                mSqlRow["ConsuFare1"] = nC.__ne22aa5195d3e052c35b9387e();
-                                mSqlRow["ConsuFare2"] = nC.__n956e6de7a9f35b6174829277();
-                                mSqlRow["gCalType"] = nC.__n823a0ecbb35443c3338bbfbd();
-                                mSqlRow["nTaxFare"] = nC.__n7a9ae1a3a5905061ad0211bc();
+                                mSqlRow["ConsuFare1"] = nC.GetExtraFee1();
+                                mSqlRow["ConsuFare2"] = nC.GetExtraFee2();
+                                mSqlRow["gCalType"] = nC.GetCalType();
+                                mSqlRow["nTaxFare"] = nC.GetTaxFare();
 
-                                mSqlRow["StFareKS"] = nC.__n6235e2d6b703075f237d6e78();
-                                mSqlRow["MaFareKS"] = nC.ᜡ();
-                                mSqlRow["WJJFareKS"] = nC.ᜰ();
-                                mSqlRow["FacilityFareKS"] = nC.ᜨ();
+                                mSqlRow["StFareKS"] = nC.GetStateFaraKS();
+                                mSqlRow["MaFareKS"] = nC.GetMaFareKS();
+                                mSqlRow["WJJFareKS"] = nC.GetWJJFareKS();
+                                mSqlRow["FacilityFareKS"] = nC.GetFacilityFareKS();
                                 mSqlRow["WJJFareLS"] = 0;
                                 //实施招标
                                 if (NowProject.gProgramState == seldaNiaClassAlly.EngineWorkState.Judge)
                                 {
-                                    mSqlRow["ApplyID"] = nC.ᝍ();
-                                    mSqlRow["ApplyNum"] = nC.__n401a3a798fde9aa075a5f331();
-                                    mSqlRow["ApplyPrice"] = nC.ត();
-                                    mSqlRow["ApplyFare"] = nC.__n25c3e08079179a1bda69f77f();
+                                    mSqlRow["ApplyID"] = nC.GetApplyID();
+                                    mSqlRow["ApplyNum"] = nC.GetApplyNum();
+                                    mSqlRow["ApplyPrice"] = nC.GetApplyPrice();
+                                    mSqlRow["ApplyFare"] = nC.GetApplyFare();
                                 }
 
                                 //系数
-                                mSqlRow["tModulus"] = nC.__n595c7b38217c1132528da2a7();
-                                mSqlRow["wkModu"] = nC.ᜊ();
-                                mSqlRow["stModu"] = nC.ᜢ();
-                                mSqlRow["maModu"] = nC.ᜣ();
-                                mSqlRow["QtModu"] = nC.__n01485efd6a05ab365aec7ee8();
+                                mSqlRow["tModulus"] = nC.GetModulus();
+                                mSqlRow["wkModu"] = nC.GetRmodu();
+                                mSqlRow["stModu"] = nC.GetCmodu();
+                                mSqlRow["maModu"] = nC.GetJmodu();
+                                mSqlRow["QtModu"] = nC.GetDispModu();
 
                                 //备注
-                                mSqlRow["TaskMark"] = nC.ᜪ();
+                                mSqlRow["TaskMark"] = nC.GetPrintItem();
 
-                                mSqlRow["TBond"] = nC.__ne2b4ca2484e9486a5fed8934();
-                                if (string.IsNullOrEmpty(nC.ថ()))
+                                mSqlRow["TBond"] = nC.GetBond();
+                                if (string.IsNullOrEmpty(nC.GetBondParent()))
                                 {
                                     mSqlRow["RBond"] = "";
                                 }
                                 else
                                 {
-                                    mSqlRow["RBond"] = nC.ᝬ() + "\n" + nC.ថ();
+                                    mSqlRow["RBond"] = nC.GetBondKind() + "\n" + nC.GetBondParent();
                                 }
                                 if (HaveJsGz)
                                 {
-                                    mSqlRow["JSGZ"] = nC.ᝄ();
+                                    mSqlRow["JSGZ"] = nC.GetStrJSGZ();
                                 }
                                 if (HaveGcNr)
                                 {
-                                    mSqlRow["GCNR"] = nC.ᝠ();
+                                    mSqlRow["GCNR"] = nC.GetStrGCNR();
                                 }
                                 if(HaveFO)
                                 {
-                                    mSqlRow["FareOrigin"] = nC.ᝤ();
+                                    mSqlRow["FareOrigin"] = nC.GetExceptID();
                                 }
                                 if (HaveRemark5)
                                 {
-                                    mSqlRow["Remark5"] = nC.__ne73de782351f36465f8d7c26();
+                                    mSqlRow["Remark5"] = nC.GetPjFareSet();
                                 }
                                 if (HaveRemark7)
                                 {
-                                    mSqlRow["Remark7"] = nC.ᜧ();
+                                    mSqlRow["Remark7"] = nC.GetInfoType();
                                 }
                                 mSqlRow["bDel"] = false;
 
 
                                 //当前价格条件
-                                cBudgetTerm TTepTerm = nC.ᜋ(nC.យ(), false);
+                                cBudgetTerm TTepTerm = nC.GetFareValues(nC.GetTermID(), false);
                                 if (TTepTerm != null)
                                 {
                                     mSqlRow["ResultFare"] = TTepTerm.ᜅ();
@@ -881,10 +881,10 @@ namespace evroLio
                         }
 
                         //保存项目资源
-                        if ((nC.ᝪ()))//有分配资源才需要保存，增强稳定性
+                        if ((nC.GetHasRes()))//有分配资源才需要保存，增强稳定性
                         {
-                            int tiMinNum = (nC.ន() ? 1 : 0);
-                            if (!SaveTaskResource(nC.ᜦ(), nC.ផ(), null, tiMinNum))
+                            int tiMinNum = (nC.GetIsNew() ? 1 : 0);
+                            if (!SaveTaskResource(nC.GetReTask(), nC.GetPartID(), null, tiMinNum))
                             {
                                 return false;
                             }
@@ -896,7 +896,7 @@ namespace evroLio
                         }
                     }
                     nC.__n7e6de8310002e8a3b1672ab1(0);
-                    nC.__n956e6de7a9f35b6174829277(0);
+                    nC.SetSaveFlag(0);
                 }
                 return true;
             }
@@ -960,7 +960,7 @@ namespace evroLio
                     if (nResT == null) continue;
                     if (string.IsNullOrEmpty(nResT.ᜋ())) continue;
 
-                    if (nResT.ᜉ()) continue;
+                    if (nResT.GetIhave()) continue;
 
                     sReID = partID + "#" + nResT.ᜋ();
                     if (TiIndex > 1)   //主键2个
@@ -989,20 +989,20 @@ namespace evroLio
                     mSqlRow["IsBe"] = true;
 
                     //资源代号截取操作16,与cResource 保持一致
-                    if (nResT.ᜂ().Length > 16)
+                    if (nResT.GetReID().Length > 16)
                     {
-                        nResT.ᜂ(nResT.ᜂ().Substring(0, 16));
+                        nResT.SetRef_ID(nResT.GetReID().Substring(0, 16));
                     }
-                    mSqlRow["ResourceID"] = nResT.ᜂ();
-                    mSqlRow["Rtype"] = nResT.ᜅ();
+                    mSqlRow["ResourceID"] = nResT.GetReID();
+                    mSqlRow["Rtype"] = nResT.GetResType();
 
-                    mSqlRow["Parent"] = nResT.ᜇ();
-                    mSqlRow["OldRID"] = nResT.ᜃ();
-                    mSqlRow["OldRNum"] = nResT.ᜎ();
+                    mSqlRow["Parent"] = nResT.GetParentReID();
+                    mSqlRow["OldRID"] = nResT.GetRNumber();
+                    mSqlRow["OldRNum"] = nResT.GetNum1();
 
-                    mSqlRow["bytAttrib"] = nResT.ᜌ();
-                    mSqlRow["Amount"] = nResT.ᜀ();
-                    mSqlRow["rModulus"] = nResT.ᜏ();
+                    mSqlRow["bytAttrib"] = nResT.GetAttrib();
+                    mSqlRow["Amount"] = nResT.GetDQuantity();
+                    mSqlRow["rModulus"] = nResT.GetModulus();
 
                     mSqlRow["bDel"] = false;
                 }
@@ -1024,7 +1024,7 @@ namespace evroLio
             try
             {
                 if (NowFloor == null) return false;
-                if (NowFloor.ᜧ() == null)
+                if (NowFloor.GetOriACeResource() == null)
                 {
                     return true;
                 }
@@ -1052,93 +1052,93 @@ namespace evroLio
 
                 mResDel = new List<cResource>();
                 List<cResource> iCRes = new List<cResource>();
-                foreach (cResource nR in NowFloor.ᜧ().Values)
+                foreach (cResource nR in NowFloor.GetOriACeResource().Values)
                 {
                     if (nR == null) continue;
-                    if (string.IsNullOrEmpty(nR.ឧ())) continue;
+                    if (string.IsNullOrEmpty(nR.GetID())) continue;
 
-                    TiReID = nR.ឧ();
+                    TiReID = nR.GetID();
 
-                    if (nR.ឞ())
+                    if (nR.GetIhave())
                     {
                         mResDel.Add(nR);
-                        mCurResRow = TCurrResourceTabale.Rows.Find(nR.ឧ());
+                        mCurResRow = TCurrResourceTabale.Rows.Find(nR.GetID());
                         if (mCurResRow != null) mCurResRow.Delete();
                     }
                     else
                     {
                         //资源代号截取操作16，与cSaveBudgetFile.SaveTaskResource中操作，保存一致
-                        if (nR.ស().Length > 16)
+                        if (nR.GetStandardindex().Length > 16)
                         {
-                            nR.__ne2b4ca2484e9486a5fed8934(nR.ស().Substring(0, 16));
+                            nR.SetShowID(nR.GetStandardindex().Substring(0, 16));
                         }
 
-                        mCurResRow = TCurrResourceTabale.Rows.Find(nR.ឧ());
+                        mCurResRow = TCurrResourceTabale.Rows.Find(nR.GetID());
                         if (mCurResRow == null)
                         {
                             mCurResRow = TCurrResourceTabale.NewRow();
-                            mCurResRow["ResourceID"] = nR.ឧ();
-                            mCurResRow["ShowID"] = nR.ស();
+                            mCurResRow["ResourceID"] = nR.GetID();
+                            mCurResRow["ShowID"] = nR.GetStandardindex();
                             TCurrResourceTabale.Rows.Add(mCurResRow);
                         }
-                        mCurResRow["name"] = nR.ល();
-                        mCurResRow["Unit"] = nR.ប();
-                        mCurResRow["RStandard"] = nR.ម();
-                        mCurResRow["Stype"] = nR.ឭ();
-                        mCurResRow["Dept"] = nR.ហ();
+                        mCurResRow["name"] = nR.GetDescrip();
+                        mCurResRow["Unit"] = nR.GetUnit();
+                        mCurResRow["RStandard"] = nR.GetStandard();
+                        mCurResRow["Stype"] = nR.GetNodeType();
+                        mCurResRow["Dept"] = nR.GetShtSortID();
 
-                        mCurResRow["TaxDPrice"] = nR.ᜫ();
-                        mCurResRow["UserFareTaxD"] = nR.ᜎ();
-                        mCurResRow["PerTax"] = nR.ᜰ();
-                        mCurResRow["NTaxMUL"] = nR.__n844e20388dd97f9e974f1348();
+                        mCurResRow["TaxDPrice"] = nR.GetCityprice();
+                        mCurResRow["UserFareTaxD"] = nR.GetTaxD();
+                        mCurResRow["PerTax"] = nR.GetCityTaxRate();
+                        mCurResRow["NTaxMUL"] = nR.GetPerTax();
 
-                        mCurResRow["FiveCode"] = nR.ᜨ();
-                        mCurResRow["MartPrice"] = nR.ᜩ();
-                        mCurResRow["RationPrice"] = nR.__nf49f21b85715087a7275ff65();
-                        mCurResRow["OriginalPrice"] = nR.ᜐ();
-                        mCurResRow["ConsultPrice"] = nR.ᜠ(); //协商价
-                        if (bIsAppraise) mCurResRow["IsAppraise"] = nR.ឝ();
+                        mCurResRow["FiveCode"] = nR.GetFiveCode();
+                        mCurResRow["MartPrice"] = nR.GetPrice();
+                        mCurResRow["RationPrice"] = nR.GetCost();
+                        mCurResRow["OriginalPrice"] = nR.GetOriginalPrice();
+                        mCurResRow["ConsultPrice"] = nR.GetConsultPrice(); //协商价
+                        if (bIsAppraise) mCurResRow["IsAppraise"] = nR.GetZOrDH();
 
-                        mCurResRow["IsOwner"] = nR.ᜭ();
-                        mCurResRow["MainR"] = nR.អ();
-                        mCurResRow["IsPlus"] = nR.ឲ();
-                        mCurResRow["IsPHB"] = nR.__n7d47d6f177ecfcc035affa0d() ? 1 : 0;
-                        mCurResRow["Temporarily"] = nR.ឝ();
-                        mCurResRow["Intro"] = nR.ᜤ();
-                        mCurResRow["Amount"] = nR.__ne22aa5195d3e052c35b9387e();
+                        mCurResRow["IsOwner"] = nR.GetConstructionMaterialAppliances();
+                        mCurResRow["MainR"] = nR.GetMaterialToHaveBuilt();
+                        mCurResRow["IsPlus"] = nR.GetIsPlus();
+                        mCurResRow["IsPHB"] = nR.GetIsCalComprehensive() ? 1 : 0;
+                        mCurResRow["Temporarily"] = nR.GetZOrDH();
+                        mCurResRow["Intro"] = nR.GetRemark();
+                        mCurResRow["Amount"] = nR.GetAmount();
                         mCurResRow["PHBPart"] = nR.__ndd235c913ad50da834ff0bb6();
 
                         //颜色
                         if (vBackColorLnk)
                         {
-                            mCurResRow["vBackColor"] = nR.ᜡ();
+                            mCurResRow["vBackColor"] = nR.GetBackColor();
                         }
                         //供应商
                         if (havePd)
                         {
-                            mCurResRow["ProvidID"] = nR.ᜍ();
+                            mCurResRow["ProvidID"] = nR.GetProvidID();
                         }
                         if (havePdu)
                         {
-                            mCurResRow["Produce"] = nR.__n19d038114b8b41930381dd60();
+                            mCurResRow["Produce"] = nR.GetProduce();
                         }
                         if (havePvd)
                         {
-                            mCurResRow["Provider"] = nR.ឪ();
+                            mCurResRow["Provider"] = nR.GetMark();
                         }
                         if (bSortID)
                         {
-                            mCurResRow["SortID"] = nR.ᜋ();
+                            mCurResRow["SortID"] = nR.GetMaterialType();
                         }
 
                         if (bIsAppraise)
                         {
-                            mCurResRow["IsAppraise"] = nR.__n595c7b38217c1132528da2a7();
+                            mCurResRow["IsAppraise"] = nR.IsRigidLoss();
                         }
                     }
 
                     //资源变化标志写入
-                    nR.__n7e6de8310002e8a3b1672ab1(0);
+                    nR.SetWillSave(0);
                 }
 
                 return true;
@@ -1161,14 +1161,14 @@ namespace evroLio
             try
             {
                 if (budget == null) return false;
-                string CurTaskID = budget.ផ();
+                string CurTaskID = budget.GetPartID();
                 if (string.IsNullOrEmpty(CurTaskID)) return true;
 
                 DataTable TvCurrGCLGF = null;
                 DataRow mDataRowT;
 
                 //获取公式在数据库中存储类型
-                NowFloor.ᜁ();
+                NowFloor.GetVersion();
                 string sTabName = "";
                 TvCurrGCLGF = GetAppointDBTable("Formulas", "", false);
                 sTabName = "Formulas";
@@ -1199,26 +1199,26 @@ namespace evroLio
                     {
                         if (TmpFormula == null) continue;
 
-                        if (TmpFormula.ᜋ()) //说明阐述文字
+                        if (TmpFormula.GetIsNote()) //说明阐述文字
                         {
                             continue;
                         }
 
                         if (TiIndex > 1)   //主键2个
                         {
-                            object[] keysSave = { CurTaskID, TmpFormula.ᜄ().ToString() };
+                            object[] keysSave = { CurTaskID, TmpFormula.GetChildNum().ToString() };
                             mDataRowT = TvCurrGCLGF.Rows.Find(keysSave);
                         }
                         else
                         {
                             if (!string.IsNullOrEmpty(termID))
                             {
-                                if (string.IsNullOrEmpty(TmpFormula.ᜊ())) continue;
-                                sTermID = CurTaskID + "#" + termID + "#" + TmpFormula.ᜄ().ToString();
+                                if (string.IsNullOrEmpty(TmpFormula.GetTermID())) continue;
+                                sTermID = CurTaskID + "#" + termID + "#" + TmpFormula.GetChildNum().ToString();
                             }
                             else
                             {
-                                sTermID = CurTaskID + "#" + TmpFormula.ᜄ().ToString();
+                                sTermID = CurTaskID + "#" + TmpFormula.GetChildNum().ToString();
                             }
 
 
@@ -1236,7 +1236,7 @@ namespace evroLio
                             }
                             else
                             {
-                                mDataRowT["FormulaID"] = TmpFormula.ᜄ();
+                                mDataRowT["FormulaID"] = TmpFormula.GetChildNum();
                             }
 
                             mDataRowT["PartID"] = CurTaskID;
@@ -1244,22 +1244,22 @@ namespace evroLio
                         }
 
 
-                        mDataRowT["FloorID"] = TmpFormula.__n9ba8e90e2376b82eff7294a5();
+                        mDataRowT["FloorID"] = TmpFormula.GetFloorID();
 
-                        mDataRowT["GclName"] = TmpFormula.ᜀ();
-                        mDataRowT["GclExpress"] = TmpFormula.ᜉ();
-                        mDataRowT["GCLDigital"] = TmpFormula.ᜍ();
+                        mDataRowT["GclName"] = TmpFormula.GetRef_Expre();
+                        mDataRowT["GclExpress"] = TmpFormula.GetExpress();
+                        mDataRowT["GCLDigital"] = TmpFormula.GetDigitalLen();
                         mDataRowT["GclAmount"] = TmpFormula.actualValue;
-                        mDataRowT["FormulaType"] = (TmpFormula.ᜈ() == true ? 1 : 0);
-                        mDataRowT["GclModulus"] = TmpFormula.__nb90eea43b1018d208bd0d121();
-                        mDataRowT["GCLOrder"] = TmpFormula.ᜌ();
-                        mDataRowT["FormulaMark"] = TmpFormula.__n6235e2d6b703075f237d6e78();
-                        mDataRowT["ParenID"] = TmpFormula.ᜐ();
-                        mDataRowT["vConfirm"] = (TmpFormula.__ndaa8f60f065c43639695d66b() == true ? 0 : 1);
+                        mDataRowT["FormulaType"] = (TmpFormula.GetIsPanel() == true ? 1 : 0);
+                        mDataRowT["GclModulus"] = TmpFormula.GetModulus();
+                        mDataRowT["GCLOrder"] = TmpFormula.GetOrder();
+                        mDataRowT["FormulaMark"] = TmpFormula.GetMark();
+                        mDataRowT["ParenID"] = TmpFormula.GetParenID();
+                        mDataRowT["vConfirm"] = (TmpFormula.GetIsConfirm() == true ? 0 : 1);
                         mDataRowT["ObjType"] = (int)TmpFormula.ᜁ();
-                        mDataRowT["GclPosition"] = TmpFormula.ᜂ();
-                        mDataRowT["GclVoucher"] = TmpFormula.__n8e460346e8391531988bbcb9();
-                        mDataRowT["TermID"] = TmpFormula.ᜊ();
+                        mDataRowT["GclPosition"] = TmpFormula.GetFormulaPPosition();
+                        mDataRowT["GclVoucher"] = TmpFormula.GetFormulaVoucher();
+                        mDataRowT["TermID"] = TmpFormula.GetTermID();
                         mDataRowT["bDel"] = false;
                         if (!string.IsNullOrEmpty(termID))
                         {
@@ -1273,13 +1273,13 @@ namespace evroLio
 
                         if (bVBackColor)
                         {
-                            mDataRowT["vBackColor"] = TmpFormula.ᜑ();
+                            mDataRowT["vBackColor"] = TmpFormula.GetBackColor();
                         }
-                        TmpFormula.ᜂ(0);
+                        TmpFormula.SetSign(0);
                     }
                 }
                 //是否已经保存
-                budget.ᜍ(0);
+                budget.SetRowState(0);
                 return true;
             }
             catch (Exception E)
@@ -1298,7 +1298,7 @@ namespace evroLio
         {
             try
             {
-                if (NowFloor.ᜇ() == null)
+                if (NowFloor.GetAllMarks() == null)
                 {
                     return true;
                 }
@@ -1312,30 +1312,30 @@ namespace evroLio
 
                 DataRow uSqlRow = null;
                 bool bLock = false;
-                foreach (cJkMark nM in NowFloor.ᜇ())
+                foreach (cJkMark nM in NowFloor.GetAllMarks())
                 {
                     if (nM == null) continue;
 
                     bLock = false;
-                    if (string.IsNullOrEmpty(nM.ᜃ()))   //当前没有和节点对应，必然删除
+                    if (string.IsNullOrEmpty(nM.GetNode()))   //当前没有和节点对应，必然删除
                     {
                         bLock = true;
                     }
                     else
                     {
-                        if (NowFloor.ᜀ((object)nM.ᜈ()))    //注释所有自己节点已经删除，必然删除
+                        if (NowFloor.ᜀ((object)nM.GetPartID()))    //注释所有自己节点已经删除，必然删除
                         {
                             bLock = true;
                         }
                     }
 
-                    if (nM.ᜁ() == 0)
+                    if (nM.GetID() == 0)
                     {
                         uSqlRow = null;
                     }
                     else
                     {
-                        uSqlRow = TvCurrTable.Rows.Find(nM.ᜁ());
+                        uSqlRow = TvCurrTable.Rows.Find(nM.GetID());
                     }
 
                     //需要删除
@@ -1351,21 +1351,21 @@ namespace evroLio
                         if (uSqlRow == null)
                         {
                             uSqlRow = TvCurrTable.NewRow();
-                            NowFloor.ᜇ(NowFloor.ᜩ() + 1);
-                            uSqlRow["ID"] = NowFloor.ᜩ();
+                            NowFloor.SetMarkID(NowFloor.GetMarkID() + 1);
+                            uSqlRow["ID"] = NowFloor.GetMarkID();
 
-                            uSqlRow["PartID"] = nM.ᜈ();
+                            uSqlRow["PartID"] = nM.GetPartID();
 
-                            uSqlRow["PartID"] = nM.ᜈ();
-                            uSqlRow["TermID"] = nM.ᜅ();
-                            uSqlRow["DateType"] = nM.ᜇ();
-                            uSqlRow["vSeat"] = nM.ᜀ();
+                            uSqlRow["PartID"] = nM.GetPartID();
+                            uSqlRow["TermID"] = nM.GetRemark();
+                            uSqlRow["DateType"] = nM.GetDateType();
+                            uSqlRow["vSeat"] = nM.GetSeat();
                             TvCurrTable.Rows.Add(uSqlRow);
                         }
-                        uSqlRow["ItemType"] = nM.ᜄ();
-                        uSqlRow["mNode"] = nM.ᜃ();
+                        uSqlRow["ItemType"] = nM.GetItemType();
+                        uSqlRow["mNode"] = nM.GetNode();
                     }
-                    nM.ᜂ(0);
+                    nM.SetState(0);
                 }
 
                 return true;
@@ -1386,7 +1386,7 @@ namespace evroLio
             try
             {
                 if (fareTab == null) return true;
-                if (fareTab.__ndaa8f60f065c43639695d66b()) return true;
+                if (fareTab.GetNoExpres()) return true;
 
                 DataTable TCurrFareTable = GetAppointDBTable("fareexpres", "", false);
                 if (TCurrFareTable == null) return false;
@@ -1416,29 +1416,29 @@ namespace evroLio
 
                 string sKey = "";
                 DataRow mSqlRow = null;
-                if (NowFloor.__n72e339a6c48df2d7f70e5ceb().ᜊ() == null) return true;
-                foreach (cFareItem nFareI in NowFloor.__n72e339a6c48df2d7f70e5ceb().ᜊ().Values)
+                if (NowFloor.GetFareTab().GetFareItems() == null) return true;
+                foreach (cFareItem nFareI in NowFloor.GetFareTab().GetFareItems().Values)
                 {
                     //必要条件判断
                     if (nFareI == null) continue;
-                    if (nFareI.__n6235e2d6b703075f237d6e78()) continue;  //已经删除
-                    if (nFareI.__nb90eea43b1018d208bd0d121() == null) continue;
-                    foreach (cFareExpre nFreExp in nFareI.__nb90eea43b1018d208bd0d121().Values)
+                    if (nFareI.IsDelete()) continue;  //已经删除
+                    if (nFareI.GetFareExpres() == null) continue;
+                    foreach (cFareExpre nFreExp in nFareI.GetFareExpres().Values)
                     {
                         if (nFreExp == null) continue;
-                        if (nFreExp.ᜈ()) continue;
-                        if (string.IsNullOrEmpty(nFreExp.ᜃ())) continue;
-                        if (NowFloor.ᜀ((object)nFreExp.ᜊ())) continue;
+                        if (nFreExp.GetIsDelete()) continue;
+                        if (string.IsNullOrEmpty(nFreExp.GetItemID())) continue;
+                        if (NowFloor.ᜀ((object)nFreExp.GetPartID())) continue;
 
-                        sKey = nFreExp.ᜊ() + "#" + nFreExp.ᜃ();
-                        if (!string.IsNullOrEmpty(nFreExp.ᜋ()))
+                        sKey = nFreExp.GetPartID() + "#" + nFreExp.GetItemID();
+                        if (!string.IsNullOrEmpty(nFreExp.GetTermID()))
                         {
-                            sKey = sKey + "#" + nFreExp.ᜋ();
+                            sKey = sKey + "#" + nFreExp.GetTermID();
                         }
 
                         if (TiIndex > 1)   //主键2个
                         {
-                            object[] keysSave = { nFreExp.ᜊ(), nFreExp.ᜃ() };
+                            object[] keysSave = { nFreExp.GetPartID(), nFreExp.GetItemID() };
                             mSqlRow = TCurrFareTable.Rows.Find(keysSave);
                         }
                         else
@@ -1455,16 +1455,16 @@ namespace evroLio
                             {
                                 mSqlRow["ID"] = sKey;
                             }
-                            mSqlRow["PartID"] = nFreExp.ᜊ();
-                            mSqlRow["QItemID"] = nFreExp.ᜃ();
+                            mSqlRow["PartID"] = nFreExp.GetPartID();
+                            mSqlRow["QItemID"] = nFreExp.GetItemID();
                             TCurrFareTable.Rows.Add(mSqlRow);
                         }
-                        mSqlRow["TermID"] = nFreExp.ᜋ();
-                        mSqlRow["gFareType"] = nFreExp.ᜌ();
-                        mSqlRow["Expressions"] = nFreExp.ᜍ();
-                        mSqlRow["Modulus"] = nFreExp.ᜉ();
-                        mSqlRow["uMark"] = nFreExp.ᜆ();
-                        mSqlRow["PntRule"] = nFreExp.ᜇ();
+                        mSqlRow["TermID"] = nFreExp.GetTermID();
+                        mSqlRow["gFareType"] = nFreExp.GetFareType();
+                        mSqlRow["Expressions"] = nFreExp.GetExpressStr();
+                        mSqlRow["Modulus"] = nFreExp.GetModulus();
+                        mSqlRow["uMark"] = nFreExp.GetPrintText();
+                        mSqlRow["PntRule"] = nFreExp.GetPntRule();
                         mSqlRow["BEdit"] = nFreExp.IsEdit;
                         mSqlRow["bDel"] = false;
                     }
@@ -1482,20 +1482,20 @@ namespace evroLio
             try
             {
                 if (NowFloor == null) return false;
-                if (NowFloor.__n72e339a6c48df2d7f70e5ceb() == null) return true;
-                if (NowFloor.__n72e339a6c48df2d7f70e5ceb().__n844e20388dd97f9e974f1348() == null)
+                if (NowFloor.GetFareTab() == null) return true;
+                if (NowFloor.GetFareTab().GetID() == null)
                 {
-                    NowFloor.__n72e339a6c48df2d7f70e5ceb().ᜆ("0");
+                    NowFloor.GetFareTab().SetID("0");
                 }
 
-                if (NowFloor.__n72e339a6c48df2d7f70e5ceb().ᜃ())
+                if (NowFloor.GetFareTab().ᜃ())
                 {
-                    SaveFareRecord(NowFloor.__n72e339a6c48df2d7f70e5ceb());
-                    SaveFarePro(NowFloor.__n72e339a6c48df2d7f70e5ceb());
-                    SaveFareDictionary(NowFloor.__n72e339a6c48df2d7f70e5ceb());
-                    NowFloor.__n72e339a6c48df2d7f70e5ceb().ᜃ(false);
+                    SaveFareRecord(NowFloor.GetFareTab());
+                    SaveFarePro(NowFloor.GetFareTab());
+                    SaveFareDictionary(NowFloor.GetFareTab());
+                    NowFloor.GetFareTab().ᜃ(false);
                 }
-                if (!SaveFareExpres(NowFloor.__n72e339a6c48df2d7f70e5ceb()))
+                if (!SaveFareExpres(NowFloor.GetFareTab()))
                 {
                     return false;
                 }
@@ -1524,19 +1524,19 @@ namespace evroLio
                 }
 
                 string mStr;
-                mStr = fareTab.__n844e20388dd97f9e974f1348();
+                mStr = fareTab.GetID();
                 mDataRowT = TvCurrfarerecord.Rows.Find(mStr);
                 if (mDataRowT == null)
                 {
                     mDataRowT = TvCurrfarerecord.NewRow();
                     mDataRowT["QItemID"] = mStr;
-                    mDataRowT["QFareID"] = fareTab.__n844e20388dd97f9e974f1348();
+                    mDataRowT["QFareID"] = fareTab.GetID();
                     TvCurrfarerecord.Rows.Add(mDataRowT);
                 }
                 mDataRowT["SOrder"] = 0;
                 //费用类型 “0 子目取费标准 1 工程总取费 2 分部取费 3 单行费用 4 分部取费”
-                mDataRowT["fName"] = fareTab.ᜟ();
-                mDataRowT["QType"] = (NowFloor.ᜮ() < 2 ? 1 : 2);
+                mDataRowT["fName"] = fareTab.GetTabName();
+                mDataRowT["QType"] = (NowFloor.GetPjType() < 2 ? 1 : 2);
                 mDataRowT["FareStype"] = "1";
                 mDataRowT["Remark"] = "";
                 mDataRowT["fLevel"] = 0;
@@ -1554,13 +1554,13 @@ namespace evroLio
                     }
                 }
 
-                if (fareTab.ᜊ() == null) return true;
-                foreach (cFareItem nFareI in fareTab.ᜊ().Values)
+                if (fareTab.GetFareItems() == null) return true;
+                foreach (cFareItem nFareI in fareTab.GetFareItems().Values)
                 {
                     if (nFareI == null) continue;
-                    mStr = nFareI.ᜂ();
+                    mStr = nFareI.GetCode();
 
-                    if (nFareI.__n6235e2d6b703075f237d6e78())   //删除
+                    if (nFareI.IsDelete())   //删除
                     {
                         mDataRowT = TvCurrfarerecord.Rows.Find(mStr);
                         if (mDataRowT != null)
@@ -1578,30 +1578,30 @@ namespace evroLio
                             mDataRowT["QItemID"] = mStr;
                             if (ConnType == "WEB")
                             {
-                                mDataRowT["ProjId"] = NowFloor.ᜠ();
+                                mDataRowT["ProjId"] = NowFloor.GetPeriodID();
                             }
                             TvCurrfarerecord.Rows.Add(mDataRowT);
                         }
-                        mDataRowT["QFareID"] = fareTab.__n844e20388dd97f9e974f1348();
+                        mDataRowT["QFareID"] = fareTab.GetID();
                         mDataRowT["bDel"] = false;
                         mDataRowT["QType"] = 10;
-                        mDataRowT["fName"] = nFareI.ᜎ();
-                        mDataRowT["sCode"] = nFareI.ᜇ();
-                        mDataRowT["FCode"] = nFareI.__n8e460346e8391531988bbcb9();
-                        mDataRowT["SOrder"] = nFareI.ᜯ();
-                        mDataRowT["Expressions"] = nFareI.ᜍ();
-                        mDataRowT["Modulus"] = nFareI.ᜮ();
+                        mDataRowT["fName"] = nFareI.GetName();
+                        mDataRowT["sCode"] = nFareI.GetSeqNo();
+                        mDataRowT["FCode"] = nFareI.GetPJOID();
+                        mDataRowT["SOrder"] = nFareI.GetSortNo();
+                        mDataRowT["Expressions"] = nFareI.GetAssignedJVal();
+                        mDataRowT["Modulus"] = nFareI.GetJvalXS();
                         mDataRowT["FareStype"] = "";
-                        mDataRowT["fLevel"] = nFareI.ᜦ();
-                        mDataRowT["TolBill"] = nFareI.ᜌ();
-                        mDataRowT["TolProj"] = nFareI.__ndaa8f60f065c43639695d66b();
-                        mDataRowT["IsTol"] = nFareI.ᜋ() ? 1 : 0;
-                        mDataRowT["IsStat"] = nFareI.ᜋ();
-                        mDataRowT["ProgramerName"] = nFareI.ᜨ();
-                        mDataRowT["Remark"] = nFareI.ᜅ();
-                        mDataRowT["CalcRule"] = nFareI.__n7e6de8310002e8a3b1672ab1();
-                        mDataRowT["Psymbols"] = nFareI.ᜟ();
-                        mDataRowT["itemType"] = nFareI.ᜀ();
+                        mDataRowT["fLevel"] = nFareI.GetShowLevel();
+                        mDataRowT["TolBill"] = nFareI.GetIsBill();
+                        mDataRowT["TolProj"] = nFareI.IsHandWrite();
+                        mDataRowT["IsTol"] = nFareI.GetJSZDQ() ? 1 : 0;
+                        mDataRowT["IsStat"] = nFareI.GetJSZDQ();
+                        mDataRowT["ProgramerName"] = nFareI.GetFareCode();
+                        mDataRowT["Remark"] = nFareI.GetRemark();
+                        mDataRowT["CalcRule"] = nFareI.GetRules();
+                        mDataRowT["Psymbols"] = nFareI.GetPSymbols();
+                        mDataRowT["itemType"] = nFareI.GetItemType();
                     }
                 }
                 return true;
@@ -1630,7 +1630,7 @@ namespace evroLio
                 }
 
                 if (fareTab == null) return false;
-                if (fareTab.ᜊ() == null) return false;
+                if (fareTab.GetFareItems() == null) return false;
                 {
                     int iCount = 1;
                     DataColumn[] keyColumns = null;
@@ -1652,21 +1652,21 @@ namespace evroLio
 
                     DataRow mDSaveRow = null;
                     String mSStr = "";
-                    foreach (cFareItem nCFItem in fareTab.ᜊ().Values)
+                    foreach (cFareItem nCFItem in fareTab.GetFareItems().Values)
                     {
                         if (nCFItem == null) continue;
-                        if (nCFItem.__ne22aa5195d3e052c35b9387e() == null) continue;
+                        if (nCFItem.GetProList() == null) continue;
 
-                        foreach (cFarePro nP in nCFItem.__ne22aa5195d3e052c35b9387e())
+                        foreach (cFarePro nP in nCFItem.GetProList())
                         {
                             //是否有必要保存信息
-                            if (string.IsNullOrEmpty(nP.ᜍ())) continue;
+                            if (string.IsNullOrEmpty(nP.GetProName())) continue;
 
-                            mSStr = fareTab.__n844e20388dd97f9e974f1348() + "#" + nP.ᜍ();
+                            mSStr = fareTab.GetID() + "#" + nP.GetProName();
 
                             if (iCount == 2)
                             {
-                                object[] keysSave = { fareTab.__n844e20388dd97f9e974f1348(), nP.ᜍ() };
+                                object[] keysSave = { fareTab.GetID(), nP.GetProName() };
                                 mDSaveRow = TvCurrfarepro.Rows.Find(keysSave);
                             }
                             else
@@ -1682,18 +1682,18 @@ namespace evroLio
                                 {
                                     mDSaveRow["ID"] = mSStr;
                                 }
-                                mDSaveRow["QFareID"] = fareTab.__n844e20388dd97f9e974f1348();
-                                mDSaveRow["fCode"] = nP.ᜍ();
+                                mDSaveRow["QFareID"] = fareTab.GetID();
+                                mDSaveRow["fCode"] = nP.GetProName();
                                 TvCurrfarepro.Rows.Add(mDSaveRow);
                             }
-                            mDSaveRow["fName"] = nP.ᜑ();
-                            mDSaveRow["Expressions"] = nP.ᜋ();
-                            mDSaveRow["CalcRule"] = nP.ᜐ();
-                            mDSaveRow["Condition"] = nP.ᜈ();
-                            mDSaveRow["MBound"] = nP.ᜌ();
-                            mDSaveRow["Modulus"] = nP.__n01485efd6a05ab365aec7ee8();
-                            mDSaveRow["ms"] = nP.ᜏ();
-                            mDSaveRow["ProgramerName"] = nP.ᜅ();
+                            mDSaveRow["fName"] = nP.GetItemCName();
+                            mDSaveRow["Expressions"] = nP.GetExpres();
+                            mDSaveRow["CalcRule"] = nP.GetRules();
+                            mDSaveRow["Condition"] = nP.GetCondition();
+                            mDSaveRow["MBound"] = nP.GetMBound();
+                            mDSaveRow["Modulus"] = nP.GetModulus();
+                            mDSaveRow["ms"] = nP.GetMeasurements();
+                            mDSaveRow["ProgramerName"] = nP.GetPinYin();
                             mDSaveRow["bDel"] = false;
                         }
                     }
@@ -1723,7 +1723,7 @@ namespace evroLio
                 }
 
                 if (fareTab == null) return false;
-                if (fareTab.__n01485efd6a05ab365aec7ee8() == null) return false;
+                if (fareTab.GetPFDict() == null) return false;
                 {
                     bool HaveIDColumn = !(TvCurrpfdictionar.Columns["ID"] == null);
 
@@ -1747,17 +1747,17 @@ namespace evroLio
                     object[] keysSave = null;
                     DataRow mDSaveRow = null;
                     String mSStr = "";
-                    foreach (cFDictionary mDic in fareTab.__n01485efd6a05ab365aec7ee8().Values)
+                    foreach (cFDictionary mDic in fareTab.GetPFDict().Values)
                     {
                         if (mDic == null) continue;
                         if (HaveIDColumn)
                         {
-                            mSStr = fareTab.__n844e20388dd97f9e974f1348() + "#" + mDic.ᜈ().ToString();
+                            mSStr = fareTab.GetID() + "#" + mDic.GetCode().ToString();
                             mDSaveRow = TvCurrpfdictionar.Rows.Find(mSStr);
                         }
                         else
                         {
-                            keysSave = new object[] { fareTab.__n844e20388dd97f9e974f1348(), mDic.ᜈ() };
+                            keysSave = new object[] { fareTab.GetID(), mDic.GetCode() };
                             mDSaveRow = TvCurrpfdictionar.Rows.Find(keysSave);
                         }
 
@@ -1769,29 +1769,29 @@ namespace evroLio
                             {
                                 mDSaveRow["ID"] = mSStr;
                             }
-                            mDSaveRow["QFareID"] = fareTab.__n844e20388dd97f9e974f1348();
-                            mDSaveRow["PfCode"] = mDic.ᜈ();
+                            mDSaveRow["QFareID"] = fareTab.GetID();
+                            mDSaveRow["PfCode"] = mDic.GetCode();
                             TvCurrpfdictionar.Rows.Add(mDSaveRow);
                         }
-                        mDSaveRow["PfName"] = mDic.ᜉ();
-                        mDSaveRow["PjV"] = CTools.GetFieldInt(mDic.ᜃ());
+                        mDSaveRow["PfName"] = mDic.GetName();
+                        mDSaveRow["PjV"] = CTools.GetFieldInt(mDic.GetPjv());
                         mDSaveRow["Proviso"] = "";
-                        mDSaveRow["PfDefault"] = mDic.ᜇ();
-                        mDSaveRow["FareStype"] = mDic.ᜂ();
+                        mDSaveRow["PfDefault"] = mDic.GetValue();
+                        mDSaveRow["FareStype"] = mDic.GetFareStype();
                         mDSaveRow["bDel"] = false;
 
-                        if (mDic.ᜆ() != null)
+                        if (mDic.GetDictionary() != null)
                         {
-                            foreach (cFDictionary mFDsub in mDic.ᜆ().Values)
+                            foreach (cFDictionary mFDsub in mDic.GetDictionary().Values)
                             {
                                 if (HaveIDColumn)
                                 {
-                                    mSStr = fareTab.__n844e20388dd97f9e974f1348() + "#" + mFDsub.ᜈ().ToString();
+                                    mSStr = fareTab.GetID() + "#" + mFDsub.GetCode().ToString();
                                     mDSaveRow = TvCurrpfdictionar.Rows.Find(mSStr);
                                 }
                                 else
                                 {
-                                    keysSave = new object[] { fareTab.__n844e20388dd97f9e974f1348(), mFDsub.ᜈ() };
+                                    keysSave = new object[] { fareTab.GetID(), mFDsub.GetCode() };
                                     mDSaveRow = TvCurrpfdictionar.Rows.Find(keysSave);
                                 }
 
@@ -1803,15 +1803,15 @@ namespace evroLio
                                     {
                                         mDSaveRow["ID"] = mSStr;
                                     }
-                                    mDSaveRow["QFareID"] = fareTab.__n844e20388dd97f9e974f1348();
-                                    mDSaveRow["PfCode"] = mFDsub.ᜈ();
+                                    mDSaveRow["QFareID"] = fareTab.GetID();
+                                    mDSaveRow["PfCode"] = mFDsub.GetCode();
                                     TvCurrpfdictionar.Rows.Add(mDSaveRow);
                                 }
-                                mDSaveRow["PfName"] = mFDsub.ᜉ();
-                                mDSaveRow["PjV"] = CTools.GetFieldInt(mFDsub.ᜃ());
+                                mDSaveRow["PfName"] = mFDsub.GetName();
+                                mDSaveRow["PjV"] = CTools.GetFieldInt(mFDsub.GetPjv());
                                 mDSaveRow["Proviso"] = "";
-                                mDSaveRow["PfDefault"] = mFDsub.ᜇ();
-                                mDSaveRow["FareStype"] = mFDsub.ᜂ();
+                                mDSaveRow["PfDefault"] = mFDsub.GetValue();
+                                mDSaveRow["FareStype"] = mFDsub.GetFareStype();
                                 mDSaveRow["bDel"] = false;
                             }
                         }
@@ -1847,20 +1847,20 @@ namespace evroLio
                 if (NowProject == null) return false;
                 if (NowFloor == null) return false;
                 if (NowFloor.fDepts == null) return false;
-                if (NowFloor.ᜋ()) return false;
+                if (NowFloor.GetG_OnlyRead()) return false;
 
                 //检查文件名称，如果是新开工程，则可能变更了另存为工程名称，需要变更工程存储位置 
-                if (string.IsNullOrEmpty(NowFloor.__ndd235c913ad50da834ff0bb6()))
+                if (string.IsNullOrEmpty(NowFloor.GetFilePath()))
                 {
                     return false;
                 }
 
-                switch (NowFloor.ᜌ().ToUpper())
+                switch (NowFloor.GetDBConnType().ToUpper())
                 {
                     case "WEB":    //暂时不处理
                         break;
                     default:
-                        MconnString = NowFloor.__ndd235c913ad50da834ff0bb6();
+                        MconnString = NowFloor.GetFilePath();
 
                         m_FloorData = new DataSet();
                         g_SqlQuerys = new List<cOleDBTable>();
@@ -1995,8 +1995,8 @@ namespace evroLio
                     }
                     if (string.IsNullOrEmpty(nProes.PartID))
                     {
-                        NowFloor.ᜁ(NowFloor.__nf49f21b85715087a7275ff65() + 1);
-                        nProes.PartID = "B" + NowFloor.__nf49f21b85715087a7275ff65();
+                        NowFloor.SetProceIndex(NowFloor.GetProceIndex() + 1);
+                        nProes.PartID = "B" + NowFloor.GetProceIndex();
                     }
 
                     mSqlRow = TvSchePhase.Rows.Find(nProes.PartID);
@@ -2080,13 +2080,13 @@ namespace evroLio
             //检查保存位置,节点类型才有余地处理
             if (proces.IsOrdinary())
             {
-                cDept mDept = NowFloor.ᜀ(proces.PartID);
+                cDept mDept = NowFloor.GetObjectDept(proces.PartID);
 
                 if (mDept == null)
                 {
                     return false;
                 }
-                proces.SaveState = mDept.__n8e460346e8391531988bbcb9();
+                proces.SaveState = mDept.GetFareState();
             }
 
             if (proces.SaveState < 6)
@@ -2154,7 +2154,7 @@ namespace evroLio
                 if (NowProject == null) return null;
                 if (NowProject.gProgramState >= seldaNiaClassAlly.EngineWorkState.Gantt) return null;
                 if (mSeriFloor == null) return null;
-                if (mSeriFloor.ᜋ()) return null;
+                if (mSeriFloor.GetG_OnlyRead()) return null;
                 cBasicFloor newForamt = mSeriFloor;
 
                 //实例化一个序列化器，创建对象序列化数据流
@@ -2188,11 +2188,11 @@ namespace evroLio
             {
                 if (NowProject == null) return false;
                 if (mActiveFloor == null) return false;
-                if (mActiveFloor.ᜋ()) return false;
+                if (mActiveFloor.GetG_OnlyRead()) return false;
                 if (mActiveFloor.fDepts == null) return false;
 
                 if (NowProject.gProgramState >= seldaNiaClassAlly.EngineWorkState.Gantt) return false;
-                if (string.IsNullOrEmpty(mActiveFloor.__ndd235c913ad50da834ff0bb6())) return false;
+                if (string.IsNullOrEmpty(mActiveFloor.GetFilePath())) return false;
 
                 //备份
                 String strFileName = NowProject.GetSerializeFile(mActiveFloor);
@@ -2212,14 +2212,14 @@ namespace evroLio
                 }
 
                 //写入文件
-                strFileName = Path.GetDirectoryName(mActiveFloor.__ndd235c913ad50da834ff0bb6()) + "\\" + Path.GetFileNameWithoutExtension(mActiveFloor.__ndd235c913ad50da834ff0bb6()) + sExtern;
+                strFileName = Path.GetDirectoryName(mActiveFloor.GetFilePath()) + "\\" + Path.GetFileNameWithoutExtension(mActiveFloor.GetFilePath()) + sExtern;
                 TmpFs = new FileStream(strFileName, FileMode.Create, FileAccess.ReadWrite);
                 TmpFs.Write(FloorBytes, 0, FloorBytes.Length);
                 TmpFs.Close();
                 if (WriteDB)
                 {
                     WriteSerializeRecord(mActiveFloor, FloorBytes);
-                    mActiveFloor.m_BackFare = mActiveFloor.ᜊ();
+                    mActiveFloor.m_BackFare = mActiveFloor.GetTolFare();
                 }
                 return true;
             }
@@ -2470,7 +2470,7 @@ namespace evroLio
                 ArrangementFloor(validFloor);
 
                 validFloor.SetNeedSave(7, true);
-                validFloor.ᜀ(4);
+                validFloor.SetOpenMode(4);
                 return validFloor;
             }
             catch (Exception E)
@@ -2484,33 +2484,33 @@ namespace evroLio
             try
             {
                 if (vfloor == null) return null;
-                vfloor.mInfoPriceName = vfloor.ᜪ();
+                vfloor.mInfoPriceName = vfloor.GetInfoPriceName();
                 if (vfloor.g_DataPath == null)
                 {
                     NowProject.CorresFloorDBPath(vfloor);
                 }
                 //定额模式时，还原计算功能，如果不是定额计算模式，则重排费用，是为了数据管理不出错
-                if (vfloor.__n72e339a6c48df2d7f70e5ceb() != null)
+                if (vfloor.GetFareTab() != null)
                 {
 
                     //只处理定额计算模式
-                    if (vfloor.__n72e339a6c48df2d7f70e5ceb().__n9ba8e90e2376b82eff7294a5() != null)
+                    if (vfloor.GetFareTab().GetQuotaItems() != null)
                     {
                         //定额模式，重新连接
-                        vfloor.__n72e339a6c48df2d7f70e5ceb().ᜁ(new Dictionary<string, cFareItem>());
+                        vfloor.GetFareTab().SetFareItems(new Dictionary<string, cFareItem>());
 
-                        foreach (cFareItem subFareI in vfloor.__n72e339a6c48df2d7f70e5ceb().__n9ba8e90e2376b82eff7294a5().OrderBy(fareItem => fareItem.ᜯ()))
+                        foreach (cFareItem subFareI in vfloor.GetFareTab().GetQuotaItems().OrderBy(fareItem => fareItem.GetSortNo()))
                         {
-                            vfloor.__n72e339a6c48df2d7f70e5ceb().ᜈ(subFareI);
+                            vfloor.GetFareTab().ᜈ(subFareI);
                         }
                     }
                     else
                     {
-                        if (vfloor.__n72e339a6c48df2d7f70e5ceb().ᜊ() != null)
+                        if (vfloor.GetFareTab().GetFareItems() != null)
                         {
-                            foreach (cFareItem DelFI in vfloor.__n72e339a6c48df2d7f70e5ceb().ᜊ().Values)
+                            foreach (cFareItem DelFI in vfloor.GetFareTab().GetFareItems().Values)
                             {
-                                vfloor.__n72e339a6c48df2d7f70e5ceb().ᜉ(DelFI);
+                                vfloor.GetFareTab().ᜉ(DelFI);
                             }
                         }
                     }
@@ -2540,7 +2540,7 @@ namespace evroLio
 
                 DataSet mBackSet = null;
                 
-                if (mActiveFloor.ᜌ().ToLower() != "web")
+                if (mActiveFloor.GetDBConnType().ToLower() != "web")
                 {
 
                     if (!CheckDbHaveBackups(mActiveFloor)) return null;
@@ -2594,14 +2594,14 @@ namespace evroLio
                 xNumber = activeFloor.GetSubstantialityNumber(false);
 
                 //写入新记录
-                if (activeFloor.ᜌ().ToLower() != "web")
+                if (activeFloor.GetDBConnType().ToLower() != "web")
                 {
                     if (!CheckDbHaveBackups(activeFloor)) return;
 
                     OleDbCommand objCmd = new OleDbCommand("INSERT INTO backups (WriteDate,FColligate,xNumber,Ver,vData)VALUES (@WriteDate,@FColligate,@xNumber,@Ver,@vData)");
 
                     objCmd.Parameters.AddWithValue("@WriteDate", strDt);
-                    objCmd.Parameters.AddWithValue("@FColligate", activeFloor.ᜊ());
+                    objCmd.Parameters.AddWithValue("@FColligate", activeFloor.GetTolFare());
                     objCmd.Parameters.AddWithValue("@xNumber", xNumber);
                     objCmd.Parameters.AddWithValue("@Ver", Ver);
                     objCmd.Parameters.AddWithValue("@vData", bytes);
@@ -2630,9 +2630,9 @@ namespace evroLio
             try
             {
                 if (activeFloor == null) return false;
-                if (string.IsNullOrEmpty(activeFloor.__ndd235c913ad50da834ff0bb6())) return false;
+                if (string.IsNullOrEmpty(activeFloor.GetFilePath())) return false;
 
-                string TmpCostFile = Path.GetFileNameWithoutExtension(activeFloor.__ndd235c913ad50da834ff0bb6());
+                string TmpCostFile = Path.GetFileNameWithoutExtension(activeFloor.GetFilePath());
                 int Index = TmpCostFile.IndexOf("_");
                 if (Index > 0)
                 {
@@ -2640,7 +2640,7 @@ namespace evroLio
                 }
 
                 string mBakExt = (NowProject.gProgramState == seldaNiaClassAlly.EngineWorkState.Judge ? ".bksh" : ".back");
-                string backFile = Path.GetDirectoryName(activeFloor.__ndd235c913ad50da834ff0bb6()) + "\\" + TmpCostFile + mBakExt;
+                string backFile = Path.GetDirectoryName(activeFloor.GetFilePath()) + "\\" + TmpCostFile + mBakExt;
 
                 if (!File.Exists(backFile))
                 {

@@ -20,7 +20,7 @@ namespace evroLio
 
         // The division being worked on.
         public cDept CurrentDept { get { return WorkDept; } set { WorkDept = value; } }
-        public cDept ᜟ() { return WorkDept; }
+        public cDept GetWorkDept() { return WorkDept; }
 
         // The open stage's type; 120 and up is a bill-of-quantities stage.
         public int p_EditUse { get { return OpenProces == null ? 0 : OpenProces.Type; } }
@@ -41,11 +41,11 @@ namespace evroLio
         public double Projectarea() { return GetFloorArea(); }
         public double m_Supping { get { return GetFloorArea(); } }
         public cFareTab UpBill { get { return FareTab; } }
-        public cDataTable ᜦ() { return PathBillDB; }
+        public cDataTable GetPathBillDB() { return PathBillDB; }
         // Fees are not recalculated in simple mode (as AllowCalculateFare).
         public bool Calculated() { return bSimpleCalculate; }
         public string Category() { return GetPjInfoValue("gclb", false); }
-        public string ᜪ() { return mInfoPriceName; }
+        public string GetInfoPriceName() { return mInfoPriceName; }
         public string GetSortCode() { return gPCode; }
         public bool IsSilentOpen() { return m_SilentOpen; }
         public int GetTComplyHisMode() { return mHisMode; }
@@ -65,10 +65,10 @@ namespace evroLio
         // True when the item already holds a live formula of its own for sPartID.
         private bool GetFareExpressIncode(cFareTab nFTab, cFareItem mItem, string sPartID)
         {
-            if (mItem == null || mItem.__nb90eea43b1018d208bd0d121() == null) return false;
-            foreach (cFareExpre e in mItem.__nb90eea43b1018d208bd0d121().Values)
+            if (mItem == null || mItem.GetFareExpres() == null) return false;
+            foreach (cFareExpre e in mItem.GetFareExpres().Values)
             {
-                if (!e.ᜈ() && string.Compare(e.ᜊ(), sPartID, true) == 0) return true;
+                if (!e.GetIsDelete() && string.Compare(e.GetPartID(), sPartID, true) == 0) return true;
             }
             return false;
         }

@@ -35,13 +35,13 @@ namespace evroLio
                 if (cDataType != DataType.cLock)
                 {
                     NewChange = false;
-                    if (string.IsNullOrEmpty(AcDept.ផ()))
+                    if (string.IsNullOrEmpty(AcDept.GetPartID()))
                     {
                         NewChange = true;
                     }
                     else 
                     {
-                        Exit = ᜀ(AcDept.ផ());
+                        Exit = GetObjectDept(AcDept.GetPartID());
                         if (Exit == null)
                         {
                             NewChange = false;
@@ -56,19 +56,19 @@ namespace evroLio
                     }
                     if (NewChange)
                     {
-                        AcDept.ឦ(GetNewPartID(false, null));
+                        AcDept.SetPartID(GetNewPartID(false, null));
                     }
                     else
                     {
                         // Keeps the running ID counter ahead of an ID that was supplied from
                         // outside, so later generated IDs do not reuse it.
-                        SetObjMaxID(AcDept.ផ(), 0);
+                        SetObjMaxID(AcDept.GetPartID(), 0);
                         NewChange = false;
                     }
                 }
                 // If ID generation still left the ID empty, the item is neither indexed nor
                 // attached.
-                if (string.IsNullOrEmpty(AcDept.ផ()))
+                if (string.IsNullOrEmpty(AcDept.GetPartID()))
                 {
                     return;
                 }
@@ -78,14 +78,14 @@ namespace evroLio
                 {
                     // In lock mode any other object under the same ID is fully removed before this
                     // one takes its place in the index.
-                    Exit = ᜀ(AcDept.ផ());
+                    Exit = GetObjectDept(AcDept.GetPartID());
                     if (Exit != AcDept)
                     {
                         if (Exit != null)
                         {
                             RemoveDept(Exit,false);
                         }
-                        fDepts.Add(AcDept.ផ(), AcDept);
+                        fDepts.Add(AcDept.GetPartID(), AcDept);
                     }
                     int N1 = AcDept.ᝅ();
                     // Raises the running counter to at least the item's own number, so generated
@@ -94,17 +94,17 @@ namespace evroLio
                     string sKey = "";
                     if (NowParent != null)
                     {
-                        sKey = NowParent.ផ();
+                        sKey = NowParent.GetPartID();
                     }
                     // The parent key is compared case-insensitively. The item is only detached
                     // from its previous parent when that key really changed; a null NowParent
                     // counts as the empty key.
-                    if (string.Compare(AcDept.ឬ(), sKey, true) != 0)
+                    if (string.Compare(AcDept.GetParentID(), sKey, true) != 0)
                     {
-                        XParent = AcDept.ᝑ();
+                        XParent = AcDept.GetParent();
                         if (XParent != null)
                         {
-                            Exit = XParent.Del_P(AcDept.ផ());
+                            Exit = XParent.Del_P(AcDept.GetPartID());
                             if (Exit != null)
                             {
                                 XParent.ᜀ.Remove(Exit);
@@ -118,7 +118,7 @@ namespace evroLio
                                 {
                                     UpdateDeptFareChange(AcDept, 3, false);
                                 }
-                                if (Exit.ឭ() < 50) SetChangeForm(0, 9, false);
+                                if (Exit.GetNodeType() < 50) SetChangeForm(0, 9, false);
                             }
                         }
                     }
@@ -128,44 +128,44 @@ namespace evroLio
                     // Outside lock mode the index entry is always overwritten with this object,
                     // dropping any earlier object under the same key.
                     AcDept._SetAddBG("");
-                    if (fDepts.Keys.Contains<string>(AcDept.ផ()))
+                    if (fDepts.Keys.Contains<string>(AcDept.GetPartID()))
                     {
-                        fDepts.Remove(AcDept.ផ());
+                        fDepts.Remove(AcDept.GetPartID());
                     }
-                    fDepts.Add(AcDept.ផ(),AcDept);
+                    fDepts.Add(AcDept.GetPartID(),AcDept);
                 }
                 AcDept.ᝌ(false);
 
                 if (NowParent != null)
                 {
                     if (NowParent.ᜀ == null) NowParent.ᜀ = new List<cDept>();
-                    Exit = NowParent.ᜀ.Find((cDept obj) => obj.ផ() == AcDept.ផ());
+                    Exit = NowParent.ᜀ.Find((cDept obj) => obj.GetPartID() == AcDept.GetPartID());
                     XParent = NowParent;
                     // Walks up the ancestors to the nearest one whose name contains 税前 or 税后. A
                     // bill item under such a node gets level 91 or 92 respectively, and the walk
                     // stops at the first match.
                     while (XParent != null)
                     {
-                        if (!string.IsNullOrEmpty(XParent.ល()))
+                        if (!string.IsNullOrEmpty(XParent.GetDescrip()))
                         {
-                            if (XParent.ល().IndexOf("税前") >= 0)
+                            if (XParent.GetDescrip().IndexOf("税前") >= 0)
                             {
-                                if (AcDept.ឭ() >= 50)
+                                if (AcDept.GetNodeType() >= 50)
                                 {
-                                    AcDept.ᜤ(91);
+                                    AcDept.SetStype(91);
                                 }
                                 break;
                             }
-                            if (XParent.ល().IndexOf("税后") >= 0)
+                            if (XParent.GetDescrip().IndexOf("税后") >= 0)
                             {
-                                if (AcDept.ឭ() >= 50)
+                                if (AcDept.GetNodeType() >= 50)
                                 {
-                                    AcDept.ᜤ(92);
+                                    AcDept.SetStype(92);
                                 }
                                 break;
                             }
                         }
-                        XParent = XParent.ᝑ();
+                        XParent = XParent.GetParent();
                     }
                     // Re-parenting work runs only when this object is not already the child found
                     // under the same ID. Re-adding an item that is already in place therefore
@@ -182,36 +182,36 @@ namespace evroLio
                         }
                         else
                         {
-                            NowParent.ᜋ(AcDept, false);
+                            NowParent.AddChildDeptOrTask(AcDept, false);
                         }
                         if (cDataType != DataType.cDataMine) UpdateDeptFareChange(AcDept, 3, false);
                         // The dictionary path must be updated before the parent link and parent
                         // key change, and both are set here together so they stay consistent.
                         ᜀ(AcDept, NowParent);//修改词典路径
-                        AcDept.ᜊ(NowParent);
-                        AcDept.ឰ(NowParent.ផ());
+                        AcDept.SetParentDept(NowParent);
+                        AcDept.ឰ(NowParent.GetPartID());
                         // A group's level is its parent's level plus one, and it inherits a
                         // specialty. A bill item instead gives its value to a parent that has none
                         // yet.
-                        if (AcDept.ឭ() < 50)
+                        if (AcDept.GetNodeType() < 50)
                         {
                             RepairDeptSpecialty(AcDept);
                             SetChangeForm(0, 9, false);
-                            AcDept.ᜤ(NowParent.ឭ()+1);
+                            AcDept.SetStype(NowParent.GetNodeType()+1);
                         }
-                        else if (NowParent.ហ()==0)
+                        else if (NowParent.GetAnalyseItemID()==0)
                         {
-                            NowParent.ᜣ(AcDept.ហ());
+                            NowParent.SetAnalyseItemID(AcDept.GetAnalyseItemID());
                         }
                         // The depth is always the parent's depth plus one, e.g. parent 2 gives
                         // child 3.
-                        AcDept.ᜠ(NowParent.ឫ()+1);
+                        AcDept.SetLevel(NowParent.GetCrade()+1);
                     }
-                    if (AcDept.ᝑ() != NowParent) AcDept.ᜊ(NowParent);
+                    if (AcDept.GetParent() != NowParent) AcDept.SetParentDept(NowParent);
                 }
                 else
                 {
-                    AcDept.ᜊ((cDept)null);
+                    AcDept.SetParentDept((cDept)null);
                     AcDept.ឰ("");
                 }
 
@@ -231,18 +231,18 @@ namespace evroLio
         {
             // The parent is dereferenced here before the null check further down, so the caller
             // must ensure the item already has a parent.
-            if (!string.IsNullOrEmpty(cDept.ᝑ().ង()))
+            if (!string.IsNullOrEmpty(cDept.GetParent().GetSortCode()))
             {
-                cDept.ᜦ(cDept.ᝑ().ង());
+                cDept.ᜦ(cDept.GetParent().GetSortCode());
                 return;
             }
-            if (cDept.ᝑ() != null)
+            if (cDept.GetParent() != null)
             {
-                foreach (cDept cDept2 in cDept.ᝑ().ᜀ)
+                foreach (cDept cDept2 in cDept.GetParent().ᜀ)
                 {
-                    if (cDept2.ផ() != cDept.ផ() && !string.IsNullOrEmpty(cDept2.ង()))
+                    if (cDept2.GetPartID() != cDept.GetPartID() && !string.IsNullOrEmpty(cDept2.GetSortCode()))
                     {
-                        cDept.ᜦ(cDept2.ង());
+                        cDept.ᜦ(cDept2.GetSortCode());
                         return;
                     }
                 }
@@ -261,23 +261,23 @@ namespace evroLio
             {
                 // Climbs from nDept to the root and returns the first specialty that resolves. Any
                 // exception, or reaching the root without a match, yields an empty string.
-                if (ᜦ() == null) return "";
+                if (GetPathBillDB() == null) return "";
                 if (nDept == null) return "";
                 while (nDept != null)
                 {
                     string Specialty;
-                    if (!string.IsNullOrEmpty(nDept.ᜠ()))
+                    if (!string.IsNullOrEmpty(nDept.GetBondParent()))
                     {
-                        Specialty = ᜦ().ᜇ(nDept.ᜠ());
+                        Specialty = GetPathBillDB().ᜇ(nDept.GetBondParent());
                         if (!string.IsNullOrEmpty(Specialty)) return Specialty;
                     }
                     if (!uRepair)
                     {
                         // Unless uRepair is set, a node's own specialty is accepted when the
                         // lookup finds it, even if no mapping matched.
-                        if (ᜦ().ᜀ(nDept.ង(), false) != null) return nDept.ង();
+                        if (GetPathBillDB().ᜀ(nDept.GetSortCode(), false) != null) return nDept.GetSortCode();
                     }
-                    nDept = nDept.ᝑ();
+                    nDept = nDept.GetParent();
                 }
             }
             catch { }
@@ -299,12 +299,12 @@ namespace evroLio
             string NextID = "";
             // Only in web mode is a qualifier built and inserted after "#"; local projects get
             // bare prefix-plus-number IDs.
-            if (string.Compare(ᜌ(), "web",true) == 0)
+            if (string.Compare(GetDBConnType(), "web",true) == 0)
             {
-                XL = ᜉ().ToString();
-                if (!string.IsNullOrEmpty(ᜬ()))
+                XL = GetWebFolder().ToString();
+                if (!string.IsNullOrEmpty(GetCurrentPartID()))
                 {
-                    XL += "."+ᜬ();
+                    XL += "."+GetCurrentPartID();
                 }
                 if (NowProject.NowLock != null)
                 {
@@ -350,7 +350,7 @@ namespace evroLio
                 {
                     // Task IDs use the "T" prefix and their own counter, separate from the item
                     // counter.
-                    ᜉ(ᜋ53() + 1);
+                    SetResultSeq(ᜋ53() + 1);
                     if (string.IsNullOrEmpty(XL))
                     {
                         NextID = "T" + ᜋ53().ToString();
@@ -374,7 +374,7 @@ namespace evroLio
             {
                 // The parent is looked up by its stored key, so an item whose parent is not
                 // indexed is only removed from the index.
-                cDept MyParent = ᜀ(dDept.ឬ());
+                cDept MyParent = GetObjectDept(dDept.GetParentID());
 
 
                 if (MyParent != null && MyParent.ᜀ != null)
@@ -385,7 +385,7 @@ namespace evroLio
                         // Change propagation happens only when the removed item carried a value or
                         // a pending state. A parent under 50 is recalculated as a group, otherwise
                         // as a bill item.
-                        if (dDept.ᝦ() != 0 || dDept.ᝧ(false))
+                        if (dDept.GetAmount() != 0 || dDept.ᝧ(false))
                         {
 
                             if (MyParent.ᜋ(0, false) >= 50)
@@ -401,9 +401,9 @@ namespace evroLio
                         }
                     }
                 }
-                if (fDepts.ContainsKey(dDept.ផ()))
+                if (fDepts.ContainsKey(dDept.GetPartID()))
                 {
-                    fDepts.Remove(dDept.ផ());//清除索引
+                    fDepts.Remove(dDept.GetPartID());//清除索引
                 }
             }
         }
@@ -416,22 +416,22 @@ namespace evroLio
             try
             {
 
-                if (fDepts == null) return cDept.ឧ();
-                if (!string.IsNullOrEmpty(cDept.ឧ()))
+                if (fDepts == null) return cDept.GetNumber();
+                if (!string.IsNullOrEmpty(cDept.GetNumber()))
                 {
                     // When repeated codes are allowed, the current code is kept as it is.
-                    if (m_RepeatBillCode) return cDept.ឧ();
+                    if (m_RepeatBillCode) return cDept.GetNumber();
                 }
 
-                string BillID1 = cDept.ស();
+                string BillID1 = cDept.GetShowID();
                 int LenW = 0;
-                int XH = ᝑ();
-                if (!string.IsNullOrEmpty(cDept.ឧ())) LenW = cDept.ឧ().Length;
-                if (!string.IsNullOrEmpty(cDept.ស()))
+                int XH = GetBillFact();
+                if (!string.IsNullOrEmpty(cDept.GetNumber())) LenW = cDept.GetNumber().Length;
+                if (!string.IsNullOrEmpty(cDept.GetShowID()))
                 {
                     // The prefix length is capped at 9. When a second code is present, the current
                     // code's length decides whether 9, 7 or the whole length is used.
-                    XH = cDept.ស().Length;
+                    XH = cDept.GetShowID().Length;
                     if (XH > 9)
                     {
                         XH = 9;
@@ -452,13 +452,13 @@ namespace evroLio
                         }
                     }
                 }
-                if (cDept.ឧ().Length > XH)
+                if (cDept.GetNumber().Length > XH)
                 {
-                    BillID1 = cDept.ឧ().Substring(0, XH);
+                    BillID1 = cDept.GetNumber().Substring(0, XH);
                 }
                 else
                 {
-                    BillID1 = cDept.ឧ();
+                    BillID1 = cDept.GetNumber();
                 }
                 // An empty prefix cannot be numbered, so an empty string is returned.
                 if (string.IsNullOrEmpty(BillID1)) return "";
@@ -474,9 +474,9 @@ namespace evroLio
                 if (dictionary_0.ContainsKey(BillID1))
                 {
                     HisDept = dictionary_0[BillID1];
-                    RID = HisDept.ឣ();
+                    RID = HisDept.GetOrderNo();
                 }
-                IEnumerable<cDept> eDepts = fDepts.Values.Where<cDept>(obj => obj.ឭ() >= 50);
+                IEnumerable<cDept> eDepts = fDepts.Values.Where<cDept>(obj => obj.GetNodeType() >= 50);
                 bool IsRepeat;
                 do
                 {
@@ -496,7 +496,7 @@ namespace evroLio
                     {
                         // The comparison ignores case and surrounding spaces, so "a001 " collides
                         // with "A001".
-                        if (string.Compare(eDept.ឧ().Trim(), ReturnID, true) == 0)
+                        if (string.Compare(eDept.GetNumber().Trim(), ReturnID, true) == 0)
                         {
                             IsRepeat = true;
                             break;
@@ -506,11 +506,11 @@ namespace evroLio
                 if (HisDept == null) 
                 {
                     HisDept = new cDept();
-                    HisDept.ឦ(BillID1);
+                    HisDept.SetPartID(BillID1);
                     dictionary_0.Add(BillID1, HisDept);
                 }
                 // The cache only moves forward, so a lower serial never overwrites a higher one.
-                if (RID > HisDept.ឣ()) HisDept.ᜢ(RID);//回填数据
+                if (RID > HisDept.GetOrderNo()) HisDept.SetOrderNo(RID);//回填数据
                 return ReturnID;
             }
             catch (Exception ex)
@@ -525,17 +525,17 @@ namespace evroLio
         public int GetRepeatNumber(cDept sDept)
         {
             if (sDept == null) return 0;
-            if (sDept.ឭ() < 50) return 0;
-            if (string.IsNullOrEmpty(sDept.ឧ())) return 0;
+            if (sDept.GetNodeType() < 50) return 0;
+            if (string.IsNullOrEmpty(sDept.GetNumber())) return 0;
             if (fDepts == null) return 0;
             IEnumerable<cDept> enumerable = from v in this.fDepts.Values
-                                            where v.ឭ() >= 50
-                                            where v.ឧ().Trim().EndsWith(sDept.ឧ().Trim())
+                                            where v.GetNodeType() >= 50
+                                            where v.GetNumber().Trim().EndsWith(sDept.GetNumber().Trim())
                                             select v;
             int n1 = 0;
             foreach (cDept sDept2 in enumerable)
             {
-                if (!ᜑ(sDept2)) n1++;
+                if (!IsBDNovalid(sDept2)) n1++;
             }
             return n1;
         }
@@ -548,7 +548,7 @@ namespace evroLio
         public string GetBillFactID(string sBOQID, bool OnlyNumber)
         {
             if (string.IsNullOrEmpty(sBOQID)) return "";
-            if (this.ᝑ() < 9) return sBOQID;
+            if (this.GetBillFact() < 9) return sBOQID;
             string ReturnStr = "";
             bool IsG = false;
             int Nak = 0;
@@ -570,7 +570,7 @@ namespace evroLio
                 {
                     ReturnStr = ReturnStr + chrArray[num].ToString();
                 }
-                if (Nak >= this.ᝑ()) break;
+                if (Nak >= this.GetBillFact()) break;
             }
             return (ReturnStr);
         }
@@ -584,21 +584,21 @@ namespace evroLio
             if (fDepts == null) return false;
             string StartP = "";
             Dictionary<string, cDept> nDepts;
-            if (uParentNode != null) StartP = uParentNode.ក() + ".";
+            if (uParentNode != null) StartP = uParentNode.GetXuhao() + ".";
             nDepts = new Dictionary<string, cDept>();
             foreach (cDept cDept3 in fDepts.Values)
             {
-                if (cDept3.ឭ() < 50) continue;
-                if (cDept3.ឞ()) continue;
+                if (cDept3.GetNodeType() < 50) continue;
+                if (cDept3.GetIhave()) continue;
                 if (!string.IsNullOrEmpty(StartP))
                 {
-                    if (!cDept3.ក().StartsWith(StartP)) continue;
+                    if (!cDept3.GetXuhao().StartsWith(StartP)) continue;
                 }
-                if (nDepts.ContainsKey(cDept3.ឧ()))
+                if (nDepts.ContainsKey(cDept3.GetNumber()))
                 {
                     return true;
                 }
-                nDepts.Add(cDept3.ឧ(), cDept3);
+                nDepts.Add(cDept3.GetNumber(), cDept3);
             }
             return false;
 
@@ -626,12 +626,12 @@ namespace evroLio
                 {
                     return false;
                 }
-                cDept DelDept = ᜀ(sPartID);
+                cDept DelDept = GetObjectDept(sPartID);
                 if (DelDept == null)
                 {
                     return false;
                 }
-                if (DelDept.ឭ() < 50)
+                if (DelDept.GetNodeType() < 50)
                 {
                     SetChangeForm(0, 9, false);
                 }
@@ -659,7 +659,7 @@ namespace evroLio
                         {
                             cDept cDept0;
                             cDept0 = cDept11;
-                            cDept0.ᜊ((cDept)null);
+                            cDept0.SetParentDept((cDept)null);
                             cDept0.ឰ("");
                             DelDept.ᜀ.Remove(cDept0);
                         }
@@ -669,7 +669,7 @@ namespace evroLio
                             {
                                 cTask cTask;
                                 cTask = cTask2;
-                                cTask.ᜊ((cDept)null);
+                                cTask.SetParentDept((cDept)null);
                                 cTask.ឰ("");
                             }
                             DelDept.ᜁ = null;
@@ -690,7 +690,7 @@ namespace evroLio
                                 // because the recursion may change this child list.
                                 if (DelSon == 1)
                                 {
-                                    TF = iDept.ឭ() < 50;
+                                    TF = iDept.GetNodeType() < 50;
                                 }
                                 else
                                 {
@@ -706,7 +706,7 @@ namespace evroLio
                             {
                                 // Stops at the first failed child, leaving earlier siblings
                                 // already deleted.
-                                if (!DeleFloorDept(iDept.ផ(), DelModu, DelSon)) return false;
+                                if (!DeleFloorDept(iDept.GetPartID(), DelModu, DelSon)) return false;
                             }
                         }
                     }
@@ -729,9 +729,9 @@ namespace evroLio
             try
             {
                 if (OriDate == null) return null;
-                cDept thisDept = ᜀ(OriDate.ផ());
+                cDept thisDept = GetObjectDept(OriDate.GetPartID());
                 if (thisDept == null) return null;
-                string XP = thisDept.ឬ();
+                string XP = thisDept.GetParentID();
                 thisDept.ᜊ(OriDate, true);//复制所有数据-最新的数据
 
                 UpdateDeptFareChange(thisDept, DelState > 0 ? 3 : 2, false);
@@ -757,7 +757,7 @@ namespace evroLio
             {
                 if (NowProject == null) return;
                 if (PickAllFormulas) return;
-                if (ᜌ() == "XML") return;
+                if (GetDBConnType() == "XML") return;
                 cDBCost aDBCost = new cDBCost();
                 aDBCost.NowProject = NowProject;
                 aDBCost.OpenType = OpenBudgetType.cOnline;
@@ -781,13 +781,13 @@ namespace evroLio
                 // depends on dictionary order, and "Ba" is the fallback.
                 foreach (cDept cDept2 in fDepts.Values)
                 {
-                    if ((int)cDept2.ទ() < 90 && string.IsNullOrEmpty(cDept2.ឬ()))
+                    if ((int)cDept2.ទ() < 90 && string.IsNullOrEmpty(cDept2.GetParentID()))
                     {
                         cDept cDept = cDept2;
                         return cDept;
                     }
                 }
-                return ᜀ("Ba");
+                return GetObjectDept("Ba");
             }
             catch
             {
@@ -805,7 +805,7 @@ namespace evroLio
             {
                 // A stored positive area wins. Otherwise three project fields are tried in turn,
                 // and a missing or unparsable value gives 0.
-                if (ᜰ() > 0) return ᜰ();
+                if (GetProjectArea() > 0) return GetProjectArea();
                 string pValue = GetPjInfoValue("JZMJ", false);
                 if (string.IsNullOrEmpty(pValue)) pValue = GetPjInfoValue("T_JZMJ", false);
                 if (string.IsNullOrEmpty(pValue)) pValue = GetPjInfoValue("S_MJ", false);
@@ -840,9 +840,9 @@ namespace evroLio
             {
                 case "<JDMC1>":
                     {
-                        while (ybDept != null && ybDept.ឭ() >= 50)
+                        while (ybDept != null && ybDept.GetNodeType() >= 50)
                         {
-                            ybDept = ybDept.ᝑ();
+                            ybDept = ybDept.GetParent();
                         }
                         if (ybDept == null)
                         {
@@ -850,14 +850,14 @@ namespace evroLio
                         }
                         else
                         {
-                            return ybDept.ល();
+                            return ybDept.GetDescrip();
                         }
                     }
                 case "<GCMC2>":
                     {
-                        while (ybDept != null && ybDept.ឭ() != 1)
+                        while (ybDept != null && ybDept.GetNodeType() != 1)
                         {
-                            ybDept = ybDept.ᝑ();
+                            ybDept = ybDept.GetParent();
                         }
                         if (ybDept == null)
                         {
@@ -865,14 +865,14 @@ namespace evroLio
                         }
                         else
                         {
-                            return ybDept.ល();
+                            return ybDept.GetDescrip();
                         }
                     }
                 case "<GCMC1>":
                     {
-                        while (ybDept != null && ybDept.ឭ() != 0)
+                        while (ybDept != null && ybDept.GetNodeType() != 0)
                         {
-                            ybDept = ybDept.ᝑ();
+                            ybDept = ybDept.GetParent();
                         }
                         if (ybDept == null)
                         {
@@ -880,26 +880,26 @@ namespace evroLio
                         }
                         else
                         {
-                            return ybDept.ល();
+                            return ybDept.GetDescrip();
                         }
                     }
                 default:
                     {
                         while (ybDept != null)
                         {
-                            if (sKey == "<JDMC>" && ybDept.ផ() == ᜟ().ផ()) break;
-                            if (ybDept.ឭ() < 50)
+                            if (sKey == "<JDMC>" && ybDept.GetPartID() == GetWorkDept().GetPartID()) break;
+                            if (ybDept.GetNodeType() < 50)
                             {
                                 if (string.IsNullOrEmpty(ReturnStr))
                                 {
-                                    ReturnStr = ybDept.ល();
+                                    ReturnStr = ybDept.GetDescrip();
                                 }
                                 else
                                 {
-                                    ReturnStr = ybDept.ល() + Adds + ReturnStr;
+                                    ReturnStr = ybDept.GetDescrip() + Adds + ReturnStr;
                                 }
                             }
-                            ybDept = ybDept.ᝑ();
+                            ybDept = ybDept.GetParent();
                         }
                     }
                     break;

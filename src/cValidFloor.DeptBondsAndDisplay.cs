@@ -13,7 +13,7 @@ namespace evroLio
     public partial class cValidFloor: cBasicFloor
     {
         /// <summary>
-        /// Rebuilds the two reference strings on every task that passes the ឞ() filter. Tasks
+        /// Rebuilds the two reference strings on every task that passes the GetIhave() filter. Tasks
         /// excluded by that filter are neither looked up nor rewritten.
         /// </summary>
         public void ChangeDeptBond()
@@ -24,8 +24,8 @@ namespace evroLio
 
                 ICollection<cTask> qAll = this.fTasks.Values;
                 // qFilter is lazy, so the Where clause runs again on each of the three loops
-                // below. If ឞ() changes between loops, the loops can see different sets of tasks.
-                IEnumerable<cTask> qFilter = qAll.Where((cTask a) => !a.ឞ());
+                // below. If GetIhave() changes between loops, the loops can see different sets of tasks.
+                IEnumerable<cTask> qFilter = qAll.Where((cTask a) => !a.GetIhave());
 
                 cTask wTask;
                 Dictionary<string, cTask> nTasks = new Dictionary<string, cTask>();
@@ -36,24 +36,24 @@ namespace evroLio
                 foreach (cTask fTask in qFilter)
                 {
                     wTask = fTask;
-                    if (!nTasks.ContainsKey(wTask.__nba79393106d677285481c08a()))
+                    if (!nTasks.ContainsKey(wTask.GetID()))
                     {
-                        nTasks.Add(wTask.__nba79393106d677285481c08a(), wTask);
+                        nTasks.Add(wTask.GetID(), wTask);
                     }
                 }
                 foreach (cTask fTask in qFilter)
                 {
                     wTask = fTask;
 
-                    wTask.ᜬ(GetDisplayData(wTask.__ne2b4ca2484e9486a5fed8934(), nTasks));
-                    wTask.ᜠ(GetDisplayData(wTask.ថ(), nTasks));
+                    wTask.ᜬ(GetDisplayData(wTask.GetBond(), nTasks));
+                    wTask.ᜠ(GetDisplayData(wTask.GetBondParent(), nTasks));
                 }
                 // Runs only after every reference has been rewritten. Clearing this field earlier
                 // would change what later tasks see.
                 foreach (cTask fTask in qFilter)
                 {
                     wTask = fTask;
-                    wTask.__n7d47d6f177ecfcc035affa0d("");
+                    wTask.set_dSerNumber("");
                 }
                 return;
             }
@@ -64,7 +64,7 @@ namespace evroLio
         }
         /// <summary>
         /// Rewrites a ';'-separated list of task references, replacing each ID with the text the
-        /// matched task returns from ផ(). For "12*0.5;34", part "12*0.5" splits into ID "12" and
+        /// matched task returns from GetPartID(). For "12*0.5;34", part "12*0.5" splits into ID "12" and
         /// suffix "*0.5" (the '*' is kept), so the output is that task's text followed by "*0.5".
         /// IDs with no match in nTasks are dropped without leaving an empty slot.
         /// </summary>
@@ -100,7 +100,7 @@ namespace evroLio
 
                     if (nsb.Length > 0) { nsb.Append(";"); }
 
-                    nsb.Append(wTask.ផ());
+                    nsb.Append(wTask.GetPartID());
                     if (!string.IsNullOrEmpty(sRat)) { nsb.Append(sRat); }
                 }
             }
@@ -118,7 +118,7 @@ namespace evroLio
             {
                 if (eTask == null) { return; }
 
-                if (eTask.ᜦ() == null) { return; }
+                if (eTask.GetReTask() == null) { return; }
 
                 StringBuilder sbAdd = new StringBuilder();
                 StringBuilder sbDel = new StringBuilder();
@@ -134,62 +134,62 @@ namespace evroLio
                 }
                 else
                 {
-                    sString = eTask.__nf1d07b80994e46a0992108fb();
+                    sString = eTask.GetAdjustInfo();
                 }
 
                 string sAdd = "";
                 IsHas = false;
-                eTask.ᝃ(GetTaskRationCodify(eTask, false, ""));
+                eTask.set_sWbs(GetTaskRationCodify(eTask, false, ""));
 
                 // Cuts off any "^" note from an earlier run so the notes do not pile up. The check
                 // is iDiv > 0, so a "^" at position 0 is left in place.
-                int iDiv = eTask.ល().IndexOf("^");
-                if (iDiv > 0) { eTask.ᝀ(eTask.ល().Substring(0, iDiv)); }
-                if (eTask.ᜋ() > 0)
+                int iDiv = eTask.GetDescrip().IndexOf("^");
+                if (iDiv > 0) { eTask.set_sMc(eTask.GetDescrip().Substring(0, iDiv)); }
+                if (eTask.GetCount() > 0)
                 {
                     fRes = null;
-                    // When ឭ() is above 200 and there is exactly one resource row, the task takes
+                    // When GetNodeType() is above 200 and there is exactly one resource row, the task takes
                     // its code, name and digit count straight from that resource. None of the
                     // marker logic below is applied in this case.
-                    if (eTask.ឭ() > 200 && eTask.ᜦ().Count == 1)
+                    if (eTask.GetNodeType() > 200 && eTask.GetReTask().Count == 1)
                     {
-                        fRes = this.ᜁ(eTask.ᜦ()[0].ᜂ());
+                        fRes = this.GetResouce(eTask.GetReTask()[0].GetReID());
                         if (fRes == null) { return; }
-                        eTask.ᝃ(fRes.ឧ());
-                        eTask.ᝀ(fRes.ល());
-                        if (eTask.ប() != fRes.ប())
+                        eTask.set_sWbs(fRes.GetID());
+                        eTask.set_sMc(fRes.GetDescrip());
+                        if (eTask.GetUnit() != fRes.GetUnit())
                         {
-                            eTask.__n19d038114b8b41930381dd60(fRes.ប());
-                            eTask.ᜑ(NowProject.GetDigitalNumber(fRes.ប()));
+                            eTask.set_sMeoUnit(fRes.GetUnit());
+                            eTask.ᜑ(NowProject.GetDigitalNumber(fRes.GetUnit()));
                         }
                     }
                     else
                     {
                         bool IsReplace = false;
 
-                        foreach (cReTask rTask in eTask.ᜦ())
+                        foreach (cReTask rTask in eTask.GetReTask())
                         {
-                            fRes = this.ᜁ(rTask.ᜂ());
+                            fRes = this.GetResouce(rTask.GetReID());
                             // Skips rows whose resource is missing, rows where ᜍ(false) is true,
-                            // and rows whose ᜅ() is 7.
-                            if (fRes != null && !fRes.ᜍ(false) && rTask.ᜅ() != 7)
+                            // and rows whose GetResType() is 7.
+                            if (fRes != null && !fRes.ᜍ(false) && rTask.GetResType() != 7)
                             {
-                                sID = fRes.ល();
+                                sID = fRes.GetDescrip();
                                 if (!string.IsNullOrEmpty(sID))
                                 {
                                     IsReplace = false;
-                                    // A row with an empty ᜃ() is counted as added. A row with ᜌ()
+                                    // A row with an empty GetRNumber() is counted as added. A row with GetAttrib()
                                     // >= 5 is counted as removed. Otherwise the row is counted as
-                                    // replaced when the resource's ឡ() differs from ᜃ(), compared
+                                    // replaced when the resource's GetResBaseID() differs from GetRNumber(), compared
                                     // case-insensitively.
-                                    if (string.IsNullOrEmpty(rTask.ᜃ()))
+                                    if (string.IsNullOrEmpty(rTask.GetRNumber()))
                                     {
                                         if (sbAdd.Length > 0) { sbAdd.Append(";"); }
                                         sbAdd.Append(sID);
                                     }
-                                    else if (rTask.ᜌ() >= 5)
+                                    else if (rTask.GetAttrib() >= 5)
                                     {
-                                        if (!string.IsNullOrEmpty(rTask.ᜃ()))
+                                        if (!string.IsNullOrEmpty(rTask.GetRNumber()))
                                         {
                                             if (sbDel.Length > 0) { sbDel.Append(";"); }
                                             sbDel.Append(sID);
@@ -197,21 +197,21 @@ namespace evroLio
                                     }
                                     else
                                     {
-                                        if (string.IsNullOrEmpty(fRes.ឡ())) { fRes.__ne73de782351f36465f8d7c26(""); }
-                                        if (string.Compare(fRes.ឡ(), rTask.ᜃ(), true) != 0)
+                                        if (string.IsNullOrEmpty(fRes.GetResBaseID())) { fRes.SetResBaseID(""); }
+                                        if (string.Compare(fRes.GetResBaseID(), rTask.GetRNumber(), true) != 0)
                                         {
                                             if (sbSB.Length > 0) { sbSB.Append(";"); }
                                             sbSB.Append(sID);
                                         }
                                     }
-                                    // The row is left unflagged only when ᜎ() and ᜀ() are within
-                                    // 0.0001 of each other, ᜏ() is 1, and the row is neither added
+                                    // The row is left unflagged only when GetNum1() and GetDQuantity() are within
+                                    // 0.0001 of each other, GetModulus() is 1, and the row is neither added
                                     // nor removed. Any flagged row puts the "edit" placeholder
                                     // into an empty sString.
-                                    if (Math.Abs(rTask.ᜎ() - rTask.ᜀ()) <= 0.0001 && rTask.ᜏ() == 1)
+                                    if (Math.Abs(rTask.GetNum1() - rTask.GetDQuantity()) <= 0.0001 && rTask.GetModulus() == 1)
                                     {
-                                        if (rTask.ᜌ() >= 5) { IsReplace = true; }
-                                        if (string.IsNullOrEmpty(rTask.ᜃ())) { IsReplace = true; }
+                                        if (rTask.GetAttrib() >= 5) { IsReplace = true; }
+                                        if (string.IsNullOrEmpty(rTask.GetRNumber())) { IsReplace = true; }
                                     }
                                     else
                                     {
@@ -223,7 +223,7 @@ namespace evroLio
                         }
                         if (sbSB.Length > 0)
                         {
-                            eTask.ᝃ(eTask.ឧ() + "换");
+                            eTask.set_sWbs(eTask.GetNumber() + "换");
                             sAdd = " ^换:" + sbSB;
                             IsHas = true;
                         }
@@ -237,7 +237,7 @@ namespace evroLio
                             {
                                 if (!IsHas)
                                 {
-                                    eTask.ᝃ(eTask.ឧ() + "调");
+                                    eTask.set_sWbs(eTask.GetNumber() + "调");
                                     IsHas = true;
                                 }
 
@@ -255,7 +255,7 @@ namespace evroLio
                                 if (!string.IsNullOrEmpty(sAdd)) { sAdd += "；增:" + sbAdd; }
                                 else
                                 {
-                                    eTask.ᝃ(eTask.ឧ() + "增");
+                                    eTask.set_sWbs(eTask.GetNumber() + "增");
                                     sAdd = " ^增:" + sbAdd;
                                 }
                                 IsHas = true;
@@ -265,18 +265,18 @@ namespace evroLio
                                 if (!string.IsNullOrEmpty(sAdd)) { sAdd += "； 删:" + sbDel; }
                                 else
                                 {
-                                    eTask.ᝃ(eTask.ឧ() + "删");
+                                    eTask.set_sWbs(eTask.GetNumber() + "删");
                                     sAdd = " ^删:" + sbDel;
                                 }
                                 IsHas = true;
                             }
                             if (!IsHas)
                             {
-                                // When no other marker applies, any of ᜊ(), ᜢ() or ᜣ() being other
+                                // When no other marker applies, any of GetRmodu(), GetCmodu() or GetJmodu() being other
                                 // than 1 marks the code as adjusted.
-                                if (eTask.ᜊ() != 1 || eTask.ᜢ() != 1 || eTask.ᜣ() != 1)
+                                if (eTask.GetRmodu() != 1 || eTask.GetCmodu() != 1 || eTask.GetJmodu() != 1)
                                 {
-                                    eTask.ᝃ(eTask.ឧ() + "调");
+                                    eTask.set_sWbs(eTask.GetNumber() + "调");
                                     IsHas = true;
                                 }
                             }
@@ -284,11 +284,11 @@ namespace evroLio
                     }
                     // A multiplier is appended only when the value differs from 1 by 0.001 or
                     // more. For example, 1.5 adds "×1.5", while 1.0004 adds nothing.
-                    if (Math.Abs(eTask.__n595c7b38217c1132528da2a7() - 1) >= 0.001)
+                    if (Math.Abs(eTask.GetModulus() - 1) >= 0.001)
                     {
-                        eTask.ᝃ(eTask.ឧ() + "×" + eTask.__n595c7b38217c1132528da2a7().ToString());
+                        eTask.set_sWbs(eTask.GetNumber() + "×" + eTask.GetModulus().ToString());
                     }
-                    if (!string.IsNullOrEmpty(sAdd)) { eTask.ᝀ(eTask.ល().Trim() + " " + sAdd); }
+                    if (!string.IsNullOrEmpty(sAdd)) { eTask.set_sMc(eTask.GetDescrip().Trim() + " " + sAdd); }
                 }
                 eTask.__ndaa8f60f065c43639695d66b(sString);
                 return;
@@ -311,19 +311,19 @@ namespace evroLio
             {
                 if (eTask == null) { return null; }
                 if (aRtsu == null) { return null; }
-                if (eTask.ᜦ() == null) { eTask.ᜊ(new List<cReTask>()); }
+                if (eTask.GetReTask() == null) { eTask.SetReTask(new List<cReTask>()); }
                 nRtsu = aRtsu.ᜈ();
-                eTask.ᜊ(eTask.ᜩ() + 1);
-                nRtsu.ᜄ(eTask.ᜩ().ToString());
-                if (aRtsu.ᜆ() != null)
+                eTask.set_iResIndex(eTask.get_iResIndex() + 1);
+                nRtsu.SetReID(eTask.get_iResIndex().ToString());
+                if (aRtsu.GetResource() != null)
                 {
-                    this.AddTolRes(aRtsu.ᜆ(), "");
+                    this.AddTolRes(aRtsu.GetResource(), "");
                 }
-                else { nRtsu.ᜂ(""); }
-                eTask.ᜊ(nRtsu, pRtsu, false);
-                if (!eTask.ᝪ()) { eTask.ᜐ(true); }
+                else { nRtsu.SetRef_ID(""); }
+                eTask.Add3QdResources(nRtsu, pRtsu, false);
+                if (!eTask.GetHasRes()) { eTask.SetHasRes(true); }
                 // Raises the state to 9 only when it is below 9. A higher state is never lowered.
-                if (eTask.វ() < 9) { eTask.__n7e6de8310002e8a3b1672ab1(9); }
+                if (eTask.GetWillSave() < 9) { eTask.__n7e6de8310002e8a3b1672ab1(9); }
                 return nRtsu;
             }
             catch (Exception ex)
@@ -349,20 +349,20 @@ namespace evroLio
             if (this.fDepts.Count > 0) { return; }
 
             cDept aDept = new cDept();
-            aDept.ᝃ("a");
+            aDept.set_sWbs("a");
             if (string.IsNullOrEmpty(sName)) { sName = GetViewNamne(); }
-            aDept.ᝀ(sName);
-            aDept.ᜤ("001");
-            if (string.IsNullOrEmpty(sKey)) { aDept.__n69c78427b02d2df401a01d7b(GetNewPartID(true, "a")); }
-            else { aDept.__n69c78427b02d2df401a01d7b(sKey); }
-            this.fDepts.Add(aDept.ផ(), aDept);
+            aDept.set_sMc(sName);
+            aDept.SetXuhao("001");
+            if (string.IsNullOrEmpty(sKey)) { aDept.SetPartID(GetNewPartID(true, "a")); }
+            else { aDept.SetPartID(sKey); }
+            this.fDepts.Add(aDept.GetPartID(), aDept);
         }
 
         public string GetViewNamne()
         {
             string sName;
 
-            if (!string.IsNullOrEmpty(this.__ndaa8f60f065c43639695d66b())) { sName = this.__ndaa8f60f065c43639695d66b(); }
+            if (!string.IsNullOrEmpty(this.GetProjectName())) { sName = this.GetProjectName(); }
             else if (this.ParentFiling != null)
             {
                 if (!string.IsNullOrEmpty(this.ParentFiling.PjName)) { sName = this.ParentFiling.PjName; }
@@ -376,18 +376,18 @@ namespace evroLio
 
         /// <summary>
         /// Counts the level-0 divisions in fDepts. The result is true only when exactly one exists
-        /// and the given division, or ᜟ() when none is given, is itself at level 0.
+        /// and the given division, or GetWorkDept() when none is given, is itself at level 0.
         /// </summary>
         public bool IsOnlyRoot(cDept wDept)
         {
             int iCount = 0;
 
-            if (wDept == null) { wDept = this.ᜟ(); }
+            if (wDept == null) { wDept = this.GetWorkDept(); }
 
             if (wDept == null) { return false; }
-            if (wDept.ឭ() != 0) { return false; }
+            if (wDept.GetNodeType() != 0) { return false; }
             ICollection<cDept> qAll = this.fDepts.Values;
-            IEnumerable<cDept> qRoot = qAll.Where((cDept a) => a.ឭ() == 0).OrderBy((cDept a) => a.ا());
+            IEnumerable<cDept> qRoot = qAll.Where((cDept a) => a.GetNodeType() == 0).OrderBy((cDept a) => a.GetOrderNo());
 
             foreach (cDept fDept in qRoot)
             {
@@ -402,7 +402,7 @@ namespace evroLio
         /// </summary>
         private string GetNumberSeparator()
         {
-            int iChange = this.__n01485efd6a05ab365aec7ee8(36);
+            int iChange = this.GetFloorSetting(36);
             string sString;
             switch (iChange)
             {
@@ -447,23 +447,23 @@ namespace evroLio
             try
             {
                 cDept uDept = null;
-                if (nDept.ឭ() == 0)
+                if (nDept.GetNodeType() == 0)
                 {
                     uDept = nDept;
                 }
                 else if (IsRoot)
                 {
-                    uDept = this.ᜃ(nDept.ឬ());
+                    uDept = this.GetObjectDept(nDept.GetParentID());
                 }
-                else { uDept = nDept.__n19d038114b8b41930381dd60(); }
+                else { uDept = nDept.GetParentDept(); }
                 if (uDept != null)
                 {
-                    double dZY = uDept.__n65fca5c24c56332dea9bb77d();
+                    double dZY = uDept.GetColligateFare();
                     if (dZY == 0) { return 0; }
                     // At level 50 and above, the amount is the product of the two values, rounded
                     // half away from zero to 2 places. For example, 3 × 1.235 = 3.705 rounds to
                     // 3.71.
-                    double dFY = nDept.ឭ() < 50 ? nDept.__n65fca5c24c56332dea9bb77d() : Math.Round((nDept.__ned1d03ea4ab6bd859f3eb143() * nDept.ᝦ()), 2, MidpointRounding.AwayFromZero);
+                    double dFY = nDept.GetNodeType() < 50 ? nDept.GetColligateFare() : Math.Round((nDept.GetSbdj() * nDept.GetAmount()), 2, MidpointRounding.AwayFromZero);
 
                     return dFY / dZY * 100;
                 }
@@ -491,20 +491,20 @@ namespace evroLio
                 double dValue;
                 DataType cAddType;
                 cDept oDept = null, zDept = null;
-                oDept = this.ᜀ(sParentID);
+                oDept = this.GetObjectDept(sParentID);
                 if (oDept != null)
                 {
                     // When neither the parent nor the new item passes the check, the item is
                     // attached one level up instead.
                     if (!oDept.__ne22aa5195d3e052c35b9387e(false) && !aDept.__ne22aa5195d3e052c35b9387e(false))
                     {
-                        oDept = oDept.__n19d038114b8b41930381dd60();
+                        oDept = oDept.GetParentDept();
                     }
                     if (cDataType != DataType.cʰd)
                     {
                         if ((int)this.GetNodeLockState(oDept, true) >= 2)
                         {
-                            MessageBox.Show("节点《" + oDept.ល() + "》已写保护,不能增加节点或清单！", "提示", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                            MessageBox.Show("节点《" + oDept.GetDescrip() + "》已写保护,不能增加节点或清单！", "提示", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                             return "LOCK";
                         }
                     }
@@ -514,7 +514,7 @@ namespace evroLio
                         // Items at level 50 or above may not go under a parent whose level is
                         // between 1 and 49. Items below level 50 may not go under a parent at
                         // level 50 or above.
-                        if (aDept.ឭ() >= 50)
+                        if (aDept.GetNodeType() >= 50)
                         {
                             if (iLevel > 0 && iLevel < 50) { return ""; }
                         }
@@ -533,7 +533,7 @@ namespace evroLio
                         break;
                     case DataType.cʰ5:
                         iDept = aDept;
-                        iDept.ᜊ((cDept)null);
+                        iDept.SetParentDept((cDept)null);
                         IsRepeat = true;
                         break;
                     case DataType.cʰ9:
@@ -542,7 +542,7 @@ namespace evroLio
                         // These types attach a copy, so aDept itself is not changed. The other
                         // types reuse and modify aDept directly.
                         iDept = aDept.ᜊ(false, true, false);
-                        iDept.ᜊ((cDept)null);
+                        iDept.SetParentDept((cDept)null);
                         IsRepeat = false;
                         break;
                     default:
@@ -551,8 +551,8 @@ namespace evroLio
                         // renumbered unless repeated codes are allowed.
                         IsRepeat = !this.m_RepeatBillCode;
                         iDept = aDept;
-                        iDept.__n69c78427b02d2df401a01d7b("");
-                        iDept.ᜊ((cDept)null);
+                        iDept.SetPartID("");
+                        iDept.SetParentDept((cDept)null);
                         break;
                 }
                 // Renumbering needs the bill database, so it is turned off when that database is
@@ -560,15 +560,15 @@ namespace evroLio
                 if (PathBillDB == null) { IsRepeat = false; }
 
                 if (iDept == null) { return ""; }
-                iDept.ᜩ(0);
-                iDept.__n8b3ded6986c981496ff2e029(0);
-                iDept.ᜬ(0);
+                iDept.SetApplyNum(0);
+                iDept.SetApplyPrice(0);
+                iDept.SetApplyFare(0);
                 iDept.ᜩ("");
                 iDept.ᜋ("delete");
                 iDept.ᜟ("");
                 iDept.ᜠ("");
-                iDept.__n956e6de7a9f35b6174829277(false);
-                iDept.__ndd235c913ad50da834ff0bb6(this.ᜬ());
+                iDept.SetResultChanged(false);
+                iDept.__ndd235c913ad50da834ff0bb6(this.GetCurrentPartID());
                 if (oDept != null)
                 {
                     this.AddDeptCollection(cDataType, iDept, oDept, -1);
@@ -580,59 +580,59 @@ namespace evroLio
                             foreach (cDept eDept in oDept.ᜀ)
                             {
                                 if (eDept == null) { continue; }
-                                if (eDept.ឞ()) { continue; }
-                                if (string.IsNullOrEmpty(eDept.ក())) { continue; }
+                                if (eDept.GetIhave()) { continue; }
+                                if (string.IsNullOrEmpty(eDept.GetXuhao())) { continue; }
 
                                 iSameCount += 1;
                             }
                             base.ᜀ(iDept, oDept);
                         }
                     }
-                    if (iDept.ឭ() >= 50)
+                    if (iDept.GetNodeType() >= 50)
                     {
                         //---- 定编号 ----
                         if (IsRepeat)
                         {
-                            iDept.ᝃ(this.GetRepeatHarm(iDept));
+                            iDept.set_sWbs(this.GetRepeatHarm(iDept));
                         }
-                        if (this.NowProject != null && iDept.__nd1d331877692f8f41256dc49() <= 0)
+                        if (this.NowProject != null && iDept.GetFaraDigital() <= 0)
                         {
-                            iDept.ᜑ(NowProject.GetDigitalNumber(iDept.ប()));
+                            iDept.SetFaraDigital(NowProject.GetDigitalNumber(iDept.GetUnit()));
                         }
 
                         // A zero quantity with empty quantity text is set to 1 and "1", so the new
                         // item never starts with a blank quantity.
-                        if (iDept.ᝦ() == 0)
+                        if (iDept.GetAmount() == 0)
                         {
-                            if (string.IsNullOrEmpty(iDept.__n7d47d6f177ecfcc035affa0d()))
+                            if (string.IsNullOrEmpty(iDept.GetExpressions()))
                             {
-                                iDept.__n7d47d6f177ecfcc035affa0d(1);
-                                iDept.__n31947bfb9e0da96472aaac41("1");
+                                iDept.set_dWorkAmount(1);
+                                iDept.set_dSerNumber("1");
                             }
-                            else if (iDept.__n823a0ecbb35443c3338bbfbd() == 0)
+                            else if (iDept.GetCalType() == 0)
                             {
-                                iDept.__n31947bfb9e0da96472aaac41(iDept.ᝦ().ToString());
+                                iDept.set_dSerNumber(iDept.GetAmount().ToString());
                             }
                         }
                     }
                     else
                     {
-                        iDept.ᝃ(iDept.__nbc3f30c93993fced8834cbf4());
+                        iDept.set_sWbs(iDept.GetDefaultCode());
                     }
-                    iDept.ᜡ(true);
+                    iDept.SetResultChanged(true);
                     if (cDataType != DataType.cʰ1)
                     {
-                        iDept.ᜐ(true);
-                        iDept.__n01485efd6a05ab365aec7ee8(true);
+                        iDept.SetIsChanged(true);
+                        iDept.SetFareSetChanged(true);
 
-                        if (iDept.ᜌ((string)null, false) != null) { iDept.ᜍ(6); }
+                        if (iDept.ᜌ((string)null, false) != null) { iDept.SetRowState(6); }
                     }
 
-                    if (iDept.__ned1d03ea4ab6bd859f3eb143() != 0)
+                    if (iDept.GetSbdj() != 0)
                     {
-                        oDept.__n8e460346e8391531988bbcb9(6);
+                        oDept.SetFareState(6);
                     }
-                    if (iDept.វ() < 9)
+                    if (iDept.GetWillSave() < 9)
                     {
                         // Raises the state only when it is below 9. Types after cʰ2 get 8, and the
                         // others get 7.
@@ -643,7 +643,7 @@ namespace evroLio
                 {
                     // Without a parent, only items below level 50 can be added, and they become
                     // new roots.
-                    if (aDept.ឭ() >= 50) { return ""; }
+                    if (aDept.GetNodeType() >= 50) { return ""; }
                     iState = 0;
                     sName = "";
                     // Picks the first unused three-digit code ("001", "002", ...). This step
@@ -656,18 +656,18 @@ namespace evroLio
                     } while (zDept != null);
                     this.AddDeptCollection(cAddType, iDept, oDept, iOrder);
 
-                    iDept.__n72e339a6c48df2d7f70e5ceb(0);
-                    iDept.ᜤ(0);
-                    iDept.__n844e20388dd97f9e974f1348(0);
-                    iDept.ᜋ(false);
+                    iDept.SetSortLevel(0);
+                    iDept.SetStype(0);
+                    iDept.SetLevel(0);
+                    iDept.SetIsMainMeasures(false);
                     iDept.__n353581f5e56762bc03effb33("");
-                    iDept.ᜊ((cDept)null);
+                    iDept.SetParentDept((cDept)null);
 
-                    iDept.ᜤ(sName);
+                    iDept.SetXuhao(sName);
                 }
-                if (iDept.ឭ() < 50) { SetChangeForm(0, 9, false); }
-                else { SetChangeForm(1, 6, false); dValue = iDept.ᝦ(); iDigital = cJKTools.CTools.GetFactDigital(dValue.ToString()); if (iDigital > iDept.__nd1d331877692f8f41256dc49()) { iDept.ᜑ(iDigital); } }
-                return iDept.ផ();
+                if (iDept.GetNodeType() < 50) { SetChangeForm(0, 9, false); }
+                else { SetChangeForm(1, 6, false); dValue = iDept.GetAmount(); iDigital = cJKTools.CTools.GetFactDigital(dValue.ToString()); if (iDigital > iDept.GetFaraDigital()) { iDept.SetFaraDigital(iDigital); } }
+                return iDept.GetPartID();
             }
             catch (Exception ex)
             {

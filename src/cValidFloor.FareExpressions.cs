@@ -43,7 +43,7 @@ namespace evroLio
                 
                 CalculateVariable mCal = new CalculateVariable();
                 mCal.NowFloor = this;
-                int myLen = this.__n01485efd6a05ab365aec7ee8(35);
+                int myLen = this.GetFloorSetting(35);
 
                 while (true)
                 {
@@ -83,7 +83,7 @@ namespace evroLio
                                 // The department is cast to cBudget here, so a department object
                                 // that is not a cBudget throws. The catch below turns that into a
                                 // 0 result.
-                                vStr = ((cBudget)AnanlyDept).ᜊ(Arrm.ᜂ(), "", myLen).ToString();
+                                vStr = ((cBudget)AnanlyDept).ᜊ(Arrm.GetCode(), "", myLen).ToString();
                             }
                             
                         }
@@ -162,7 +162,7 @@ namespace evroLio
             {
                 if (nFTab == null)
                 {
-                    nFTab = this.__n72e339a6c48df2d7f70e5ceb();
+                    nFTab = this.GetFareTab();
                 }
 
                 if (string.IsNullOrEmpty(uDictionary))
@@ -170,20 +170,20 @@ namespace evroLio
 
                 if (m_FareDictionary == null)
                 {
-                    this.BuildFareDictionary(this.ᜟ(), null);
+                    this.BuildFareDictionary(this.GetWorkDept(), null);
                 }
 
                 if (m_FareDictionary == null)
                     return 0;
 
-                if (m_FareDictionary.ᜆ() == null)
+                if (m_FareDictionary.GetDictionary() == null)
                 {
                     return 0;
                 }
 
-                if (m_FareDictionary.ᜆ().ContainsKey(uDictionary))
+                if (m_FareDictionary.GetDictionary().ContainsKey(uDictionary))
                 {
-                    return m_FareDictionary.ᜆ()[uDictionary].ᜀ();
+                    return m_FareDictionary.GetDictionary()[uDictionary].GetField();
                 }
                 else
                 {
@@ -213,7 +213,7 @@ namespace evroLio
                 if (nFTab == null)
                     return false;
 
-                if (nFTab.ᜊ() == null)
+                if (nFTab.GetFareItems() == null)
                     return false;
 
                 cDept mDept = null;
@@ -231,23 +231,23 @@ namespace evroLio
                         mDept = (cDept)FareObject;
                         if (mDept==null)
                             return false;
-                        if (mDept.ឞ())
+                        if (mDept.GetIhave())
                             return false;
-                        TabSpeciality = mDept.ឬ();
-                        TabIKind = mDept.ផ();
+                        TabSpeciality = mDept.GetParentID();
+                        TabIKind = mDept.GetPartID();
                         break;
                     case "cJkBasicObject.cTask":
                         mTask = (cTask)FareObject;
                         if (mTask == null)
                             return false;
-                        if (mTask.ឞ())
+                        if (mTask.GetIhave())
                             return false;
-                        TabSpeciality = mTask.ឬ();
-                        TabIKind = mTask.ផ();
+                        TabSpeciality = mTask.GetParentID();
+                        TabIKind = mTask.GetPartID();
 
                         // For a task, the fee setup is resolved through the department looked up
                         // by the task's speciality value, not through the task itself.
-                        mDept = this.ᜀ(TabSpeciality);
+                        mDept = this.GetObjectDept(TabSpeciality);
                         if (mDept == null)
                         {
                             return false;
@@ -263,13 +263,13 @@ namespace evroLio
                 cFareExpre PjoExpre;
                 if (mTabSet != null)
                 {
-                    foreach (cFareItem mItem in nFTab.ᜊ().Values)
+                    foreach (cFareItem mItem in nFTab.GetFareItems().Values)
                     {
                         // Items of sort "c" are skipped for tasks. For departments they are only
                         // checked when the level value is below 50.
-                        if ((mItem.ᜐ() != "c") || (FareObject.GetType().FullName != "cJkBasicObject.cTask"))
+                        if ((mItem.GetBudgetTermCode() != "c") || (FareObject.GetType().FullName != "cJkBasicObject.cTask"))
                         {
-                            if ((mItem.ᜐ() != "c") || (mDept.ឭ() < 50))
+                            if ((mItem.GetBudgetTermCode() != "c") || (mDept.GetNodeType() < 50))
                             {
                                 // An item whose formula is already resolved by
                                 // GetFareExpressIncode for this speciality is left alone. Only the
@@ -279,14 +279,14 @@ namespace evroLio
                                     // An empty sFareCode checks every item. Otherwise only the
                                     // item whose code matches exactly, case-sensitively, is
                                     // checked.
-                                    if (string.IsNullOrEmpty(sFareCode) || (string.Compare(mItem.__n8e460346e8391531988bbcb9(), sFareCode) == 0))
+                                    if (string.IsNullOrEmpty(sFareCode) || (string.Compare(mItem.GetPJOID(), sFareCode) == 0))
                                     {
-                                        if ((mTabSet.ᜂ() != null) && (mTabSet.ᜂ().ContainsKey(mItem.ᜂ())))
+                                        if ((mTabSet.GetExpres() != null) && (mTabSet.GetExpres().ContainsKey(mItem.GetCode())))
                                         {
-                                            PjoExpre = mTabSet.ᜂ()[mItem.ᜂ()];
-                                            if (!this.CompareFareRecord(nFTab, mItem, TabIKind, PjoExpre.ᜍ(), PjoExpre.ᜉ(), null))
+                                            PjoExpre = mTabSet.GetExpres()[mItem.GetCode()];
+                                            if (!this.CompareFareRecord(nFTab, mItem, TabIKind, PjoExpre.GetExpressStr(), PjoExpre.GetModulus(), null))
                                             {
-                                                this.ReMarkCalculete(mItem.ᜐ(), TabIKind);
+                                                this.ReMarkCalculete(mItem.GetBudgetTermCode(), TabIKind);
                                             }
                                         }
                                     }
@@ -302,7 +302,7 @@ namespace evroLio
                 // Departments with a level value of 60 or more additionally load their separately
                 // stored table formulas. This runs even when no inherited fee setup was found
                 // above.
-                if ((FareObject.GetType().FullName == "cJkBasicObject.cDept") && (mDept != null) && (mDept.ឭ() >= 60))
+                if ((FareObject.GetType().FullName == "cJkBasicObject.cDept") && (mDept != null) && (mDept.GetNodeType() >= 60))
                 {
                     this.GetCSExpress(nFTab, mDept);      // 读取财政独立运行表格公式
                 }
@@ -332,30 +332,30 @@ namespace evroLio
             try
             {
                 if (mFareTab == null)
-                    mFareTab = this.__n72e339a6c48df2d7f70e5ceb();
+                    mFareTab = this.GetFareTab();
                 if (mFareTab == null)
                     return null;
-                LogInfo = mFareTab.__n956e6de7a9f35b6174829277();
+                LogInfo = mFareTab.GetLogInfo();
                 if (string.IsNullOrEmpty(sItemID))
                     return null;
-                if (mFareTab.ᜊ() == null)
+                if (mFareTab.GetFareItems() == null)
                     return null;
 
                 cFareItem mFareItem;
-                mFareItem = mFareTab.ᜈ(sItemID);
+                mFareItem = mFareTab.GetNameFareItem(sItemID);
 
                 if (mFareItem == null)
                     return null;
 
-                mFareItem.__n01485efd6a05ab365aec7ee8(mFareItem.ᜍ());
+                mFareItem.__n01485efd6a05ab365aec7ee8(mFareItem.GetAssignedJVal());
 
                 double drv;                
 
-                mFareItem.ᜂ(mFareItem.ᜮ());
+                mFareItem.SetModulus(mFareItem.GetJvalXS());
 
                 if (mFareItem.ᜉ())
                 {   // 判断改项目是否已经撤销
-                    mFareItem.ᜀ(mFareTab.ᜁ(mFareItem.__n72e339a6c48df2d7f70e5ceb(), false));
+                    mFareItem.SetFVals(mFareTab.ᜁ(mFareItem.GetAssignedJVal(), false));
                 }
 
 
@@ -365,21 +365,21 @@ namespace evroLio
 
                 mFareItem.ᜁ(PjoItem);   // 将表格制度 值行数计算变量 输出到cPojo对象中
 
-                PjoItem.__n01485efd6a05ab365aec7ee8(PjoItem.ᜍ());
-                PjoItem.ᜀ(PjoItem.ᜮ());
+                PjoItem.__n01485efd6a05ab365aec7ee8(PjoItem.GetAssignedJVal());
+                PjoItem.SetModulus(PjoItem.GetJvalXS());
                
-                PjoItem.ᜀ(mFareItem.__n9ba8e90e2376b82eff7294a5());
-                PjoItem.ᜊ("");
+                PjoItem.SetFVals(mFareItem.GetFVals());
+                PjoItem.SetMark("");
 
 
                 // The bound value is only applied when the evaluation gives a non-zero result. A
                 // zero keeps the value copied from the table.
                 if (!string.IsNullOrEmpty(PjoItem.MBound))
                 {
-                    drv = PjoItem.ᜀ(this.__n01485efd6a05ab365aec7ee8(22), "");
+                    drv = PjoItem.ᜀ(this.GetFloorSetting(22), "");
                     if (drv != 0)
                     {
-                        PjoItem.ᜀ(Convert.ToDouble(drv));
+                        PjoItem.SetModulus(Convert.ToDouble(drv));
                     }
                 }
 
@@ -405,39 +405,39 @@ namespace evroLio
                 {
                     // sPartID is tried first as a task id and only then as a department id, so a
                     // task and a department sharing an id resolve to the task.
-                    Ntask = this.ᜍ(sPartID);
+                    Ntask = this.GetObjectTask(sPartID);
                     if (Ntask == null)
                     {
-                        Ndept = this.ᜀ(sPartID);    // 取得指定部门，而不是部门包含的预算指标
+                        Ndept = this.GetObjectDept(sPartID);    // 取得指定部门，而不是部门包含的预算指标
                         if (Ndept == null)
                         {   
                             // 没有找到就结束
                             return PjoItem;
                         }
 
-                        if (Ndept.ឞ())  // 判断该指标是否已经撤销
+                        if (Ndept.GetIhave())  // 判断该指标是否已经撤销
                         {
 
                             return PjoItem;
 
                         }
                         //部门=计算单位---变量采用本级的
-                        PjoItem.ᜀ(Ndept.ᜡ() == null ? "" : Ndept.ᜡ());
+                        PjoItem.SetLinkCode(Ndept.GetPjFareSet() == null ? "" : Ndept.GetPjFareSet());
                         NBudget = Ndept;
 
                     }
                     else
                     {
-                        if (Ntask.ឞ())
+                        if (Ntask.GetIhave())
                             return PjoItem;
                         //部门=计算单位---变量采用本级的
-                        PjoItem.ᜀ("");
+                        PjoItem.SetLinkCode("");
                         NBudget = Ntask;
-                        Ndept = Ntask.__n19d038114b8b41930381dd60();
+                        Ndept = Ntask.GetParentDept();
 
                         if (Ndept != null)
                         {
-                            PjoItem.ᜀ(Ndept.ᜡ() == null ? "" : Ndept.ᜡ());
+                            PjoItem.SetLinkCode(Ndept.GetPjFareSet() == null ? "" : Ndept.GetPjFareSet());
                             // When the request is for a task that has a parent department, child
                             // counting is turned off regardless of BCheckSon.
                             BCheckSon = false;
@@ -459,24 +459,24 @@ namespace evroLio
                     tFareSet = this.GetNodeFareSetup(Ndept, null);
                     if (tFareSet != null)
                     {
-                        if ((tFareSet.ᜂ() != null) && (tFareSet.ᜂ().ContainsKey(mFareItem.ᜂ())))
+                        if ((tFareSet.GetExpres() != null) && (tFareSet.GetExpres().ContainsKey(mFareItem.GetCode())))
                         {
-                            nExpression = tFareSet.ᜂ()[mFareItem.ᜂ()];
-                            if (!string.IsNullOrEmpty(nExpression.ᜍ()))
+                            nExpression = tFareSet.GetExpres()[mFareItem.GetCode()];
+                            if (!string.IsNullOrEmpty(nExpression.GetExpressStr()))
                             {
-                                if (nExpression.ᜄ() == null)
+                                if (nExpression.GetFVals() == null)
                                 {
-                                    nExpression.ᜀ(mFareTab.ᜁ(nExpression.ᜍ(), false));
+                                    nExpression.SetFVals(mFareTab.ᜁ(nExpression.GetExpressStr(), false));
                                 }
-                                PjoItem.ᜀ(nExpression.ᜄ());
-                                PjoItem.__n01485efd6a05ab365aec7ee8(nExpression.ᜍ());
+                                PjoItem.SetFVals(nExpression.GetFVals());
+                                PjoItem.__n01485efd6a05ab365aec7ee8(nExpression.GetExpressStr());
                             }
-                            PjoItem.ᜀ(nExpression.ᜉ());
+                            PjoItem.SetModulus(nExpression.GetModulus());
 
 
-                            if (!string.IsNullOrEmpty(nExpression.ᜇ()))
+                            if (!string.IsNullOrEmpty(nExpression.GetPntRule()))
                             {
-                                PjoItem.ᜁ(nExpression.ᜇ());
+                                PjoItem.SetRules(nExpression.GetPntRule());
                             }
                         }
                     }
@@ -504,7 +504,7 @@ namespace evroLio
             {
                 if (mFareTab != null)
                 {
-                    mFareTab.ᜋ(LogInfo);
+                    mFareTab.SetLogInfo(LogInfo);
                 }
                 
             }
@@ -518,24 +518,24 @@ namespace evroLio
         /// </summary>
         public void DeleteChildExpres(string sParent, string m_ChangeDictionary)
         {
-            if (this.__n72e339a6c48df2d7f70e5ceb() != null)
+            if (this.GetFareTab() != null)
             {
-                if (this.__n72e339a6c48df2d7f70e5ceb().ᜊ() != null)
+                if (this.GetFareTab().GetFareItems() != null)
                 {
 
-                    foreach (cFareItem mDelItem in this.__n72e339a6c48df2d7f70e5ceb().ᜊ().Values)
+                    foreach (cFareItem mDelItem in this.GetFareTab().GetFareItems().Values)
                     {
                         if (string.IsNullOrEmpty(m_ChangeDictionary) || (mDelItem.ᜍ(m_ChangeDictionary)))
                         {
-                            if (mDelItem.__nb90eea43b1018d208bd0d121() != null)
+                            if (mDelItem.GetFareExpres() != null)
                             {
-                                if (!(mDelItem.ᜮ() == 100))
+                                if (!(mDelItem.GetJvalXS() == 100))
                                 {
-                                    foreach (cFareExpre Expres in mDelItem.__nb90eea43b1018d208bd0d121().Values)
+                                    foreach (cFareExpre Expres in mDelItem.GetFareExpres().Values)
                                     {
-                                        if (string.IsNullOrEmpty(sParent) || (IncludeChild(Expres.ᜊ(), sParent)))
+                                        if (string.IsNullOrEmpty(sParent) || (IncludeChild(Expres.GetPartID(), sParent)))
                                         {
-                                            Expres.ᜁ(true);
+                                            Expres.SetIsDelete(true);
                                         }
                                     }
                                 }
@@ -566,74 +566,74 @@ namespace evroLio
                 if (SysItem == null)
                     return 0;
 
-                if (SysItem.__n956e6de7a9f35b6174829277() == null)
+                if (SysItem.GetLinkCode() == null)
                 {
-                    PjoItem.ᜀ("");
+                    PjoItem.SetLinkCode("");
                 }
 
-                if (SysItem.__nb90eea43b1018d208bd0d121() == null)
+                if (SysItem.GetFareExpres() == null)
                     return 0;
 
                 cDept ParentDept = null;
                 int iFound = 0;
-                string sPart = mBudget.ផ();
-                PjoItem.ᜊ("");
-                PjoItem.ᜃ(false);
+                string sPart = mBudget.GetPartID();
+                PjoItem.SetMark("");
+                PjoItem.SetFound(false);
 
                 while (!string.IsNullOrEmpty(sPart))
                 {
                     cFareExpre mExpre = SysItem.ᜄ(sPart);
-                    if ((mExpre != null) && (!mExpre.ᜈ()))
+                    if ((mExpre != null) && (!mExpre.GetIsDelete()))
                     {
                         // iFound is set only on an exact id match and is never reset, so an entry
                         // returned under a different id is only applied after an earlier match in
                         // the walk.
-                        if (string.Compare(mExpre.ᜊ(), sPart, true) == 0)
+                        if (string.Compare(mExpre.GetPartID(), sPart, true) == 0)
                         {
-                            PjoItem.ᜊ(mExpre.ᜆ());
+                            PjoItem.SetMark(mExpre.GetPrintText());
                             iFound = 1;
                         }
 
                         if (iFound > 0)
                         {
-                            if (!string.IsNullOrEmpty(mExpre.ᜍ()))
+                            if (!string.IsNullOrEmpty(mExpre.GetExpressStr()))
                             {
-                                PjoItem.__n01485efd6a05ab365aec7ee8(mExpre.ᜍ());
-                                if (mExpre.ᜂ() && (this.__n72e339a6c48df2d7f70e5ceb() != null))
+                                PjoItem.__n01485efd6a05ab365aec7ee8(mExpre.GetExpressStr());
+                                if (mExpre.ᜂ() && (this.GetFareTab() != null))
                                 {
-                                    mExpre.ᜀ(this.__n72e339a6c48df2d7f70e5ceb().ᜁ(mExpre.ᜍ(), false));
+                                    mExpre.SetFVals(this.GetFareTab().ᜁ(mExpre.GetExpressStr(), false));
                                 }
-                                PjoItem.ᜀ(mExpre.ᜄ());
-                                PjoItem.ᜃ(true);
+                                PjoItem.SetFVals(mExpre.GetFVals());
+                                PjoItem.SetFound(true);
                             }
-                            PjoItem.ᜀ(mExpre.ᜉ());
-                            PjoItem.ᜃ(true);
+                            PjoItem.SetModulus(mExpre.GetModulus());
+                            PjoItem.SetFound(true);
 
-                            if (!string.IsNullOrEmpty(mExpre.ᜇ()))
+                            if (!string.IsNullOrEmpty(mExpre.GetPntRule()))
                             {
-                                PjoItem.ᜁ(mExpre.ᜇ());
+                                PjoItem.SetRules(mExpre.GetPntRule());
                             }
                         }
 
                         // The flag set just above ends the walk at the first applied match, so
                         // nearer units take precedence over ancestors.
-                        if (PjoItem.ᜆ())
+                        if (PjoItem.GetFound())
                             return iFound;
                     }
 
                     if (ParentDept == null)
                     {
-                        ParentDept = mBudget.__n19d038114b8b41930381dd60();
+                        ParentDept = mBudget.GetParentDept();
                     }
                     else
                     {
-                        ParentDept = ParentDept.__n19d038114b8b41930381dd60();
+                        ParentDept = ParentDept.GetParentDept();
                     }
 
                     if (ParentDept == null)
                         return 0;
 
-                    sPart = ParentDept.ផ();
+                    sPart = ParentDept.GetPartID();
                 }
 
                 return 0;
@@ -660,14 +660,14 @@ namespace evroLio
             {
                 if (wFareTab == null)
                     return false;
-                if (wFareTab.ᜊ() == null)
+                if (wFareTab.GetFareItems() == null)
                     return false;
 
                 if (!string.IsNullOrEmpty(sItemID))
                 {
-                    foreach (cFareItem mItem in wFareTab.ᜊ().Values)
+                    foreach (cFareItem mItem in wFareTab.GetFareItems().Values)
                     {
-                        if ((mItem != null) && (!mItem.__n6235e2d6b703075f237d6e78()) && (string.Compare(mItem.ᜂ(), sItemID, true) == 0))
+                        if ((mItem != null) && (!mItem.IsDelete()) && (string.Compare(mItem.GetCode(), sItemID, true) == 0))
                         {
                             mItem.__n01485efd6a05ab365aec7ee8(sExpress);
                         }
@@ -676,26 +676,26 @@ namespace evroLio
 
                 // Clears each item's check state before the run, so failures left over from an
                 // earlier check do not count.
-                foreach (cFareItem mItem in wFareTab.ᜊ().Values)
+                foreach (cFareItem mItem in wFareTab.GetFareItems().Values)
                 {
-                    mItem.ᜄ(false);
+                    mItem.SetFailed(false);
                 }
 
-                CalDept = this.ᜟ();
-                if (this.ᜟ() == null)
+                CalDept = this.GetWorkDept();
+                if (this.GetWorkDept() == null)
                 {
                     CalDept = new cDept();
-                    CalDept.__n844e20388dd97f9e974f1348(true);
+                    CalDept.SetExpreLocked(true);
                     cTask mTask = new cTask();
-                    mTask.__n7d47d6f177ecfcc035affa0d(1.0);
-                    CalDept.ᜊ(mTask, true, -1);
+                    mTask.set_dWorkAmount(1.0);
+                    CalDept.AddTaskInfo(mTask, true, -1);
                 }
 
                 wFareTab.ᜂ(false);
 
                 mCalc = new CalculateFareTab();
                 mCalc.NowFloor = this;
-                mCalc.NowFloor.ᜀ(wFareTab);
+                mCalc.NowFloor.AcceptFareTab(wFareTab);
                 mCalc.QFTab = wFareTab;
                 mCalc.mOlnyCheck = true;
                 mCalc.CalculateFare = 0;
@@ -707,7 +707,7 @@ namespace evroLio
                     // With no sort requested, a table whose value is above zero is calculated as
                     // sort "c" only. Otherwise sort "a" runs first, then "c", because "c" items
                     // may depend on "a" results.
-                    if (wFareTab.__n7e6de8310002e8a3b1672ab1() > 0)
+                    if (wFareTab.GetFareArea() > 0)
                     {
                         mCalc.CalcSort = "c";
                         mCalc.CalculateQFResult();
@@ -730,17 +730,17 @@ namespace evroLio
 
                 if (!string.IsNullOrEmpty(sItemID))
                 {
-                    foreach (cFareItem mItem in wFareTab.ᜊ().Values)
+                    foreach (cFareItem mItem in wFareTab.GetFareItems().Values)
                     {
-                        cFareItem IdItem = wFareTab.ᜁ(mItem.ᜇ(), "SWBSID");
+                        cFareItem IdItem = wFareTab.ᜁ(mItem.GetSeqNo(), "SWBSID");
                         if (IdItem != null)
                         {
-                            IdItem.ᜄ(mItem.__nf49f21b85715087a7275ff65());
+                            IdItem.SetFailed(mItem.GetFailed());
                         }
                     }
                 }
 
-                if (wFareTab.ᜊ().Values.Where(x => x.ᜄ()).Any())
+                if (wFareTab.GetFareItems().Values.Where(x => x.GetFailed()).Any())
                 {
                     bPass = false;
                 }
@@ -779,7 +779,7 @@ namespace evroLio
                 if (mDept == null)
                     return 0;
 
-                cFareItem SysItem = mFareTab.ᜈ(PjoItem.ᜂ());
+                cFareItem SysItem = mFareTab.GetNameFareItem(PjoItem.GetCode());
                 if (SysItem == null)
                     return 0;
 
@@ -791,21 +791,21 @@ namespace evroLio
                 // Departments are chosen by a code prefix of the parent code plus ".". DoneList
                 // keeps each child from being counted twice when several departments share the
                 // same value.
-                if ((SysItem.__ne22aa5195d3e052c35b9387e() != null) && (SysItem.__ne22aa5195d3e052c35b9387e().Count > 1))
+                if ((SysItem.GetProList() != null) && (SysItem.GetProList().Count > 1))
                 {
-                    string sPrefix = mDept.ក() + ".";
+                    string sPrefix = mDept.GetXuhao() + ".";
 
                     ArrayList DoneList = new ArrayList();
-                    foreach (cDept sDept in fDepts.Values.Where(d => d.ក() != null && d.ក().StartsWith(sPrefix)))
+                    foreach (cDept sDept in fDepts.Values.Where(d => d.GetXuhao() != null && d.GetXuhao().StartsWith(sPrefix)))
                     {
-                        if (!DoneList.Contains(sDept.ង()))
+                        if (!DoneList.Contains(sDept.GetSortCode()))
                         {
-                            DoneList.Add(sDept.ង());
-                            SonItem = GetPjoFareExpress(mFareTab, PjoItem.ᜂ(), sDept.ផ(), false);
+                            DoneList.Add(sDept.GetSortCode());
+                            SonItem = GetPjoFareExpress(mFareTab, PjoItem.GetCode(), sDept.GetPartID(), false);
                             if (SonItem != null)
                             {
                                 PjoItem.ᜃ(SonItem);
-                                if (PjoItem.ᜫ() >= 3)
+                                if (PjoItem.GetSonCount() >= 3)
                                     return 3;
                             }
                         }
@@ -814,45 +814,45 @@ namespace evroLio
 
                 // When setting 34 equals 2 and the department's level value is below 50, tasks and
                 // departments at level 50 or above are left out of the count.
-                bool OnlyDept = (this.__n01485efd6a05ab365aec7ee8(34) == 2) && (mDept.ឭ() < 50);
+                bool OnlyDept = (this.GetFloorSetting(34) == 2) && (mDept.GetNodeType() < 50);
 
-                List<cFareExpre> ExpreList = GetItemExpres(SysItem, mDept.ផ(), true);
+                List<cFareExpre> ExpreList = GetItemExpres(SysItem, mDept.GetPartID(), true);
                 if (ExpreList != null)
                 {
                     foreach (cFareExpre mExpre in ExpreList)
                     {
-                        if (string.IsNullOrEmpty(mExpre.ᜊ()))
+                        if (string.IsNullOrEmpty(mExpre.GetPartID()))
                             continue;
 
-                        if (mExpre.ᜊ().StartsWith("T"))
+                        if (mExpre.GetPartID().StartsWith("T"))
                         {
                             if (OnlyDept)
                                 continue;
-                            SonTask = this.ᜍ(mExpre.ᜊ());
+                            SonTask = this.GetObjectTask(mExpre.GetPartID());
                             if (SonTask == null)
                                 continue;
-                            if (!IncludeChild(SonTask, mDept.ផ()))
+                            if (!IncludeChild(SonTask, mDept.GetPartID()))
                                 continue;
                         }
                         else
                         {
-                            SonDept = this.ᜀ(mExpre.ᜊ());
+                            SonDept = this.GetObjectDept(mExpre.GetPartID());
                             if (SonDept == null)
                                 continue;
-                            if ((OnlyDept && (SonDept.ឭ() >= 50)) || (!IncludeChild(SonDept, mDept.ផ())))
+                            if ((OnlyDept && (SonDept.GetNodeType() >= 50)) || (!IncludeChild(SonDept, mDept.GetPartID())))
                                 continue;
                         }
 
                         SonItem = new cFareItem();
-                        SonItem.ᜀ(mExpre.ᜉ());
-                        SonItem.__n01485efd6a05ab365aec7ee8(mExpre.ᜍ());
+                        SonItem.SetModulus(mExpre.GetModulus());
+                        SonItem.__n01485efd6a05ab365aec7ee8(mExpre.GetExpressStr());
                         PjoItem.ᜃ(SonItem);
-                        if (PjoItem.ᜫ() >= 3)
+                        if (PjoItem.GetSonCount() >= 3)
                             return 3;
                     }
                 }
 
-                return PjoItem.ᜫ();
+                return PjoItem.GetSonCount();
             }
             catch (System.Exception ex)
             {
@@ -872,17 +872,17 @@ namespace evroLio
             {
                 if (mFareItem == null)
                     return null;
-                if (mFareItem.__nb90eea43b1018d208bd0d121() == null)
+                if (mFareItem.GetFareExpres() == null)
                     return null;
 
                 List<cFareExpre> ExpreList = null;
                 bool bAdd = false;
-                foreach (cFareExpre mExpre in mFareItem.__nb90eea43b1018d208bd0d121().Values)
+                foreach (cFareExpre mExpre in mFareItem.GetFareExpres().Values)
                 {
-                    if (mExpre.ᜈ())
+                    if (mExpre.GetIsDelete())
                         continue;
 
-                    if (string.IsNullOrEmpty(mExpre.ᜊ()))
+                    if (string.IsNullOrEmpty(mExpre.GetPartID()))
                     {
                         bAdd = true;
                     }
@@ -892,9 +892,9 @@ namespace evroLio
                     }
                     else
                     {
-                        if (!IncSelf && (string.Compare(sPartID, mExpre.ᜊ(), true) == 0))
+                        if (!IncSelf && (string.Compare(sPartID, mExpre.GetPartID(), true) == 0))
                             continue;
-                        bAdd = IncludeChild(mExpre.ᜊ(), sPartID);
+                        bAdd = IncludeChild(mExpre.GetPartID(), sPartID);
                     }
 
                     if (bAdd)
@@ -923,46 +923,46 @@ namespace evroLio
         /// </summary>
         public void CreateNodeFareExpre(cFareSet mFareset,string sFareValue)
         {
-            if ((mFareset != null) && ((this.__n72e339a6c48df2d7f70e5ceb() != null) && (this.__n72e339a6c48df2d7f70e5ceb().ᜊ() != null)))
+            if ((mFareset != null) && ((this.GetFareTab() != null) && (this.GetFareTab().GetFareItems() != null)))
             {
                 cFareExpre nExpre;
                 cFareExpre DefExpre;
                 if (string.IsNullOrEmpty(sFareValue))
                 {
-                    sFareValue = mFareset.ᜁ();
+                    sFareValue = mFareset.GetFare();
                 }
 
-                foreach (cFareItem nItem in this.__n72e339a6c48df2d7f70e5ceb().ᜊ().Values)
+                foreach (cFareItem nItem in this.GetFareTab().GetFareItems().Values)
                 {
-                    DefExpre = this.CheckFarecaseAnnal(this.__n72e339a6c48df2d7f70e5ceb(), nItem, sFareValue);
+                    DefExpre = this.CheckFarecaseAnnal(this.GetFareTab(), nItem, sFareValue);
                     if (DefExpre != null)
                     {
                         nExpre = null;
-                        if (mFareset.ᜂ() == null)
+                        if (mFareset.GetExpres() == null)
                         {
 
-                            mFareset.ᜀ(new Dictionary<string, cFareExpre>());
+                            mFareset.SetExpres(new Dictionary<string, cFareExpre>());
                         }
-                        if (!mFareset.ᜂ().ContainsKey(nItem.ᜂ()))
+                        if (!mFareset.GetExpres().ContainsKey(nItem.GetCode()))
                         {
                             nExpre = new cFareExpre();
-                            nExpre.ᜄ(nItem.ᜂ());
-                            nExpre.ᜅ(DefExpre.ᜍ());
-                            nExpre.ᜁ(DefExpre.ᜇ());
+                            nExpre.SetPartID(nItem.GetCode());
+                            nExpre.ᜅ(DefExpre.GetExpressStr());
+                            nExpre.SetRuleData(DefExpre.GetPntRule());
 
-                            nExpre.ᜀ(DefExpre.ᜉ());
-                            mFareset.ᜂ().Add(nExpre.ᜊ(), nExpre);
+                            nExpre.SetModulus(DefExpre.GetModulus());
+                            mFareset.GetExpres().Add(nExpre.GetPartID(), nExpre);
                         }
                         else
                         {
-                            nExpre = mFareset.ᜂ()[nItem.ᜂ()];
-                            nExpre.ᜅ(DefExpre.ᜍ());
-                            nExpre.ᜀ(DefExpre.ᜉ());
-                            nExpre.ᜁ(DefExpre.ᜇ());
+                            nExpre = mFareset.GetExpres()[nItem.GetCode()];
+                            nExpre.ᜅ(DefExpre.GetExpressStr());
+                            nExpre.SetModulus(DefExpre.GetModulus());
+                            nExpre.SetRuleData(DefExpre.GetPntRule());
                         }
 
 
-                        nExpre.ᜀ(this.__n72e339a6c48df2d7f70e5ceb().ᜁ(nExpre.ᜍ(), false));
+                        nExpre.SetFVals(this.GetFareTab().ᜁ(nExpre.GetExpressStr(), false));
 
                     }
                 }
@@ -986,10 +986,10 @@ namespace evroLio
                 if (mFareRow == null)
                     return null;
 
-                if (mFareRow.__ne22aa5195d3e052c35b9387e() == null)
+                if (mFareRow.GetProList() == null)
                     return null;
 
-                if (mFareRow.__ne22aa5195d3e052c35b9387e().Count == 0)
+                if (mFareRow.GetProList().Count == 0)
                     return null;
 
                 cFareExpre AnnalExpress = null;
@@ -1000,16 +1000,16 @@ namespace evroLio
                 // 一个表格制度内必然存在多行制度
                 if (m_FareDictionary == null)
                     return null;
-                if (m_FareDictionary.ᜆ() == null)
+                if (m_FareDictionary.GetDictionary() == null)
                     return null;
-                if (m_FareDictionary.ᜆ().Count == 0)
+                if (m_FareDictionary.GetDictionary().Count == 0)
                     return null;
 
-                foreach (cFarePro Fs in mFareRow.__ne22aa5195d3e052c35b9387e())
+                foreach (cFarePro Fs in mFareRow.GetProList())
                 {
 
                    
-                    if (string.IsNullOrEmpty(Fs.ᜈ()))
+                    if (string.IsNullOrEmpty(Fs.GetCondition()))
                         continue;
 
                     int v1 = CheckCondition(mFTab, Fs);
@@ -1021,32 +1021,32 @@ namespace evroLio
 
                     // A rule row with no formula of its own takes the item's formula before
                     // parsing.
-                    if (string.IsNullOrEmpty(Fs.ᜋ()))
+                    if (string.IsNullOrEmpty(Fs.GetExpres()))
                     {
-                        Fs.ᜁ(mFareRow.__n72e339a6c48df2d7f70e5ceb());
+                        Fs.SetExpres(mFareRow.GetAssignedJVal());
                     }
 
                     if (Fs.ᜃ())
                     {
-                        Fs.ᜀ(mFTab.ᜁ(Fs.ᜋ(), false));
+                        Fs.SetFVals(mFTab.ᜁ(Fs.GetExpres(), false));
                     }
 
 
                     AnnalExpress = new cFareExpre();
-                    AnnalExpress.ᜆ(Fs.ᜍ());
-                    AnnalExpress.ᜅ(Fs.ᜋ());
-                    AnnalExpress.ᜀ(Fs.__n01485efd6a05ab365aec7ee8());
-                    AnnalExpress.ᜁ(Fs.ᜐ());
+                    AnnalExpress.SetItemID(Fs.GetProName());
+                    AnnalExpress.ᜅ(Fs.GetExpres());
+                    AnnalExpress.SetModulus(Fs.GetModulus());
+                    AnnalExpress.SetRuleData(Fs.GetRules());
                    // 2017-07-07 记录当时计算公式制度的上级部门
-                    AnnalExpress.ᜀ(Fs.ᜆ());
+                    AnnalExpress.SetTermID(Fs.GetProModul());
 
                     // 公式表达式 变量修改
-                    if (!string.IsNullOrEmpty(Fs.ᜌ()))
+                    if (!string.IsNullOrEmpty(Fs.GetMBound()))
                     {
-                        double tvd = AnnalExpress.ᜀ(this.__n01485efd6a05ab365aec7ee8(22), Fs.ᜌ());
+                        double tvd = AnnalExpress.ᜀ(this.GetFloorSetting(22), Fs.GetMBound());
                         if (tvd != 0)
                         {
-                            AnnalExpress.ᜀ(tvd);
+                            AnnalExpress.SetModulus(tvd);
                         }
                     }
                     break;
@@ -1078,12 +1078,12 @@ namespace evroLio
                 {
                     uSpeciality = this.GetFareSpecialty(nDept);
                 }
-                cDept deptParent = this.ᜀ(nDept.ផ());
+                cDept deptParent = this.GetObjectDept(nDept.GetPartID());
 
 
                 while (deptParent != null)
                 {
-                    if (!string.IsNullOrEmpty(deptParent.__n844e20388dd97f9e974f1348()) || (deptParent.ឭ() == 0))
+                    if (!string.IsNullOrEmpty(deptParent.GetPjFareSet()) || (deptParent.GetNodeType() == 0))
                     {
                         // 2016-09-02 增加检测制度键是否存在
                         if (deptParent.ᜌ() == null)
@@ -1103,7 +1103,7 @@ namespace evroLio
                         {
                             foreach (cFareSet tTabSet in deptParent.ᜌ().Values)
                             {                               
-                                if (tTabSet.ᜂ() != null)
+                                if (tTabSet.GetExpres() != null)
                                 {
                                     return tTabSet;
                                 }
@@ -1115,7 +1115,7 @@ namespace evroLio
                     
                     }
 
-                    deptParent = deptParent.__n19d038114b8b41930381dd60();
+                    deptParent = deptParent.GetParentDept();
 
 
 

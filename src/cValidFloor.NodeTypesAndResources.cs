@@ -25,7 +25,7 @@ namespace evroLio
 
             //1  如果已设置为特殊专业专业不为空，则强制为特殊专业 例如钢材调差 ，不以Number判断从而避免一些重算的问题
             //editor fix here   2012-02-17
-            if (uDept.__n19d038114b8b41930381dd60() == null)
+            if (uDept.GetParentDept() == null)
             {
                 // A root with a level below 50 gives 0 when it has no trade code, as a cover-style
                 // node does; otherwise it gives 1.
@@ -33,7 +33,7 @@ namespace evroLio
                 {
                     //2  如果不是子节点，则如果不在P例如（节点的单位为空,则有可能是非法节点） 则为封面之类的
                     // adminP如果是节点 则 为
-                    if (string.IsNullOrEmpty(uDept.ង()))
+                    if (string.IsNullOrEmpty(uDept.GetSortCode()))
                         return 0;
                     else
                         return 1;
@@ -43,7 +43,7 @@ namespace evroLio
                     return 1;
                 }
             }
-            else if (!string.IsNullOrEmpty(((cBudget)uDept.__n19d038114b8b41930381dd60()).ង()))//强制为指定专业
+            else if (!string.IsNullOrEmpty(((cBudget)uDept.GetParentDept()).GetSortCode()))//强制为指定专业
             {
                 //1  如果已设置为特殊专业专业不为空，则强制为特殊专业 例如钢材调差 ，不以Number判断从而避免一些重算的问题
                 //editor fix here   2012-02-17
@@ -53,12 +53,12 @@ namespace evroLio
             {
                 // The node's own trade code only acts as a gate. When it is set, the trade is
                 // recomputed from the children, so a mixed set of children still gives 0.
-                string GeSpeic = uDept.ង();
+                string GeSpeic = uDept.GetSortCode();
                 if (!string.IsNullOrEmpty(GeSpeic))
                 {
                     //getlevel大于等于60为自动判断GeSpeic无所谓
                     //editor fixer here 2012-7-4
-                    GeSpeic = GetNodeJobState(uDept.ផ(), false);
+                    GeSpeic = GetNodeJobState(uDept.GetPartID(), false);
                 }
                 if (string.IsNullOrEmpty(GeSpeic))
                 {
@@ -98,11 +98,11 @@ namespace evroLio
                 // read the stored value.
                 if (Lvl >= 50)
                 {
-                    if (string.IsNullOrEmpty(pNode.ង()))
+                    if (string.IsNullOrEmpty(pNode.GetSortCode()))
                     {
                         pNode.__n72e339a6c48df2d7f70e5ceb(RepairSpecialty(pNode, false));
                     }
-                    return pNode.ង();
+                    return pNode.GetSortCode();
                 }
 
                 //不是子节点按下级节点是否有定义，没有定义则返回节点对应的定额类型，有定义则判断下级节点是否一致，不一致则定额类型为空。
@@ -113,7 +113,7 @@ namespace evroLio
                     if (vNode == null)
                         continue;
                     // Children at level 50 or above are data rows and take no part in the vote.
-                    if (vNode.ឭ() >= 50)
+                    if (vNode.GetNodeType() >= 50)
                         continue;
 
                     Lvl = vNode.ᜋ(0, true);
@@ -122,11 +122,11 @@ namespace evroLio
                     // leaves.
                     if (Lvl<=0||Lvl>=50)
                     {
-                        GeSpeic = vNode.ង();
+                        GeSpeic = vNode.GetSortCode();
                     }
                     else
                     {
-                        FindKey=vNode.ផ();
+                        FindKey=vNode.GetPartID();
                         GeSpeic = GetNodeJobState(FindKey, IsDW);
                     }
 
@@ -175,16 +175,16 @@ namespace evroLio
             List<cDept> gLeaf = new List<cDept>();
             // The trailing dot limits matches to real descendants. Key "1.2." matches "1.2.3" but
             // not "1.20".
-            string szStartCode = pNode.ក() + ".";
+            string szStartCode = pNode.GetXuhao() + ".";
 
             // This scans the whole node table rather than the child lists, keeps only nodes whose
-            // value from ឫ() is non-zero, and orders them by ᝑ(), so the order of the result
-            // follows ᝑ() and not the tree.
-            foreach (cDept vNode in from c in fDepts.Values where c != null && c.ឫ() != 0 && c.ណ().StartsWith(szStartCode) orderby c.StateID select c)
+            // value from GetCrade() is non-zero, and orders them by StateID, so the order of the result
+            // follows StateID and not the tree.
+            foreach (cDept vNode in from c in fDepts.Values where c != null && c.GetCrade() != 0 && c.GetXuhao().StartsWith(szStartCode) orderby c.StateID select c)
             {
-                // A node is a leaf here only when ᜑ is false for it and its level is 50 or above.
+                // A node is a leaf here only when IsBDNovalid is false for it and its level is 50 or above.
                 // A node with nothing matching gives an empty list, not null.
-                if (vNode != null && vNode.ឫ() != 0 && !ᜑ(vNode) && vNode.ᜋ(0, false) >= 50)
+                if (vNode != null && vNode.GetCrade() != 0 && !IsBDNovalid(vNode) && vNode.ᜋ(0, false) >= 50)
                 {
                     if (gLeaf == null)
                         gLeaf = new List<cDept>();
@@ -208,15 +208,15 @@ namespace evroLio
                     return cMouldCase.CASE0;
 
                 //只读状态，不能修改。
-                if (ᜋ())
+                if (GetG_OnlyRead())
                     return cMouldCase.CASE1000;
 
                 // Below the App project type, or when there are no child projects, the stored
                 // value is the final state and project locks are not checked.
                 if (vBudget.ទ() < cJKBasicKey.seldaNiaClassAlly.EngineWorkState.Gantt || g_ProceChild == null)
-                    return (cMouldCase)vBudget.ᝉ();
+                    return (cMouldCase)vBudget.GetLockState();
 
-                cJkProces aProj = GetAppProces(vBudget.ផ(), false);
+                cJkProces aProj = GetAppProces(vBudget.GetPartID(), false);
                 if (aProj != null)
                 {
                     // A lock on the owning project takes priority over the node's stored state.
@@ -224,7 +224,7 @@ namespace evroLio
                         return cMouldCase.CASE1000;
                 }
                 //j前是什么就是什么，以前为int，以后为cMouldCase
-                int zc = vBudget.ᝉ();
+                int zc = vBudget.GetLockState();
                 return (cMouldCase)zc;
             }
             catch
@@ -243,8 +243,8 @@ namespace evroLio
             {
                 // These comparisons are exact and case-sensitive, unlike the ignore-case
                 // comparisons used elsewhere.
-                if (string.Compare(mDept.ស(),"DaseDept")==0||
-                    string.Compare(mDept.ស(),"JxDept")==0)
+                if (string.Compare(mDept.GetShowID(),"DaseDept")==0||
+                    string.Compare(mDept.GetShowID(),"JxDept")==0)
                 {
                     return mDept.ᜀ;
                 }
@@ -253,7 +253,7 @@ namespace evroLio
                     return mDept.ᜀ;
                 }
                 // A data row shows only itself.
-                if (mDept.ឭ() >= 50)//数据子节点
+                if (mDept.GetNodeType() >= 50)//数据子节点
                 {
                     List<cDept> mDdmx = new List<cDept>();
                     mDdmx.Add(mDept);
@@ -302,28 +302,28 @@ namespace evroLio
             try
             {
                 string endWor = "";
-                int CurLvl = aCur.ឫ();
-                aDad = aCur.__n19d038114b8b41930381dd60();
+                int CurLvl = aCur.GetCrade();
+                aDad = aCur.GetParentDept();
                 //支持同时处理根节点
                 if (aDad != null)
                 {
-                    if (aCur.ឭ() < 50)
+                    if (aCur.GetNodeType() < 50)
                     {
                         // A structure node with no code takes NewWor as its whole code. A code
                         // that does not start with OldWor is left as it is.
-                        if (string.IsNullOrEmpty(aCur.ក()))
+                        if (string.IsNullOrEmpty(aCur.GetXuhao()))
                         {
-                            aCur.ᜤ(NewWor);
+                            aCur.SetXuhao(NewWor);
                         }
-                        else if (aCur.ក().StartsWith(OldWor))
+                        else if (aCur.GetXuhao().StartsWith(OldWor))
                         {
                             //后缀部分
-                            endWor = aCur.ក().Substring(OldWor.Length);
-                            aCur.ᜤ(NewWor + endWor);
+                            endWor = aCur.GetXuhao().Substring(OldWor.Length);
+                            aCur.SetXuhao(NewWor + endWor);
                         }
                         if (aCur.StateID == "")
                         {
-                            aCur.ᝃ(aCur.__nbc3f30c93993fced8834cbf4());
+                            aCur.set_sWbs(aCur.GetDefaultCode());
                         }
                     }
                     else
@@ -333,56 +333,56 @@ namespace evroLio
                             // A data row with no old prefix is renumbered under its parent with a
                             // five-digit suffix. For example, parent "1.2" and SonNum 7 give
                             // "1.2.00007".
-                            aCur.ᜤ(aDad.ក() + "." + SonNum.ToString("00000"));
+                            aCur.SetXuhao(aDad.GetXuhao() + "." + SonNum.ToString("00000"));
                         }
-                        else if (!string.IsNullOrEmpty(aCur.ក()) && aCur.ក().StartsWith(OldWor))
+                        else if (!string.IsNullOrEmpty(aCur.GetXuhao()) && aCur.GetXuhao().StartsWith(OldWor))
                         {
                             //后缀部分
-                            endWor = aCur.ក().Substring(OldWor.Length);
-                            aCur.ᜤ(NewWor + endWor);
+                            endWor = aCur.GetXuhao().Substring(OldWor.Length);
+                            aCur.SetXuhao(NewWor + endWor);
                         }
                     }
 
 
                     if (aDad != null)
                     {
-                        aCur.__n353581f5e56762bc03effb33(aDad.ផ());
-                        aCur.ᜊ(aDad);
+                        aCur.__n353581f5e56762bc03effb33(aDad.GetPartID());
+                        aCur.SetParentDept(aDad);
                         // SetRelatingFareChange runs before the depth is changed, so it still sees
                         // the old depth.
-                        if (aCur.ឫ() != aDad.ឫ() + 1)//层次未维护
+                        if (aCur.GetCrade() != aDad.GetCrade() + 1)//层次未维护
                         {
                             SetRelatingFareChange(aCur);
-                            aCur.__n844e20388dd97f9e974f1348(aDad.ឫ() + 1);
+                            aCur.SetLevel(aDad.GetCrade() + 1);
                         }
                         // Values below 20 count as not maintained and follow the parent value plus
                         // one.
-                        if (aCur.ឭ() < 20)//经济细分未维护
+                        if (aCur.GetNodeType() < 20)//经济细分未维护
                         {
-                            aCur.ᜤ(aDad.ឭ() + 1);
+                            aCur.SetStype(aDad.GetNodeType() + 1);
                         }
 
                     }
                     else//根节点
                     {
-                        aCur.__n844e20388dd97f9e974f1348(0);
-                        if (aCur.ឭ() < 20)//经济细分未维护
+                        aCur.SetLevel(0);
+                        if (aCur.GetNodeType() < 20)//经济细分未维护
                         {
-                            aCur.ᜤ(0);
+                            aCur.SetStype(0);
                         }
                     }
 
-                    if (aCur.វ() < 6)
+                    if (aCur.GetWillSave() < 6)
                     {
                         aCur.__n7e6de8310002e8a3b1672ab1(6);
                     }
-                    // Only a node whose depth actually changed gets its ᜱ flag reset, and only
-                    // when ឭ() is 60 or above and the flag is currently 0.
-                    if (aCur.ឫ() != CurLvl)
+                    // Only a node whose depth actually changed gets its fare state reset, and only
+                    // when GetNodeType() is 60 or above and the flag is currently 0.
+                    if (aCur.GetCrade() != CurLvl)
                     {
-                        if (aCur.ឭ() >= 60 && aCur.__ndcfadfc9f81c1e15de8b3b68() == 0)
+                        if (aCur.GetNodeType() >= 60 && aCur.GetFareState() == 0)
                         {
-                            aCur.__n8e460346e8391531988bbcb9(6); 
+                            aCur.SetFareState(6); 
                         }
                     }
 
@@ -394,7 +394,7 @@ namespace evroLio
                     foreach (cDept vStrID in aCur.ᜀ)
                     {
                         num += 1;
-                        DisplaceSonWorder(vStrID.ផ(), OldWor, NewWor, num);
+                        DisplaceSonWorder(vStrID.GetPartID(), OldWor, NewWor, num);
                     }
                 }
             }
@@ -424,34 +424,34 @@ namespace evroLio
                 return false;
             if (vDept == null)
                 return false;
-            if (string.Compare(aDept.ស(), vDept.ស(), true) != 0)
+            if (string.Compare(aDept.GetShowID(), vDept.GetShowID(), true) != 0)
                 return false;
-            if (string.Compare(aDept.ឧ(), vDept.ឧ(), true) != 0)
+            if (string.Compare(aDept.GetNumber(), vDept.GetNumber(), true) != 0)
                 return false;
-            if (string.Compare(aDept.ល(), vDept.ល(), true) != 0)
+            if (string.Compare(aDept.GetDescrip(), vDept.GetDescrip(), true) != 0)
                 return false;
-            if (string.Compare(aDept.ប(), vDept.ប(), true) != 0)
+            if (string.Compare(aDept.GetUnit(), vDept.GetUnit(), true) != 0)
                 return false;
-            if (string.Compare(aDept.ឬ(), vDept.ឬ(), true) != 0)
+            if (string.Compare(aDept.GetParentID(), vDept.GetParentID(), true) != 0)
                 return false;
 
-            if (string.Compare(aDept.__nf9249ba311dae75419f78cda(), vDept.__nf9249ba311dae75419f78cda(), true) != 0)
+            if (string.Compare(aDept.GetDeMark(), vDept.GetDeMark(), true) != 0)
                 return false;
-            if (aDept.ឭ() != vDept.ឭ())
+            if (aDept.GetNodeType() != vDept.GetNodeType())
                 return false;
 
 
             // When NoNumber is true, the code-dependent fields and the quantity tolerance check
-            // are skipped, but the value from __ned1d03ea4ab6bd859f3eb143 is always compared.
+            // are skipped, but the value from GetSbdj is always compared.
             if (!NoNumber)
             {
                 if (aDept.__nf49f21b85715087a7275ff65(true))
                 {
-                    if (string.Compare(aDept.__n7d47d6f177ecfcc035affa0d(), vDept.__n7d47d6f177ecfcc035affa0d(), true) != 0)
+                    if (string.Compare(aDept.GetExpressions(), vDept.GetExpressions(), true) != 0)
                         return false;
                 }
 
-                if (Math.Abs(aDept.ᝦ() - vDept.ᝦ()) >= zcDec)
+                if (Math.Abs(aDept.GetAmount() - vDept.GetAmount()) >= zcDec)
                 {
                     return false;
                 }
@@ -459,7 +459,7 @@ namespace evroLio
             }
 
             // This value uses the looser tolerance of 0.01.
-            if (Math.Abs(aDept.__ned1d03ea4ab6bd859f3eb143() - vDept.__ned1d03ea4ab6bd859f3eb143()) >= 0.01)
+            if (Math.Abs(aDept.GetSbdj() - vDept.GetSbdj()) >= 0.01)
             {
                 return false;
             }
@@ -484,7 +484,7 @@ namespace evroLio
                 // list, so this checks aDept's tasks against the stored copies.
                 foreach (cTask aTask in aDept.ᜁ)
                 {
-                    aldTask = FindTaskByKey(aTask.ផ());
+                    aldTask = FindTaskByKey(aTask.GetPartID());
                     if (aldTask == null)
                         return false;
                     if (CompareTaskInfo(aTask, aldTask, NoNumber) == false)
@@ -510,75 +510,75 @@ namespace evroLio
                 return false;
             if (vTask == null)
                 return false;
-            if (string.Compare(aTask.ស(), vTask.ស(), true) != 0)
+            if (string.Compare(aTask.GetShowID(), vTask.GetShowID(), true) != 0)
                 return false;
-            if (string.Compare(aTask.ឧ(), vTask.ឧ(), true) != 0)
+            if (string.Compare(aTask.GetNumber(), vTask.GetNumber(), true) != 0)
                 return false;
-            if (string.Compare(aTask.ប(), vTask.ប(), true) != 0)
+            if (string.Compare(aTask.GetUnit(), vTask.GetUnit(), true) != 0)
                 return false;
-            if (Math.Abs(aTask.__n18f0819133e0d581d93c0327() - vTask.__n18f0819133e0d581d93c0327()) >= zcDec)
+            if (Math.Abs(aTask.GetBasePrice() - vTask.GetBasePrice()) >= zcDec)
                 return false;
 
             // When NoNumber is true, only the name, code, unit and one number are compared, plus
             // the sub-items below.
             if(!NoNumber)
             {
-                if (string.Compare(aTask.ល(), vTask.ល(), true) != 0)
+                if (string.Compare(aTask.GetDescrip(), vTask.GetDescrip(), true) != 0)
                     return false;
-                if (string.Compare(aTask.ឬ(), vTask.ឬ(), true) != 0)
+                if (string.Compare(aTask.GetParentID(), vTask.GetParentID(), true) != 0)
                     return false;
                 
-                if (string.Compare(aTask.__nf9249ba311dae75419f78cda(), vTask.__nf9249ba311dae75419f78cda(), true) != 0)
+                if (string.Compare(aTask.GetDeMark(), vTask.GetDeMark(), true) != 0)
                     return false;
-                if( aTask.ឭ() != vTask.ឭ())
+                if( aTask.GetNodeType() != vTask.GetNodeType())
                     return false;
 
                 if (aTask.__nf49f21b85715087a7275ff65(true))
                 {
-                    if (string.Compare(aTask.__n7d47d6f177ecfcc035affa0d(), vTask.__n7d47d6f177ecfcc035affa0d(), true) != 0)
+                    if (string.Compare(aTask.GetExpressions(), vTask.GetExpressions(), true) != 0)
                         return false;
                 }
                 
-                if (Math.Abs(aTask.ᝦ() - vTask.ᝦ()) >= zcDec)
+                if (Math.Abs(aTask.GetAmount() - vTask.GetAmount()) >= zcDec)
                     return false;
 
-                if (Math.Abs(aTask.__ned1d03ea4ab6bd859f3eb143() - vTask.__ned1d03ea4ab6bd859f3eb143()) >= 0.01)
+                if (Math.Abs(aTask.GetSbdj() - vTask.GetSbdj()) >= 0.01)
                     return false;
 
-                if (Math.Abs(aTask.ᜮ() - vTask.ᜮ()) >= zcDec)
+                if (Math.Abs(aTask.GetLabourBase() - vTask.GetLabourBase()) >= zcDec)
                     return false;
-                if (Math.Abs(aTask.__n31947bfb9e0da96472aaac41() - vTask.__n31947bfb9e0da96472aaac41()) >= zcDec)
+                if (Math.Abs(aTask.GetMaterialBase() - vTask.GetMaterialBase()) >= zcDec)
                     return false;
-                if (Math.Abs(aTask.__ndaa8f60f065c43639695d66b() - vTask.__ndaa8f60f065c43639695d66b()) >= zcDec)
+                if (Math.Abs(aTask.GetMachineBase() - vTask.GetMachineBase()) >= zcDec)
                     return false;
                 // This cast throws if the task is not a cBudget.
-                if (Math.Abs(((cBudget)aTask).ᝊ() - ((cBudget)vTask).ᝊ()) >= zcDec)
+                if (Math.Abs(((cBudget)aTask).GetQt2Fare() - ((cBudget)vTask).GetQt2Fare()) >= zcDec)
                     return false;
-                if (Math.Abs(aTask.__ne22aa5195d3e052c35b9387e() - vTask.__ne22aa5195d3e052c35b9387e()) >= zcDec)
+                if (Math.Abs(aTask.GetExtraFee1() - vTask.GetExtraFee1()) >= zcDec)
                     return false;
-                if (Math.Abs(aTask.__n956e6de7a9f35b6174829277() - vTask.__n956e6de7a9f35b6174829277()) >= zcDec)
+                if (Math.Abs(aTask.GetExtraFee2() - vTask.GetExtraFee2()) >= zcDec)
                     return false;
-                if (Math.Abs(aTask.__n595c7b38217c1132528da2a7() - vTask.__n595c7b38217c1132528da2a7()) >= zcDec)
+                if (Math.Abs(aTask.GetModulus() - vTask.GetModulus()) >= zcDec)
                     return false;
-                if(Math.Abs(aTask.ᜊ() - vTask.ᜊ()) >= zcDec)
+                if(Math.Abs(aTask.GetRmodu() - vTask.GetRmodu()) >= zcDec)
                     return false;
-                if(Math.Abs(aTask.ᜢ() - vTask.ᜢ()) >= zcDec)
+                if(Math.Abs(aTask.GetCmodu() - vTask.GetCmodu()) >= zcDec)
                     return false;
-                if(Math.Abs(aTask.ᜣ() - vTask.ᜣ()) >= zcDec)
+                if(Math.Abs(aTask.GetJmodu() - vTask.GetJmodu()) >= zcDec)
                     return false;
-                if (string.Compare(aTask.__nf1d07b80994e46a0992108fb(), vTask.__nf1d07b80994e46a0992108fb(), true) != 0)
+                if (string.Compare(aTask.GetAdjustInfo(), vTask.GetAdjustInfo(), true) != 0)
                     return false;
-                if (string.Compare(aTask.ᝥ(), vTask.ᝥ(), true) != 0)
+                if (string.Compare(aTask.GetRationCode(), vTask.GetRationCode(), true) != 0)
                     return false;
-                if (string.Compare(aTask.ᜯ(), vTask.ᜯ(), true) != 0)
+                if (string.Compare(aTask.GetM3(), vTask.GetM3(), true) != 0)
                     return false;
-                if (string.Compare(aTask.__n844e20388dd97f9e974f1348(), vTask.__n844e20388dd97f9e974f1348(), true) != 0)
+                if (string.Compare(aTask.GetM4(), vTask.GetM4(), true) != 0)
                     return false;
-                if (string.Compare(aTask.__ne73de782351f36465f8d7c26(), vTask.__ne73de782351f36465f8d7c26(), true) != 0)
+                if (string.Compare(aTask.GetPjFareSet(), vTask.GetPjFareSet(), true) != 0)
                     return false;
-                if (string.Compare(aTask.__n9d088a6996e792cf3545a42f(), vTask.__n9d088a6996e792cf3545a42f(), true) != 0)
+                if (string.Compare(aTask.GetM6(), vTask.GetM6(), true) != 0)
                     return false;
-                if (string.Compare(aTask.ᜧ(), vTask.ᜧ(), true) != 0)
+                if (string.Compare(aTask.GetInfoType(), vTask.GetInfoType(), true) != 0)
                     return false;
             }
 
@@ -588,10 +588,10 @@ namespace evroLio
             
             int aTaskCount = 0;
             int vTaskCount = 0;
-            if (aTask.ᜦ() != null)
-                aTaskCount = aTask.ᜦ().Count;
-            if (vTask.ᜦ() != null)
-                vTaskCount = vTask.ᜦ().Count;
+            if (aTask.GetReTask() != null)
+                aTaskCount = aTask.GetReTask().Count;
+            if (vTask.GetReTask() != null)
+                vTaskCount = vTask.GetReTask().Count;
             if (aTaskCount != vTaskCount)
             {
                 return false;
@@ -599,22 +599,22 @@ namespace evroLio
             else
             {
                 cReTask aldTask = null;
-                // Sub-items are paired by ᜅ(), not by position. The counts are already equal, so
+                // Sub-items are paired by GetResType(), not by position. The counts are already equal, so
                 // when vTask's list is non-null aTask's list is also non-null, unless both are
                 // empty.
-                if (vTask.ᜦ() != null)
+                if (vTask.GetReTask() != null)
                 {
-                    foreach (cReTask zTask in vTask.ᜦ())
+                    foreach (cReTask zTask in vTask.GetReTask())
                     {
-                        aldTask = aTask.ᜦ().Find(m => m.ᜅ() == zTask.ᜅ());
+                        aldTask = aTask.GetReTask().Find(m => m.GetResType() == zTask.GetResType());
                         if (aldTask == null)
                             return false;
-                        if (string.Compare(aldTask.ᜂ(), zTask.ᜂ(), true) != 0)
+                        if (string.Compare(aldTask.GetReID(), zTask.GetReID(), true) != 0)
                             return false;
                         // Sub-item factors use the tighter tolerance of 0.0001.
-                        if (Math.Abs(aldTask.ᜀ() - zTask.ᜀ()) >= 0.0001)
+                        if (Math.Abs(aldTask.GetDQuantity() - zTask.GetDQuantity()) >= 0.0001)
                             return false;
-                        if (Math.Abs(aldTask.ᜏ() - zTask.ᜏ()) >= 0.0001)
+                        if (Math.Abs(aldTask.GetModulus() - zTask.GetModulus()) >= 0.0001)
                             return false;
 
 
@@ -642,11 +642,11 @@ namespace evroLio
             {
                 if (aResu == null)
                     return false;
-                if (string.IsNullOrEmpty(aResu.ឧ()))
+                if (string.IsNullOrEmpty(aResu.GetID()))
                     return false;
 
                 if (string.IsNullOrEmpty(NewKey))
-                    NewKey = aResu.ឧ();
+                    NewKey = aResu.GetID();
                 if (string.IsNullOrEmpty(NewKey))
                     return false;
 
@@ -657,69 +657,69 @@ namespace evroLio
                 {
                     //添加资源
                     //复制一份
-                    aNewResource = aResu.ᜟ();
-                    aNewResource.ᝃ(NewKey);
-                    aNewResource.__ne2b4ca2484e9486a5fed8934(aResu.ស());
-                    aNewResource.__n353581f5e56762bc03effb33(aResu.ឬ());
-                    aNewResource.__n956e6de7a9f35b6174829277(false);
+                    aNewResource = aResu.copy_cResource();
+                    aNewResource.SetID(NewKey);
+                    aNewResource.SetShowID(aResu.GetStandardindex());
+                    aNewResource.SetParent(aResu.GetParent());
+                    aNewResource.SetIsDelete(false);
                     // These defaults are written to aResu, not to the copy.
-                    if (string.IsNullOrEmpty(aResu.ឡ()))
+                    if (string.IsNullOrEmpty(aResu.GetResBaseID()))
                     {
-                        aResu.__ne73de782351f36465f8d7c26("");
+                        aResu.SetResBaseID("");
                     }
                     if (string.IsNullOrEmpty(aResu.RaUnit))
-                        aResu.RaUnit = aResu.ប().Trim();
+                        aResu.RaUnit = aResu.GetUnit().Trim();
 
                     //主要新加材料类型分配
-                    aNewResource.__n7e6de8310002e8a3b1672ab1(9);
+                    aNewResource.SetWillSave(9);
                     // Tax settings come from the STYPE lookup only when the category is positive
                     // and no modulus is set yet. ProduceResourceTaxType then applies the same rule
                     // again.
-                    if (aNewResource.ᜎ() > 0 && aNewResource.ᜰ() == 0)
+                    if (aNewResource.GetTaxD() > 0 && aNewResource.GetCityTaxRate() == 0)
                     {
-                        cUserFare uFare = FindTaxVariableInfo(4, "STYPE", aNewResource.ᜎ().ToString());
+                        cUserFare uFare = FindTaxVariableInfo(4, "STYPE", aNewResource.GetTaxD().ToString());
                         if (uFare != null)
                         {
-                            aNewResource.ᜐ(uFare.KSisMUL);
-                            aNewResource.ᜐ(uFare.KsModulus);
+                            aNewResource.SetPerTax(uFare.KSisMUL);
+                            aNewResource.SetPerTax(uFare.KsModulus);
                         }
                     }
                     ProduceResourceTaxType(aNewResource);
 
                     // Entries added to a read-only project do not get the ᜊ timestamp flag.
-                    if (!ᜋ() && !aNewResource.__nb4f2e20d39dbdbfd6f837c0d())
+                    if (!GetG_OnlyRead() && !aNewResource.GetIsNew())
                     {
-                        aNewResource.ᜊ(true, __n01485efd6a05ab365aec7ee8(26));
+                        aNewResource.ᜊ(true, GetFloorSetting(26));
                     }
 
-                    if (ᜧ() == null)
+                    if (GetOriACeResource() == null)
                     {
-                        ᜀ(new Dictionary<string, cResource>());
+                        SetResources(new Dictionary<string, cResource>());
                     }
 
                     // The key was just checked as missing through FindResByKey. Add would throw on
                     // a duplicate, and the catch turns that into false.
-                    ᜧ().Add(NewKey, aNewResource);
+                    GetOriACeResource().Add(NewKey, aNewResource);
                 }
                 else
                 {
 
                     //填充目标资源的部分数据
-                    aNewResource.ᜍ(aResu.ᜐ());
+                    aNewResource.SetOriginalPrice(aResu.GetOriginalPrice());
 
-                    aNewResource.ᜊ(aResu.ᜩ());
-                    aNewResource.ᜏ(aResu.__nf49f21b85715087a7275ff65());
+                    aNewResource.ᜊ(aResu.GetPrice());
+                    aNewResource.SetRationPrice(aResu.GetCost());
 
-                    aNewResource.ᜎ(aResu.ᜨ());
+                    aNewResource.SetFiveCode(aResu.GetFiveCode());
                     // A category change makes the tax type be worked out again from the new
                     // category.
-                    if (aNewResource.ᜎ() != aResu.ᜎ())//如果类别不同 用材料的类别
+                    if (aNewResource.GetTaxD() != aResu.GetTaxD())//如果类别不同 用材料的类别
                     {
-                        aNewResource.ᜍ(aResu.ᜎ());
+                        aNewResource.SetTaxD(aResu.GetTaxD());
                         ProduceResourceTaxType(aNewResource);
                     }
 
-                    aNewResource.ᜊ(true, __n01485efd6a05ab365aec7ee8(26));
+                    aNewResource.ᜊ(true, GetFloorSetting(26));
                 }
 
                 return true;
@@ -738,34 +738,34 @@ namespace evroLio
             if (aResu == null)
                 return;
 
-            if (string.IsNullOrEmpty(aResu.ឧ()))
+            if (string.IsNullOrEmpty(aResu.GetID()))
                 return;
 
-            if (ᜧ() == null)
+            if (GetOriACeResource() == null)
             {
-                ᜀ(new Dictionary<string, cResource>());
+                SetResources(new Dictionary<string, cResource>());
             }
 
             // When the table holds a different instance under the same code, it is removed so that
             // AddTolRes inserts a fresh copy. When it holds the same instance, AddTolRes takes the
             // update branch.
-            if (ᜧ().ContainsKey(aResu.ឧ()))
+            if (GetOriACeResource().ContainsKey(aResu.GetID()))
             {
-                cResource aNewResource = ᜧ()[aResu.ឧ()];
+                cResource aNewResource = GetOriACeResource()[aResu.GetID()];
 
                 //编码变更用新的资源
                 if (!Object.ReferenceEquals(aNewResource, aResu))
                 {
-                    ᜧ().Remove(aResu.ឧ());
+                    GetOriACeResource().Remove(aResu.GetID());
                 }
             }
             // The return value is ignored, so a failed add still goes on to reset the state.
             AddTolRes(aResu, "");
 
             //重设关联状态
-            aResu.__n7e6de8310002e8a3b1672ab1(9);
+            aResu.SetWillSave(9);
 
-            if (aResu.__ne73de782351f36465f8d7c26() != null && gCalculateResource != null)
+            if (aResu.GetPellets() != null && gCalculateResource != null)
             {
                 gCalculateResource.CalculatePHB(aResu);
             }
@@ -777,15 +777,15 @@ namespace evroLio
         {
             // A category of 0 or below keeps whatever tax settings the resource already has. An
             // existing non-zero modulus is never overwritten.
-            if (cResource_1.ᜎ() > 0)
+            if (cResource_1.GetTaxD() > 0)
             {
-                cUserFare uFare = FindTaxVariableInfo(4, "STYPE", cResource_1.ᜎ().ToString());
+                cUserFare uFare = FindTaxVariableInfo(4, "STYPE", cResource_1.GetTaxD().ToString());
                 if (uFare != null)
                 {
-                    cResource_1.ᜐ(uFare.KSisMUL);
-                    if (cResource_1.ᜰ() == 0)
+                    cResource_1.SetPerTax(uFare.KSisMUL);
+                    if (cResource_1.GetCityTaxRate() == 0)
                     {
-                        cResource_1.ᜐ(uFare.KsModulus);
+                        cResource_1.SetPerTax(uFare.KsModulus);
                     }
                 }
             }
@@ -809,12 +809,12 @@ namespace evroLio
                 if (aResource == null)
                 {
                     // A resource that is missing is always loaded. A resource that is present is
-                    // loaded only when forced or when ល() is empty.
+                    // loaded only when forced or when GetDescrip() is empty.
                     ReadDB = true;
                 }
                 else if (!ReadDB)//补充条件，数据库没有的不读
                 {
-                    ReadDB = string.IsNullOrEmpty(aResource.ល());
+                    ReadDB = string.IsNullOrEmpty(aResource.GetDescrip());
                 }
 
                 if (ReadDB)//从数据库中读取，然后添加
@@ -823,15 +823,15 @@ namespace evroLio
                     if (NewID.StartsWith("!"))
                         return null;
                     cResource aNewResource = new cResource();
-                    aNewResource.ᝃ(NewID);
-                    aNewResource.__ne73de782351f36465f8d7c26("");
+                    aNewResource.SetID(NewID);
+                    aNewResource.SetResBaseID("");
 
                     // A resource whose code differs from NewID only in a form that resolves to an
                     // existing, filled-in resource reuses that entry.
-                    if (string.Compare(aNewResource.ឡ(),NewID,true)!=0)
+                    if (string.Compare(aNewResource.GetResBaseID(),NewID,true)!=0)
                     {
-                        aResource = FindResByKey(aNewResource.ឡ());
-                        if (aResource != null && !string.IsNullOrEmpty(aResource.ល()))
+                        aResource = FindResByKey(aNewResource.GetResBaseID());
+                        if (aResource != null && !string.IsNullOrEmpty(aResource.GetDescrip()))
                             return aResource;
                     }
 
@@ -840,18 +840,18 @@ namespace evroLio
                     if (PathResourceDB != null)
                     {
                         //刷新数据徚
-                        aResource = PathResourceDB.ReadResourceDB(aNewResource.ឡ());
+                        aResource = PathResourceDB.ReadResourceDB(aNewResource.GetResBaseID());
 
                         // A null result from the database reaches RenewTolRes, which ignores it,
                         // and null is returned.
                         RenewTolRes(aResource);
-                        return aResource == null ? null : (FindResByKey(aResource.ឧ()) ?? aResource);
+                        return aResource == null ? null : (FindResByKey(aResource.GetID()) ?? aResource);
                     }
                 }
 
-                if (string.IsNullOrEmpty(aResource.ឡ()))
+                if (string.IsNullOrEmpty(aResource.GetResBaseID()))
                 {
-                    aResource.__ne73de782351f36465f8d7c26("");
+                    aResource.SetResBaseID("");
                 }
                 return aResource;
             }

@@ -9,7 +9,7 @@ namespace evroLio
         /// <summary>
         /// Adds the code of nTask to the dependency list of every open task on the far side of the
         /// 50 level, once for each ancestor of pDept below that level. Returns without change when
-        /// the task table or nTask is null, or when ᜇ(nTask) holds.
+        /// the task table or nTask is null, or when IsBDNovalid(nTask) holds.
         /// </summary>
         public void UpdateRbondTasks(cDept pDept, cTask nTask)
         {
@@ -17,34 +17,34 @@ namespace evroLio
             {
                 if (fTasks == null) return;
                 if (nTask == null) return;
-                if (ᜇ(nTask)) return;
+                if (IsBDNovalid(nTask)) return;
                 cDept dGroup = pDept;
-                // Walks from pDept up through __n19d038114b8b41930381dd60() until it yields null.
+                // Walks from pDept up through GetParentDept() until it yields null.
                 // A null pDept means the loop never runs.
                 while (dGroup != null)
                 {
                     // Only ancestors whose level is below 50 trigger the update. An ancestor at
                     // exactly 50 is skipped.
-                    if (dGroup.ឭ() < 50)
+                    if (dGroup.GetNodeType() < 50)
                     {
                         // The same filtered task set is revisited for each qualifying ancestor.
                         // With two ancestors below 50, each task gets ";" plus the code of nTask
                         // appended twice. Tasks whose owner level is exactly 50 are never
                         // selected, nor are tasks where ᛖ() is true.
-                        foreach (cTask rT in fTasks.Values.Where(t => t.ꆙ().ឭ() > 50 && !t.ᛖ()))
+                        foreach (cTask rT in fTasks.Values.Where(t => t.ꆙ().GetNodeType() > 50 && !t.ᛖ()))
                         {
-                            // The list in __nd1f2cb680a51d3612e08c2e9() takes precedence. ថ() is
-                            // only the seed when that list is empty. For example, ថ() = "A1" and
+                            // The list in GetLinkList() takes precedence. GetBondParent() is
+                            // only the seed when that list is empty. For example, GetBondParent() = "A1" and
                             // code "B2" give "A1;B2".
-                            if (!string.IsNullOrEmpty(rT.__nd1f2cb680a51d3612e08c2e9()))
+                            if (!string.IsNullOrEmpty(rT.GetLinkList()))
                             {
-                                rT.ᜨ(rT.__nd1f2cb680a51d3612e08c2e9() + ";" + nTask.ផ());
+                                rT.ᜨ(rT.GetLinkList() + ";" + nTask.GetPartID());
                             }
-                            else if (!string.IsNullOrEmpty(rT.ថ()))
+                            else if (!string.IsNullOrEmpty(rT.GetBondParent()))
                             {
                                 // If both sources are empty, ᜨ is not called and the task keeps no
                                 // dependency list, but the steps below still run.
-                                rT.ᜨ(rT.ថ() + ";" + nTask.ផ());
+                                rT.ᜨ(rT.GetBondParent() + ";" + nTask.GetPartID());
                             }
                             // The parent link is cleared after it has been folded into the
                             // dependency list, so the list becomes the only record of the link.
@@ -55,7 +55,7 @@ namespace evroLio
                             UpdateDeptFareChange(rT, 2, false);
                         }
                     }
-                    dGroup = dGroup.__n19d038114b8b41930381dd60();
+                    dGroup = dGroup.GetParentDept();
                 }
             }
             catch (Exception ex)
@@ -67,43 +67,43 @@ namespace evroLio
         /// <summary>
         /// Marks every department whose parent code equals the code of csDept with state 1. A
         /// missing parent code is first filled from GetCsParent. Departments under the prefix of
-        /// ᜟ() are left untouched.
+        /// GetWorkDept() are left untouched.
         /// </summary>
         private void UpdateCsParents(cDept csDept)
         {
             if (fDepts != null)
             {
                 string text = "";
-                // When ᜟ() is null or its code is empty, no department is excluded by prefix.
-                if (ᜟ() != null)
+                // When GetWorkDept() is null or its code is empty, no department is excluded by prefix.
+                if (GetWorkDept() != null)
                 {
-                    text = ᜟ().ក();
+                    text = GetWorkDept().GetXuhao();
                 }
                 // Null and IsInvalid departments are filtered here and again with the class-level
-                // ᜑ(rDept) check below. Both conditions must be false for a department to be
+                // IsBDNovalid(rDept) check below. Both conditions must be false for a department to be
                 // processed.
                 foreach (cDept rDept in (from d in fDepts.Values
                          where d != null && !d.IsInvalid
                          select d))
                 {
-                    if (rDept != null && !ᜑ(rDept))
+                    if (rDept != null && !IsBDNovalid(rDept))
                     {
                         // IndexOf(text) == 0 means the code starts with text. For example, text
                         // "01" excludes "0103" but not "1001".
-                        if (string.IsNullOrEmpty(text) || rDept.ក().IndexOf(text) != 0)
+                        if (string.IsNullOrEmpty(text) || rDept.GetXuhao().IndexOf(text) != 0)
                         {
                             // The parent is derived only when none is stored, so an existing
                             // parent code is never overwritten here.
-                            if (string.IsNullOrEmpty(rDept.ថ()))
+                            if (string.IsNullOrEmpty(rDept.GetBondParent()))
                             {
-                                string csParent = GetCsParent(rDept.ផ(), rDept.__nc8c31dadb079907d734c1ccd());
+                                string csParent = GetCsParent(rDept.GetPartID(), rDept.GetLinkLevel());
                                 rDept.ᜠ(csParent);
                             }
                             // csDept is dereferenced only once a parent code exists. A null csDept
                             // throws only then.
-                            if (!string.IsNullOrEmpty(rDept.ថ()) && rDept.ថ() == csDept.ផ())
+                            if (!string.IsNullOrEmpty(rDept.GetBondParent()) && rDept.GetBondParent() == csDept.GetPartID())
                             {
-                                rDept.__n8e460346e8391531988bbcb9(1);
+                                rDept.SetFareState(1);
                             }
                         }
                     }
@@ -122,11 +122,11 @@ namespace evroLio
                 // A value stored on the item wins over the library. Without a library code there
                 // is nothing to look up, and any failure yields "" rather than an exception.
                 if (wDept == null) return "";
-                if (!string.IsNullOrEmpty(wDept.ᝠ())) return wDept.ᝠ();
-                if (string.IsNullOrEmpty(wDept.ស())) return "";
+                if (!string.IsNullOrEmpty(wDept.GetStrGCNR())) return wDept.GetStrGCNR();
+                if (string.IsNullOrEmpty(wDept.GetShowID())) return "";
                 //标准费率
                 if (this.PathBillDB == null) return "";
-                return PathBillDB.ReadBillWMatter(wDept.ស(), false, false);
+                return PathBillDB.ReadBillWMatter(wDept.GetShowID(), false, false);
             }
             catch
             {
@@ -148,13 +148,13 @@ namespace evroLio
             {
                 if (wTask == null) return "";
                 // A stored value on the task wins. A task with no library code returns "".
-                if (!string.IsNullOrEmpty(wTask.ᝠ())) return wTask.ᝠ();
-                if (string.IsNullOrEmpty(wTask.ស())) return "";
+                if (!string.IsNullOrEmpty(wTask.GetStrGCNR())) return wTask.GetStrGCNR();
+                if (string.IsNullOrEmpty(wTask.GetShowID())) return "";
                 //工料机
-                GetPathRationDB(wTask.ស());
+                GetPathRationDB(wTask.GetShowID());
                 // A null CurrentDB means no library matched the code.
                 if (CurrentDB == null) return "";
-                return CurrentDB.GetTaskMatter(wTask.ស(), null);
+                return CurrentDB.GetTaskMatter(wTask.GetShowID(), null);
             }
             catch
             {
@@ -178,11 +178,11 @@ namespace evroLio
                 // The lookup has two steps. The item's rule code is read from the bill library,
                 // then resolved to the rule text. An empty code at either step returns "".
                 if (wDept == null) return "";
-                if (!string.IsNullOrEmpty(wDept.ᝄ())) return wDept.ᝄ();
-                if (string.IsNullOrEmpty(wDept.ស())) return "";
+                if (!string.IsNullOrEmpty(wDept.GetStrJSGZ())) return wDept.GetStrJSGZ();
+                if (string.IsNullOrEmpty(wDept.GetShowID())) return "";
                 //标准费率
                 if (this.PathBillDB == null) return "";
-                string countrule = PathBillDB.GetBillInfo(wDept.ស(),"countrule");
+                string countrule = PathBillDB.GetBillInfo(wDept.GetShowID(),"countrule");
                 if (string.IsNullOrEmpty(countrule)) return "";
                 return PathBillDB.GetCountRuleValue(countrule);
             }
@@ -204,14 +204,14 @@ namespace evroLio
             {
                 if (wTask == null) return "";
                 // A stored rule on the task wins over the library.
-                if (!string.IsNullOrEmpty(wTask.ᝄ())) return wTask.ᝄ();
-                if (string.IsNullOrEmpty(wTask.ស())) return "";
+                if (!string.IsNullOrEmpty(wTask.GetStrJSGZ())) return wTask.GetStrJSGZ();
+                if (string.IsNullOrEmpty(wTask.GetShowID())) return "";
                 //工料机
-                GetPathRationDB(wTask.ស());
+                GetPathRationDB(wTask.GetShowID());
                 if (CurrentDB == null) return "";
                 // The rule code is resolved against the same library that GetPathRationDB
                 // selected, before it is restored.
-                string countrule = CurrentDB.GetTaskInfo(wTask.ស(), "countrule");
+                string countrule = CurrentDB.GetTaskInfo(wTask.GetShowID(), "countrule");
                 if(string.IsNullOrEmpty(countrule)) return "";
                 return CurrentDB.GetCountRuleValue(countrule);
             }

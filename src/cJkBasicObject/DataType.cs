@@ -1,6 +1,6 @@
 namespace cJkBasicObject
 {
-    /// <summary>How a budget node is added to a floor (also called cDataType, EditUseType, AddNodeType and __n595c7b38217c1132528da2a7).</summary>
+    /// <summary>How a budget node is added to a floor (also called cDataType, EditUseType and AddNodeType).</summary>
     public enum DataType
     {
         cʰ1 = 1, cʰ2 = 2, cʰ4 = 4, cʰ5 = 5, cʰ7 = 7, cʰ9 = 9, cʰb = 11, cʰc = 12, cʰd = 13, cʰ2a = 42,

@@ -49,7 +49,6 @@ namespace cJkBasicObject
         public int GetUnitType(int i) { return i >= 0 && i < m_Parameter.Length ? m_Parameter[i] : 0; }
         public void cSetParameter(int i, int v) { if (i >= 0 && i < m_Parameter.Length) m_Parameter[i] = v; }
         public int GetFloorSetting(int i) { return GetUnitType(i); }
-        public int __n01485efd6a05ab365aec7ee8(int i) { return GetUnitType(i); }
         public int GetDataContain(int i) { return GetUnitType(i); }
         public int GetDataContain(cEnumValid i) { return GetUnitType((int)i); }
         public void SetDataContain(cEnumValid i, int v) { cSetParameter((int)i, v); }
@@ -68,7 +67,6 @@ namespace cJkBasicObject
         public string GetDBConnType() { return ConnType; }
         public void SetDBConnType(string s) { ConnType = s; }
         public string getConnType() { return ConnType; }
-        public string ᜌ() { return ConnType; }
         public string GetFileSource() { return ConnType; }
         public string GetFloorTypeChar() { return ConnType; }
         public int GetDataBaseType() { return string.Compare(ConnType, "WEB", true) == 0 ? (int)EnmDataBaseType.Project : (int)EnmDataBaseType.File; }
@@ -77,7 +75,6 @@ namespace cJkBasicObject
         public string gPath { get { return FilePath; } }
         public string DBSourCeFile { get { return FilePath; } set { FilePath = value; } }
         public string GetFilePath() { return FilePath; }
-        public string __ndd235c913ad50da834ff0bb6() { return FilePath; }
         public string GetFullFileName() { return FilePath; }
         public string GetFloorPathName() { return FilePath; }
         public string getConnstring() { return FilePath; }
@@ -86,70 +83,62 @@ namespace cJkBasicObject
         // Other names of the IDs.
         public int gProjectID { get { return ProjID; } }
         public int WebID { get { return ProjID; } }
-        public int ᜉ() { return ProjID; }
         public int GetWebFolder() { return ProjID; }
         public int GetFileID() { return FileID; }
         public int GetWebFile() { return FileID; }
-        public int ᜠ() { return PeriodID; }
+        public int GetPeriodID() { return PeriodID; }
         public int GetMouldID() { return m_MouldID; }
         public void SetMouldID(int i) { m_MouldID = i; }
-        public void ᜈ(int i) { m_MouldID = i; }
 
         // Other names of the header values: getters as SavePjInfo writes them, setters as the XML reader sets them.
         public string Name { get { return gName; } set { gName = value; } }
         public string PjName { get { return gName; } }
-        public string __ndaa8f60f065c43639695d66b() { return gName; }
-        public void ᜅ(string s) { gName = s; }
+        public void SetName(string s) { gName = s; }
         public string get_sMc() { return gName; }
         public void set_sMc(string s) { gName = s; }
         public string GetProjectName() { return gName; }
         public string GetFloorProjectName() { return gName; }
         public string Projectname() { return gName; }
-        public string ᜆ() { return gRemarks; }
-        public void __ndaa8f60f065c43639695d66b(string s) { gRemarks = s; }
+        public void SetRemarks(string s) { gRemarks = s; }
         public string GetExplainMark() { return gRemarks; }
-        public string __n9ba8e90e2376b82eff7294a5() { return gPCode; }
-        public void __n9ba8e90e2376b82eff7294a5(string s) { PriceAssert = s; }
-        public int __ne2b4ca2484e9486a5fed8934() { return mPerAdvance; }
-        public int ᜄ() { return mPerBail; }
-        public int __n595c7b38217c1132528da2a7() { return mPerManpower; }
-        public int ᜑ() { return mPerMaterial; }
-        public int __ne22aa5195d3e052c35b9387e() { return mPerMachine; }
-        public string __n353581f5e56762bc03effb33() { return PriceWeight; }
-        public int ᜮ() { return gPStype; }
-        public void ᜅ(int i) { gPStype = i; }
+        public string GetPCode() { return gPCode; }
+        public void SetPriceAssert(string s) { PriceAssert = s; }
+        public int GetPerAdvance() { return mPerAdvance; }
+        public int GetPerBail() { return mPerBail; }
+        public int GetPerManpower() { return mPerManpower; }
+        public int GetPerMaterial() { return mPerMaterial; }
+        public int GetPerMachine() { return mPerMachine; }
+        public string GetPriceWeight() { return PriceWeight; }
+        public void SetPStype(int i) { gPStype = i; }
         public int PjType { get { return gPStype; } }
         public int p_Type { get { return gPStype; } }
         public int DsType { get { return gPStype; } set { gPStype = value; } }
         public int GetPjType() { return gPStype; }
         public int GetProjectType() { return gPStype; }
-        public string ᜭ() { return gUserID; }
-        public void ᜈ(string s) { gUserID = s; }
+        public void SetUserID(string s) { gUserID = s; }
         public string GetUserName() { return gUserID; }
-        public string ᜂ() { return Paragraph; }
-        public string __ne73de782351f36465f8d7c26() { return PriceType; }
-        public string ᜯ() { return EnType; }
-        public string ᜫ() { return gAreaCode; }
-        public void __nf49f21b85715087a7275ff65(string s) { gAreaCode = s; }
-        public double ᜰ() { return ProjectArea; }
-        public void ᜅ(double d) { ProjectArea = d; }
+        public string GetParagraph() { return Paragraph; }
+        public string GetPriceType() { return PriceType; }
+        public string GetEnType() { return EnType; }
+        public string GetAreaCode() { return gAreaCode; }
+        public void SetAreaCode(string s) { gAreaCode = s; }
+        public double GetProjectArea() { return ProjectArea; }
+        public void SetProjectArea(double d) { ProjectArea = d; }
         public double pjArea { get { return ProjectArea; } }
         public double Modulus { get { return ProjectArea; } set { ProjectArea = value; } }
         public string pjPropertys { get { return gPJInfo; } set { gPJInfo = value; } }
         public string ProjectInfo { get { return gPJInfo; } }
-        public string __nc88af6188d74664f0fe4e959() { return gPJInfo; }
-        public void __n844e20388dd97f9e974f1348(string s) { gPJInfo = s; }
-        public string ᜅ() { return gWorkDuty; }
-        public int __n02b80d9cbcd0e97f0f28b523() { return DataState; }
-        public int ᜁ() { return BuildVerID; }
-        public void ᜎ(int i) { BuildVerID = i; }
+        public string GetPJInfo() { return gPJInfo; }
+        public void SetPJInfo(string s) { gPJInfo = s; }
+        public string GetWorkDuty() { return gWorkDuty; }
+        public int GetDataState() { return DataState; }
+        public void SetBuildVerID(int i) { BuildVerID = i; }
         public int GetVersion() { return BuildVerID; }
         public int g_nVersion { get { return BuildVerID; } }
         public int Version { get { return BuildVerID; } }
         public int DataVersion { get { return BuildVerID; } }
-        public int ᜈ() { return gFState; }
-        public double ᜊ() { return gHJF; }
-        public void ᜆ(double d) { gHJF = d; }
+        public int GetFState() { return gFState; }
+        public void SetHJF(double d) { gHJF = d; }
         public double TotalProjectFare { get { return gHJF; } set { gHJF = value; } }
         public double SumCollectFare { get { return gHJF; } set { gHJF = value; } }
         public double CollectTotalFare { get { return gHJF; } }
@@ -159,24 +148,24 @@ namespace cJkBasicObject
         public double GetTotleAmount() { return gHJF; }
         public double CountValue() { return gHJF; }
         public void set_zJ(double d) { gHJF = d; }
-        public string __n8b3ded6986c981496ff2e029() { return gPRationPath; }
-        public void ᜋ(string s) { gPRationPath = s; }
-        public string ᜡ() { return gRaState; }
+        public string GetPRationPath() { return gPRationPath; }
+        public void SetPRationPath(string s) { gPRationPath = s; }
+        public string GetRaState() { return gRaState; }
         public void SetDBName(string s) { gRaState = s; }
-        public string ᜣ() { return BZExpress; }
-        public string ᜱ() { return FloorInfo; }
+        public string GetBZExpress() { return BZExpress; }
+        public string GetFloorInfo() { return FloorInfo; }
         public string InsulationCode() { return m_InsulationCode; }
-        public int __n7e6de8310002e8a3b1672ab1() { return QuotaMode; }
-        public void ᜊ(int i) { QuotaMode = i; }
-        public int ᝑ() { return m_BillFact; }
-        public int ᜐ() { return OpenMode; }
-        public void ᜀ(int i) { OpenMode = i; }
+        public int GetQuotaMode() { return QuotaMode; }
+        public void SetQuotaMode(int i) { QuotaMode = i; }
+        public int GetBillFact() { return m_BillFact; }
+        public int GetOpenMode() { return OpenMode; }
+        public void SetOpenMode(int i) { OpenMode = i; }
 
         // Read-only flag, current stage and current division.
         public bool IsReadOnly { get { return g_OnlyRead; } }
-        public bool ᜋ() { return g_OnlyRead; }
-        public string ᜬ() { return CurrentPartID; }
-        public void __n6235e2d6b703075f237d6e78(string s) { CurrentPartID = s; }
+        public bool GetG_OnlyRead() { return g_OnlyRead; }
+        public string GetCurrentPartID() { return CurrentPartID; }
+        public void SetCurrentPartID(string s) { CurrentPartID = s; }
         public string TermID { get { return CurrentPartID; } }
         public string ProjTermID { get { return CurrentPartID; } }
         public string sTableChildDir { get { return CurrentPartID; } }
@@ -188,24 +177,23 @@ namespace cJkBasicObject
         // Counters.
         public int FixNumber { get { return m_ResultSeq; } set { m_ResultSeq = value; } }
         public int ᜋ53() { return m_ResultSeq; }
-        public void ᜉ(int i) { m_ResultSeq = i; }
-        public int __nf49f21b85715087a7275ff65() { return ProceIndex; }
-        public void ᜁ(int i) { ProceIndex = i; }
-        public int ᜩ() { return gMarkID; }
-        public void ᜇ(int i) { gMarkID = i; }
+        public void SetResultSeq(int i) { m_ResultSeq = i; }
+        public int GetProceIndex() { return ProceIndex; }
+        public void SetProceIndex(int i) { ProceIndex = i; }
+        public int GetMarkID() { return gMarkID; }
+        public void SetMarkID(int i) { gMarkID = i; }
 
         // Other names of the collections.
         public Dictionary<string, cResource> m_Resources { get { return fResources; } }
         public Dictionary<string, cResource> GetResClone() { return fResources == null ? null : new Dictionary<string, cResource>(fResources); }
         public Dictionary<string, cResource> fResource { get { return fResources; } }
         public Dictionary<string, cResource> Resources { get { return fResources; } }
-        public Dictionary<string, cResource> ᜧ() { return fResources; }
         public Dictionary<string, cResource> GetOriACeResource() { return fResources; }
-        public void ᜀ(Dictionary<string, cResource> d) { fResources = d; }
+        public void SetResources(Dictionary<string, cResource> d) { fResources = d; }
         public List<cJkMark> fMarks { get { return AllMarks; } set { AllMarks = value; } }
         public List<cJkMark> pjaNote { get { return AllMarks; } set { AllMarks = value; } }
-        public List<cJkMark> ᜇ() { return AllMarks; }
-        public void ᜀ(List<cJkMark> l) { AllMarks = l; }
+        public List<cJkMark> GetAllMarks() { return AllMarks; }
+        public void SetAllMarks(List<cJkMark> l) { AllMarks = l; }
 
         // Other names of the fee table.
         public cFareTab FareItems { get { return FareTab; } }
@@ -222,9 +210,7 @@ namespace cJkBasicObject
         public cFareTab GetFloorDataTab() { return FareTab; }
         public cFareTab Projectsys() { return FareTab; }
         public cFareTab SystemServer() { return FareTab; }
-        public cFareTab __n72e339a6c48df2d7f70e5ceb() { return FareTab; }
         public void AcceptFareTab(cFareTab t) { FareTab = t; }
-        public void ᜀ(cFareTab t) { FareTab = t; }
         public FloorKind GetFloorKind() { return FareTab == null ? FloorKind.NoFare : FloorKind.Normal; }
 
         // Lookups by PartID (resources by code); each returns null when the key is not there.
@@ -232,8 +218,6 @@ namespace cJkBasicObject
         public cTask GetTask(string id) { cTask t = null; if (fTasks != null && id != null) fTasks.TryGetValue(id, out t); return t; }
         public cResource GetResource(string id) { cResource r = null; if (fResources != null && id != null) fResources.TryGetValue(id, out r); return r; }
         public cBudget GetBudgetmould(string id) { return (cBudget)GetDept(id) ?? GetTask(id); }
-        public cDept ᜀ(string id) { return GetDept(id); }
-        public cDept ᜃ(string id) { return GetDept(id); }
         public cDept FindDeptByKey(string id) { return GetDept(id); }
         public cDept GetObjectDept(string id) { return GetDept(id); }
         public cDept GetEntityDept(string id) { return GetDept(id); }
@@ -248,7 +232,6 @@ namespace cJkBasicObject
         public cDept ResourceDept { get { return GetDept("Ba"); } }
         public cDept RootDept { get { return GetDept("Ba"); } }
         public cDept GetBaRes() { return GetDept("Ba"); }
-        public cTask ᜍ(string id) { return GetTask(id); }
         public cTask FindTaskByKey(string id) { return GetTask(id); }
         public cTask GetObjectTask(string id) { return GetTask(id); }
         public cTask GetEntityTask(string id) { return GetTask(id); }
@@ -256,7 +239,6 @@ namespace cJkBasicObject
         public cTask GetBillCodeTObjWFID(string id) { return GetTask(id); }
         public cTask GetTaskByCode(string id) { return GetTask(id); }
         public cBudget ᜉ(string id) { return GetBudgetmould(id); }
-        public cResource ᜁ(string id) { return GetResource(id); }
         public cResource GetResouce(string id) { return GetResource(id); }
         public cResource Resource(string id) { return GetResource(id); }
         public cResource FindResource(string id) { return GetResource(id); }
@@ -294,8 +276,6 @@ namespace cJkBasicObject
             return false;
         }
         public bool ᜀ(object o) { return IsIllBudget(o as cBudget ?? GetBudgetmould(o as string)); }
-        public bool ᜑ(cBudget b) { return IsIllBudget(b); }
-        public bool ᜇ(cBudget b) { return IsIllBudget(b); }
         public bool IsBDNovalid(cBudget b) { return IsIllBudget(b); }
         public bool IsBTNovalid(cBudget b) { return IsIllBudget(b); }
         public bool IsIllDept(cBudget b) { return IsIllBudget(b); }

@@ -58,24 +58,22 @@ namespace cJkBasicObject
         public string sParentName { get { return Bspecialty; } set { Bspecialty = value; } }
         public string bParent { get { return Bspecialty; } set { Bspecialty = value; } }
         public string GetBspecialty() { return Bspecialty; }
-        public string ᜍ() { return Bspecialty; }
-        public void ᜊ(string value) { Bspecialty = value; }
+        public void SetBspecialty(string value) { Bspecialty = value; }
         public string Description { get { return Unit; } set { Unit = value; } }
         public string Condition { get { return Remark; } set { Remark = value; } }
         public string iD { get { return ReleRation; } set { ReleRation = value; } }
         public string GetRelecatalog() { return ReleRation; }
-        public string ᜠ() { return ReleRation; }
         public int Code { get { return ExponentID; } set { ExponentID = value; } }
         public int GetExponentID() { return ExponentID; }
         public int ConvertOrigin { get { return Faildload; } set { Faildload = value; } }
         public string EarMark { get { return sEarMark; } set { sEarMark = value; } }
         public bool IsDeleted { get { return bRemove; } set { bRemove = value; } }
-        public string ᜎ() { return RelevanceTasks; }
-        public void ᜆ(string value) { RelevanceTasks = value; }
+        public string GetRelevanceTasks() { return RelevanceTasks; }
+        public void SetRelevanceTasks(string value) { RelevanceTasks = value; }
         public List<cRecord> ChildRecordS { get { return Records; } set { Records = value; } }
         public List<cRecord> cLists { get { return Records; } set { Records = value; } }
-        public List<cRecord> ᜅ() { return Records; }
-        public void ᜀ(List<cRecord> value) { Records = value; }
+        public List<cRecord> GetRecords() { return Records; }
+        public void SetRecords(List<cRecord> value) { Records = value; }
         public List<cBranch> Childs { get { return cBranchList; } set { cBranchList = value; } }
         /// <summary>The leaf that the branch stands for: as set, or else its own ID when it has no child branches.</summary>
         public string LeafID { get { return string.IsNullOrEmpty(m_LeafID) && (cBranchList == null || cBranchList.Count == 0) ? ID.ToString() : m_LeafID; } set { m_LeafID = value; } }

@@ -14,19 +14,19 @@ namespace cJkBasicObject
         public string PartID { get => m_PartID; set => m_PartID = value ?? ""; }
         public string yPartID => m_PartID;
         public string p_bCode { get => m_PartID; set => PartID = value; }
-        public string ផ() => m_PartID;
-        public void __n69c78427b02d2df401a01d7b(string v) => PartID = v;
+        public string GetPartID() => m_PartID;
+        public void SetPartID(string v) => PartID = v;
         public string ParentID { get; set; } = "";
         public string m_FareID { get => ParentID; set => ParentID = value; }
         // The PartID of the node it was pasted from (cJoinData).
         public string p_UpCode { get; set; } = "";
-        public string ឬ() => ParentID;
+        public string GetParentID() => ParentID;
         public void ឰ(string v) => ParentID = v ?? "";
         public cDept m_ParentDept;
         public cDept ParentDept { get => m_ParentDept; set => m_ParentDept = value; }
         public cDept UpBudget => m_ParentDept;
         public cDept p_ParentDept { get => m_ParentDept; set => m_ParentDept = value; }
-        public cDept __n19d038114b8b41930381dd60() => m_ParentDept;
+        public cDept GetParentDept() => m_ParentDept;
         public cDept GetParentDept(object vFloor = null) => m_ParentDept;
         public int SortLevel { get; set; }
         public int SortNo { get; set; } = -1;
@@ -35,27 +35,20 @@ namespace cJkBasicObject
         // ---- codes, name, unit, kind ----
         public string ID { get; set; } = "";
         public string Code { get => ID; set => ID = value; }
-        public string ឧ() => ID;
-        public void ᝃ(string v) => ID = v ?? "";
         public void set_sWbs(string v) => ID = v ?? "";
         public string ShowID { get; set; } = "";
-        public string ស() => ShowID;
+        public string GetShowID() => ShowID;
         public void __ne2b4ca2484e9486a5fed8934(string v) => ShowID = v ?? "";
         public string Name { get; set; } = "";
-        public string ល() => Name;
-        public void ᝀ(string v) => Name = v ?? "";
         public void set_sMc(string v) => Name = v ?? "";
         public string GetDescrip() => Name;
         public string Unit { get; set; } = "";
-        public string ប() => Unit;
-        public void __n19d038114b8b41930381dd60(string v) => Unit = v ?? "";
         public void set_sMeoUnit(string v) => Unit = v ?? "";
         public string GetUnit() => Unit;
         public string GetProjetUnit() => Unit;
         public string p_Unit { get => Unit; set => Unit = value; }
         public int pStype { get; set; }
-        public int ឭ() => pStype;
-        public void ᜤ(int v) => pStype = v;
+        public void SetStype(int v) => pStype = v;
         public int AppType { get => pStype; set => pStype = value; }
         public int NodeType { get => pStype; set => pStype = value; }
         public int TableTypeID { get => pStype; set => pStype = value; }
@@ -69,7 +62,6 @@ namespace cJkBasicObject
         public seldaNiaClassAlly.EngineWorkState ទ() => (seldaNiaClassAlly.EngineWorkState)m_DBType;
         public seldaNiaClassAlly.EngineWorkState p_EditUse { get => ទ(); set => m_DBType = (int)value; }
         public string Specialty { get; set; } = "";
-        public string ង() => Specialty;
         public string Remark { get; set; } = "";
         public string p_Remark { get => Remark; set => Remark = value; }
         public string p_RemarkP { get; set; } = "";
@@ -99,7 +91,7 @@ namespace cJkBasicObject
 
         // ---- amounts and prices ----
         public string TermID { get; set; } = "";
-        public string យ() => TermID;
+        public string GetTermID() => TermID;
         public void __ndd235c913ad50da834ff0bb6(string v) => TermID = v ?? "";
         double m_Amount;
         // Under a stage term (TermID set) the amount is that term's.
@@ -108,8 +100,6 @@ namespace cJkBasicObject
             get => string.IsNullOrEmpty(TermID) ? m_Amount : (GetBudget(TermID, false)?.Amount ?? 0);
             set { if (string.IsNullOrEmpty(TermID)) m_Amount = value; else GetBudget(TermID, true).Amount = value; }
         }
-        public double ᝦ() => Amount;
-        public void __n7d47d6f177ecfcc035affa0d(double v) => Amount = v;
         public double Quantity { get => Amount; set => Amount = value; }
         public double GetAmount() => Amount;
         public double GetDefineGczl() => Amount;
@@ -120,9 +110,7 @@ namespace cJkBasicObject
         public string Expressions { get; set; } = "";
         public string AmountExpression { get => Expressions; set => Expressions = value; }
         public string p_UnitFormula { get => Expressions; set => Expressions = value; }
-        public string __n7d47d6f177ecfcc035affa0d() => Expressions;
-        public void __n31947bfb9e0da96472aaac41(string v) => Expressions = v ?? "";
-        public void __n7d47d6f177ecfcc035affa0d(string v) => Expressions = v ?? "";
+        public string GetExpressions() => Expressions;
         public void set_dSerNumber(string v) => Expressions = v ?? "";
         internal double m_xAmount;
         // Under a stage term (TermID set) the unit price is that term's, as are the applied amount and fare below: a stage's
@@ -132,9 +120,6 @@ namespace cJkBasicObject
             get => string.IsNullOrEmpty(TermID) ? m_xAmount : (GetBudget(TermID, false)?.Price ?? 0);
             set { if (string.IsNullOrEmpty(TermID)) m_xAmount = value; else GetBudget(TermID, true).Price = value; }
         }
-        public double __nc88af6188d74664f0fe4e959() => xAmount;
-        public double __ned1d03ea4ab6bd859f3eb143() => xAmount;
-        public void ᜰ(double v) => xAmount = v;
         public double sdj => xAmount;
         public double GetSbdj() => xAmount;
         public double get_dUnitryPrice() => xAmount;
@@ -148,43 +133,43 @@ namespace cJkBasicObject
             set { if (string.IsNullOrEmpty(TermID)) m_TotalFare = value; else GetBudget(TermID, true).SumFare = value; }
         }
         public double SumFare { get => TotalFare; set => TotalFare = value; }
-        public void ᜱ(double v) => TotalFare = v;
+        public void SetTotalFare(double v) => TotalFare = v;
         public double GetTaskSum() => TotalFare;
         public void set_dBudget(double v) => TotalFare = v;
         public double OldTotalFare { get; set; }
         public double nTaxFare { get; set; }
-        public double __n7a9ae1a3a5905061ad0211bc() => nTaxFare;
+        public double GetTaxFare() => nTaxFare;
         public double Qt2Fare { get; set; }
-        public double ᝊ() => Qt2Fare;
-        public void ᜡ(double v) => Qt2Fare = v;
+        public double GetQt2Fare() => Qt2Fare;
+        public void SetQt2Fare(double v) => Qt2Fare = v;
         public double Qt3Fare { get; set; }
-        public double ឋ() => Qt3Fare;
-        public void __nd1d331877692f8f41256dc49(double v) => Qt3Fare = v;
+        public double GetQt3Fare() => Qt3Fare;
+        public void SetQt3Fare(double v) => Qt3Fare = v;
         public double Modulus { get; set; }
-        public double __n595c7b38217c1132528da2a7() => Modulus;
+        public double GetModulus() => Modulus;
         public int FaraDigital { get; set; }
         public int Digits { get => FaraDigital; set => FaraDigital = value; }
-        public int __nd1d331877692f8f41256dc49() => FaraDigital;
-        public void ᜑ(int v) => FaraDigital = v;
+        public int GetFaraDigital() => FaraDigital;
+        public void SetFaraDigital(int v) => FaraDigital = v;
         public void set_iJdsw(int v) => FaraDigital = v;
         public int gFareType { get; set; }
-        public int __n12e9d223a7af69a0e4e2179a() => gFareType;
+        public int GetFareType() => gFareType;
         public int gCalType { get; set; }
-        public int __n823a0ecbb35443c3338bbfbd() => gCalType;
-        public void __ne22aa5195d3e052c35b9387e(int v) => gCalType = v;
+        public int GetCalType() => gCalType;
+        public void SetCalType(int v) => gCalType = v;
         public int AnalyseItemID { get; set; }
-        public void ᜣ(int v) => AnalyseItemID = v;
+        public void SetAnalyseItemID(int v) => AnalyseItemID = v;
         double m_ApplyNum, m_ApplyFare;
         public double ApplyNum { get => string.IsNullOrEmpty(TermID) ? m_ApplyNum : (GetBudget(TermID, false)?.ApplyNum ?? 0); set { if (string.IsNullOrEmpty(TermID)) m_ApplyNum = value; else GetBudget(TermID, true).ApplyNum = value; } }
-        public double __n401a3a798fde9aa075a5f331() => ApplyNum;
-        public void ᜩ(double v) => ApplyNum = v;
+        public double GetApplyNum() => ApplyNum;
+        public void SetApplyNum(double v) => ApplyNum = v;
         public double ApplyPrice { get; set; }
-        public double ត() => ApplyPrice;
+        public double GetApplyPrice() => ApplyPrice;
         public double ApplyFare { get => string.IsNullOrEmpty(TermID) ? m_ApplyFare : (GetBudget(TermID, false)?.ApplyFare ?? 0); set { if (string.IsNullOrEmpty(TermID)) m_ApplyFare = value; else GetBudget(TermID, true).ApplyFare = value; } }
-        public double __n25c3e08079179a1bda69f77f() => ApplyFare;
-        public void ᜬ(double v) => ApplyFare = v;
+        public double GetApplyFare() => ApplyFare;
+        public void SetApplyFare(double v) => ApplyFare = v;
         public string ApplyID { get; set; } = "";
-        public string ᝍ() => ApplyID;
+        public string GetApplyID() => ApplyID;
         public double Ration { get; set; }
         // The calculation's names for the amount, the unit price (xMount), the other fee (OtherFare) and the total.
         public double Variable { get => Amount; set => Amount = value; }
@@ -201,19 +186,19 @@ namespace cJkBasicObject
         public int RoundState { get; set; }
         public double budgetFare { get; set; }
         public string DeMark { get; set; } = "";
-        public string __nf9249ba311dae75419f78cda() => DeMark;
+        public string GetDeMark() => DeMark;
         public void ᜯ(string v) => DeMark = v ?? "";
         public int vBackColor { get; set; }
-        public int ᝁ() => vBackColor;
+        public int GetBackColor() => vBackColor;
         public string PjFareSet { get; set; } = "";
         public string StrJSGZ { get; set; } = "";
-        public string ᝄ() => StrJSGZ;
+        public string GetStrJSGZ() => StrJSGZ;
         public string StrGCNR { get; set; } = "";
-        public string ᝠ() => StrGCNR;
+        public string GetStrGCNR() => StrGCNR;
         public string BondKind { get; set; } = "";
-        public string ᝬ() => BondKind;
+        public string GetBondKind() => BondKind;
         public string BondParent { get; set; } = "";
-        public string ថ() => BondParent;
+        public string GetBondParent() => BondParent;
         public void ᜠ(string v) => BondParent = v ?? "";
         // Saved as the bond kind and the bond parents on two lines.
         public string vExpress
@@ -229,12 +214,11 @@ namespace cJkBasicObject
         // ---- state flags ----
         public bool IsDeleted { get; set; }
         public bool IsDele { get => IsDeleted; set => IsDeleted = value; }
-        public bool ឞ() => IsDeleted;
         public bool DeleteState() => IsDeleted;
         public bool isDelete => IsDeleted;
         public bool GetIhave() => IsDeleted;
         public bool IsTemporary { get; set; }
-        public bool ឝ() => IsTemporary;
+        public bool GetIsTemporary() => IsTemporary;
         public bool IsInvalid { get; set; }
         public bool IsNew { get; set; }
         public bool IsChanged { get; set; }
@@ -246,19 +230,19 @@ namespace cJkBasicObject
         public bool p_Disable { get; set; }
         public bool p_CheckRepeat { get; set; }
         public bool IsLoading { get; set; }
-        public void __n7e6de8310002e8a3b1672ab1(bool v) => IsLoading = v;
+        public void SetIsLoading(bool v) => IsLoading = v;
         public bool ExpreChanged { get; set; }
-        public void __n31947bfb9e0da96472aaac41(bool v) => ExpreChanged = v;
+        public void SetExpreChanged(bool v) => ExpreChanged = v;
         public int WillSave { get; set; }
-        public int វ() => WillSave;
+        public int GetWillSave() => WillSave;
         // An edit (7 to 9: AddItemDept, TaskAddRes) is also pending calculation.
         public void __n7e6de8310002e8a3b1672ab1(int v) { WillSave = v; if (v > 6 && CerState < v) CerState = v; }
         public int SaveFlag { get; set; }
-        public void __n956e6de7a9f35b6174829277(int v) => SaveFlag = v;
+        public void SetSaveFlag(int v) => SaveFlag = v;
         public int RowState { get; set; }
-        public void ᜍ(int v) => RowState = v;
+        public void SetRowState(int v) => RowState = v;
         public int FareState { get; set; }
-        public void __n8e460346e8391531988bbcb9(int v) => FareState = v;
+        public void SetFareState(int v) => FareState = v;
         public int CopyState { get; set; }
         public int HasSave { get; set; }
         // Pending calculation (7 and up: from the resources), as AutoChange marks a floor just read. A pending node makes its
@@ -270,12 +254,12 @@ namespace cJkBasicObject
         public int NMoney9 { get => CerState; set => CerState = value; }
         public int Attrib { get; set; }
         public int ParState { get; set; }
-        public int ᝫ() => ParState;
+        public int GetParState() => ParState;
         public int ShowPrice { get; set; }
-        public int ឩ() => ShowPrice;
+        public int GetShowPrice() => ShowPrice;
         public int p_Parents { get; set; }
         public int LockState { get; set; }
-        public int ᝉ() => LockState;
+        public int GetLockState() => LockState;
         public int Locked() => LockState;
         public int iChanged { get; set; }
         public int m_IsFare { get; set; }
@@ -397,7 +381,6 @@ namespace cJkBasicObject
             return t;
         }
         public cBudgetTerm GetBudget(string vTermID, bool bCreate) => GetBudgetTerm(vTermID, bCreate);
-        public cBudgetTerm ᜋ(string vTermID, bool bCreate) => GetBudgetTerm(vTermID, bCreate);
         public void AddBudgetTerm(string vTermID, cBudgetTerm vTerm) { if (vTerm == null) return; GetBudgetTerm(vTermID, true); BudgetProceAll[vTermID ?? ""] = vTerm; }
         public bool BudgetProceAllAmount(bool b) => BudgetProceAll != null && BudgetProceAll.Count > 1;
 

@@ -30,11 +30,11 @@ namespace cJkBasicObject
 
         // Without a sum of its own, a term is worth its amount at its price (GetLastResult, RealitySchedule).
         public double SumFare { get { return TotalFare != 0 ? TotalFare : Amount * Price; } set { TotalFare = value; } }
-        public double __n6235e2d6b703075f237d6e78() => Amount;
-        public double __ndaa8f60f065c43639695d66b() => Price;
-        public double ᜇ() => TotalFare;
-        public double ᜂ() => ApplyNum;
-        public double ᜉ() => ApplyFare;
+        public double GetAmount() => Amount;
+        public double GetPrice() => Price;
+        public double GetTotalFare() => TotalFare;
+        public double GetApplyNum() => ApplyNum;
+        public double GetApplyFare() => ApplyFare;
         public void SetFinalValue(double value) { F_901_计算 = value; }
         public void SetGCReal(double value) { GCReal = value; }
         public Dictionary<string, cFareValue> GetBudgetFareAfterSave() => fValues;

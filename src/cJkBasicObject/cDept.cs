@@ -29,7 +29,6 @@ namespace cJkBasicObject
             if (!bOnlyList) { vDept.m_ParentDept = this; vDept.ParentID = PartID; vDept.Level = Level + 1; }
         }
         public void AddChildDeptOrTask(cDept vDept, bool bOnlyList) => AddChildDept(vDept, bOnlyList);
-        public void ᜋ(cDept vDept, bool bOnlyList) => AddChildDept(vDept, bOnlyList);
         public cDept Del_P(string sPartID) => m_SubDeptCollection?.Find(d => d != null && d.PartID == sPartID);
         public int GetChildCount(int i, bool bAll) => m_SubDeptCollection?.Count(d => d != null && (bAll || !d.IsDeleted)) ?? 0;
         // The kind of the largest child (0 without any): 1-49 divisions, 50 and above bill items, 100 quota items
@@ -69,44 +68,37 @@ namespace cJkBasicObject
         public void InsertTask(cTask vTask, bool bOnlyList, int iOrder) => AddTask(vTask, bOnlyList, iOrder);
         public void AddDept(cTask vTask, bool bOnlyList, int iOrder) => AddTask(vTask, bOnlyList, iOrder);
         public void m_AddCopyTask(cTask vTask, bool bOnlyList, int iOrder) => AddTask(vTask, bOnlyList, iOrder);
-        public void ᜊ(cTask vTask, bool bOnlyList, int iOrder) => AddTask(vTask, bOnlyList, iOrder);
         public int GetTaskCount(string vTermID, bool bAll) => m_Tasks?.Count(t => t != null && (bAll || !t.IsDeleted)) ?? 0;
         public int GetTodayEntity(string vTermID, bool bAll) => GetTaskCount(vTermID, bAll);
         public bool IsTask() => GetTaskCount(null, false) > 0;
         public bool ExitTableorTask(bool b) => GetChildCount(0, false) > 0 || GetTaskCount(null, false) > 0;
         public void ByBooleanClearTask(bool b) { if (b) m_Tasks = null; }
-        // A division made to list given quota items (__n844e...(true)) collects the resources of those items only.
+        // A division made to list given quota items (SetExpreLocked(true)) collects the resources of those items only.
         public bool IsALLSub => ExpreLocked || CombinationType >= 100;
 
         // ---- tree links, depth, order ----
-        public cDept ᝑ() => m_ParentDept;
         public cDept BDept() => m_ParentDept;
         public cDept GetParent() => m_ParentDept;
         public cDept eParent => m_ParentDept;
-        public void ᜊ(cDept vParent) => m_ParentDept = vParent;
+        public void SetParentDept(cDept vParent) => m_ParentDept = vParent;
         public string yParent => ParentID;
         public string p_Parent { get => ParentID; set => ParentID = value; }
         public string ParentKey { get => ParentID; set => ParentID = value; }
         public void __n353581f5e56762bc03effb33(string v) => ParentID = v ?? "";
-        public void ឦ(string v) => PartID = v;
+        public void SetPartID(string v) => PartID = v;
         public string Pnt00001_ID { get => PartID; set => PartID = value; }
         public int Level { get; set; }
-        public int ឫ() => Level;
-        public void ᜠ(int v) => Level = v;
-        public void __n844e20388dd97f9e974f1348(int v) => Level = v;
+        public void SetLevel(int v) => Level = v;
         public int DeptLevel { get => Level; set => Level = value; }
         // The largest pStype of the child divisions (0 without any), which GetFareType and GetInpuType read: a bill item holding
         // quota items is fare type 0 (its fees a unit of its quantity), one holding bill items 2.
         public int GetDeptDepth(object o) => m_SubDeptCollection?.Where(d => d != null && (o is bool b && b || !d.IsDeleted)).Select(d => d.pStype).DefaultIfEmpty(0).Max() ?? 0;
         public int GetCrade() => Level;
         public string vOrder { get; set; } = "";
-        public string ក() => vOrder;
-        public string ណ() => vOrder;
-        public void ᜤ(string v) => vOrder = v ?? "";
         public int OrderNo { get; set; }
         public string p_Order => vOrder;
-        public int ឣ() => OrderNo;
-        public void ᜢ(int v) => OrderNo = v;
+        public int GetOrderNo() => OrderNo;
+        public void SetOrderNo(int v) => OrderNo = v;
         public string GetXuhao() => vOrder;
         public void SetXuhao(string v) => vOrder = v ?? "";
         public int ItSortLevel() => pStype;
@@ -136,7 +128,6 @@ namespace cJkBasicObject
         // The running number at the end of the PartID (for example 12 in "a12"), or the stored one.
         public int ᝅ() { if (FixNumber != 0) return FixNumber; string s = new string(PartID.Reverse().TakeWhile(char.IsDigit).Reverse().ToArray()); return int.TryParse(s, out int n) ? n : 0; }
         public int ShowCode => ᝅ();
-        public int ا() => OrderNo;
         // Deleting or restoring a node is an edit (save state 9) that its parents' totals must take.
         public void ᝌ(bool v) { if (IsDeleted != v) __n7e6de8310002e8a3b1672ab1(9); IsDeleted = v; }
         public bool isNew() => IsNew;
@@ -146,8 +137,8 @@ namespace cJkBasicObject
         // The item's number (the trailing number of its PartID, as read).
         public int ItemID { get => FixNumber; set => FixNumber = value; }
         public bool p_IsPrice { get; set; }
-        public void ᜐ(bool v) => IsChanged = v;
-        public void __n8b3ded6986c981496ff2e029(double v) => ApplyPrice = v;
+        public void SetIsChanged(bool v) => IsChanged = v;
+        public void SetApplyPrice(double v) => ApplyPrice = v;
         // Bill items gathered under a summary node; null falls back to the child divisions.
         public List<cDept> ᜇ;
         public bool IsOuter { get; set; }
@@ -163,7 +154,7 @@ namespace cJkBasicObject
         public string get_sParentCode() => ParentID;
         // The code a division takes when it is added or moved (AddItemDept, DisplaceSonWorder): the one it holds (read from a file), else one from its WOrder.
         public string DefaultCode => string.IsNullOrEmpty(ID) ? vOrder.Replace(".", "") : ID;
-        public string __nbc3f30c93993fced8834cbf4() => DefaultCode;
+        public string GetDefaultCode() => DefaultCode;
         public string Key { get => ShowID; set => ShowID = value; }
         public string factID { get => ShowID; set => ShowID = value; }
         public string FactKey { get => ShowID; set => ShowID = value; }
@@ -203,18 +194,18 @@ namespace cJkBasicObject
         public void SetCalcProtocol(string v) => StrJSGZ = v ?? "";
         public void set_dLuseFactor(string v) => StrJSGZ = v ?? "";
         public string AnalyseBranch { get; set; } = "";
-        public string ᜢ() => AnalyseBranch;
+        public string GetAnalyseBranch() => AnalyseBranch;
         public string AnalyseItem { get; set; } = "";
-        public string ᜣ() => AnalyseItem;
-        public int ហ() => AnalyseItemID;
+        public string GetAnalyseItem() => AnalyseItem;
+        public int GetAnalyseItemID() => AnalyseItemID;
         public string BranchCode { get; set; } = "";
-        public string ឥ() => BranchCode;
+        public string GetBranchCode() => BranchCode;
         public void ᝁ(string v) => BranchCode = v ?? "";
         public string gWorkDuty { get; set; } = "";
-        public string ᝩ() => gWorkDuty;
+        public string GetWorkDuty() => gWorkDuty;
         public string gMark { get => DeMark; set => DeMark = value; }
         public string bStatus => Specialty ?? "";
-        public string ᝋ() => ApplyResult;
+        public string GetApplyResult() => ApplyResult;
         public string NormativeRangeCode { get; set; } = "";
         public string ParentLink { get; set; } = "";
         public string SourceID { get; set; } = "";
@@ -222,27 +213,24 @@ namespace cJkBasicObject
         public string LinkTaskList { get; set; } = "";
         public string UpBillId { get; set; } = "";
         public string m_Fare { get => PjFareSet; set => PjFareSet = value; }
-        public string __n01485efd6a05ab365aec7ee8() => PjFareSet;
-        public string __n844e20388dd97f9e974f1348() => PjFareSet;
-        public string ᜡ() => PjFareSet;
+        public string GetPjFareSet() => PjFareSet;
         public void ᜋ(string v) => PjFareSet = v ?? "";
         public bool FareSetChanged { get; set; }
-        public void __n01485efd6a05ab365aec7ee8(bool v) => FareSetChanged = v;
+        public void SetFareSetChanged(bool v) => FareSetChanged = v;
         public bool ResultChanged { get; set; }
-        public void ᜡ(bool v) => ResultChanged = v;
+        public void SetResultChanged(bool v) => ResultChanged = v;
         public bool ExpreLocked { get; set; }
-        public void __n844e20388dd97f9e974f1348(bool v) => ExpreLocked = v;
-        public void __n956e6de7a9f35b6174829277(bool v) => ResultChanged = v;
+        public void SetExpreLocked(bool v) => ExpreLocked = v;
         public void ᜩ(string v) => ApplyID = v ?? "";
         public void ᜟ(string v) => ParentCode = v ?? "";
-        public void ᜋ(bool v) => IsMainMeasures = v;
-        public void __n72e339a6c48df2d7f70e5ceb(int v) => SortLevel = v;
+        public void SetIsMainMeasures(bool v) => IsMainMeasures = v;
+        public void SetSortLevel(int v) => SortLevel = v;
         public void ᜊ(ᜊ v) => m_DBType = (int)v;
         // Whether a bill item may take children of its own (a bill item with a combination kind).
         public bool __ne22aa5195d3e052c35b9387e(bool b) => pStype < 50 || CombinationType >= 100;
         public void SetFares(string sFareID, string sLabel, int iFlag) => SetFareFileCost(sFareID, sLabel, iFlag, true);
-        public int __nc8c31dadb079907d734c1ccd() => LinkLevel;
-        public string ᜠ() => BondParent;
+        public int GetLinkLevel() => LinkLevel;
+        public string GetBondParent() => BondParent;
         public string Pnt0003 { get; set; } = "";
         public int nxmpx { get; set; }
         public string DigitRule { get; set; } = "";
@@ -266,9 +254,9 @@ namespace cJkBasicObject
 
         // ---- amounts and fees of a division ----
         public double ColligateFare { get; set; }
-        public double __n65fca5c24c56332dea9bb77d() => ColligateFare;
-        public void ᜯ(double v) => ColligateFare = v;
-        public double ᝐ() => TotalFare;
+        public double GetColligateFare() => ColligateFare;
+        public void SetColligateFare(double v) => ColligateFare = v;
+        public double GetTotalFare() => TotalFare;
         public double Total() => TotalFare;
         // The subtotal an export's summary node sums apart from the fees TolFareByChildNode adds (whose total goes to ExpProFare, the TotalFare): else the total.
         double? m_SubTotal;
@@ -276,25 +264,23 @@ namespace cJkBasicObject
         public void SetSubTotal(double v) => m_SubTotal = v;
         public double get_dBudget() => TotalFare;
         public double vEquivalent { get; set; }
-        public double ᝃ() => vEquivalent;
+        public double GetEquivalent() => vEquivalent;
         public double QtHFare { get; set; }
-        public double ᝡ() => QtHFare;
+        public double GetQtHFare() => QtHFare;
         public double QtCFare { get; set; }
-        public double ឌ() => QtCFare;
+        public double GetQtCFare() => QtCFare;
         public double ApplySeModulus { get; set; }
-        public double ᜑ() => ApplySeModulus;
+        public double GetApplySeModulus() => ApplySeModulus;
         public bool IsMainMeasures { get; set; }
-        public bool អ() => IsMainMeasures;
+        public bool GetIsMainMeasures() => IsMainMeasures;
         public bool Main() => IsMainMeasures;
-        public void ᜟ(bool v) => IsMainMeasures = v;
         public bool IsCapital { get; set; }
         public bool NoOpen { get; set; }
-        public bool __nf49f21b85715087a7275ff65() => NoOpen;
+        public bool GetNoOpen() => NoOpen;
         public bool __nf49f21b85715087a7275ff65(bool b) => NoOpen;
-        public int ᝨ() => LockState;
+        public int GetLockState() => LockState;
         public int FareChange { get => FareState; set => FareState = value; }
-        public int __ndcfadfc9f81c1e15de8b3b68() => FareState;
-        public int __n8e460346e8391531988bbcb9() => FareState;
+        public int GetFareState() => FareState;
         public int DataFareChanged { get => FareState; set => FareState = value; }
         public int iWillSave => WillSave;
         public int yTotalBenefit { get; set; }
@@ -355,7 +341,6 @@ namespace cJkBasicObject
         public Dictionary<string, cFareSet> fFareDictionary;
         public Dictionary<string, cFareSet> ᜌ() => fFareDictionary;
         public Dictionary<string, vResource> fResources;
-        public Dictionary<string, vResource> ᜎ() => fResources;
         public Dictionary<string, vResource> getResources() => fResources;
         public Dictionary<string, vResource> Vres() => fResources;
         public Dictionary<string, vResource> GetUsageItem() => fResources;

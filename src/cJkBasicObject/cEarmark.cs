@@ -26,13 +26,13 @@ namespace cJkBasicObject
         public int eObjNumber = 0;
 
         public string Code { get { return EarmarkID; } set { EarmarkID = value; } }
-        public string ᜌ() { return EarmarkID; }
-        public void ᜄ(string value) { EarmarkID = value; }
+        public string GetEarmarkID() { return EarmarkID; }
+        public void SetEarmarkID(string value) { EarmarkID = value; }
         public string MarkName { get { return eMark; } set { eMark = value; } }
         public string eNewMark { get { return eMark; } set { eMark = value; } }
-        public string ᜍ() { return eMark; }
-        public void ᜃ(string value) { eMark = value; }
-        public bool ᜆ() { return Delete; }
+        public string GetMark() { return eMark; }
+        public void SetMark(string value) { eMark = value; }
+        public bool GetDelete() { return Delete; }
         public string Name { get { return sEarMark; } set { sEarMark = value; } }
         public string Spec { get { return Description; } set { Description = value; } }
     }

@@ -19,12 +19,12 @@ namespace cJkBasicObject
 
         public string fSortID { get { return pfCode; } set { pfCode = value; } }
         public Dictionary<string, cFDictionary> fDictionaries { get { return pfDictionary; } set { pfDictionary = value; } }
-        public string ᜈ() => pfCode;
-        public string ᜉ() => pfName;
-        public string ᜃ() => pjv;
-        public int ᜇ() => dValue;
-        public string ᜂ() => FareStype;
-        public int ᜀ() => field;
-        public Dictionary<string, cFDictionary> ᜆ() => pfDictionary;
+        public string GetCode() => pfCode;
+        public string GetName() => pfName;
+        public string GetPjv() => pjv;
+        public int GetValue() => dValue;
+        public string GetFareStype() => FareStype;
+        public int GetField() => field;
+        public Dictionary<string, cFDictionary> GetDictionary() => pfDictionary;
     }
 }

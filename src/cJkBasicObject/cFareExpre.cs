@@ -44,25 +44,24 @@ namespace cJkBasicObject
         public void SetDescription(string value) { ExpressStr = value; FVals = null; }
         public void SetRuleData(string value) { PntRule = value; }
 
-        public string ᜊ() => PartID;
-        public void ᜄ(string value) { PartID = value; }
-        public string ᜃ() => ItemID;
-        public void ᜆ(string value) { ItemID = value; }
-        public string ᜍ() => ExpressStr;
+        public string GetPartID() => PartID;
+        public void SetPartID(string value) { PartID = value; }
+        public string GetItemID() => ItemID;
+        public void SetItemID(string value) { ItemID = value; }
+        public string GetExpressStr() => ExpressStr;
         public void ᜅ(string value) { SetDescription(value); }
-        public double ᜉ() => Modulus;
-        public void ᜀ(double value) { Modulus = value; }
-        public string ᜋ() => TermID;
-        public void ᜀ(string value) { TermID = value; }
-        public string ᜆ() => gPrintText;
-        public void ᜃ(string value) { gPrintText = value; }
-        public string ᜇ() => PntRule;
-        public void ᜁ(string value) { PntRule = value; }
-        public string ᜌ() => gFareType;
-        public bool ᜈ() => IsDelete;
-        public void ᜁ(bool value) { IsDelete = value; }
-        public List<FormatExpre> ᜄ() => FVals;
-        public void ᜀ(List<FormatExpre> value) { FVals = value; }
+        public double GetModulus() => Modulus;
+        public void SetModulus(double value) { Modulus = value; }
+        public string GetTermID() => TermID;
+        public void SetTermID(string value) { TermID = value; }
+        public string GetPrintText() => gPrintText;
+        public void SetPrintText(string value) { gPrintText = value; }
+        public string GetPntRule() => PntRule;
+        public string GetFareType() => gFareType;
+        public bool GetIsDelete() => IsDelete;
+        public void SetIsDelete(bool value) { IsDelete = value; }
+        public List<FormatExpre> GetFVals() => FVals;
+        public void SetFVals(List<FormatExpre> value) { FVals = value; }
         public bool ᜂ() => !string.IsNullOrEmpty(ExpressStr) && (FVals == null || FVals.Count == 0);
 
         /// <summary>Evaluates a bound expression (or nothing when empty) to a modulus rounded to the given digits; 0 when it cannot.</summary>

@@ -61,36 +61,29 @@ namespace cJkBasicObject
         public string fSortID { get { return ItemCode; } set { ItemCode = value; } }
         public string FType => ItemCode;
         public string GetCode() => ItemCode;
-        public string ᜂ() => ItemCode;
         public string GetItemID() => ItemCode;
         public string GetFareId() => ItemCode;
         public string get_sCode() => ItemCode;
-        public string __n8e460346e8391531988bbcb9() => ItemName;
         public string GetPJOID() => ItemName;
-        public string ᜇ() => ItemShowName;
         public string GetFareCode() => PinYin;
         public void SetFareCode(string value) { PinYin = value; }
         public string GetSeqNo() => ItemShowName;
         public string FName => gItemCName;
-        public string ᜎ() => gItemCName;
         public string GetName() => gItemCName;
         public string GetDescript() => gItemCName;
         public void SetFareName(string value) { gItemCName = value; }
         public string Variablename => PinYin;
         public string FeiYongType => PinYin;
-        public string ᜨ() => PinYin;
         public string GetExpCode() => PinYin;
         public void SetFareDynamicCaption(string value) { PinYin = value; }
         public string GetSummaryCode() => gParent;
         public string GetParentCode() => gParent;
-        public string ᜤ() => gParent;
-        public string ᜅ() => Remark;
         public string GetRemark() => Remark;
         public string GetExplain() => Remark;
         public string m_CalculateRule => Rules;
-        public string __n7e6de8310002e8a3b1672ab1() => Rules;
-        public void ᜁ(string value) { Rules = value; }
-        public string ᜟ() => PSymbols;
+        public string GetRules() => Rules;
+        public void SetRules(string value) { Rules = value; }
+        public string GetPSymbols() => PSymbols;
 
         // sort of the item: "a" bill items, "c" project items; by default the first letter of FCode
         public string Sort { get { return string.IsNullOrEmpty(m_Sort) && !string.IsNullOrEmpty(ItemName) ? ItemName.Substring(0, 1) : m_Sort; } set { m_Sort = value; } }
@@ -98,16 +91,13 @@ namespace cJkBasicObject
         public string Levels => Sort;
         public string fFieldName => Sort;
         public string GetBudgetTermCode() => Sort;
-        public string ᜐ() => Sort;
 
         // order, level and kind
-        public int ᜯ() => OrderLevel;
         public int GetSortNo() => OrderLevel;
         public int GetPaiXu() => OrderLevel;
         public int GetSeqNumber() => OrderLevel;
         public int Graded { get { return ShowLevel; } set { ShowLevel = value; } }
-        public int ᜦ() => ShowLevel;
-        public int ᜀ() => ItemKind;
+        public int GetShowLevel() => ShowLevel;
         public int GetItemType() => ItemKind;
         // The fee-factor kind (EnumFacItemParm) that GetCalculateItemType reads, kept apart from the fee class (itemType).
         public int FacID { get; set; }
@@ -117,18 +107,13 @@ namespace cJkBasicObject
         // flags
         public bool Participate => IsTol;
         public bool GetJSZDQ() => IsTol;
-        public bool ᜋ() => IsTol;
-        public bool ᜌ() => IsBill;
+        public bool GetIsBill() => IsBill;
         public bool ISJS() => IsBill;
-        public bool __ndaa8f60f065c43639695d66b() => IsProj;
         public bool IsHandWrite() => IsProj;
         public bool IsManual() => m_Manual;
-        public bool __n6235e2d6b703075f237d6e78() => p_Disable;
         public bool IsDelete() => p_Disable;
 
         // expression and modulus (a node item built by GetPjoFareExpress carries those of its node)
-        public string ᜍ() => gFomul;
-        public string __n72e339a6c48df2d7f70e5ceb() => gFomul;
         public string OutputValue => gFomul;
         public string GetAssignedJVal() => gFomul;
         public string GetCheckExpre() => gFomul;
@@ -136,28 +121,24 @@ namespace cJkBasicObject
         public string m_EntryExpression => gFomul;
         public void __n01485efd6a05ab365aec7ee8(string value) { gFomul = value; m_FVals = null; }
         public void SetExpressions(string value) { __n01485efd6a05ab365aec7ee8(value); }
-        public double ᜮ() => gModulus;
         public double FareRate => gModulus;
         public double GetJvalXS() => gModulus;
         public double m_Modulus => gModulus;
         public double Coefficient => gModulus;
         public double GetRate() => gModulus;
-        public void ᜀ(double value) { gModulus = value; }
-        public void ᜂ(double value) { gModulus = value; }
+        public void SetModulus(double value) { gModulus = value; }
         public List<FormatExpre> GetFVals() => m_FVals;
-        public List<FormatExpre> __n9ba8e90e2376b82eff7294a5() => m_FVals;
         public void SetFVals(List<FormatExpre> value) { m_FVals = value; }
-        public void ᜀ(List<FormatExpre> value) { m_FVals = value; }
         public bool NeedFormat() => !string.IsNullOrEmpty(gFomul) && (m_FVals == null || m_FVals.Count == 0);
         public bool ᜉ() => NeedFormat();
 
         // programmes, node expressions and child items
         public List<cFarePro> cfPros => gProList;
-        public List<cFarePro> __ne22aa5195d3e052c35b9387e() => gProList;
+        public List<cFarePro> GetProList() => gProList;
         public Dictionary<string, cFareExpre> pFareExpres => FareExpres;
         public Dictionary<string, cFareExpre> m_Expres => FareExpres;
         public Dictionary<string, cFareExpre> ExpreList => FareExpres;
-        public Dictionary<string, cFareExpre> __nb90eea43b1018d208bd0d121() => FareExpres;
+        public Dictionary<string, cFareExpre> GetFareExpres() => FareExpres;
         public Dictionary<string, cFareItem> cfChilds => Childs;
         public Dictionary<string, cFareItem> GetAssignedFVal() => Childs;
         public Dictionary<string, cFareItem> GetFareItems() => Childs;
@@ -172,9 +153,7 @@ namespace cJkBasicObject
         public bool IsJS() => m_JS;
         public void SetJS(bool value) { m_JS = value; }
         public void SetFailed(bool value) { m_Failed = value; }
-        public void ᜄ(bool value) { m_Failed = value; }
-        public bool __nf49f21b85715087a7275ff65() => m_Failed;
-        public bool ᜄ() => m_Failed;
+        public bool GetFailed() => m_Failed;
         public double GetItemValue() => m_Value;
         public void SetItemValue(double value) { m_Value = value; }
         public double GetFareValue() => m_Value;
@@ -193,11 +172,11 @@ namespace cJkBasicObject
         }
 
         // the node item built from this table item
-        public string __n956e6de7a9f35b6174829277() => m_LinkCode;
-        public void ᜀ(string value) { m_LinkCode = value; }
-        public void ᜊ(string value) { m_Mark = value; }
-        public void ᜃ(bool value) { m_Found = value; }
-        public bool ᜆ() => m_Found;
+        public string GetLinkCode() => m_LinkCode;
+        public void SetLinkCode(string value) { m_LinkCode = value; }
+        public void SetMark(string value) { m_Mark = value; }
+        public void SetFound(bool value) { m_Found = value; }
+        public bool GetFound() => m_Found;
 
         /// <summary>Copies this table item into a node item.</summary>
         public void ᜁ(cFareItem pItem)
@@ -229,7 +208,7 @@ namespace cJkBasicObject
             m_SonCount = m_SonExpres.Count;
         }
 
-        public int ᜫ() => m_SonCount;
+        public int GetSonCount() => m_SonCount;
 
         public void ᜀ(int value)
         {

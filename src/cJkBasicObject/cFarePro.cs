@@ -45,18 +45,18 @@ namespace cJkBasicObject
             }
         }
 
-        public string ᜍ() => gProName;
-        public string ᜑ() => gItemCName;
-        public string ᜋ() => gExpres;
-        public void ᜁ(string value) { gExpres = value; }
-        public string ᜐ() => Rules;
-        public string ᜈ() => gCondition;
-        public string ᜌ() => MBound;
-        public double __n01485efd6a05ab365aec7ee8() => gModulus;
-        public string ᜏ() => gMeasurements;
-        public string ᜅ() => PinYin;
-        public string ᜆ() => ProModul;
+        public string GetProName() => gProName;
+        public string GetItemCName() => gItemCName;
+        public string GetExpres() => gExpres;
+        public void SetExpres(string value) { gExpres = value; }
+        public string GetRules() => Rules;
+        public string GetCondition() => gCondition;
+        public string GetMBound() => MBound;
+        public double GetModulus() => gModulus;
+        public string GetMeasurements() => gMeasurements;
+        public string GetPinYin() => PinYin;
+        public string GetProModul() => ProModul;
         public bool ᜃ() => !string.IsNullOrEmpty(gExpres) && (FVals == null || FVals.Count == 0);
-        public void ᜀ(List<FormatExpre> value) { FVals = value; }
+        public void SetFVals(List<FormatExpre> value) { FVals = value; }
     }
 }

@@ -11,8 +11,8 @@ namespace cJkBasicObject
         public string m_Fare = "";
         public Dictionary<string, cFareExpre> Expres = null;
 
-        public string ᜁ() => m_Fare;
-        public Dictionary<string, cFareExpre> ᜂ() => Expres;
-        public void ᜀ(Dictionary<string, cFareExpre> value) { Expres = value; }
+        public string GetFare() => m_Fare;
+        public Dictionary<string, cFareExpre> GetExpres() => Expres;
+        public void SetExpres(Dictionary<string, cFareExpre> value) { Expres = value; }
     }
 }

@@ -44,27 +44,25 @@ namespace cJkBasicObject
         public Dictionary<string, cFareItem> GetItems() => gFareItems;
         public Dictionary<string, cFareItem> GetFareItems() => gFareItems;
         public Dictionary<string, cFareItem> DefFees() => gFareItems;
-        public Dictionary<string, cFareItem> ᜊ() => gFareItems;
         public Dictionary<string, cFareItem> getAllFare() => gFareItems;
         public void setAllFare(Dictionary<string, cFareItem> value) { gFareItems = value; }
-        public void ᜁ(Dictionary<string, cFareItem> value) { gFareItems = value; }
-        public List<cFareItem> __n9ba8e90e2376b82eff7294a5() => QuotaItems;
+        public void SetFareItems(Dictionary<string, cFareItem> value) { gFareItems = value; }
+        public List<cFareItem> GetQuotaItems() => QuotaItems;
 
         // dictionary and other table values
         public Dictionary<string, cFDictionary> fFareItems { get { return gPFDict; } set { gPFDict = value; } }
         public Dictionary<string, cFDictionary> pFareItems { get { return gPFDict; } set { gPFDict = value; } }
-        public Dictionary<string, cFDictionary> __n01485efd6a05ab365aec7ee8() => gPFDict;
-        public string __n844e20388dd97f9e974f1348() => mID;
-        public void ᜆ(string value) { mID = value; }
-        public string ᜟ() => mTabName;
+        public Dictionary<string, cFDictionary> GetPFDict() => gPFDict;
+        public string GetID() => mID;
+        public void SetID(string value) { mID = value; }
+        public string GetTabName() => mTabName;
         public bool Changed { get { return ChangeState != 0; } set { ChangeState = value ? 1 : 0; } }
         public bool ᜃ() => ChangeState != 0;
         public void ᜃ(bool value) { ChangeState = value ? 1 : 0; }
-        public bool __ndaa8f60f065c43639695d66b() => NoExpres;
-        public string __n956e6de7a9f35b6174829277() => LogInfo;
-        public void ᜋ(string value) { LogInfo = value; }
+        public bool GetNoExpres() => NoExpres;
+        public string GetLogInfo() => LogInfo;
+        public void SetLogInfo(string value) { LogInfo = value; }
         public int GetFareArea() => Mode;
-        public int __n7e6de8310002e8a3b1672ab1() => Mode;
         public bool KeepFareBase() => KeepBase;
         public void SetExpValue(double value) { ExpValue = value; }
 
@@ -115,7 +113,6 @@ namespace cJkBasicObject
             return gFareItems.Values.FirstOrDefault(a => a != null && !a.p_Disable && (string.Compare(a.ItemName, sID, true) == 0 || string.Compare(a.PinYin, sID, true) == 0));
         }
 
-        public cFareItem ᜈ(string sID) => GetFareItem(sID);
         public cFareItem GetNameFareItem(string sID) => GetFareItem(sID);
         public cFareItem GetAppFareItem(string sID) => GetFareItem(sID);
         public cFareItem GetFareByCode(string sFCode) => ᜁ(sFCode, "FCODE") ?? GetFareItem(sFCode);
@@ -415,7 +412,6 @@ namespace cJkBasicObject
 
         public void AddFareExpre(cFareExpre expre) { AddFareExpress(expre); }
         public void AddExprss(cFareExpre expre) { AddFareExpress(expre); }
-        public void ᜀ(cFareExpre expre) { AddFareExpress(expre); }
 
         /// <summary>The expression of a fee item on a node and stage, deleted or not.</summary>
         public cFareExpre GetFareExpress(string sPartID, string sTermID, string sItemID)

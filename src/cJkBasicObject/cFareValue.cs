@@ -19,11 +19,10 @@ namespace cJkBasicObject
         public double fValue { get { return FareValue; } set { FareValue = value; } }
         public double GetYSValue() => FareValue;
         public double GetYS() => YSValue;
-        public string ᜂ() => FareID;
-        public void ᜂ(double value) { FareValue = value; }
-        public double ᜃ() => FareValue;
-        public string ᜄ() => gLable;
-        public void ᜀ(string value) { gLable = value; }
-        public bool ᜁ() => IsDele;
+        public string GetFareID() => FareID;
+        public void SetFareValue(double value) { FareValue = value; }
+        public string GetLable() => gLable;
+        public void SetLable(string value) { gLable = value; }
+        public bool GetIsDele() => IsDele;
     }
 }

@@ -36,31 +36,31 @@ namespace cJkBasicObject
             return copy;
         }
 
-        public int ᜄ() => ChildNum;
-        public string ᜀ() => ref_Expre;
-        public void ᜈ(string value) { ref_Expre = value; }
-        public string ᜉ() => Express;
-        public void ᜁ(string value) { Express = value; }
-        public int ᜍ() => DigitalLen;
-        public void ᜁ(int value) { DigitalLen = value; }
-        public double __nb90eea43b1018d208bd0d121() => vModulus;
-        public void ᜃ(double value) { vModulus = value; }
-        public int ᜌ() => vOrder;
-        public string __n6235e2d6b703075f237d6e78() => Mark;
-        public void ᜀ(string value) { Mark = value; }
-        public int ᜐ() => ParenID;
-        public int __n9ba8e90e2376b82eff7294a5() => FloorID;
-        public void ᜃ(int value) { FloorID = value; }
-        public bool __ndaa8f60f065c43639695d66b() => IsConfirm;
-        public bool ᜈ() => IsPanel;
-        public void ᜃ(bool value) { IsPanel = value; }
-        public bool ᜋ() => IsNote;
+        public int GetChildNum() => ChildNum;
+        public string GetRef_Expre() => ref_Expre;
+        public void SetRef_Expre(string value) { ref_Expre = value; }
+        public string GetExpress() => Express;
+        public void SetExpress(string value) { Express = value; }
+        public int GetDigitalLen() => DigitalLen;
+        public void SetDigitalLen(int value) { DigitalLen = value; }
+        public double GetModulus() => vModulus;
+        public void SetModulus(double value) { vModulus = value; }
+        public int GetOrder() => vOrder;
+        public string GetMark() => Mark;
+        public void SetMark(string value) { Mark = value; }
+        public int GetParenID() => ParenID;
+        public int GetFloorID() => FloorID;
+        public void SetFloorID(int value) { FloorID = value; }
+        public bool GetIsConfirm() => IsConfirm;
+        public bool GetIsPanel() => IsPanel;
+        public void SetIsPanel(bool value) { IsPanel = value; }
+        public bool GetIsNote() => IsNote;
         public int ᜁ() => uType;
-        public string ᜂ() => FormulaPPosition;
-        public void ᜂ(int value) { vSign = value; }
-        public string __n8e460346e8391531988bbcb9() => FormulaVoucher;
-        public string ᜊ() => TermID;
-        public int ᜑ() => vBackColor;
-        public void ᜅ(int value) { vBackColor = value; }
+        public string GetFormulaPPosition() => FormulaPPosition;
+        public void SetSign(int value) { vSign = value; }
+        public string GetFormulaVoucher() => FormulaVoucher;
+        public string GetTermID() => TermID;
+        public int GetBackColor() => vBackColor;
+        public void SetBackColor(int value) { vBackColor = value; }
     }
 }

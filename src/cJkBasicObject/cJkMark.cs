@@ -17,20 +17,20 @@ namespace cJkBasicObject
 
         public string fPartID { get { return PartID; } set { PartID = value; } }
         public string sMark { get { return mNode; } set { mNode = value; } }
-        public int ᜁ() => ID;
-        public void ᜁ(int value) { ID = value; }
-        public string ᜈ() => PartID;
-        public void ᜃ(string value) { PartID = value; }
-        public string ᜃ() => mNode;
-        public void ᜂ(string value) { mNode = value; }
-        public string ᜅ() => gRemark;
-        public void ᜀ(string value) { gRemark = value; }
-        public int ᜇ() => DateType;
-        public void ᜀ(int value) { DateType = value; }
-        public int ᜄ() => ItemType;
-        public void ᜃ(int value) { ItemType = value; }
-        public string ᜀ() => vSeat;
-        public void ᜁ(string value) { vSeat = value; }
-        public void ᜂ(int value) { gState = value; }
+        public int GetID() => ID;
+        public void SetID(int value) { ID = value; }
+        public string GetPartID() => PartID;
+        public void SetPartID(string value) { PartID = value; }
+        public string GetNode() => mNode;
+        public void SetNode(string value) { mNode = value; }
+        public string GetRemark() => gRemark;
+        public void SetRemark(string value) { gRemark = value; }
+        public int GetDateType() => DateType;
+        public void SetDateType(int value) { DateType = value; }
+        public int GetItemType() => ItemType;
+        public void SetItemType(int value) { ItemType = value; }
+        public string GetSeat() => vSeat;
+        public void SetSeat(string value) { vSeat = value; }
+        public void SetState(int value) { gState = value; }
     }
 }

@@ -38,7 +38,7 @@ namespace cJkBasicObject
         public string ID { get { return ReID; } set { ReID = value; } }
         public string sID { get { return ReID; } set { ReID = value; } }
         public string ᜋ() { return ReID; }
-        public void ᜄ(string value) { ReID = value; }
+        public void SetReID(string value) { ReID = value; }
         public void set_sXH(string value) { p_ItemID = value; }
         // 资源编码（也是费用键 FM_/FR_/FD_ 的后缀）；换了编码，原资源对象作废
         private string mRefID = "";
@@ -59,8 +59,7 @@ namespace cJkBasicObject
         public string RefTaskID { get { return ref_ID; } set { ref_ID = value; } }
         public string eTask { get { return ref_ID; } set { ref_ID = value; } }
         public string p_Code { get { return ref_ID; } set { ref_ID = value; } }
-        public string ᜂ() { return ref_ID; }
-        public void ᜂ(string value) { ref_ID = value; }
+        public void SetRef_ID(string value) { ref_ID = value; }
         public string GetReID() { return ref_ID; }
         public string GetResNumber() { return ref_ID; }
         public string get_sResCode() { return ref_ID; }
@@ -69,14 +68,13 @@ namespace cJkBasicObject
         // 原资源编码
         public string OriAID { get { return Intro; } set { Intro = value; } }
         public string 工料机ID { get { return Intro; } set { Intro = value; } }
-        public string ᜃ() { return Intro; }
-        public void ᜀ(string value) { Intro = value; }
+        public void SetIntro(string value) { Intro = value; }
         public string GetRNumber() { return Intro; }
         public void set_sReplaceCode(string value) { Intro = value; }
         // 上级行
         public string mReParentReId { get { return ParentReID; } set { ParentReID = value; } }
-        public string ᜇ() { return ParentReID; }
-        public void ᜃ(string value) { ParentReID = value; }
+        public string GetParentReID() { return ParentReID; }
+        public void SetParentReID(string value) { ParentReID = value; }
         // 含量（消耗量）
         /// <summary>库中的含量：同时是原含量</summary>
         public double 创建时间 { get { return Amount; } set { Amount = value; Num1 = value; } }
@@ -88,52 +86,48 @@ namespace cJkBasicObject
         public double ResRate { get { return Amount; } set { Amount = value; } }
         public double Basis { get { return Amount; } set { Amount = value; } }
         public double ShortUsage { get { return Amount; } set { Amount = value; } }
-        public double ᜀ() { return Amount; }
-        public void ᜁ(double value) { Amount = value; }
         public double get_dQuantity() { return Amount; }
         public void set_dQuantity(double value) { Amount = value; }
         public double GetDQuantity() { return Amount; }
         public void SetDQuantity(double value) { Amount = value; }
         // 原含量
         public double OrgConLoss { get { return Num1; } set { Num1 = value; } }
-        public double ᜎ() { return Num1; }
-        public void ᜂ(double value) { Num1 = value; }
+        public double GetNum1() { return Num1; }
+        public void SetNum1(double value) { Num1 = value; }
         // 系数
         public double ReducMd { get { return Modulus; } set { Modulus = value; } }
         public double ConverType { get { return Modulus; } set { Modulus = value; } }
         public double mReFactorNum { get { return Modulus; } set { Modulus = value; } }
         public double Measurement { get { return Modulus; } set { Modulus = value; } }
-        public double ᜏ() { return Modulus; }
-        public void ᜃ(double value) { Modulus = value; }
+        public double GetModulus() { return Modulus; }
+        public void SetModulus(double value) { Modulus = value; }
         // 类型：20-23 组，11-19、111-113 按比例
         public int ResType { get { return RType; } set { RType = value; } }
         public int fgType { get { return RType; } set { RType = value; } }
         public int mRtSort { get { return RType; } set { RType = value; } }
         public int RtModuType { get { return RType; } set { RType = value; } }
-        public int ᜅ() { return RType; }
-        public void ᜀ(int value) { RType = value; }
+        public void SetRType(int value) { RType = value; }
         public int GetResType() { return RType; }
         // 属性：5以上不计（5 清零，6 删除原资源）
         public int mContain { get { return Attrib; } set { Attrib = value; } }
         public int AdjustState { get { return Attrib; } set { Attrib = value; } }
         public int AppType { get { return Attrib; } set { Attrib = value; } }
         public int iThisLevel { get { return Attrib; } set { Attrib = value; } }
-        public int ᜌ() { return Attrib; }
-        public void ᜁ(int value) { Attrib = value; }
+        public int GetAttrib() { return Attrib; }
+        public void SetAttrib(int value) { Attrib = value; }
         public int ItStatusID() { return Attrib; }
         // 删除
         public bool IsDele { get { return IsDel; } set { IsDel = value; } }
         public bool IsDelete { get { return IsDel; } set { IsDel = value; } }
         public bool IsRemoved { get { return IsDel; } set { IsDel = value; } }
         public bool bValid { get { return IsDel; } set { IsDel = value; } }
-        public bool ᜉ() { return IsDel; }
         public bool GetIhave() { return IsDel; }
         // 下级行
         public List<cReTask> mReTasks { get { return SubReTask; } set { SubReTask = value; } }
         public List<cReTask> EffectMap { get { return SubReTask; } set { SubReTask = value; } }
         public List<cReTask> ResAttr { get { return SubReTask; } set { SubReTask = value; } }
-        public List<cReTask> ᜍ() { return SubReTask; }
-        public void ᜀ(List<cReTask> value) { SubReTask = value; }
+        public List<cReTask> GetSubReTask() { return SubReTask; }
+        public void SetSubReTask(List<cReTask> value) { SubReTask = value; }
         // 资源对象
         public cResource mResource { get { return AppResource; } set { AppResource = value; } }
         // The resource SetRtModulus resolved for the row when it set a factor (its own link, not AppResource).
@@ -142,8 +136,6 @@ namespace cJkBasicObject
         public cResource reSource { get { return AppResource; } set { AppResource = value; } }
         public cResource p_cResource { get { return AppResource; } set { AppResource = value; } }
         public cResource p_VirCode { get { return AppResource; } set { AppResource = value; } }
-        public cResource ᜆ() { return AppResource; }
-        public void ᜀ(cResource value) { AppResource = value; }
         public cResource bondRbondQu() { return AppResource; }
         public void SetbondRbondQu(cResource value) { AppResource = value; }
         public cResource GetResource() { return AppResource; }

@@ -60,9 +60,7 @@ namespace cJkBasicObject
         /// <summary>编码：未单独设置时即 ID</summary>
         public string Code { get { return string.IsNullOrEmpty(mCode) ? ID : mCode; } set { mCode = value; } }
         public string sKey { get { return Code; } set { Code = value; } }
-        public string ស() { return Code; }
         public void SetCode(string value) { Code = value; }
-        public void ᝁ(string value) { Code = value; }
         public string GetRecordCode() { return Code; }
         public void SetID(string value) { ID = value; }
         public string sID { get { return ID; } set { ID = value; } }
@@ -73,17 +71,15 @@ namespace cJkBasicObject
         public void SetReferenceCode(string value) { OldID = value; }
         public void SetNewCode(string value) { StateID = value; }
         public string sValue { get { return Name; } set { Name = value; } }
-        public string ល() { return Name; }
         public void SetName(string value) { Name = value; }
         public void SetRecordName(string value) { Name = value; }
         public string GetRecordName() { return Name; }
         public void SetUnit(string value) { Unit = value; }
         public void SetParent(int value) { Parent = value.ToString(); }
-        public void ᜇ(double value) { Price = value; }
+        public void SetPrice(double value) { Price = value; }
         public double gSizeMoney { get { return Price; } set { Price = value; } }
-        public int ឣ() { return OrderNum; }
+        public int GetOrderNum() { return OrderNum; }
         public void SetOrder(int value) { OrderNum = value; }
-        public void ᜣ(int value) { OrderNum = value; }
         public void SetOrder(string value) { OrderKey = value; }
         public bool IsDeleted { get { return IsDelete; } set { IsDelete = value; } }
         public string eStatusMark { get { return BeWrite; } set { BeWrite = value; } }

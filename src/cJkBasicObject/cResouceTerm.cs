@@ -17,7 +17,7 @@ namespace cJkBasicObject
         public Dictionary<string, double> Values = new Dictionary<string, double>();
 
         public double mReValue { get { return GetValue("tn"); } }
-        public double __ndaa8f60f065c43639695d66b() { return p_UnitPrice; }
+        public double GetUnitPrice() { return p_UnitPrice; }
         public double GetValue(string sKey)
         {
             double d;

@@ -77,8 +77,6 @@ namespace cJkBasicObject
         public List<cResouceTerm> fResouceTermValues = null;
 
         // 编码
-        public string ឧ() { return ID; }
-        public void ᝃ(string value) { ID = value; }
         public string LObjectID { get { return ID; } set { ID = value; } }
         public string ERPStoreID { get { return ID; } set { ID = value; } }
         public string ResID { get { return ID; } set { ID = value; } }
@@ -89,31 +87,27 @@ namespace cJkBasicObject
         public string get_sWbs() { return ID; }
         public void set_sWbs(string value) { ID = value; }
         public string ItUser() { return ID; }
-        public string ស() { return ShowID; }
-        public void __ne2b4ca2484e9486a5fed8934(string value) { ShowID = value; }
+        public void SetShowID(string value) { ShowID = value; }
         public string FactID { get { return ShowID; } set { ShowID = value; } }
         // 库编码
-        public string ឡ() { return mResBaseID; }
-        public void __ne73de782351f36465f8d7c26(string value) { mResBaseID = value; }
-        public string 钢材系数 { get { return ឡ(); } }
+        public string GetResBaseID() { return mResBaseID; }
+        public void SetResBaseID(string value) { mResBaseID = value; }
+        public string 钢材系数 { get { return GetResBaseID(); } }
         public string SourceCode { get { return mResBaseID; } set { mResBaseID = value; } }
         public string get_sGb() { return mResBaseID; }
         public void set_sGb(string value) { mResBaseID = value; }
         // 名称、单位、规格
         public string ResName { get { return Name; } set { Name = value; } }
         public string 工料机名称 { get { return Name; } set { Name = value; } }
-        public string ល() { return Name; }
-        public void ᝀ(string value) { Name = value; }
+        public void SetName(string value) { Name = value; }
         public void set_sMc(string value) { Name = value; }
         public string StrUnit { get { return Unit; } set { Unit = value; } }
         public string UnitName { get { return Unit; } set { Unit = value; } }
-        public string ប() { return Unit; }
         public string GetUnit() { return Unit; }
-        public void __n19d038114b8b41930381dd60(string value) { Unit = value; }
         public void set_sMeoUnit(string value) { Unit = value; }
         public string RStandard { get { return Standard; } set { Standard = value; } }
         public string Formula { get { return Standard; } set { Standard = value; } }
-        public string ម() { return Standard; }
+        public string GetStandard() { return Standard; }
         // 类别：0人工 1材料 2机械 3主材 6、7混凝土 8、9砂浆 10其它
         public int pStype { get { return SType; } set { SType = value; } }
         public int AppType { get { return SType; } set { SType = value; } }
@@ -121,8 +115,7 @@ namespace cJkBasicObject
         public int mType { get { return SType; } set { SType = value; } }
         public int ResouceType { get { return SType; } set { SType = value; } }
         public int ResTypeIndex { get { return SType; } set { SType = value; } }
-        public int ឭ() { return SType; }
-        public void ᜤ(int value) { SType = value; }
+        public void SetSType(int value) { SType = value; }
         public int GetNodeType() { return SType; }
         public int get_iItemType() { return SType; }
         public void set_iItemType(int value) { SType = value; }
@@ -136,30 +129,26 @@ namespace cJkBasicObject
         public int GetCalMethod(bool bMachine) { return (SType == 2 && Unit == "台班") ? 1 : 0; }
         public int GetMaterialType() { return SortID; }
         public int SortMark { get { return SortID; } set { SortID = value; } }
-        public int ᜋ() { return SortID; }
-        public int ហ() { return ShtSortID; }
-        public int ឬ() { return Parent; }
-        public void __n353581f5e56762bc03effb33(int value) { Parent = value; }
+        public int GetShtSortID() { return ShtSortID; }
+        public int GetParent() { return Parent; }
+        public void SetParent(int value) { Parent = value; }
         // 税
-        public int ᜎ() { return TaxD; }
-        public void ᜍ(int value) { TaxD = value; }
-        public double ᜰ() { return PerTax; }
-        public void ᜐ(double value) { PerTax = value; }
-        public bool __n844e20388dd97f9e974f1348() { return gPerTax; }
-        public void ᜐ(bool value) { gPerTax = value; }
+        public int GetTaxD() { return TaxD; }
+        public void SetTaxD(int value) { TaxD = value; }
+        public void SetPerTax(double value) { PerTax = value; }
+        public bool GetPerTax() { return gPerTax; }
+        public void SetPerTax(bool value) { gPerTax = value; }
         public double NTaxPrice { get { return TaxDPrice; } set { TaxDPrice = value; } }
         public double IsUse { get { return TaxDPrice; } set { TaxDPrice = value; } }
         public double mIsUse { get { return TaxDPrice; } set { TaxDPrice = value; } }
-        public double ᜫ() { return TaxDPrice; }
-        public void ᜑ(double value) { TaxDPrice = value; }
-        public int ᜨ() { return FiveCode; }
-        public void ᜎ(int value) { FiveCode = value; }
+        public void SetTaxDPrice(double value) { TaxDPrice = value; }
+        public int GetFiveCode() { return FiveCode; }
+        public void SetFiveCode(int value) { FiveCode = value; }
         // 价格：市场价、定额价、原价、协商价、供应价
         public double vMateValue { get { return MartPrice; } set { MartPrice = value; } }
         public double ResRate { get { return MartPrice; } set { MartPrice = value; } }
         public double Final { get { return MartPrice; } set { MartPrice = value; } }
         public double mYsj { get { return MartPrice; } set { MartPrice = value; } }
-        public double ᜩ() { return MartPrice; }
         public double get_dUnitryPrice() { return MartPrice; }
         public void set_dUnitryPrice(double value) { MartPrice = value; }
         public double ActuValue { get { return RationPrice; } set { RationPrice = value; } }
@@ -168,12 +157,11 @@ namespace cJkBasicObject
         public double FinMatP { get { return RationPrice; } set { RationPrice = value; } }
         public double mQmfy { get { return RationPrice; } set { RationPrice = value; } }
         public double p_RawUnitPrice { get { return RationPrice; } set { RationPrice = value; } }
-        public double __nf49f21b85715087a7275ff65() { return RationPrice; }
-        public void ᜏ(double value) { RationPrice = value; }
+        public void SetRationPrice(double value) { RationPrice = value; }
         public void set_dLaborRate(double value) { RationPrice = value; }
-        public double ᜐ() { return OriginalPrice; }
-        public void ᜍ(double value) { OriginalPrice = value; }
-        public double ᜠ() { return ConsultPrice; }
+        public double GetOriginalPrice() { return OriginalPrice; }
+        public void SetOriginalPrice(double value) { OriginalPrice = value; }
+        public double GetConsultPrice() { return ConsultPrice; }
         public double mXsj { get { return GyPrice; } set { GyPrice = value; } }
         /// <summary>标准价：价格类型0取市场价，否则取供应价</summary>
         public double ResSTRate { get { return mPriceTName == 0 ? MartPrice : GyPrice; } }
@@ -190,21 +178,16 @@ namespace cJkBasicObject
             return Math.Round(d, iDigits, MidpointRounding.AwayFromZero);
         }
         // 标志
-        public bool ឝ() { return Mark1; }
-        public bool __n595c7b38217c1132528da2a7() { return IsAppraise; }
         public bool mOwnerRes { get { return isowner; } set { isowner = value; } }
-        public bool ᜭ() { return isowner; }
         public bool IsMainMeasures { get { return MainR; } set { MainR = value; } }
-        public bool អ() { return MainR; }
         public void set_bMainRes(bool value) { MainR = value; }
-        public bool ឲ() { return IsPlus; }
-        public bool __n7d47d6f177ecfcc035affa0d() { return IsCalComprehensive; }
+        public bool GetIsPlus() { return IsPlus; }
+        public bool GetIsCalComprehensive() { return IsCalComprehensive; }
         public bool IsJr { get { return IsCalComprehensive; } set { IsCalComprehensive = value; } }
-        public void ᜎ(bool value) { IsCalComprehensive = value; }
+        public void SetIsCalComprehensive(bool value) { IsCalComprehensive = value; }
         public bool IsDele { get { return IsDelete; } set { IsDelete = value; } }
-        public bool ឞ() { return IsDelete; }
-        public void __n956e6de7a9f35b6174829277(bool value) { IsDelete = value; }
-        public bool __nb4f2e20d39dbdbfd6f837c0d() { return IsNew; }
+        public void SetIsDelete(bool value) { IsDelete = value; }
+        public bool GetIsNew() { return IsNew; }
         public bool get_bTacSupply() { return TacSupply; }
         public void set_bTacSupply(bool value) { TacSupply = value; }
         public bool GetOnlyBasePrice(bool bMarket) { return (bMarket ? MartPrice : Price) != 0; }
@@ -212,12 +195,11 @@ namespace cJkBasicObject
         public bool IsProGyForRtOwner(bool bTaskPrice) { return bTaskPrice ? ID.StartsWith("!") : isowner; }
         public bool ᜍ(bool bTaskPrice) { return IsProGyForRtOwner(bTaskPrice); }
         // 其它值
-        public string ᜤ() { return Intro; }
-        public string __n19d038114b8b41930381dd60() { return Produce; }
-        public int ᜍ() { return ProvidID; }
-        public string ឪ() { return vMark; }
-        public int ᜡ() { return vBackColor; }
-        public double __ne22aa5195d3e052c35b9387e() { return Amount; }
+        public string GetProduce() { return Produce; }
+        public int GetProvidID() { return ProvidID; }
+        public string GetMark() { return vMark; }
+        public int GetBackColor() { return vBackColor; }
+        public double GetAmount() { return Amount; }
         public double p_FareAmount { get { return Amount; } set { Amount = value; } }
         /// <summary>配合比组成文本（PHBPart）："编码:含量,原编码(同编码为s)[,原含量];..."</summary>
         public string __ndd235c913ad50da834ff0bb6()
@@ -225,9 +207,9 @@ namespace cJkBasicObject
             if (ReTasks == null || ReTasks.Count == 0) return ConstructionSpecialty;
             return string.Join(";", ReTasks.ConvertAll(r => r.ref_ID + ":" + r.Amount + "," + (r.Intro == r.ref_ID ? "s" : r.Intro) + (r.Num1 != 0 && r.Num1 != r.Amount ? "," + r.Num1 : "")));
         }
-        public void __ndd235c913ad50da834ff0bb6(string value) { TermID = value; }
+        public void SetTermID(string value) { TermID = value; }
         public int Contain { get { return mContain; } set { mContain = value; } }
-        public void __n7e6de8310002e8a3b1672ab1(int value) { WillSave = value; }
+        public void SetWillSave(int value) { WillSave = value; }
         public bool STJ = false;
         public bool IsSTJ() { return STJ; }
         public void SetSTJ(bool value) { STJ = value; }
@@ -282,8 +264,7 @@ namespace cJkBasicObject
         public List<cReTask> m_ReTask { get { return ReTasks; } set { ReTasks = value; } }
         public List<cReTask> MixTasks { get { return ReTasks; } set { ReTasks = value; } }
         public List<cReTask> mReParent { get { return ReTasks; } set { ReTasks = value; } }
-        public List<cReTask> __ne73de782351f36465f8d7c26() { return ReTasks; }
-        public void ᜊ(List<cReTask> value) { ReTasks = value; }
+        public void SetReTasks(List<cReTask> value) { ReTasks = value; }
 
         /// <summary>资源是否属于取费范围（人工、材料、机械、主材、设备、混凝土、砂浆、配合比、甲供、暂估...）；nStype 大于0时按类别</summary>
         public bool ᜊ(string sRange, int nStype)
@@ -368,7 +349,7 @@ namespace cJkBasicObject
             if (other == null) return false;
             if (string.Compare(Name, other.Name, true) != 0 || string.Compare(Unit, other.Unit, true) != 0) return false;
             if (string.Compare(Standard, other.Standard, true) != 0 || SType != other.SType) return false;
-            if (bSameBase && string.Compare(ឡ(), other.ឡ(), true) != 0) return false;
+            if (bSameBase && string.Compare(GetResBaseID(), other.GetResBaseID(), true) != 0) return false;
             if (Math.Abs(MartPrice - other.MartPrice) >= 0.001) return false;
             if (ComPrice >= 2 && Math.Abs(RationPrice - other.RationPrice) >= 0.001) return false;
             return ComPrice < 3 || Math.Abs(GyPrice - other.GyPrice) < 0.001;
@@ -384,6 +365,5 @@ namespace cJkBasicObject
             return r;
         }
         public cResource copy_cResource() { return CopyCTo(); }
-        public cResource ᜟ() { return CopyCTo(); }
     }
 }

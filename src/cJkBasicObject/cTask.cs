@@ -18,23 +18,19 @@ namespace cJkBasicObject
         public List<cReTask> resources { get => fResources; set => fResources = value; }
         public List<cReTask> ReTaskUID { get => fResources; set => fResources = value; }
         public List<cReTask> RtModulus { get => fResources; set => fResources = value; }
-        public List<cReTask> ᜦ() => fResources;
         public List<cReTask> Res() => fResources;
         public List<cReTask> GetReTask() => fResources;
         public List<cReTask> GetResInfo() => fResources;
         public List<cReTask> GetUsageItem() => fResources;
         public void SetReTask(List<cReTask> v) => fResources = v;
-        public void ᜊ(List<cReTask> v) => fResources = v;
         public int Count => fResources?.Count ?? 0;
-        public int ᜋ() => Count;
+        public int GetCount() => Count;
         // Set when rows were given to the item; the save writes Task_Resource only then.
         public bool HasRes;
-        public bool ᝪ() => HasRes;
-        public void ᜐ(bool v) => HasRes = v;
+        public bool GetHasRes() => HasRes;
+        public void SetHasRes(bool v) => HasRes = v;
         // Counter that numbers new rows.
         public int ResIndex;
-        public int ᜩ() => ResIndex;
-        public void ᜊ(int v) => ResIndex = v;
         public int get_iResIndex() => ResIndex;
         public void set_iResIndex(int v) => ResIndex = v;
 
@@ -55,7 +51,6 @@ namespace cJkBasicObject
             HasRes = true;
             IsModified = true;
         }
-        public void ᜊ(cReTask vRow, cReTask vParent, bool bNew) => AddReTask(vRow, vParent, bNew);
         public void Add3QdResources(cReTask vRow, cReTask vParent, bool bNew) => AddReTask(vRow, vParent, bNew);
 
         /// <summary>The row with this row ID, else the first row of this resource ID.</summary>
@@ -103,11 +98,11 @@ namespace cJkBasicObject
         }
 
         // The base's int setters again, so that the double setters below do not take their int calls.
-        public new void ᜍ(int v) => base.ᜍ(v);
+        public new void ᜍ(int v) => base.SetRowState(v);
         public new void __n7e6de8310002e8a3b1672ab1(int v) => base.__n7e6de8310002e8a3b1672ab1(v);
-        public new void ᜑ(int v) => base.ᜑ(v);
-        public new void __n8e460346e8391531988bbcb9(int v) => base.__n8e460346e8391531988bbcb9(v);
-        public new void __ne22aa5195d3e052c35b9387e(int v) => base.__ne22aa5195d3e052c35b9387e(v);
+        public new void ᜑ(int v) => base.SetFaraDigital(v);
+        public new void __n8e460346e8391531988bbcb9(int v) => base.SetFareState(v);
+        public new void __ne22aa5195d3e052c35b9387e(int v) => base.SetCalType(v);
 
         // ---- unit fees (market, quota base, standard), as CalculateDept costs them ----
         public double LabourFee, MaterialFee, MachineFee, MainMaterialFee, EquipmentFee, ExtraFee1, ExtraFee2, ZCSBFare;
@@ -124,43 +119,29 @@ namespace cJkBasicObject
         }
         // WkFare, StFare, MaFare, FacilityFare, WJJFare, ConsuFare1/2, ZCSBFare, TotalFare
         public double ukValues { get => LabourFee; set => LabourFee = value; }
-        public double ᜍ() => LabourFee;
-        public void __n7e6de8310002e8a3b1672ab1(double v) => LabourFee = v;
+        public void SetLabourFee(double v) => LabourFee = v;
         public double stValues { get => MaterialFee; set => MaterialFee = value; }
-        public double ᜭ() => MaterialFee;
-        public void __ndaa8f60f065c43639695d66b(double v) => MaterialFee = v;
+        public void SetMaterialFee(double v) => MaterialFee = v;
         public double mValues { get => MachineFee; set => MachineFee = value; }
-        public double __n7e6de8310002e8a3b1672ab1() => MachineFee;
-        public void __nf49f21b85715087a7275ff65(double v) => MachineFee = v;
+        public void SetMachineFee(double v) => MachineFee = v;
         public double fValues { get => EquipmentFee; set => EquipmentFee = value; }
-        public double ᜟ() => EquipmentFee;
         public double mValues2 { get => MainMaterialFee; set => MainMaterialFee = value; }
-        public double ᜤ() => MainMaterialFee;
         public double mValues3 { get => ExtraFee1; set => ExtraFee1 = value; }
-        public double __ne22aa5195d3e052c35b9387e() => ExtraFee1;
-        public void ᜋ(double v) => ExtraFee1 = v;
+        public double GetExtraFee1() => ExtraFee1;
         public double uiValues { get => ExtraFee2; set => ExtraFee2 = value; }
-        public double __n956e6de7a9f35b6174829277() => ExtraFee2;
-        public void __ne22aa5195d3e052c35b9387e(double v) => ExtraFee2 = v;
-        public double ᝡ() => ZCSBFare;
-        public void ᜦ(double v) => ZCSBFare = v;
-        public double ᝐ() => TotalFare;
+        public double GetExtraFee2() => ExtraFee2;
+        public void SetExtraFee2(double v) => ExtraFee2 = v;
+        public double GetZCSBFare() => ZCSBFare;
+        public void SetZCSBFare(double v) => ZCSBFare = v;
+        public double GetTotalFare() => TotalFare;
         // DrWkFare, DrStFare, DrmaFare, DrTotalFare
         public double DrWkFare { get => QuotaLabourFee; set => QuotaLabourFee = value; }
-        public double ᜮ() => QuotaLabourFee;
-        public void __n844e20388dd97f9e974f1348(double v) => QuotaLabourFee = v;
         public double DrStFare { get => QuotaMaterialFee; set => QuotaMaterialFee = value; }
-        public double __n31947bfb9e0da96472aaac41() => QuotaMaterialFee;
-        public void ᜏ(double v) => QuotaMaterialFee = v;
         public double DrmaFare { get => QuotaMachineFee; set => QuotaMachineFee = value; }
-        public double __ndaa8f60f065c43639695d66b() => QuotaMachineFee;
-        public void __n01485efd6a05ab365aec7ee8(double v) => QuotaMachineFee = v;
         public double DrTotalFare { get => QuotaUnitFare; set => QuotaUnitFare = value; }
-        public double __n18f0819133e0d581d93c0327() => QuotaUnitFare;
-        public void __n02b80d9cbcd0e97f0f28b523(double v) => QuotaUnitFare = v;
         // WkNum: labour days
         public double Num1 { get => LabourAmount; set => LabourAmount = value; }
-        public double __n72e339a6c48df2d7f70e5ceb() => LabourAmount;
+        public double GetLabourAmount() => LabourAmount;
         public double sRgLab => LabourAmount;
         // readers of the exchange files
         public double sRgf => LabourFee;
@@ -230,38 +211,38 @@ namespace cJkBasicObject
 
         // ---- "KS" (StFareKS, MaFareKS, WJJFareKS, FacilityFareKS) and tax columns ----
         public double StateFaraKS, MaFareKS, WJJFareKS, FacilityFareKS, ManFareKS;
-        public double __n6235e2d6b703075f237d6e78() => StateFaraKS;
-        public void ᜎ(double v) => StateFaraKS = v;
-        public double ᜡ() => MaFareKS;
-        public void ᜍ(double v) => MaFareKS = v;
-        public double ᜰ() => WJJFareKS;
-        public double ᜨ() => FacilityFareKS;
-        public void ᜑ(double v) => FacilityFareKS = v;
-        public double __ndd235c913ad50da834ff0bb6() => ManFareKS;
-        public void __n6235e2d6b703075f237d6e78(double v) => ManFareKS = v;
-        public void __n9d088a6996e792cf3545a42f(double v) => nTaxFare = v;
+        public double GetStateFaraKS() => StateFaraKS;
+        public void SetStateFaraKS(double v) => StateFaraKS = v;
+        public double GetMaFareKS() => MaFareKS;
+        public void SetMaFareKS(double v) => MaFareKS = v;
+        public double GetWJJFareKS() => WJJFareKS;
+        public double GetFacilityFareKS() => FacilityFareKS;
+        public void SetFacilityFareKS(double v) => FacilityFareKS = v;
+        public double GetManFareKS() => ManFareKS;
+        public void SetManFareKS(double v) => ManFareKS = v;
+        public void SetTaxFare(double v) => nTaxFare = v;
 
         // ---- labour, material, machine and general factors (wkModu, stModu, maModu, QtModu) ----
         public double Rmodu = 1, Cmodu = 1, Jmodu = 1, DispModu = 1;
         public double RModulus { get => Rmodu; set => Rmodu = value; }
         public double QtFModu { get => Rmodu; set => Rmodu = value; }
-        public double ᜊ() => Rmodu;
-        public void ᜊ(double v) => Rmodu = v;
+        public double GetRmodu() => Rmodu;
+        public void SetRmodu(double v) => Rmodu = v;
         public double CModulus { get => Cmodu; set => Cmodu = value; }
         public double QtQModu { get => Cmodu; set => Cmodu = value; }
-        public double ᜢ() => Cmodu;
-        public void __n8e460346e8391531988bbcb9(double v) => Cmodu = v;
+        public double GetCmodu() => Cmodu;
+        public void SetCmodu(double v) => Cmodu = v;
         public double JModulus { get => Jmodu; set => Jmodu = value; }
         public double QtCModu { get => Jmodu; set => Jmodu = value; }
-        public double ᜣ() => Jmodu;
-        public void ᜐ(double v) => Jmodu = v;
+        public double GetJmodu() => Jmodu;
+        public void SetJmodu(double v) => Jmodu = v;
         public double QtHModu { get => DispModu; set => DispModu = value; }
-        public double __n01485efd6a05ab365aec7ee8() => DispModu;
-        public void __nb90eea43b1018d208bd0d121(double v) => DispModu = v;
-        public void __nf1d07b80994e46a0992108fb(double v) => Modulus = v;
+        public double GetDispModu() => DispModu;
+        public void SetDispModu(double v) => DispModu = v;
+        public void SetModulus(double v) => Modulus = v;
         public double GetQuantityCoefficient() => Modulus == 0 ? 1 : Modulus;
         public double dFeeModulus = 1, Factor = 1, TeamFactor = 1, mMarketingDamagesPer;
-        public double __n69c78427b02d2df401a01d7b() => TeamFactor;
+        public double GetTeamFactor() => TeamFactor;
         public void SetTransactionUnitK(double v) => Factor = v;
 
         // ---- identity, codes and texts under the item's own names ----
@@ -274,7 +255,6 @@ namespace cJkBasicObject
         public void SetTaskCode(string v) => Code = v ?? "";
         public void SetCodeNorm(string v) => ID = v ?? "";
         public string mReResID { get => ID; set => ID = value; }
-        public string __nba79393106d677285481c08a() => ID;
         public string GetRatID() => ShowID;
         public string ResGUID { get => ShowID; set => ShowID = value; }
         public void SetRatID(string v) => ShowID = v ?? "";
@@ -298,24 +278,22 @@ namespace cJkBasicObject
         public cDept GetOwnerDept(int iLevel) => ParentDept;
         public cDept ꆙ() => ParentDept;
         public cDept m_Dept => ParentDept;
-        public void ᜊ(cDept v) => ParentDept = v;
+        public void SetParentDept(cDept v) => ParentDept = v;
         public cDept Resource() => ParentDept;
         public bool ᛖ() => IsDeleted;
         public void DeleteStateSet(bool v) => IsDeleted = v;
         public bool IsAllDeptNoReg(bool b) => ParentDept == null;
         public bool IsNwes(bool b) => IsNew;
-        public bool ន() => IsNew;
+        public bool GetIsNew() => IsNew;
         public int vOrder;
         public int OrderNo => vOrder;
-        public int ឣ() => vOrder;
-        public int ក() => vOrder;
+        public int GetOrder() => vOrder;
         public void set_iXh(int v) => vOrder = v;
         // Remark5 (fee code), Remark7 (library note), TaskMark, FareOrigin, TBond
-        public string __ne73de782351f36465f8d7c26() => PjFareSet;
+        public string GetPjFareSet() => PjFareSet;
         public void SetFareSCode(string v) => PjFareSet = v ?? "";
-        public void ᜊ(string v) => PjFareSet = v ?? "";
         public string InfoType = "", fPrintItem = "", ExceptID = "", tExpress = "";
-        public string ᜧ() => InfoType;
+        public string GetInfoType() => InfoType;
         public string GetBranchWork() => InfoType ?? "";
         public void SetBranchWork(string v) => InfoType = v;
         /// <summary>The "H=" part of the library note.</summary>
@@ -325,44 +303,42 @@ namespace cJkBasicObject
             int i = s.IndexOf("H="), j = i < 0 ? -1 : s.IndexOf(";", i);
             return i < 0 ? "" : (j < 0 ? s.Substring(i + 2) : s.Substring(i + 2, j - i - 2));
         }
-        public string ᜪ() => fPrintItem;
-        public string ᝤ() => ExceptID;
-        public string __ne2b4ca2484e9486a5fed8934() => tExpress;
+        public string GetPrintItem() => fPrintItem;
+        public string GetExceptID() => ExceptID;
         public void ᜬ(string v) => tExpress = v ?? "";
         public string GetBond() => tExpress;
         public string[] m_PartIDs => string.IsNullOrEmpty(tExpress) ? null : tExpress.Split(';').Select(s => s.IndexOf('*') > 0 ? s.Substring(0, s.IndexOf('*')) : s).ToArray();
         public void ᜟ(string v) => BondKind = v ?? "";
         // items that link to this one, and the share of a record's amount
         public string LinkList = "";
-        public string __nd1f2cb680a51d3612e08c2e9() => LinkList;
+        public string GetLinkList() => LinkList;
         public void ᜨ(string v) => LinkList = v ?? "";
         public double dShare = 1, ItGroup = 1;
-        public void ᜠ(double v) => dShare = v;
-        public double ᜥ() => dShare;
+        public void SetShare(double v) => dShare = v;
+        public double GetShare() => dShare;
         public string ᜫ() => Math.Abs(dShare - 1) <= 0.0001 ? "S" : "S*" + dShare;
         public double GetitGroup() => ItGroup;
         // AdjustInfo, the library (speciality) code, exchange marks m1..m7
         public string AdjustInfo = "", RationCode = "", M1 = "", M3 = "", M4 = "", M6 = "";
-        public string __nf1d07b80994e46a0992108fb() => AdjustInfo;
+        public string GetAdjustInfo() => AdjustInfo;
         public void __ndaa8f60f065c43639695d66b(string v) => AdjustInfo = v ?? "";
-        public string ᝥ() => RationCode;
-        public void __nf1d07b80994e46a0992108fb(string v) => RationCode = v ?? "";
+        public string GetRationCode() => RationCode;
         public void SetSysCode(string v) => RationCode = v ?? "";
-        public string ᜐ() => M1;
+        public string GetM1() => M1;
         public void ᜌ(string v) => M1 = v ?? "";
-        public string ᜯ() => M3;
+        public string GetM3() => M3;
         public void ᜋ(string v) => M3 = v ?? "";
-        public string __n844e20388dd97f9e974f1348() => M4;
+        public string GetM4() => M4;
         public void __n6235e2d6b703075f237d6e78(string v) => M4 = v ?? "";
         public void ᜐ(string v) => M6 = v ?? "";
         public void __n01485efd6a05ab365aec7ee8(string v) => InfoType = v ?? "";
-        public string __n9d088a6996e792cf3545a42f() => M6;
-        public void __ndaa8f60f065c43639695d66b(int v) => gFareType = v;
+        public string GetM6() => M6;
+        public void SetFareType(int v) => gFareType = v;
         public int BranchID { get => AnalyseItemID; set => AnalyseItemID = value; }
-        public int ហ() => AnalyseItemID;
+        public int GetAnalyseItemID() => AnalyseItemID;
         public bool Supply;
-        public void ᜢ(bool v) => Supply = v;
-        public bool ឲ() => Supply;
+        public void SetSupply(bool v) => Supply = v;
+        public bool GetSupply() => Supply;
 
         // ---- amount, its expression and digits ----
         public void SetAmount(double v) => Amount = v;

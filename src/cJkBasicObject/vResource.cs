@@ -30,24 +30,22 @@ namespace cJkBasicObject
 
         public string LObjectID { get { return ReResU; } set { ReResU = value; } }
         public string Getkey() { return ReResU; }
-        public cResource ᜍ() { return mResource; }
-        public void ᜀ(cResource value) { mResource = value; }
+        public void SetResource(cResource value) { mResource = value; }
         public cResource Resources() { return mResource; }
         public cResource GetResource() { return mResource; }
         public cResource getCHE() { return mResource; }
         public void setCHE(cResource value) { mResource = value; }
-        public int ᜋ() { return vContainer; }
+        public int GetContainer() { return vContainer; }
         public void setRType(int value) { vContainer = value; }
-        public double ᜌ() { return mFactAmount; }
-        public void ᜃ(double value) { mFactAmount = value; }
+        public void SetFactAmount(double value) { mFactAmount = value; }
         public double getRNum() { return mFactAmount; }
         public void setRNum(double value) { mFactAmount = value; }
         public double GetSumQuantity() { return mFactAmount; }
-        public double __n31947bfb9e0da96472aaac41() { return mFactAmount2; }
-        public double ᜊ() { return mXValue; }
-        public double ᜅ() { return mYsj; }
-        public double __n01485efd6a05ab365aec7ee8() { return mFdj; }
-        public double ᜑ() { return mYDif; }
+        public double GetFactAmount2() { return mFactAmount2; }
+        public double GetXValue() { return mXValue; }
+        public double GetYsj() { return mYsj; }
+        public double GetFdj() { return mFdj; }
+        public double GetYDif() { return mYDif; }
         public double getRFare() { return RFare; }
         public void setRFare(double value) { RFare = value; }
         /// <summary>计价用的数量（汇总数量）</summary>

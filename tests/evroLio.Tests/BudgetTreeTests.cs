@@ -22,11 +22,11 @@ namespace evroLio.Tests
             var floor = FloorWithBill(out cDept div, out cDept bill);
             Assert.NotEqual(div.PartID, bill.PartID);
             Assert.Same(div, floor.GetDept(div.PartID));
-            Assert.Same(bill, floor.ᜀ(bill.ផ()));
+            Assert.Same(bill, floor.GetObjectDept(bill.GetPartID()));
             Assert.Same(div, bill.ParentDept);
             Assert.Equal(div.PartID, bill.ParentID);
             Assert.Equal(new[] { bill }, div.ChildDepts);
-            Assert.Equal(div.Level + 1, bill.ឫ());
+            Assert.Equal(div.Level + 1, bill.GetCrade());
             Assert.Equal(50, div.GetMaxChildLevel(0, false));
             Assert.Equal(50, bill.GetLevel());
             Assert.Equal(1, bill.Amount);
@@ -38,7 +38,7 @@ namespace evroLio.Tests
             var floor = FloorWithBill(out cDept div, out cDept bill);
             Assert.True(floor.DeleFloorDept(div.PartID, 1, 0));
             Assert.True(div.IsDeleted);
-            Assert.True(bill.ឞ());
+            Assert.True(bill.GetIhave());
             Assert.True(floor.IsBDNovalid(bill));
             Assert.Same(bill, floor.GetDept(bill.PartID));
             Assert.False(floor.DeleFloorDept("no such id", 1, 0));
