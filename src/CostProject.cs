@@ -2412,10 +2412,9 @@ namespace evroLio
                 foreach (FileInfo fkwil in dir.GetFiles(sExtension))
                 {
                     // The stem is the file name cut at its first underscore, unless the underscore
-                    // is the first character. For example, "Bridge_2.pks" gives "Bridge". Any
-                    // backup whose name begins with the stem qualifies, so "BridgeB.seri" is
-                    // counted as well.
-                    if (fkwil.Name.StartsWith(ws))       //文件名相同，取最后写入的文件
+                    // is the first character. For example, "Bridge_2.pks" gives "Bridge". A backup
+                    // named as the stem, or the stem and "_", qualifies; "BridgeB.seri" does not.
+                    if (Path.GetFileNameWithoutExtension(fkwil.Name) == ws || fkwil.Name.StartsWith(ws + "_"))       //文件名相同，取最后写入的文件
 
                     {
                         // The newest backup by last write time wins. When times are equal, the
@@ -2521,9 +2520,9 @@ namespace evroLio
                     string mDelFile = "";
                     foreach (FileInfo fkwil in dir.GetFiles(sExtension))
                     {
-                        // This uses the same stem and prefix rule as GetSerializeFile, so every
-                        // backup that GetSerializeFile could pick up is deleted here.
-                        if (fkwil.Name.StartsWith(ws))       //文件名相同，文件后起的，都清除
+                        // This uses the same stem rule as GetSerializeFile, so every backup that
+                        // GetSerializeFile could pick up is deleted here, and no other project's.
+                        if (Path.GetFileNameWithoutExtension(fkwil.Name) == ws || fkwil.Name.StartsWith(ws + "_"))       //文件名相同，文件后起的，都清除
 
                         {
                             mDelFile = fkwil.DirectoryName + "\\" + fkwil.Name;

@@ -2330,7 +2330,7 @@ namespace evroLio
         /// </summary>
         public cValidFloor mDeserialize(byte[] vBytes)
         {
-            IFormatter TSeriFormat = new BinaryFormatter();
+            IFormatter TSeriFormat = new BinaryFormatter { Binder = new FloorBinder() };
             using (Stream TSeriReader = new MemoryStream(vBytes, 0, vBytes.Length))
             {
                 cValidFloor mFloor = null;
@@ -2351,13 +2351,36 @@ namespace evroLio
         }
 
         /// <summary>
+        /// Lets a backup make only the types that a saved unit project holds: this program's own, and the framework's
+        /// plain values and collections of them. Any other type in the file stops the read before it is made.
+        /// </summary>
+        private sealed class FloorBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type t = Type.GetType(typeName + ", " + assemblyName);
+                if (t == null || !Allowed(t)) throw new SerializationException("备份数据含有不允许的类型：" + typeName);
+                return t;
+            }
+
+            private static bool Allowed(Type t)
+            {
+                if (t.IsArray) return Allowed(t.GetElementType());
+                if (t.IsGenericType && !t.GetGenericArguments().All(Allowed)) return false;
+                if (t.Assembly == typeof(cBasicFloor).Assembly) return true;
+                return t.Assembly == typeof(object).Assembly && (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal)
+                    || t == typeof(DateTime) || t.Namespace == "System.Collections.Generic" || t.Namespace == "System.Collections");
+            }
+        }
+
+        /// <summary>
         /// 反序列化（从工程文件恢复工程）。
         /// </summary>
         private cValidFloor mDeserialize(string fileName)
         {
             try
             {
-                IFormatter binaryFormatter = new BinaryFormatter();
+                IFormatter binaryFormatter = new BinaryFormatter { Binder = new FloorBinder() };
                 using (FileStream fileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
                 {
                     cBasicFloor basicFloor = binaryFormatter.Deserialize(fileStream) as cBasicFloor;
