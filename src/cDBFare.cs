@@ -102,9 +102,11 @@ namespace evroLio
                     }
                     else
                     {
-                        // The MDB branch replaces NowFloor with a blank floor, so the current
-                        // floor is lost to the caller.
-                        base.NowFloor=new evroLio.cValidFloor();
+                        // A blank floor is the work area only when no floor is open.
+                        if(base.NowFloor==null)
+                        {
+                            base.NowFloor=new evroLio.cValidFloor();
+                        }
                         //使用MDB文件取得模板
                         base.ConnType="MDB";
                         base.MconnString=IndFile;
@@ -251,7 +253,10 @@ namespace evroLio
                     }
                     else
                     {
-                        base.NowFloor=new evroLio.cValidFloor();
+                        if(base.NowFloor==null)
+                        {
+                            base.NowFloor=new evroLio.cValidFloor();
+                        }
                         //使用MDB文件取得模板
                         base.ConnType="MDB";
                         base.MconnString=IndFile;
@@ -360,7 +365,10 @@ namespace evroLio
                             }
                             else
                             {
-                                base.NowFloor=new evroLio.cValidFloor();
+                                if(base.NowFloor==null)
+                                {
+                                    base.NowFloor=new evroLio.cValidFloor();
+                                }
                                 //使用MDB文件取得模板
                                 base.ConnType="MDB";
                                 base.MconnString=IndFile;
@@ -414,22 +422,27 @@ namespace evroLio
                                         {
                                             dr["XmlMark"]=cMouldBasic.gXmlValue;
                                         }
-                                        cMouldBasic.ChangeState=0;
-                                        cMouldBasic.IsNew=false;
-                                        cMouldBasic.ChangeState=0;
                                     }
                                 }
                                 bool flag=base.UpdateDataSetChange(dGView,cSQLCommandText,false);
                                 dGView.Clear();
                                 dGView.Dispose();
-                                // Deleted nodes leave the caller's list only after the update
-                                // succeeds. On failure they stay marked for the next save. The
-                                // ChangeState resets above have already happened either way.
+                                // Deleted nodes leave the caller's list, and saved nodes are marked
+                                // unchanged, only after the update succeeds. On failure they stay
+                                // marked for the next save.
                                 if(flag)
                                 {
                                     foreach(cJKBasicPart.cMouldBasic item in list)
                                     {
                                         vMouldAttachs.Remove(item);
+                                    }
+                                    foreach(cJKBasicPart.cMouldBasic item in vMouldAttachs)
+                                    {
+                                        if(!item.IsDelete&&item.ChangeState!=0)
+                                        {
+                                            item.ChangeState=0;
+                                            item.IsNew=false;
+                                        }
                                     }
                                 }
                                 result=flag;
@@ -574,7 +587,7 @@ namespace evroLio
 
         /// <summary>
         /// Replaces an imported table with the same-named template from this software's library,
-        /// matched by file name without extension against mTabName. Returns null if the table is
+        /// matched by its name against mTabName. Returns null if the table is
         /// missing, already converted, has no match, or any error occurs.
         /// </summary>
         private cJkBasicObject.cFareTab method_6(cJkBasicObject.cFareTab cFareTab_0)
@@ -602,9 +615,8 @@ namespace evroLio
                     {
                         foreach(cJKBasicPart.cMouldBasic xZMould in m_FareAttachs)
                         {
-                            // Nodes from GetNetFareTemplet never set NativeFile, so only nodes
-                            // filled in some other way, such as by GetPKPMFareTab, can match here.
-                            if(!string.IsNullOrEmpty(xZMould.NativeFile)&&System.IO.Path.GetFileNameWithoutExtension(xZMould.NativeFile)==cFareTab_0.mTabName)
+                            // The library's templates carry their names (mName), not files.
+                            if(!string.IsNullOrEmpty(xZMould.mName)&&xZMould.mName==cFareTab_0.mTabName)
                             {
                                 return BulidFareTab(xZMould,base.NowProject.IndFile);
                             }
@@ -664,6 +676,7 @@ namespace evroLio
         public cJkBasicObject.cFareTab ReadPKFareTab(cDataTable mQFData,bool bJion)
         {
             string c=base.ConnType;
+            string cONNType=base.MconnString;
             cJkBasicObject.cFareTab result;
             try
             {
@@ -738,9 +751,8 @@ namespace evroLio
             finally
             {
                 base.ConnType=c;
-                // The connection is closed, but MconnString is not restored and keeps pointing at
-                // the imported file.
                 this.DoCloseDbConnection();
+                base.MconnString=cONNType;
             }
             return result;
         }
@@ -1310,8 +1322,8 @@ namespace evroLio
                     {
                         foreach(cJkBasicObject.cFareExpre gFBody in eFTab.ResouceTax.Values)
                         {
-                            // Rates are written to a ResouceTax table, while method_10 reads
-                            // "faretax".
+                            // Rates are written to the ResouceTax table, which method_10 reads
+                            // through the "faretax" key.
                             tmpSQL="insert into ResouceTax (TaxKind,TaxPer ) values (?,?)";
                             OleDbComm.CommandText=tmpSQL;
                             SetCommandParameters(OleDbComm,gFBody.TaxKind,gFBody.TaxPer);
