@@ -1452,6 +1452,8 @@ namespace evroLio
               DataSet dSet = GetWriteDataSet(sMateSql, false);
                 if (dSet == null)
                     return false;
+                // A new branch (ID 0 or below) takes the next free ID, written back to it.
+                int iMaxID = CTools.GetFieldInt(GetExecuteObj("select max(ID) from T_Sys_UserCataLog", false));
                 DataRow EditRow = null;
                 DataColumn[] columns = new DataColumn[1] { dSet.Tables[0].Columns["ID"] };
                 dSet.Tables[0].PrimaryKey = columns;
@@ -1473,6 +1475,8 @@ namespace evroLio
                         if (EditRow == null)
                         { 
                             EditRow = dSet.Tables[0].NewRow();
+                            if (item.ID <= 0)
+                                item.ID = ++iMaxID;
                             EditRow["ID"] = item.ID;
                             dSet.Tables[0].Rows.Add(EditRow);
                         }
