@@ -146,16 +146,16 @@ namespace evroLio {
                             // The reference reads "table:ration". Without a colon the first
                             // character selects the table and the whole text, that first character
                             // included, is the ration code. For "A12" that is table "A" and ration
-                            // "A12".
+                            // "A12". An empty entry, from "X=" or a trailing comma, names nothing.
+                            if (string.IsNullOrEmpty(content)) {
+                                continue;
+                            }
                             index = content.IndexOf(":");
                             if (index > 0) {
                                 str3 = content.Substring(0, index);
                                 str2 = content.Substring(index + 1);
                             }
                             else {
-                                // An empty content, from "X=" or an empty entry, makes
-                                // Substring(0, 1) throw. That reaches the catch below and is
-                                // rethrown.
                                 str3 = content.Substring(0, 1);
                                 str2 = content;
                             }

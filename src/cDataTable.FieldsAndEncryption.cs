@@ -204,6 +204,7 @@ namespace evroLio
 		{
 			//如果状态不一致。需要调整数据
 			bool iOk = false;
+			int iOldEncrypt = this.m_DataEncrypt;
 			OleDbTransaction myTransaction = null;
 			try
 			{
@@ -253,6 +254,8 @@ namespace evroLio
 						foreach (DataRow drow in myDataSet.Tables["ration1"].Rows)
 						{
 							dr = drow;
+							// The state row keeps the library's name in plain text.
+							if (string.Compare(CTools.GetFieldString(dr["id"]), "state", true) == 0) continue;
 							vStr = CTools.GetFieldString(dr["Name"]);
 							if (this.m_DataEncrypt == 1 || this.m_DataEncrypt == 3)
 							{
@@ -334,7 +337,7 @@ namespace evroLio
 							}
 						}
 						// The new state is assigned before commit. If the state write fails, the
-						// data is rolled back while the field already holds the requested value.
+						// data is rolled back and the field gets its earlier value back.
 						this.m_DataEncrypt = iDataEncrypt;
 						//也应该把当前加密状态保存入库
 						myCmd = new OleDbCommand();
@@ -374,6 +377,7 @@ namespace evroLio
 				// after BeginTransaction.
 				if (!iOk && myTransaction != null)
 				{
+					this.m_DataEncrypt = iOldEncrypt;
 					myTransaction.Rollback();
 				}
 				// For MDB connections the connection stays open after the call; all other
