@@ -334,7 +334,7 @@ namespace evroLio
                     g_Filings.Add(nfile);
                     nfile.NowProject = this.NowProject;
                     nfile.ParentSubject = this;
-                    return FindFiling(nfile.ID);
+                    return nfile;
                 }
                 return mNew;
             }

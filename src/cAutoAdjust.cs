@@ -351,7 +351,9 @@ namespace evroLio
                 reResource = null;
                 for(int i =0;i< cXinfo.Length;i++)
                 {
-                    // Empty pieces come from adjacent or trailing separators and are skipped.
+                    // Empty pieces come from adjacent or trailing separators and are skipped. The
+                    // offsets below count from the piece's first character, so spaces are trimmed.
+                    cXinfo[i] = cXinfo[i].Trim();
                     if (string.IsNullOrEmpty(cXinfo[i])) continue;
 
                     reResource = new AdjustRe();

@@ -59,8 +59,7 @@ namespace evroLio
                 cTask AceTask = null;
                 DataType newType = cDataType;
                 // Sections and projects receive items as cTask; adding under an item makes an
-                // cRbond and clears its schedule calculation type. Any DataType not listed leaves
-                // AceTask null, and the later calls on it would then throw.
+                // cRbond and clears its schedule calculation type. Other types keep their own.
                 switch (cDataType)
                 {
                     case DataType.cDeptProject:
@@ -76,6 +75,7 @@ namespace evroLio
                     case DataType.cTaskWork:
                     case DataType.cPrice:
                     case  DataType.cBrief:
+                    case DataType.cReTask:
                         AceTask = InTask;
                         break;
                 }
