@@ -353,6 +353,8 @@ namespace evroLio
                 cDept dxGCStruct = new cDept();
                 dxGCStruct.SetPjXMNumber(dept.GetPjXMNumber());
                 dxGCStruct.SetNumber(dept.GetNumber());
+                // Its sequence number places it and leads GetZylb to the unit work's bill items.
+                dxGCStruct.SetXuhao(dept.GetXuhao());
                 // The unit work's stored name is its dotted path below the single work, so equal
                 // names in different branches can be told apart.
                 dxGCStruct.SetDescrip(GetDwgcMC(dept, dxgc));
@@ -1385,10 +1387,10 @@ namespace evroLio
                         HNXmlFile.AddAttributes(qDXM0, "SBF", GetValue(cd, "KSSBF", "HJ"));
                         HNXmlFile.AddAttributes(qDXM0, "GLF", GetValue(cd, "AGL", "HJ"));
                         HNXmlFile.AddAttributes(qDXM0, "LR", GetValue(cd, "ALR", "HJ"));
-                        HNXmlFile.AddAttributes(qDXM0, "GF", GetValue(cd, "GF", "HJ"));
+                        HNXmlFile.AddAttributes(qDXM0, "GF", GetValue(cd, "GFZ", "HJ"));
                         HNXmlFile.AddAttributes(qDXM0, "FYLR", GetValue(cd,  "FYLR", "HJ"));
                         HNXmlFile.AddAttributes(qDXM0, "GCPWF", GetValue(cd, "GCPWF", "HJ"));
-                        HNXmlFile.AddAttributes(qDXM0, "JYGHF", GetValue(cd, "JYGHF", "HJ"));
+                        HNXmlFile.AddAttributes(qDXM0, "JYGHF", GetValue(cd, "JYGHJF", "HJ"));
                         HNXmlFile.AddAttributes(qDXM0, "ZFGJJ", GetValue(cd, "ZFGJJ", "HJ"));
                         HNXmlFile.AddAttributes(qDXM0, "AQZRX", GetValue(cd, "AQZRX", "HJ"));
                         HNXmlFile.AddAttributes(qDXM0, "SHBXF", GetValue(cd, "SHBXF", "HJ"));
@@ -1470,11 +1472,11 @@ namespace evroLio
                     HNXmlFile.AddAttributes(xhlbzxm0, "LRFL", GetValue(task, "ALR", "XS"));
                     HNXmlFile.AddAttributes(xhlbzxm0, "LR", GetValue(task, "ALR", "HJ"));
                     HNXmlFile.AddAttributes(xhlbzxm0, "GCPWF", GetValue(task, "GCPWF", "HJ"));
-                    HNXmlFile.AddAttributes(xhlbzxm0, "JYGHF", GetValue(task, "JYGHF", "HJ"));
+                    HNXmlFile.AddAttributes(xhlbzxm0, "JYGHF", GetValue(task, "JYGHJF", "HJ"));
                     HNXmlFile.AddAttributes(xhlbzxm0, "ZFGJJ", GetValue(task, "ZFGJJ", "HJ"));
                     HNXmlFile.AddAttributes(xhlbzxm0, "AQZRX", GetValue(task, "AQZRX", "HJ"));
                     HNXmlFile.AddAttributes(xhlbzxm0, "SHBXF", GetValue(task, "SHBXF", "HJ"));
-                    HNXmlFile.AddAttributes(xhlbzxm0, "GF", GetValue(task, "GF", "HJ"));
+                    HNXmlFile.AddAttributes(xhlbzxm0, "GF", GetValue(task, "GFZ", "HJ"));
                     HNXmlFile.AddAttributes(xhlbzxm0, "SE", GetValue(task, "XXSE", "HJ"));
                     HNXmlFile.AddAttributes(xhlbzxm0, "FJSF", GetValue(task, "FJSF", "HJ"));
                     AddXmlGLJMX(xhlbzxm0, task);
@@ -1501,10 +1503,10 @@ namespace evroLio
                 if (task.GetUsageItem() == null)
                     return;
                 // Resource rows of type 2 or 20, rows flagged by GetIhave and subsidiary resources
-                // are left out. Rows with the same resource number are merged by adding their
-                // content into the first row kept, so that row's quantity is changed in the source
-                // data too.
+                // are left out. Rows with the same resource number are merged: their contents are
+                // added up here, and the rows themselves are left as they are.
                 Dictionary<string, cReTask> dicReTask = new Dictionary<string, cReTask>();
+                Dictionary<string, double> dicQuantity = new Dictionary<string, double>();
                 foreach (cReTask rtk in task.GetUsageItem())
                 {
                     if (rtk.GetResType() == 2 || rtk.GetResType() == 20 || rtk.GetIhave())
@@ -1518,11 +1520,11 @@ namespace evroLio
                         if (!dicReTask.ContainsKey(rtk.GetResource().GetNumber()))
                         {
                             dicReTask.Add(rtk.GetResource().GetNumber(), rtk);
+                            dicQuantity.Add(rtk.GetResource().GetNumber(), rtk.GetDQuantity());
                         }
                         else
                         {
-                            cReTask first = dicReTask[rtk.GetResource().GetNumber()];
-                            first.SetDQuantity(first.GetDQuantity() + rtk.GetDQuantity());
+                            dicQuantity[rtk.GetResource().GetNumber()] += rtk.GetDQuantity();
                         }
                     }
                 }
@@ -1534,8 +1536,8 @@ namespace evroLio
                     HNXmlFile.AddAttributes(jRGZB0, "THQBH", rtk.GetRNumber());
                     // The content is rounded to three places, and the quantity is content × quota
                     // quantity rounded to four: 0.5 × 12 = 6.
-                    HNXmlFile.AddAttributes(jRGZB0, "HL",Math.Round(rtk.GetDQuantity(),3) );
-                    HNXmlFile.AddAttributes(jRGZB0, "SL", Math.Round(rtk.GetDQuantity() * task.GetDefineGczl(),4) );
+                    HNXmlFile.AddAttributes(jRGZB0, "HL",Math.Round(dicQuantity[rtk.GetResource().GetNumber()],3) );
+                    HNXmlFile.AddAttributes(jRGZB0, "SL", Math.Round(dicQuantity[rtk.GetResource().GetNumber()] * task.GetDefineGczl(),4) );
                 }
             }
             catch (Exception XmlException)
