@@ -91,6 +91,11 @@ namespace evroLio.Tests
             cDept dup = f.fDepts["B4"].copy_cDept(false, false, false);
             f.AddItemDept(dup, "B2", DataType.DeptChild, -1);
             Assert.Equal(new[] { "001.002.001", "001.002.003" }, new[] { f.fDepts["B4"].vOrder, dup.vOrder });
+
+            // A quota item added as a resource-line kind (cReTask) goes under its bill item as the others do.
+            cTask line = f.InputTask("1-2", "", null, "", 1);
+            string lineID = f.AddItemTask(line, "B3", DataType.cReTask, -1);
+            Assert.Equal(new object[] { line, "B3" }, new object[] { f.fTasks[lineID], line.ParentID });
         }
 
         private static cValidFloor Reopen(cValidFloor f)
@@ -120,6 +125,9 @@ namespace evroLio.Tests
             // A parent reference that does not evaluate sets the quantity to 0.
             Assert.Equal(0, f.gCalculateDept.CalculateTaskAmount(t, "s+", false));
             Assert.Equal(0, t.Amount);
+
+            // A bill's work expression whose entries end in a comma, or name nothing after "=": the others still give their items.
+            Assert.Equal(new[] { "5-1", "5-2" }, f.PathBillDB.GetBillExpress("", "01:5-1,X=,01:5-2,", "", "").Select(x => x.Code));
         }
 
         [Fact]

@@ -113,7 +113,7 @@ namespace evroLio.Tests
             Assert.Equal(5984d, f.SubstantialityFare);
 
             cTask t2 = f.fTasks["T2"];
-            adjust = new CalculateTaskAutoAdjust { NowFloor = f, m_Task = t2, mAdjusts = new List<cAutoAdjust> { new cAutoAdjust { AdjustSort = 7, Prompt = "补", Content = "(C0001)*1.5;(X9999)*2", InputValue = 1, mAllowCalculate = true } } };
+            adjust = new CalculateTaskAutoAdjust { NowFloor = f, m_Task = t2, mAdjusts = new List<cAutoAdjust> { new cAutoAdjust { AdjustSort = 7, Prompt = "补", Content = "(X9999)*2; (C0001)*1.5", InputValue = 1, mAllowCalculate = true } } };
             Assert.True(adjust.RunAutoAdjust());
             Assert.Equal(new[] { "00001 0.1", "J0001 0.05", "C0001 1.5" }, t2.g_Res.Select(r => r.ref_ID + " " + r.Amount));
             Assert.True(f.gCalculateDept.CalculateTaskResu(t2, false, false));

@@ -174,6 +174,26 @@ namespace evroLio.Tests
             du.Load(hnu);
             Assert.Equal("0101:010101001001 0105:010501001001 0105:010502001001", string.Join(" ", du.SelectNodes("//QDXM").Cast<XmlElement>().Select(e => ((XmlElement)e.SelectSingleNode("ancestor::DWGCBJ")).GetAttribute("BH") + ":" + e.GetAttribute("XMBM"))));
 
+            // The fees of the standard's codes (规费 GFZ, 教育工会经费 JYGHJF) reach the bill and quota items; a unit work whose first
+            // bill item is of chapter 0108 is of category 1; T4 lists cement twice, summed in each export while its rows stay as they are.
+            cValidFloor std = Sample(out dir, "UPDATE PWBSINFO SET speciality = '建筑' WHERE PartID = 'Ba'; UPDATE PWBSINFO SET sWBSID = '010801001001' WHERE PartID = 'B3';"
+                + "INSERT INTO Data_FareRecord (QItemID, QFareID, QType, QName, FCode, sCode, Expressions, Modulus, IsStat, IsTol, TolBill, TolProj, ProgramerName, bDel) VALUES "
+                + "('F1.4', 'F1', 10, '规费', 'a4', '4', 'ZJF', 1, 0, 0, 1, 0, 'GFZ', 0), ('F1.5', 'F1', 10, '教育工会经费', 'a5', '5', 'ZJF', 2, 0, 0, 1, 0, 'JYGHJF', 0);"
+                + "INSERT INTO Task_Resource (ID, PartID, ReID, Parent, ResourceID, OldRID, Amount, OldRNum, rModulus, Rtype, bytAttrib, IsPHB, IsBe, IsTotalNum, bDel) VALUES ('T4#5', 'T4', '5', '', 'C0001', 'C0001', 0.1, 0.1, 1, 0, 0, 0, 0, 0, 0);");
+            for (int i = 0; i < 2; i++)
+            {
+                string sx = Path.Combine(dir, "std" + i + ".xml");
+                Assert.True(new convertXML_WHN14 { NowProject = std.NowProject, NowFloor = std, mSaveFile = sx, XmlType = 2 }.WriteXML());
+                var ds = new XmlDocument();
+                ds.Load(sx);
+                Func<string, string, string> at = (path, names) => string.Join(" ", ds.SelectNodes(path).Cast<XmlElement>().Select(e => string.Join(",", names.Split(' ').Select(e.GetAttribute))));
+                Assert.Equal("1", at("//DWGCBJ", "ZYLB"));
+                Assert.Equal("7,14 27.5,55 9.9,19.8", at("//QDXM", "GF JYGHF"));
+                Assert.Equal("5,10 2,4 27.5,55 9.9,19.8", at("//XHLBZXM", "GF JYGHF"));
+                Assert.Equal("00001,2 C0001,0.5 C0002,0.5 J0001,0.1", at("//XHLBZXM[@XHLBZBH='5-2']/GLJMX", "BH HL"));
+            }
+            Assert.Equal(new[] { 0.4, 0.1 }, std.fTasks["T4"].ReTasks.Where(r => r.ReResU == "C0001").Select(r => r.Amount));
+
             // A project without a fee table is refused with the code's message, and no file is written.
             cValidFloor bare = Sample(out dir, "DELETE FROM Data_FareRecord;", false);
             string none = Path.Combine(dir, "none.xml");

@@ -159,6 +159,14 @@ namespace evroLio.Tests
 
             Assert.True(dem.GetRaDBState());
             Assert.True(dem.CheckAllowOpen());
+
+            // Item names encrypted and back again, the state row made by the first change: it keeps the library's name in plain text.
+            Assert.True(dem.DoNonQuery("delete from RationItem where id = 'state'"));
+            Assert.True(dem.DataEncryptData(1));
+            Assert.NotEqual("混凝土垫层", dem.GetExecuteObj("select Name from RationItem where id = '5-1'"));
+            Assert.True(dem.DataEncryptData(0));
+            Assert.Equal(new object[] { dem.Name, "混凝土垫层" }, new[] { "state", "5-1" }.Select(id => dem.GetExecuteObj("select Name from RationItem where id = '" + id + "'")));
+            Assert.NotEmpty(dem.Name);
         }
 
         [Fact]

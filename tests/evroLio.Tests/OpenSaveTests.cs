@@ -158,6 +158,9 @@ namespace evroLio.Tests
             Assert.Same(filing, subject.AddFiling(filing));
             Assert.Same(filing, subject.AddFiling(new cValidFloor { NowProject = pj, Name = "示例工程", DBSourCeFile = fb }.BulidFiling()));
             Assert.Same(filing, subject.FindFiling(filing));
+            // Another project, its period ID the same (0) as the first's, is the one added and given back.
+            CostFiling other = new cValidFloor { NowProject = pj, Name = "乙工程", DBSourCeFile = fb }.BulidFiling();
+            Assert.Same(other, subject.AddFiling(other));
             Assert.Equal(new[] { 1, 2, 1 }, new[] { new cBasicPlan(), new cBasicPlan(), new cBasicPlan { PlanKey = "1#1" } }.Select(p => subject.AddPlanMouth(p, PlanDataType.Total)));
             subject.RemoveFiling(filing);
             Assert.Null(subject.FindFiling(filing));
@@ -214,6 +217,10 @@ namespace evroLio.Tests
             Assert.True(f.gCalculateDept.RefurbishProject());
             cSaveBudgetFile save = Saver(f);
             Assert.True(save.WriteSerializeData(f, null, true));
+            // Another project of the folder, its name longer by a letter, keeps its own backup, newer as it is.
+            string otherSeri = Path.Combine(dir, "sampleB.seri");
+            File.WriteAllText(otherSeri, "");
+            File.SetLastWriteTime(otherSeri, DateTime.Now.AddMinutes(1));
             string seri = pj.GetSerializeFile(f);
             Assert.Equal("sample.seri", Path.GetFileName(seri));
             var backs = save.ReadBackDate(f);
@@ -228,6 +235,15 @@ namespace evroLio.Tests
             // The file left behind by an unclosed session, newer than the project file: recovered when the user says yes.
             File.SetLastWriteTime(file, DateTime.Now.AddMinutes(-1));
             Assert.Equal(Content(f), Content(save.RecoverSerializeFile(seri, file)));
+            // A backup that holds another kind of object is refused before that object is made.
+            byte[] copy = File.ReadAllBytes(seri);
+            using (var s = File.Create(seri)) new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(s, new System.Text.StringBuilder("x"));
+            TestSupport.Messages.Clear();
+            Assert.Null(save.RecoverSerializeFile(seri, file));
+            Assert.Contains(TestSupport.Messages, m => m.Contains("不允许的类型：System.Text.StringBuilder"));
+            File.WriteAllBytes(seri, copy);
+            pj.DeleExtraFile(f);
+            Assert.Equal(new[] { false, true }, new[] { File.Exists(seri), File.Exists(otherSeri) });
             Assert.True(save.DeleteSerializeRecord(back["ID"].ToString()));
             Assert.Empty(save.ReadBackDate(f).Rows);
             Assert.Equal(Content(f), Content(f.CopyFloor()));

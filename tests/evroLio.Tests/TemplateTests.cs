@@ -92,8 +92,11 @@ namespace evroLio.Tests
 
             db.GetPKPMFareTab(dir, ".qfd");
             Assert.Equal(file, db.m_FareAttachs.Single().NativeFile);
+            db.MconnString = pj.IndFile;
             var tab = db.ReadPKFareTab(new cDataTable { VeryPath = file }, false);
             Assert.Equal("建筑工程", tab.mTabName);
+            // The engine's own database is its again after the file's read.
+            Assert.Equal(pj.IndFile, db.MconnString);
             Assert.Equal(SampleItems, Items(tab));
             AssertRest(tab);
         }
@@ -111,6 +114,15 @@ namespace evroLio.Tests
             Assert.Equal(new[] { "F2", "建筑工程" }, new[] { floor.FareTab.mID, floor.FareTab.mTabName });
             Assert.Equal(SampleItems, Items(floor.FareTab));
             AssertRest(floor.FareTab, false);
+
+            // Converted: the library's template of the same name, in the settings database, takes its place on the open floor.
+            var lib = new cDBFare { NowProject = pj };
+            var tab = SampleTab();
+            lib.SaveFareTempletXML(tab, "", false);
+            Assert.True(lib.SaveFareMouldAttachs(new List<cMouldBasic> { new cMouldBasic { ID = 2, CatalogCode = "01", mName = "建筑工程", gXmlValue = tab.FareTabXml, ChangeState = 1 } }, pj.IndFile));
+            Assert.True(new cDBFare { NowProject = pj, NowFloor = floor }.ReadJKSFareTables(true));
+            Assert.Equal(new[] { "2", "建筑工程" }, new[] { floor.FareTab.mID, floor.FareTab.mTabName });
+            Assert.Equal(SampleItems, Items(floor.FareTab));
         }
 
         [Fact]

@@ -135,6 +135,11 @@ namespace evroLio.Tests
             Assert.True(p.SaveNewBrach(new cErpBranch { ID = 1, uName = "主任", Order = 5 }, true));
             Assert.Equal(new[] { "造价咨询公司", "土建组", "安装组" }, p.GetBranchCatalogs(1).Select(b => b.uName));
             Assert.Equal("主任", p.ReadQuartes(2).Last().uName);
+            // Two new branches saved in one list: each its own row, its new ID written back.
+            var two = new List<cErpBranch> { new cErpBranch { Parent = 1, OrderCode = "0103", CompanyID = 2, uName = "市政组", ChangeType = 1 }, new cErpBranch { Parent = 1, OrderCode = "0104", CompanyID = 2, uName = "园林组", ChangeType = 1 } };
+            Assert.True(p.SaveDeptConnection(two));
+            Assert.Equal(new[] { 5, 6 }, two.Select(b => b.ID));
+            Assert.Equal(new[] { "造价咨询公司", "土建组", "安装组", "市政组", "园林组" }, p.GetBranchCatalogs(1).Select(b => b.uName));
             // A new user is numbered by the server; an edited one keeps its ID.
             cErpUser nu = new cErpUser { uName = "王工", CompanyID = 2, Parent = 2, QuarterID = 1 };
             Assert.True(p.UpdateUserInfo(nu, 0));
