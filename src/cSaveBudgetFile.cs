@@ -2368,8 +2368,8 @@ namespace evroLio
                 if (t.IsArray) return Allowed(t.GetElementType());
                 if (t.IsGenericType && !t.GetGenericArguments().All(Allowed)) return false;
                 if (t.Assembly == typeof(cBasicFloor).Assembly) return true;
-                return t.Assembly == typeof(object).Assembly && (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal)
-                    || t == typeof(DateTime) || t.Namespace == "System.Collections.Generic" || t.Namespace == "System.Collections");
+                return t.Assembly == typeof(object).Assembly && (t == typeof(string) || t.IsEnum || (t.IsValueType && t.Namespace == "System")
+                    || t.Namespace == "System.Collections.Generic" || t.Namespace == "System.Collections");
             }
         }
 
